@@ -1,0 +1,117 @@
+// SQL Server stand-in: rewrites the T-SQL that the back end sends into PostgreSQL's SQL.
+// Only the forms that a line of the project's code sends are rewritten; functions that T-SQL
+// has and PostgreSQL lacks (isnull, getdate, len, ...) are defined in compat.sql instead.
+using System.Collections.Generic;
+using System.Text;
+using System.Text.RegularExpressions;
+
+namespace SqlServerStandIn
+{
+    public static class TSql
+    {
+        private static readonly Regex Literal = new Regex(@"N?'(?:[^']|'')*'", RegexOptions.Compiled);
+        private static readonly Regex Placeholder = new Regex("\u0001(\\d+)\u0001", RegexOptions.Compiled);
+        private static readonly RegexOptions I = RegexOptions.IgnoreCase | RegexOptions.Compiled;
+        private static readonly Regex DboName = new Regex(@"\b(\w+\.)?dbo\.", I);
+        private static readonly Regex Bracket = new Regex(@"\[([^\]\u0001]+)\]", RegexOptions.Compiled);
+        private static readonly Regex Top = new Regex(@"\bselect(\s+distinct)?\s+top\s*\(?\s*(\d+)\s*\)?\s", I);
+        private static readonly Regex DateUnit = new Regex(@"\b(datediff|dateadd|datepart|datename)\s*\(\s*(\w+)\s*,", I);
+        private static readonly Regex CapitalAlias = new Regex(@"\bas\s+([A-Za-z_]\w*)", RegexOptions.Compiled);
+        private static readonly Regex TypeName = new Regex(@"\bas\s+(datetime|smalldatetime|nvarchar|nchar|ntext|bit|tinyint|money|float)\b", I);
+
+        /// <summary>T-SQL text in, PostgreSQL text out.</summary>
+        public static string Rewrite(string sql)
+        {
+            if (string.IsNullOrEmpty(sql)) return sql;
+            var literals = new List<string>();
+            string s = Literal.Replace(sql, m => { literals.Add(m.Value); return "\u0001" + (literals.Count - 1) + "\u0001"; });
+            s = DboName.Replace(s, "");
+            s = Bracket.Replace(s, "\"$1\"");
+            s = DateUnit.Replace(s, m => m.Groups[1].Value + "('" + m.Groups[2].Value.ToLowerInvariant() + "',");
+            s = Converts(s);
+            s = TypeName.Replace(s, m => "as " + PgType(m.Groups[1].Value));
+            s = CapitalAlias.Replace(s, m => m.Groups[1].Value.ToLowerInvariant() == m.Groups[1].Value ? m.Value : "as \"" + m.Groups[1].Value + "\"");
+            s = Tops(s);
+            return Placeholder.Replace(s, m => literals[int.Parse(m.Groups[1].Value)]);
+        }
+
+        /// <summary>select top N ... becomes select ... limit N, at the end of that select.</summary>
+        private static string Tops(string s)
+        {
+            Match m;
+            while ((m = Top.Match(s)).Success)
+            {
+                int end = StatementEnd(s, m.Index + m.Length);
+                s = s.Substring(0, end) + " limit " + m.Groups[2].Value + s.Substring(end);
+                s = s.Substring(0, m.Index) + "select" + m.Groups[1].Value + " " + s.Substring(m.Index + m.Length);
+            }
+            return s;
+        }
+
+        /// <summary>Where the select that starts before pos ends: its closing bracket, a ';' or the end.</summary>
+        private static int StatementEnd(string s, int pos)
+        {
+            int depth = 0;
+            for (int i = pos; i < s.Length; i++)
+            {
+                char c = s[i];
+                if (c == '(') depth++;
+                else if (c == ')') { if (depth == 0) return i; depth--; }
+                else if (c == ';' && depth == 0) return i;
+            }
+            return s.Length;
+        }
+
+        /// <summary>convert(type, x[, style]) becomes a cast, or to_char for a date written in style 23, 120 or 108.</summary>
+        private static string Converts(string s)
+        {
+            var convert = new Regex(@"\bconvert\s*\(", RegexOptions.IgnoreCase);
+            Match m;
+            while ((m = convert.Match(s)).Success)
+            {
+                int open = m.Index + m.Length;
+                var args = new List<string>();
+                int depth = 0, start = open, i = open;
+                for (; i < s.Length; i++)
+                {
+                    char c = s[i];
+                    if (c == '(') depth++;
+                    else if (c == ')') { if (depth == 0) break; depth--; }
+                    else if (c == ',' && depth == 0) { args.Add(s.Substring(start, i - start)); start = i + 1; }
+                }
+                args.Add(s.Substring(start, i - start));
+                string type = args[0].Trim(), value = args.Count > 1 ? args[1].Trim() : "";
+                string style = args.Count > 2 ? args[2].Trim() : "";
+                string text;
+                if (style == "23") text = "to_char(" + value + ", 'YYYY-MM-DD')";
+                else if (style == "120") text = "to_char(" + value + ", 'YYYY-MM-DD HH24:MI:SS')";
+                else if (style == "108") text = "to_char(" + value + ", 'HH24:MI:SS')";
+                else text = "cast(" + value + " as " + PgType(type) + ")";
+                if (style.Length > 0 && type.ToLowerInvariant().Contains("char(") && !type.ToLowerInvariant().Contains("max"))
+                {
+                    text = "left(" + text + ", " + Regex.Match(type, @"\d+").Value + ")";
+                }
+                s = s.Substring(0, m.Index) + text + s.Substring(i + 1);
+            }
+            return s;
+        }
+
+        private static string PgType(string type)
+        {
+            string t = type.Trim().ToLowerInvariant();
+            string name = Regex.Match(t, @"^\w+").Value, size = t.Substring(name.Length);
+            if (size.Contains("max")) size = "";
+            switch (name)
+            {
+                case "datetime": case "smalldatetime": return "timestamp";
+                case "nvarchar": return "varchar" + size;
+                case "nchar": return "char" + size;
+                case "ntext": return "text";
+                case "bit": case "tinyint": return "smallint";
+                case "money": return "numeric";
+                case "float": return "float8";
+                default: return name + size;
+            }
+        }
+    }
+}
