@@ -24,7 +24,7 @@ namespace AppEtbj
             HttpRequest requst = context.Request;
             context.Response.ContentType = "application/json";
             context.Response.ContentEncoding = Encoding.UTF8;
-            Type type = Type.GetType("AppEtbj." + Path.GetFileNameWithoutExtension(requst.FilePath));
+            Type type = Type.GetType("AppEtbj." + Path.GetFileNameWithoutExtension(requst.Path));
             string action = requst["action"];
             MethodInfo method = type == null ? null : type.GetMethods(BindingFlags.Public | BindingFlags.Instance)
                 .FirstOrDefault(m => m.Name == action && m.ReturnType == typeof(string) && m.DeclaringType == type);
