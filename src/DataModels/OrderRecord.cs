@@ -1,0 +1,17 @@
+using System;
+
+namespace DataModels
+{
+    /// <summary>
+    /// 医嘱记录 sj_fybj_yzjl
+    /// </summary>
+    public class OrderRecord
+    {
+        public string yzid;
+        public string yhid;
+        public string jzid;
+        public DateTime last_modified;
+        public string process;
+        public byte zt;
+    }
+}

@@ -1,0 +1,12 @@
+namespace DataModels
+{
+    /// <summary>
+    /// 单位代码 dm_xtgl_dwdm
+    /// </summary>
+    public class OrgUnit
+    {
+        public string dwid;
+        public string yhid;
+        public string mc;
+    }
+}
