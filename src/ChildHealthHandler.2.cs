@@ -19,7 +19,7 @@ namespace AppEtbj
             // Loads the existing family-background row for this tenant and child; a new one is
             // only built when none exists, so repeated saves update one record instead of adding
             // rows.
-            _jbqk = bSjetxsejbqk.GetModel(currentOperator.yhid,xse.etid);
+            _jbqk = bSjetxsejbqk.GetModel(xse.etid, currentOperator.yhid);
             if (_jbqk == null)
             {
                 _jbqk = new ChildBasicCondition();

@@ -20,18 +20,8 @@ using Newtonsoft.Json.Linq;
 
 namespace AppEtbj
 {
-    public class ChildHealthHandler
+    public partial class ChildHealthHandler
     {
-        DataModels.loginCzy currentOperator;
-        HttpRequest requst;
-
-        string strCode;  //静态页面调用需返回三个参数
-        string strMsg;   //静态页面调用需返回三个参数
-        StringBuilder _json;
-        int _pageCurrent; 
-        int _pageSize;
-        int rowStart;
-        int rowEnd;
 
         /// <summary>
         /// 去除拼接到 SQL 中的值里的单引号

@@ -722,7 +722,7 @@ namespace AppEtbj
                     ArrayList list = new ArrayList();
                     string etid = requst["etid"];
                     string kh = requst["kh"];
-                    DataModels.sj_fybj_kxx kxx = new DataModels.sj_fybj_kxx();
+                    DataModels.MaternalCardInfo kxx = new DataModels.MaternalCardInfo();
                     // The child is loaded for the operator's user before the card number is
                     // checked. A missing card number is still reported first.
                     DataModels.ChildBasicInfo jbzl = BusinessLogic.ChildBasicBusiness.GetModel(currentOperator.yhid, etid);
@@ -742,7 +742,7 @@ namespace AppEtbj
                             }
                             else
                             {
-                                kxx = new DataModels.sj_fybj_kxx();
+                                kxx = new DataModels.MaternalCardInfo();
                                 kxx.yhid = currentOperator.yhid;
                                 // The new card id is generated first because the child record
                                 // below copies it.
@@ -752,7 +752,7 @@ namespace AppEtbj
                                 kxx.rylb = "et";
                                 kxx.klx = "xttmk";
                                 kxx.kh = requst["kh"];
-                                kxx.fkdwid = currentOperator.yhid;
+                                kxx.fkdwid = currentOperator.dwid;
                                 kxx.fkdwmc = currentOperator.dwmc;
                                 kxx.fkr = currentOperator.xm;
                                 kxx.fkrq = DateTime.Now;

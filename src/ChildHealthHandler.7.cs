@@ -21,14 +21,6 @@ namespace AppEtbj
             return value == null ? null : value.Replace("'", "''");
         }
 
-        private static string EscapeNestedSql(string value)
-        {
-            // The list filter is later embedded inside another quoted SQL string, so each quote is
-            // doubled twice here. For example, O'Neil becomes O''''Neil, which is O''Neil after
-            // the outer literal is unwrapped and O'Neil in the final query.
-            return value == null ? null : value.Replace("'", "''''");
-        }
-
         public string readJtfs()
         {
             try

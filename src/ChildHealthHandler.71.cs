@@ -80,11 +80,6 @@ namespace AppEtbj
         }
 
 
-        private bool IsNumberic(string value)
-        {
-            return Regex.IsMatch(value, "^[+-]?\\d*[.]?\\d*$");
-        }
-
         private static string SafeSql(string value)
         {
             return value == null ? null : value.Replace("'", "''");

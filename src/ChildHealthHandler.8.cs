@@ -425,5 +425,10 @@ namespace AppEtbj
 
             return sb.ToString();
         }
+
+        private bool IsNumberic(string value)
+        {
+            return System.Text.RegularExpressions.Regex.IsMatch(value, "^[+-]?\\d*[.]?\\d*$");
+        }
     }
 }

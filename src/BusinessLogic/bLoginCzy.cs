@@ -26,7 +26,7 @@ namespace BusinessLogic
         /// </summary>
         public static loginCzy LoadCzy(string czyid, string ksid)
         {
-            DataTable dt = DbHelper.Query("select czy.czyid,czy.yhid,czy.dwid,czy.xm,czy.mc,czy.ryid,czy.lxdh,dw.mc as dwmc,dw.gl_jb as czyjb,dw.dqid,dw.dqid_xq,dq.fhmc as dqfhmc,ks.ksid,ks.mc as ksmc"
+            DataTable dt = DbHelper.Query("select czy.czyid,czy.yhid,czy.dwid,czy.xm,czy.mc,czy.ryid,czy.lxdh,dw.mc as dwmc,dw.gl_jb as czyjb,dw.dqid,dw.dqid_xq,dq.dqfhmc,ks.ksid,ks.mc as ksmc"
                 + " from " + DbHelper._DM + ".dbo.dm_xtgl_czy czy inner join " + DbHelper._DM + ".dbo.dm_xtgl_dwdm dw on dw.dwid=czy.dwid"
                 + " left join " + DbHelper._DM + ".dbo.dm_xtgl_xzdq dq on dq.dqid=dw.dqid"
                 + " left join " + DbHelper._DM + ".dbo.dm_xtgl_dwdm_bmks ks on ks.dwid=czy.dwid and ks.ksid=@ksid"

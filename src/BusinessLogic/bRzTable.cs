@@ -24,10 +24,15 @@ namespace BusinessLogic
         /// </summary>
         public static string WrieteRzSql(T model, loginCzy czy, string czfs, string czsm)
         {
+            return RzSql(model, czy.yhid, czy.dwid, czy.czyid, czy.xm, czfs, czsm);
+        }
+
+        protected static string RzSql(T model, string yhid, string dwid, string czyid, string czyxm, string czfs, string czsm)
+        {
             return "insert into " + DbHelper._ET + ".dbo.rz_sjbg (rzid,yhid,dwid,bm,zjid,czfs,czsm,sjnr,czyid,czyxm,czsj) values ("
-                + string.Join(",", Text(JImportData.GetTableid(czy.dwid)), Text(czy.yhid), Text(czy.dwid), Text(Map.Table),
+                + string.Join(",", Text(JImportData.GetTableid(dwid)), Text(yhid), Text(dwid), Text(Map.Table),
                     Text(Convert.ToString(typeof(T).GetField(Map.Key).GetValue(model))), Text((czfs ?? "").Trim()), Text(czsm),
-                    Text(JsonConvert.SerializeObject(model)), Text(czy.czyid), Text(czy.xm), "getdate()") + ")";
+                    Text(JsonConvert.SerializeObject(model)), Text(czyid), Text(czyxm), "getdate()") + ")";
         }
 
         public static void WrieteRz(T model, loginCzy czy, string czfs, string czsm)
