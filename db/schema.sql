@@ -22,6 +22,295 @@ create table rz_sjbg (rzid varchar(50) primary key, yhid varchar(50), dwid varch
     sjnr text, czyid varchar(50), czyxm varchar(50), czsj timestamp);
 create table rz_excption (rzid serial primary key, czmc varchar(100), ycxx text, ycnr text, czyid varchar(50), czyxm varchar(50), dwid varchar(50), czsj timestamp);
 
+
+-- 儿童、儿童保健基本资料、基本情况、健康检查、家庭访视、视力筛查、档案管理、个人信息、人员、照片、高危儿台账、转出、异常筛查、托幼体检
+create table sj_et_xse (
+    etid varchar primary key, yhid varchar, aspf_ch10 smallint, aspf_ch5 smallint, aspf_cs smallint, cc smallint, cfts varchar,
+    cjczyid varchar, cjczyxm varchar, cjrq timestamp, csjj varchar, csqk varchar, csqk_ycq timestamp, csqk_zc smallint, csqx varchar,
+    csrq timestamp, cszm_bh varchar, cxfl varchar, dwid varchar, ebyy varchar, ebyyid varchar, fmfs varchar, fq_csrq timestamp, fq_nl int,
+    fq_sfz_hm varchar, fq_sg numeric, fq_xm varchar, gj varchar, gms smallint, gms_sm varchar, grid varchar, gsd_arrdqid varchar,
+    gsd_dqfhmc varchar, gsd_dqid varchar, gsdwid varchar, gsdwmc varchar, gxczyxm varchar, gxrq timestamp, hjfl varchar,
+    hkdz_arrdqid varchar, hkdz_dqfhmc varchar, hkdz_dqid varchar, hkdz_mx varchar, jhr varchar, jhr_gx varchar, jhr_sfz_hm varchar,
+    jkda_bh varchar, jsjgfl varchar, jsys varchar, jsyy varchar, jsyyid varchar, jtzz_arrdqid varchar, jtzz_dqfhmc varchar,
+    jtzz_dqid varchar, jtzz_mx varchar, jzfl varchar, jzs smallint, jzs_hzgx varchar, jzs_sm varchar, last_modified timestamp, lddl varchar,
+    lh smallint, lxdh varchar, lxdh_fq varchar, lxdh_mq varchar, mq_csrq timestamp, mq_nl smallint, mq_sfz_hm varchar, mq_sg numeric,
+    mq_xm varchar, mz varchar, psf varchar, qxe smallint, sc numeric, sc_fs varchar, scczyxm varchar, scrq timestamp, sfz_hm varchar,
+    sfz_lx varchar, sjmc varchar, ts smallint, tz numeric, tz_fs varchar, xb varchar, xm varchar, xsesc smallint, xsesc_sm varchar,
+    xx varchar, xx_rh varchar, yc smallint, yq_gw varchar, yq_hb varchar, yz varchar, yz2 smallint, zg_sw smallint, zg_swdd varchar,
+    zg_swsj varchar, zg_swsj_f varchar, zg_swsj_s varchar, zg_swyy varchar, zt smallint, zx varchar, kh varchar, hkfl varchar);
+create table sj_etbj_jbzl (
+    etid varchar primary key, yhid varchar, bjzh varchar, cjczyid varchar, cjczyxm varchar, cjrq timestamp, dnsj_yl numeric, dwid varchar,
+    fstjsj_pz varchar, fstjsj_yl numeric, gxczyxm varchar, gxrq timestamp, ja smallint, jadw varchar, jarq timestamp, jays varchar,
+    jayy varchar, jd smallint, jdrq timestamp, jdys varchar, jdyy varchar, jdyyid varchar, kh varchar, kxxid varchar,
+    last_modified timestamp, nl smallint, scczyxm varchar, scrq timestamp, sycmr varchar, sznl varchar, yl smallint, zc smallint,
+    zcrq timestamp, zcyy varchar, zt smallint, jdysid varchar, jtzz_dqid varchar);
+create table sj_et_xse_jbqk (
+    etid varchar primary key, yhid varchar, bz varchar, csqx varchar, fq_dw varchar, fq_gj varchar, fq_jb varchar, fq_mz varchar,
+    fq_sg numeric, fq_whcd varchar, fq_zy varchar, jbsc_bbtnz smallint, jbsc_jd smallint, jbsc_qtdxb smallint, jbsc_qtdxb_mc varchar,
+    jbsc_wjx smallint, jbsc_yx smallint, last_modified timestamp, mq_dw varchar, mq_gj varchar, mq_hkdz_arrdqid varchar,
+    mq_hkdz_dqfhmc varchar, mq_hkdz_dqid varchar, mq_jb varchar, mq_mz varchar, mq_sg numeric, mq_whcd varchar, mq_zy varchar, sycmr varchar,
+    sycmr_xzsj timestamp, tlsc varchar, xsesw smallint, xsesw_7t smallint, xsesw_sj_f smallint, xsesw_sj_s smallint, xsesw_swdd varchar,
+    xsesw_swddfl varchar, xsesw_swsj timestamp, xsesw_yy varchar, yq_hb varchar, yq_jqjh varchar, yq_jzycs varchar, yq_nl int,
+    yq_rsfy varchar, yq_xtxjb varchar, yq_yy varchar, zg_sw_djczyxm varchar, zg_sw_djdwmc varchar, zt smallint, csd_dqfhmc varchar, csd_mx varchar);
+create table sj_etbj_jkjc (
+    tjid varchar primary key, yhid varchar, bi varchar, bjzt varchar, cjczyid varchar, cjrq timestamp, cnl int, ddst_pj varchar,
+    dhsf smallint, dhsf_gxr varchar, dhsf_sj timestamp, dwid varchar, etid varchar, ewg varchar, ewg_mx varchar, fb varchar, fb_mx varchar,
+    fstjpz varchar, fypg varchar, fypg_mx varchar, fzjc_ddst varchar, fzjc_hxbjs numeric, fzjc_hxbjs_pj varchar, fzjc_hxbyj numeric,
+    fzjc_hxbyj_pj varchar, fzjc_wlys_jg varchar, glb_tz varchar, glb_zz varchar, gmd varchar, gmd_jc smallint, gmszq varchar,
+    gmszq_yc varchar, grid varchar, gxczyxm varchar, gxrq timestamp, hb_fx smallint, hb_fx_cs smallint, hb_fy smallint, hb_fy_cs smallint,
+    hb_qt smallint, hb_qt_mx varchar, hb_w smallint, hb_ws smallint, hb_ws_cs smallint, hwhd numeric, hyjc_vd numeric, hyjc_vd_jg varchar,
+    hyjc_wlys smallint, jb varchar, jb_pd varchar, jb_qt_mx varchar, jb_xz varchar, jbbk varchar, jbsj varchar, jcdwid varchar,
+    jcdwmc varchar, jcjg varchar, jcys varchar, jcysid varchar, jqid varchar, kgjsc_yc varchar, kq varchar, kq_mx varchar,
+    last_modified timestamp, lrczyid varchar, lrczyxm varchar, lrdwid varchar, lrdwmc varchar, ms varchar, ms_qt varchar, nl smallint,
+    nl_jztl_sznl varchar, pf varchar, pf_mx varchar, qb_mx varchar, qc smallint, qd_pd varchar, qd_qt smallint, qd_qt_mx varchar,
+    qd_xz varchar, qdsj varchar, qt varchar, qx varchar, qx_dx1 numeric, qx_dx2 numeric, rq timestamp, sc numeric, sc_bfpj1 varchar,
+    sc_bfpj2 varchar, sc_lcpj1 varchar, sc_lcpj2 varchar, sc_lcpj6 varchar, scczyid varchar, scczyxm varchar, scrq timestamp,
+    sgtz_lcpj1 varchar, sgtz_lcpj2 varchar, sgtz_lcpj6 varchar, sjxt_20x smallint, sl varchar, sz varchar, sz_mx varchar, sznl varchar,
+    tgfypj varchar, tj_bt varchar, tj_fei varchar, tj_lb varchar, tj_pi varchar, tj_xin varchar, tj_yybl_pj varchar, tl_y varchar,
+    tl_z varchar, tsjc_sjxt varchar, tw numeric, tw_pj varchar, tz numeric, tz_bfpj1 varchar, tz_bfpj2 varchar, tz_lcpj1 varchar,
+    tz_lcpj2 varchar, tz_lcpj6 varchar, wg_sl_you numeric, wg_sl_zuo numeric, wssd int, wyfs varchar, xf varchar, xf_yc_mx varchar,
+    xinqi varchar, xss smallint, xss_pj varchar, xtxkgjsc varchar, yan_btt varchar, yl int, ys smallint, ysyj varchar, yszd varchar,
+    ywg varchar, ywg_mx varchar, yyrq timestamp, yyys varchar, zdlr varchar, zt smallint, zz varchar, zz_jgks varchar, zz_yy varchar);
+create table sj_et_jtfs (
+    sjid varchar primary key, yhid varchar, aspf_bx smallint, bi varchar, bi_yc varchar, cjczyid varchar, cjczyxm varchar, cjrq timestamp,
+    cncs smallint, cnl int, csqk_cq smallint, csqk_pgc smallint, csqk_qt smallint, csqk_qt_mx varchar, csqk_sc smallint, csqk_sdt smallint,
+    csqk_tw smallint, csqk_tx smallint, csts smallint, db varchar, dbcs smallint, dwid varchar, etid varchar, ewg varchar, ewg_yc varchar,
+    fbcz varchar, fbcz_yc varchar, fsdwid varchar, fsdwmc varchar, fsfs_dm varchar, fsfs_mc varchar, fsjg varchar, fsrq timestamp,
+    fsys varchar, gm varchar, gm_yc varchar, grid varchar, gsd_arrdqid varchar, gsd_dqfhmc varchar, gsd_dqid varchar, gsdwid varchar,
+    gsdwmc varchar, gxczyxm varchar, gxrq timestamp, hd_mb smallint, hd_qg smallint, hd_souz smallint, hd_sz smallint, hd_w smallint,
+    hkdz_arrdqid varchar, hkdz_dqfhmc varchar, hkdz_dqid varchar, hxpl int, jbbk varchar, jbbk_yc varchar, jbsc varchar, jd varchar,
+    jd_yc varchar, jtzz_arrdqid varchar, jtzz_dqfhmc varchar, jtzz_dqid varchar, jtzz_mx varchar, jw_jtfs_ysc smallint, jz varchar,
+    jz_yc varchar, kq varchar, kq_yc varchar, last_modified timestamp, lrdwid varchar, lrdwmc varchar, lrys varchar, ml int, ms varchar,
+    ms_qt varchar, ot varchar, ph varchar, ph_yc varchar, qx varchar, qx_dx varchar, qx_dx1 numeric, qx_dx2 numeric, qx_qt varchar,
+    sc numeric, sc_lcpj1 varchar, sc_lcpj2 varchar, sc_lcpj6 varchar, scczyid varchar, scczyxm varchar, scrq timestamp, sgtz_lcpj1 varchar,
+    sgtz_lcpj2 varchar, sgtz_lcpj6 varchar, szhdd varchar, szhdd_yc varchar, tlsc varchar, touw numeric, touw_pj varchar, tw numeric,
+    tz numeric, tz_lcpj1 varchar, tz_lcpj2 varchar, tz_lcpj6 varchar, wszq varchar, wszq_yc varchar, wyfs varchar, xinfei varchar,
+    xinfei_yc varchar, xiong varchar, xiong_yc varchar, yqhb_qt smallint, yqhb_qt_mx varchar, yqhb_rgz smallint, yqhb_tnb smallint,
+    yqhb_w smallint, ywg varchar, ywg_yc varchar, yy_dd varchar, yy_rq timestamp, yy_xinq varchar, yy_ys varchar, zd varchar, zt smallint,
+    zz varchar, zz_jgks varchar, zz_yy varchar);
+create table sj_et_slsc (
+    scid varchar primary key, yhid varchar, bzfw smallint, cjczy varchar, cjczyxm varchar, cjjqid varchar, cjrq timestamp, dwid varchar,
+    dyb varchar, dybid varchar, dyzz_y varchar, dyzz_y_yc varchar, dyzz_z varchar, dyzz_z_yc varchar, etid varchar, gm_y varchar,
+    gm_y_yc varchar, gm_z varchar, gm_z_yc varchar, gxczy varchar, gxczyxm varchar, gxrq timestamp, gzfy varchar, gzfy_y varchar,
+    gzfy_y_yc varchar, gzfy_yc varchar, hgfs_y varchar, hgfs_y_yc varchar, hgfs_z varchar, hgfs_z_yc varchar, hqsy varchar, hqsy_yc varchar,
+    jcjg varchar, jcys varchar, jiaom varchar, jiaom_y varchar, jiaom_y_yc varchar, jiaom_yc varchar, jkzd varchar, jm varchar, jm_y varchar,
+    jm_y_yc varchar, jm_yc varchar, jqid varchar, last_modified timestamp, lccl varchar, lccl_mx varchar, nl smallint, pc smallint,
+    pc_mc varchar, qgsc_jl varchar, qgsc_se_y numeric, qgsc_se_z numeric, qgsc_y varchar, qgsc_y_yc varchar, qgsc_ya numeric,
+    qgsc_yc numeric, qgsc_ys numeric, qgsc_z varchar, qgsc_z_yc varchar, qgsc_za numeric, qgsc_zc numeric, qgsc_zd varchar, qgsc_zs numeric,
+    rq timestamp, scczy varchar, scczyid varchar, scczyxm varchar, scrq timestamp, sjmc varchar, sl_ff varchar, sl_sm varchar, sl_y numeric,
+    sl_y_jg varchar, sl_y_yc varchar, sl_z numeric, sl_z_jg varchar, sl_z_yc varchar, sljg_js smallint, sljg_lh smallint, sljg_zc smallint,
+    smfs varchar, smfs_yc varchar, swmjy varchar, swmjy_yc varchar, swxw varchar, swxw_yc varchar, sznl varchar, tk varchar, tk_y varchar,
+    tk_y_yc varchar, tk_yc varchar, xxcjfs varchar, yanl varchar, yanl_y varchar, yanl_y_yc varchar, yanl_yc varchar, ybgw_gngr varchar,
+    ybgw_gngr_yc varchar, ybgw_icu varchar, ybgw_icu_yc varchar, ybgw_lmjx varchar, ybgw_lmjx_yc varchar, ybgw_ybjzs varchar,
+    ybgw_ybjzs_yc varchar, ybgw_ybqk varchar, ybgw_ybqk_yc varchar, ybgw_zc varchar, ybgw_zc_yc varchar, yl smallint, yq_y varchar,
+    yq_y_yc varchar, yq_z varchar, yq_z_yc varchar, yqyd varchar, yqyd_yc varchar, yszd varchar, ywjc varchar, ywjc_yc varchar, yzz smallint,
+    zdjg varchar, zdjg_mx varchar, zt smallint, ztqk varchar, zz varchar, zz_fid varchar, zz_jg varchar, zz_ks varchar, zz_qxczy varchar,
+    zz_qxsj timestamp, zz_qxzz smallint, zz_yy varchar, zz_zcsj timestamp, zz_zcys varchar, zz_zrjgid varchar, zz_zrjgmc varchar);
+create table sj_etbj_dagljl (
+    sjid varchar primary key, yhid varchar, bz varchar, dwid varchar, etid varchar, jj smallint, jjdwid varchar, jjdwmc varchar,
+    jjrq timestamp, jjys varchar, js smallint, jsdwid varchar, jsdwmc varchar, jsrq timestamp, jsys varchar, lb varchar, lbmc varchar,
+    qx smallint, wb smallint, zcdwid varchar, zcdwmc varchar, zcrq timestamp, zcys varchar, zcyy varchar, zdyy varchar, zh_ebyy varchar,
+    zh_ebyyid varchar, zh_gsd_arrdqid varchar, zh_gsd_dqfhmc varchar, zh_gsd_dqid varchar, zh_gsdwid varchar, zh_gsdwmc varchar,
+    zh_hkdz_arrdqid varchar, zh_hkdz_dqfhmc varchar, zh_hkdz_dqid varchar, zh_hkdz_mx varchar, zh_jtzz_arrdqid varchar,
+    zh_jtzz_dqfhmc varchar, zh_jtzz_dqid varchar, zh_jtzz_mx varchar, zq_ebyy varchar, zq_ebyyid varchar, zq_gsd_arrdqid varchar,
+    zq_gsd_dqfhmc varchar, zq_gsd_dqid varchar, zq_gsdwid varchar, zq_gsdwmc varchar, zq_hkdz_arrdqid varchar, zq_hkdz_dqfhmc varchar,
+    zq_hkdz_dqid varchar, zq_hkdz_mx varchar, zq_jtzz_arrdqid varchar, zq_jtzz_dqfhmc varchar, zq_jtzz_dqid varchar, zq_jtzz_mx varchar,
+    zrdwid varchar, zrdwmc varchar, zt smallint);
+create table sj_fybj_grxx (
+    grid varchar primary key, yhid varchar, bz varchar, csrq timestamp, gj varchar, hkdz_arrdqid varchar, hkdz_dqfhmc varchar,
+    hkdz_dqid varchar, hkdz_mx varchar, jtzz_arrdqid varchar, jtzz_dqfhmc varchar, jtzz_dqid varchar, jtzz_mx varchar,
+    last_modified timestamp, mz varchar, sfz_hm varchar, sfz_lx varchar, whcd varchar, xb varchar, xm varchar, zt smallint);
+create table dm_xtgl_dwdm_ry (
+    ryid varchar primary key, yhid varchar, xm varchar, dwid varchar, zt smallint default 0);
+create table sj_photo_img (
+    dybid varchar, yhid varchar, dyb varchar, httpurl varchar, imgbase varchar, last_modified timestamp, zt smallint);
+create table sj_etbj_gwetz (
+    sjid varchar primary key, yhid varchar, bh varchar, dwid varchar, etid varchar, glys varchar, gsdwid varchar, gwezaid varchar,
+    hkdz_dqfhmc varchar, hkdz_dqid varchar, hkdz_mx varchar, hklb varchar, ja smallint, jarq timestamp, jayy varchar, js smallint,
+    jsczyxm varchar, jssj timestamp, jtzz_dqfhmc varchar, jtzz_dqid varchar, jtzz_mx varchar, nf int, rysj timestamp, sd smallint,
+    sdczyjb int, sdczyxm varchar, sdsj timestamp, yey smallint, yeyid varchar, yeymc varchar, zc smallint, zhg varchar, zt smallint);
+create table sj_etbj_zcjl (
+    zcjlid varchar primary key, yhid varchar, dwid varchar, dyb varchar, etid varchar, last_modified timestamp, zc_arrdqid varchar,
+    zc_dqfhmc varchar, zc_dqid varchar, zcrq timestamp, zcys varchar, zcysid varchar, zcyy varchar, zt smallint);
+create table sj_fnbj_ycs_al (
+    sjid varchar primary key, yhid varchar, bbh timestamp, cc smallint, cjczyid varchar, cjczyxm varchar, cjrq timestamp, dwid varchar,
+    dyb varchar, dybid varchar, grid varchar, gxcjczyxm varchar, last_modified timestamp, pgc smallint, qc_fmfs varchar, qc_fmrq varchar,
+    qc_rszzfs varchar, qc_rszzrq varchar, qtycycs varchar, qxe smallint, rglc smallint, rsbfz varchar, rshbz varchar, sc smallint,
+    sjmc varchar, sjsj timestamp, st smallint, tb_ysc smallint, yc smallint, ydzc smallint, zc smallint, zqyc smallint, zrc smallint,
+    zrlc smallint, zt smallint);
+create table sj_jtet_kb_ettj (
+    sjid varchar primary key, yhid varchar, bbh timestamp, bj smallint, bjbm varchar, bjid varchar, bjlb varchar, bjlx varchar, bjmc varchar,
+    bjxh varchar, bjzd varchar, bt varchar, bt_yc varchar, bxhj smallint, cjrq timestamp, csrq timestamp, cxfl varchar, dwid varchar,
+    etid varchar, fypg varchar, fypg_mx varchar, fzjc_basajszym numeric, fzjc_basajszym_pj varchar, fzjc_xcg_hxbjs numeric,
+    fzjc_xcg_hxbjs_pj varchar, fzjc_xcg_hxbyj numeric, fzjc_xcg_hxbyj_pj varchar, gai numeric, gai_pj varchar, glb_tz varchar, gms varchar,
+    gwe smallint, gwe_laczy varchar, gwe_lasj timestamp, hb_fx smallint, hb_fx_cs smallint, hb_fy smallint, hb_fy_cs smallint,
+    hb_qt smallint, hb_qt_mx varchar, hb_w smallint, hb_ws smallint, hb_ws_cs smallint, hwhd numeric, hyjc_qt smallint, hyjc_qt_mx varchar,
+    jb_pd varchar, jb_qt smallint, jb_qt_mx varchar, jb_xz varchar, jbbk varchar, jbbk_mx varchar, jbsj varchar, jcdwid varchar,
+    jcdwmc varchar, jcjg varchar, jcys_zj varchar, jj varchar, jqid varchar, jws varchar, jzsz varchar, jzsz_yc varchar,
+    last_modified timestamp, lddl varchar, lrr varchar, mei numeric, mei_pj varchar, ms varchar, ms_qt varchar, nf varchar, nk_fb varchar,
+    nk_fb_yc varchar, nk_fei varchar, nk_gp varchar, nk_tl varchar, nk_xf varchar, nk_xing varchar, nk_xk varchar, nl smallint, pf varchar,
+    pf_yc varchar, qc smallint, qd_pd varchar, qd_qt smallint, qd_qt_mx varchar, qd_xz varchar, qdsj varchar, sc numeric, sc_lcpj1 varchar,
+    sc_lcpj2 varchar, sc_lcpj6 varchar, sgtz_lcpj1 varchar, sgtz_lcpj2 varchar, sgtz_lcpj6 varchar, sznl varchar, tgfypj varchar,
+    tgjc_qt varchar, tie numeric, tie_pj varchar, tjlb varchar, tjrq timestamp, tong numeric, tong_pj varchar, tz numeric, tz_lcpj1 varchar,
+    tz_lcpj2 varchar, tz_lcpj6 varchar, wg_bi varchar, wg_bi_yc varchar, wg_er_ewg varchar, wg_er_tlsc varchar, wg_er_you varchar,
+    wg_er_zuo varchar, wg_kq_ys smallint, wg_yan_sl_you numeric, wg_yan_sl_zuo numeric, wg_yan_slsc varchar, wg_yan_you varchar,
+    wg_yan_ywg varchar, wg_yan_zuo varchar, wg_yanbtt varchar, wszq varchar, xb varchar, xing numeric, xing_pj varchar, xinqi varchar,
+    xm varchar, xq varchar, xqcdz numeric, xqcdz_pj varchar, xss int, xss_pj varchar, yey_cun varchar, yey_dqid varchar, yey_xian varchar,
+    yey_xiang varchar, yeyid varchar, yeymc varchar, ygbmkt varchar, ygbmkt_pj varchar, ygbmky varchar, ygbmky_pj varchar, yl smallint,
+    ysjl varchar, yyrq timestamp, zdlr varchar, zt smallint, zz varchar, zz_jgks varchar, zz_yy varchar);
+
+-- 台账档案 (ledger of managed children). .4.cs:630, .7.cs:387, .30.cs:122, .33.cs:285-290/329/535-547/552-573/659-663,
+-- .35.cs:79/83. No key column is used in scope.
+create table sj_et_tzda (
+    etid varchar(50), yhid varchar(50), dwid varchar(50),
+    zrys varchar(50),          -- 责任医生 (name; compared with a request value)
+    ja smallint,               -- 结案 (tzda.ja=0/1)
+    lrgldwmc varchar(100),     -- 录入管理单位名称 (shown as tzdw)
+    nf int,                    -- 年份 (shown as tznf)
+    zt smallint default 0);
+
+-- 高危儿专案. .3.cs:483, .30.cs:155-171
+create table sj_etbj_gweza (
+    gwezaid varchar(50) primary key, yhid varchar(50), dwid varchar(50), etid varchar(50),
+    gwlb varchar(200),         -- 高危类别
+    jddwmc varchar(100),       -- 建档单位名称
+    jdys varchar(50),          -- 建档医生
+    ja smallint,               -- 结案 (gweza.ja=0/1)
+    zabh varchar(50),          -- 专案编号 (copied into sj_etbj_gwetz.bh)
+    zhg varchar(50),           -- copied into sj_etbj_gwetz.zhg (string there)
+    ly varchar(100),           -- 来源; only in the gwewhere builder of .30.cs:141/143, which no query uses
+    zt smallint default 0);
+
+-- 高危儿专案 归属医生. .3.cs:484, .30.cs:155/165
+create table sj_etbj_gweza_gwys (
+    gwezaid varchar(50), yhid varchar(50),
+    gwys varchar(100),         -- 归属医生 (name; .30 strips '<gwys>' from it)
+    zt smallint default 0);
+
+-- 集体儿童 学籍 (kindergarten enrolment). .4.cs:626/630
+create table sj_jtet_xj (
+    xjid varchar(50) primary key, yhid varchar(50), dwid varchar(50), etid varchar(50),
+    bjxh varchar(20),          -- 班级学号
+    jhr_lxdh varchar(50),      -- 监护人联系电话
+    zt smallint default 0);
+
+-- 卡信息 (joined on grid). .30.cs:528-529, .33.cs:56-58 (kxx.fkrq compared with dates at .33.cs:36/41)
+create table sj_ty_kxx (
+    kxxid varchar(50) primary key, yhid varchar(50), dwid varchar(50), grid varchar(50),
+    kh varchar(50), fkdwmc varchar(100), fkrq timestamp, fkr varchar(50),
+    zt smallint default 0);
+
+-- 产科 新生儿登记 (in the _FN database; the stand-in drops the database name). .32.cs:646-657
+create table sj_ycf_ck_xsedj (
+    etid varchar(50), yhid varchar(50), dwid varchar(50),
+    zt smallint default 0);
+
+-- 幼儿园. Only its alias "yey" appears: .35.cs:187 "yey.gsdwid_zxxx" (the join is built by a caller outside the
+-- scope; yeyid as its key is a guess from sj_jtet_kb_ettj.yeyid).
+create table sj_jtet_yey (
+    yeyid varchar(50) primary key, yhid varchar(50), dwid varchar(50),
+    gsdwid_zxxx varchar(50),
+    zt smallint default 0);
+
+-- fun_sznl(出生日期, 日期, 类型) -> 实足年龄 text. Called once: .4.cs:626 "fun_sznl(xse.csrq,getdate(),'2') as sznl".
+-- Same rule as BusinessLogic.ChildBasicBusiness.SZNL: whole months (one less when the day of month is not reached),
+-- then the days after adding them; "X岁" only when X>0, "Y个月" only when Y>0, "Z天" when Z>0 or no whole month.
+-- The third argument's meaning is unknown (only '2' is passed); it is accepted and ignored.
+create or replace function fun_sznl(csrq timestamp, rq timestamp, lx varchar default '1') returns varchar
+language plpgsql immutable as $$
+declare
+    b date := csrq::date;
+    e date := rq::date;
+    m int;
+    d int;
+begin
+    if b is null or e is null then return null; end if;
+    m := (extract(year from e)::int - extract(year from b)::int) * 12 + extract(month from e)::int - extract(month from b)::int
+         - case when extract(day from e) < extract(day from b) then 1 else 0 end;
+    if m < 0 then m := 0; end if;
+    d := e - (b + make_interval(months => m))::date;
+    return case when m / 12 > 0 then (m / 12)::text || '岁' else '' end
+        || case when m % 12 > 0 then (m % 12)::text || '个月' else '' end
+        || case when d > 0 or m = 0 then d::text || '天' else '' end;
+end $$;
+
+-- The three search views of SearchChildren (.4.cs:17-667). All three are read as "select * from VIEW where 1=1
+-- <strbWhere> order by <sortName|csrq> <dir>" (key etid), and strbWhere carries the SAME shared filters
+-- (.4.cs:80-314, 637-640) whichever of lx=skcx/fhcx/zhskcx (vw_et_jbzl), xsecx (vw_et_xse) or zdcx (vw_et_zdcx)
+-- is chosen, so each view exposes the shared filter columns:
+--   etid cszm_bh kh sfz_hm xm xb jdrq csrq gsd_dqid gl_jb gljb tzgl fmfs hkdz_dqid jtzz_dqid mq_hkdz_dqid hklb
+--   mq_xm fq_xm jdysid ja zc nl jddwid gsdwid jsyyid jdd_dqid
+-- Types follow the comparisons: like/= text, jdrq/csrq timestamps (>= '...' and datediff), nl number,
+-- gl_jb/gljb int (gl_jb>=6, gljb<=9).
+-- ja and zc are compared with request text ("ja = '<value>'", .4.cs:253/260); the labels used elsewhere for the
+-- same fields are 已结案/未结案 and 已转出/未转出 (.4.cs:577-584), so they are exposed as those labels (a smallint
+-- would make PostgreSQL reject any non-numeric value). gljb is the same value as gl_jb (the code uses both names,
+-- .4.cs:159 and .4.cs:162). jddwid = 建档单位 = jbzl.jdyyid (the wjdetcx twin maps the same request field to
+-- jbzl.jdyyid, .4.cs:596); jdd_dqid = jbzl.jtzz_dqid for the same reason (.4.cs:620). hklb = xse.hjfl (户籍分类;
+-- a guess). tzgl = 已管理/未管理 by whether an active sj_et_tzda row exists (.4.cs:175-178, twin .4.cs:479-480).
+
+-- vw_et_jbzl: children with a filed record (建档), as in the wjdetcx twin join (.4.cs:630: zt=0 both, jd=1).
+-- jdnl, sznl, jdys, jdyy are not filtered on; they are the display columns that the wjdetcx twin adds
+-- (.4.cs:626) and can be dropped if only the filter columns are wanted.
+create view vw_et_jbzl as
+select xse.etid, xse.cszm_bh, jbzl.kh, xse.sfz_hm, xse.xm, xse.xb, jbzl.jdrq, xse.csrq,
+       xse.gsd_dqid, gsdw.gl_jb, gsdw.gl_jb as gljb,
+       case when exists (select 1 from sj_et_tzda tzda where tzda.etid = xse.etid and tzda.zt = 0) then '已管理' else '未管理' end as tzgl,
+       xse.fmfs, xse.hkdz_dqid, xse.jtzz_dqid, jbqk.mq_hkdz_dqid, xse.hjfl as hklb, xse.mq_xm, xse.fq_xm, jbzl.jdysid,
+       case when jbzl.ja = 1 then '已结案' else '未结案' end as ja,
+       case when jbzl.zc = 1 then '已转出' else '未转出' end as zc,
+       jbzl.nl, jbzl.jdyyid as jddwid, xse.gsdwid, xse.jsyyid, jbzl.jtzz_dqid as jdd_dqid,
+       jbzl.sznl as jdnl, fun_sznl(xse.csrq, localtimestamp, '2') as sznl, jbzl.jdys, jbzl.jdyy
+from sj_et_xse xse
+inner join sj_etbj_jbzl jbzl on jbzl.etid = xse.etid and jbzl.zt = 0 and jbzl.jd = 1
+left join sj_et_xse_jbqk jbqk on jbqk.etid = xse.etid and jbqk.zt = 0
+left join dm_xtgl_dwdm gsdw on gsdw.dwid = xse.gsdwid
+where xse.zt = 0;
+
+-- vw_et_xse (lx=xsecx, 新生儿): every active child, filed or not (left join), plus
+--   day : 日龄, "day >= 42" (.4.cs:370); days from csrq to today, as datediff(day, csrq, getdate()) at .30.cs:389
+--   jsyyid : also "jsyyid like" (.4.cs:364)
+create view vw_et_xse as
+select xse.etid, xse.cszm_bh, jbzl.kh, xse.sfz_hm, xse.xm, xse.xb, jbzl.jdrq, xse.csrq,
+       xse.gsd_dqid, gsdw.gl_jb, gsdw.gl_jb as gljb,
+       case when exists (select 1 from sj_et_tzda tzda where tzda.etid = xse.etid and tzda.zt = 0) then '已管理' else '未管理' end as tzgl,
+       xse.fmfs, xse.hkdz_dqid, xse.jtzz_dqid, jbqk.mq_hkdz_dqid, xse.hjfl as hklb, xse.mq_xm, xse.fq_xm, jbzl.jdysid,
+       case when jbzl.ja = 1 then '已结案' else '未结案' end as ja,
+       case when jbzl.zc = 1 then '已转出' else '未转出' end as zc,
+       jbzl.nl, jbzl.jdyyid as jddwid, xse.gsdwid, xse.jsyyid, jbzl.jtzz_dqid as jdd_dqid,
+       current_date - xse.csrq::date as day
+from sj_et_xse xse
+left join sj_etbj_jbzl jbzl on jbzl.etid = xse.etid and jbzl.zt = 0
+left join sj_et_xse_jbqk jbqk on jbqk.etid = xse.etid and jbqk.zt = 0
+left join dm_xtgl_dwdm gsdw on gsdw.dwid = xse.gsdwid
+where xse.zt = 0;
+
+-- vw_et_zdcx (lx=zdcx): "zd" is 转档 (file transfer), not 诊断: its own filters are the sj_etbj_dagljl columns
+-- zdyy zcrq zq_gsd_dqid zq_gsdwid zh_gsd_dqid zh_gsdwid (.4.cs:376-408). One row per active transfer record.
+-- sjid is not filtered on; it is the key zdjlInit (.5.cs:26/69) reads a transfer record by.
+create view vw_et_zdcx as
+select xse.etid, xse.cszm_bh, jbzl.kh, xse.sfz_hm, xse.xm, xse.xb, jbzl.jdrq, xse.csrq,
+       xse.gsd_dqid, gsdw.gl_jb, gsdw.gl_jb as gljb,
+       case when exists (select 1 from sj_et_tzda tzda where tzda.etid = xse.etid and tzda.zt = 0) then '已管理' else '未管理' end as tzgl,
+       xse.fmfs, xse.hkdz_dqid, xse.jtzz_dqid, jbqk.mq_hkdz_dqid, xse.hjfl as hklb, xse.mq_xm, xse.fq_xm, jbzl.jdysid,
+       case when jbzl.ja = 1 then '已结案' else '未结案' end as ja,
+       case when jbzl.zc = 1 then '已转出' else '未转出' end as zc,
+       jbzl.nl, jbzl.jdyyid as jddwid, xse.gsdwid, xse.jsyyid, jbzl.jtzz_dqid as jdd_dqid,
+       zd.sjid, zd.zdyy, zd.zcrq, zd.zq_gsd_dqid, zd.zq_gsdwid, zd.zh_gsd_dqid, zd.zh_gsdwid
+from sj_etbj_dagljl zd
+inner join sj_et_xse xse on xse.etid = zd.etid and xse.zt = 0
+left join sj_etbj_jbzl jbzl on jbzl.etid = xse.etid and jbzl.zt = 0
+left join sj_et_xse_jbqk jbqk on jbqk.etid = xse.etid and jbqk.zt = 0
+left join dm_xtgl_dwdm gsdw on gsdw.dwid = xse.gsdwid
+where zd.zt = 0;
+
+-- vw_et_mzgzt_hs / vw_et_mzgzt_add: registrations of the outpatient worktable (门诊工作台), settled and current.
+create table sj_mz_ghdj (patientid varchar(50), xm varchar(50), xb varchar(10), jzkh varchar(50), jzid varchar(50),
+    mz varchar(20), sfz_hm varchar(50), nl varchar(20), lxdh varchar(50), csrq timestamp, gj varchar(50),
+    ghrq timestamp, ghksmc varchar(100), ghys varchar(50), js smallint default 0);
+create view vw_et_mzgzt_hs as select patientid,xm,xb,jzkh,jzid,mz,sfz_hm,nl,lxdh,csrq,gj,ghrq,ghksmc,ghys from sj_mz_ghdj where js = 1;
+create view vw_et_mzgzt_add as select patientid,xm,xb,jzkh,jzid,mz,sfz_hm,nl,lxdh,csrq,gj,ghrq,ghksmc,ghys from sj_mz_ghdj where js = 0;
+
 -- Sample data: one region, one unit, one department, one operator with every right on every table.
 insert into dm_xtgl_xzdq (dqid, yhid, dqmc, dqfhmc) values ('330100', '1', '杭州市', '浙江省杭州市');
 insert into dm_xtgl_dwdm (dwid, yhid, mc, dqid, dqid_xq, gl_jb) values ('3301001', '1', '市妇幼保健院', '330100', '330100', 3);

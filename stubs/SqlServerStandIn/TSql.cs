@@ -17,6 +17,8 @@ namespace SqlServerStandIn
         private static readonly Regex Top = new Regex(@"\bselect(\s+distinct)?\s+top\s*\(?\s*(\d+)\s*\)?\s", I);
         private static readonly Regex DateUnit = new Regex(@"\b(datediff|dateadd|datepart|datename)\s*\(\s*(\w+)\s*,", I);
         private static readonly Regex CapitalAlias = new Regex(@"\bas\s+([A-Za-z_]\w*)", RegexOptions.Compiled);
+        private static readonly Regex NumberWord = new Regex(@"(?<![\w.])(\d+)(?=[A-Za-z_])", RegexOptions.Compiled);
+        private static readonly Regex ForXml = new Regex(@"\bfor\s+xml\s+path\s*\(\s*\u0001\d+\u0001\s*\)", I);
         private static readonly Regex TypeName = new Regex(@"\bas\s+(datetime|smalldatetime|nvarchar|nchar|ntext|bit|tinyint|money|float)\b", I);
 
         /// <summary>T-SQL text in, PostgreSQL text out.</summary>
@@ -26,12 +28,14 @@ namespace SqlServerStandIn
             var literals = new List<string>();
             string s = Literal.Replace(sql, m => { literals.Add(m.Value); return "\u0001" + (literals.Count - 1) + "\u0001"; });
             s = DboName.Replace(s, "");
+            s = NumberWord.Replace(s, "$1 ");
             s = Bracket.Replace(s, "\"$1\"");
             s = DateUnit.Replace(s, m => m.Groups[1].Value + "('" + m.Groups[2].Value.ToLowerInvariant() + "',");
             s = Converts(s);
             s = TypeName.Replace(s, m => "as " + PgType(m.Groups[1].Value));
             s = CapitalAlias.Replace(s, m => m.Groups[1].Value.ToLowerInvariant() == m.Groups[1].Value ? m.Value : "as \"" + m.Groups[1].Value + "\"");
             s = Tops(s);
+            s = ForXmls(s);
             return Placeholder.Replace(s, m => literals[int.Parse(m.Groups[1].Value)]);
         }
 
@@ -46,6 +50,40 @@ namespace SqlServerStandIn
                 s = s.Substring(0, m.Index) + "select" + m.Groups[1].Value + " " + s.Substring(m.Index + m.Length);
             }
             return s;
+        }
+
+        /// <summary>(select x from ... for xml path('')) becomes (select string_agg(x, '') from ...).</summary>
+        private static string ForXmls(string s)
+        {
+            Match m;
+            while ((m = ForXml.Match(s)).Success)
+            {
+                int open = m.Index, depth = 0;
+                while (open > 0 && (depth > 0 || s[open - 1] != '('))
+                {
+                    open--;
+                    if (s[open] == ')') depth++;
+                    else if (s[open] == '(') depth--;
+                }
+                Match select = Regex.Match(s.Substring(open), @"^\s*select\s+", RegexOptions.IgnoreCase);
+                int from = FromOf(s, open + select.Length);
+                string value = s.Substring(open + select.Length, from - open - select.Length).Trim();
+                s = s.Substring(0, open) + "select string_agg(cast(" + value + " as text), '') " + s.Substring(from, m.Index - from) + s.Substring(m.Index + m.Length);
+            }
+            return s;
+        }
+
+        /// <summary>Where the from of the select list starting at pos stands, at the list's own depth.</summary>
+        private static int FromOf(string s, int pos)
+        {
+            int depth = 0;
+            for (int i = pos; i < s.Length; i++)
+            {
+                if (s[i] == '(') depth++;
+                else if (s[i] == ')') depth--;
+                else if (depth == 0 && Regex.IsMatch(s.Substring(i), @"^\sfrom\s", RegexOptions.IgnoreCase)) return i;
+            }
+            return s.Length;
         }
 
         /// <summary>Where the select that starts before pos ends: its closing bracket, a ';' or the end.</summary>
@@ -83,6 +121,7 @@ namespace SqlServerStandIn
                 string type = args[0].Trim(), value = args.Count > 1 ? args[1].Trim() : "";
                 string style = args.Count > 2 ? args[2].Trim() : "";
                 string text;
+                if (style.Length > 0 && value.StartsWith("\u0001")) value = "cast(" + value + " as timestamp)";
                 if (style == "23") text = "to_char(" + value + ", 'YYYY-MM-DD')";
                 else if (style == "120") text = "to_char(" + value + ", 'YYYY-MM-DD HH24:MI:SS')";
                 else if (style == "108") text = "to_char(" + value + ", 'HH24:MI:SS')";

@@ -35,3 +35,5 @@ do $$ begin
         create operator + (leftarg = text, rightarg = text, function = tsql_concat);
     end if;
 end $$;
+create or replace function isnull(integer, text) returns text language sql immutable as 'select coalesce($1::text, $2)';
+create or replace function year(timestamp) returns int language sql immutable as 'select extract(year from $1)::int';
