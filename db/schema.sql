@@ -37,7 +37,7 @@ create table sj_et_xse (
     mq_xm varchar, mz varchar, psf varchar, qxe smallint, sc numeric, sc_fs varchar, scczyxm varchar, scrq timestamp, sfz_hm varchar,
     sfz_lx varchar, sjmc varchar, ts smallint, tz numeric, tz_fs varchar, xb varchar, xm varchar, xsesc smallint, xsesc_sm varchar,
     xx varchar, xx_rh varchar, yc smallint, yq_gw varchar, yq_hb varchar, yz varchar, yz2 smallint, zg_sw smallint, zg_swdd varchar,
-    zg_swsj varchar, zg_swsj_f varchar, zg_swsj_s varchar, zg_swyy varchar, zt smallint, zx varchar, kh varchar, hkfl varchar);
+    zg_swsj varchar, zg_swsj_f varchar, zg_swsj_s varchar, zg_swyy varchar, zt smallint, zx varchar, hkfl varchar);
 create table sj_etbj_jbzl (
     etid varchar primary key, yhid varchar, bjzh varchar, cjczyid varchar, cjczyxm varchar, cjrq timestamp, dnsj_yl numeric, dwid varchar,
     fstjsj_pz varchar, fstjsj_yl numeric, gxczyxm varchar, gxrq timestamp, ja smallint, jadw varchar, jarq timestamp, jays varchar,

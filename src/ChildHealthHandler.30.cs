@@ -348,7 +348,7 @@ namespace AppEtbj
                     }
                     if (!string.IsNullOrEmpty(requst["kh"]))//卡号
                     {
-                        strWhere.Append(" and xse.kh like ''%" + StripSqlQuotes(requst["kh"]) + "%''");
+                        strWhere.Append(" and jbzl.kh like ''%" + StripSqlQuotes(requst["kh"]) + "%''");
                     }
                     if (!string.IsNullOrEmpty(requst["jsyyid"]))
                     {

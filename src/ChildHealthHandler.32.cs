@@ -117,7 +117,7 @@ namespace AppEtbj
 
                     if (!string.IsNullOrEmpty(requst["kh"]))
                     {
-                        DtsCmdWhere.Append(" and xse.kh like ''%" + SqlValue(requst["kh"]) + "%''");
+                        DtsCmdWhere.Append(" and jbzl.kh like ''%" + SqlValue(requst["kh"]) + "%''");
                     }
 
                     if (!string.IsNullOrEmpty(requst["bjzh"]))
@@ -202,16 +202,16 @@ namespace AppEtbj
                     switch (requst["hklb"])
                     {
                         case "本乡":
-                            DtsCmdWhere.Append(" and xse.hkdz_dqid like '" + SqlValue(dqid.Substring(0, 9)) + "%'");
+                            DtsCmdWhere.Append(" and xse.hkdz_dqid like ''" + SqlValue(dqid.Substring(0, 9)) + "%''");
                             break;
                         case "本县":
-                            DtsCmdWhere.Append(" and xse.hkdz_dqid like '" + SqlValue(dqid.Substring(0, 6)) + "%'");
+                            DtsCmdWhere.Append(" and xse.hkdz_dqid like ''" + SqlValue(dqid.Substring(0, 6)) + "%''");
                             break;
                         case "本市":
-                            DtsCmdWhere.Append(" and xse.hkdz_dqid like '" + SqlValue(dqid.Substring(0, 4)) + "%'");
+                            DtsCmdWhere.Append(" and xse.hkdz_dqid like ''" + SqlValue(dqid.Substring(0, 4)) + "%''");
                             break;
                         case "本省":
-                            DtsCmdWhere.Append(" and xse.hkdz_dqid like '" + SqlValue(dqid.Substring(0, 2)) + "%'  ");
+                            DtsCmdWhere.Append(" and xse.hkdz_dqid like ''" + SqlValue(dqid.Substring(0, 2)) + "%''  ");
                             break;
                     }
 

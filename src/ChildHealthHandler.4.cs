@@ -419,7 +419,7 @@ namespace AppEtbj
                             StringBuilder str = new StringBuilder();
                             if (!string.IsNullOrEmpty(requst["jbdwjd"]))
                             {
-                                strbWherejd.Append(" and jddwid = ''" + currentOperator.dwid + "''");
+                                strbWherejd.Append(" and jbzl.jdyyid = ''" + currentOperator.dwid + "''");
                             }
                             if (!string.IsNullOrEmpty(requst["jdrq"]))
                             {

@@ -711,7 +711,7 @@ namespace AppEtbj
                     listSql.Add(ChildBasicBusiness.UpdateSql(modelzd));
                     listSql.Add(ChildInfoBusiness.UpdateSql(modelxse));
 
-                        if (DbHelper.ExecuteSqlTranVal(listSql, ref strMsg))
+                        if (string.IsNullOrEmpty(strMsg) && DbHelper.ExecuteSqlTranVal(listSql, ref strMsg))
                         {
                             DbHelper.ExecuteSqlTran(listSql);
                             strCode = StatusCode._200;

@@ -149,6 +149,7 @@ namespace AppEtbj
                 Ls.Add(ChildBasicBusiness.InsertUpdateSqlForValue(jbzl));     //sql表 儿童基本信息
                 Ls.Add(bSjetxsejbqk.InsertUpdateSqlForValue(jbqk));    //sql 儿童基本情况
                 Ls.Add(bSjfnbjycsal.InsertUpdateSqlForValue(ycsAl));
+                Ls.Add(bSjfybjgrxx.InsertUpdateSqlForValue(grxx));            //sql 个人信息
 
                 bool isAdd = false;
                 if (string.IsNullOrEmpty(requst["etid"]))
@@ -592,7 +593,6 @@ namespace AppEtbj
                 {
                     xse.jsyy = bDmxtgldwdm.GetModel(currentOperator.yhid, xse.jsyyid).mc;
                 }
-                xse.jsyy = requst["jsyyid"];
             }
             xse.jsys = currentOperator.xm;
 

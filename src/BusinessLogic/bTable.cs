@@ -89,7 +89,7 @@ namespace BusinessLogic
     }
 
     /// <summary>
-    /// 数据行与模型字段的转换；DefaultValue 的标记值与库中空值互换
+    /// 数据行与模型字段的转换：库中空值读为空串或保留模型的"无值"标记，标记值写为空值
     /// </summary>
     public static class ModelMap
     {
@@ -106,8 +106,8 @@ namespace BusinessLogic
                 if (!row.Table.Columns.Contains(f.Name)) continue;
                 object value = row[f.Name];
                 Type type = Nullable.GetUnderlyingType(f.FieldType) ?? f.FieldType;
-                if (value is DBNull) f.SetValue(model, f.FieldType == type ? NoValue(type) : null);
-                else f.SetValue(model, Convert.ChangeType(value, type, CultureInfo.InvariantCulture));
+                if (!(value is DBNull)) f.SetValue(model, Convert.ChangeType(value, type, CultureInfo.InvariantCulture));
+                else if (type == typeof(string)) f.SetValue(model, "");
             }
             return model;
         }

@@ -3,7 +3,7 @@ namespace DataModels
     /// <summary>
     /// 行政地区 dm_xtgl_xzdq
     /// </summary>
-    public class AdminRegion
+    public class AdminRegion : ModelBase
     {
         public string dqid;
         public string yhid;

@@ -5,7 +5,7 @@ namespace DataModels
     /// <summary>
     /// 新生儿基本情况（父母、孕期、出生、疾病筛查） sj_et_xse_jbqk
     /// </summary>
-    public class ChildBasicCondition
+    public class ChildBasicCondition : ModelBase
     {
         public string etid;
         public string yhid;

@@ -5,7 +5,7 @@ namespace DataModels
     /// <summary>
     /// 儿童保健基本资料（建档、结案、转出） sj_etbj_jbzl
     /// </summary>
-    public class ChildBasicInfo
+    public class ChildBasicInfo : ModelBase
     {
         public string etid;
         public string yhid;

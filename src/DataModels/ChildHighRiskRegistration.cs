@@ -5,7 +5,7 @@ namespace DataModels
     /// <summary>
     /// 高危儿童登记台账 sj_etbj_gwetz
     /// </summary>
-    public class ChildHighRiskRegistration
+    public class ChildHighRiskRegistration : ModelBase
     {
         public string sjid;
         public string yhid;

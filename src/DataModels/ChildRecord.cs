@@ -5,7 +5,7 @@ namespace DataModels
     /// <summary>
     /// 儿童基本信息 sj_et_xse
     /// </summary>
-    public class ChildRecord
+    public class ChildRecord : ModelBase
     {
         public string etid;
         public string yhid;

@@ -5,7 +5,7 @@ namespace DataModels
     /// <summary>
     /// 儿童转出记录 sj_etbj_zcjl
     /// </summary>
-    public class ChildTransferOutRecord
+    public class ChildTransferOutRecord : ModelBase
     {
         public string zcjlid;
         public string yhid;

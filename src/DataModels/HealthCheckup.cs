@@ -5,7 +5,7 @@ namespace DataModels
     /// <summary>
     /// 儿童健康检查 sj_etbj_jkjc
     /// </summary>
-    public class HealthCheckup
+    public class HealthCheckup : ModelBase
     {
         public string tjid;
         public string yhid;

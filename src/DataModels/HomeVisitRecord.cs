@@ -5,7 +5,7 @@ namespace DataModels
     /// <summary>
     /// 新生儿家庭访视 sj_et_jtfs
     /// </summary>
-    public class HomeVisitRecord
+    public class HomeVisitRecord : ModelBase
     {
         public string sjid;
         public string yhid;

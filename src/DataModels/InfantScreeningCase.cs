@@ -5,7 +5,7 @@ namespace DataModels
     /// <summary>
     /// 孕产史 sj_fnbj_ycs_al
     /// </summary>
-    public class InfantScreeningCase
+    public class InfantScreeningCase : ModelBase
     {
         public string sjid;
         public string yhid;

@@ -5,7 +5,7 @@ namespace DataModels
     /// <summary>
     /// 妇幼保健个人信息 sj_fybj_grxx
     /// </summary>
-    public class MaternalPersonInfo
+    public class MaternalPersonInfo : ModelBase
     {
         public string grid;
         public string yhid;

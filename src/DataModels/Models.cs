@@ -27,7 +27,7 @@ namespace DataModels
     /// <summary>
     /// 电子健康卡信息 sj_fybj_kxx
     /// </summary>
-    public class MaternalCardInfo
+    public class MaternalCardInfo : ModelBase
     {
         public string kxxid;
         public string yhid;
@@ -50,7 +50,7 @@ namespace DataModels
     /// <summary>
     /// 孕产妇基本资料 sj_ycf_jbzl
     /// </summary>
-    public class sj_ycf_jbzl
+    public class sj_ycf_jbzl : ModelBase
     {
         public string ycfid;
         public string yhid;
@@ -62,7 +62,7 @@ namespace DataModels
     /// <summary>
     /// 生长标准评价 dm_xtgl_etbj_bzpj
     /// </summary>
-    public class GrowthStandard
+    public class GrowthStandard : ModelBase
     {
         public decimal d_y_2;
         public decimal d_y_1;

@@ -5,7 +5,7 @@ namespace DataModels
     /// <summary>
     /// 医嘱记录 sj_fybj_yzjl
     /// </summary>
-    public class OrderRecord
+    public class OrderRecord : ModelBase
     {
         public string yzid;
         public string yhid;

@@ -5,7 +5,7 @@ namespace DataModels
     /// <summary>
     /// 视力筛查记录 sj_et_slsc
     /// </summary>
-    public class ScreeningRecord
+    public class ScreeningRecord : ModelBase
     {
         public string scid;
         public string yhid;

@@ -5,7 +5,7 @@ namespace DataModels
     /// <summary>
     /// 儿童档案转档记录 sj_etbj_dagljl
     /// </summary>
-    public class TransferRecord
+    public class TransferRecord : ModelBase
     {
         public string sjid;
         public string yhid;

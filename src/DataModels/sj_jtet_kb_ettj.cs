@@ -5,7 +5,7 @@ namespace DataModels
     /// <summary>
     /// 幼儿园儿童体检记录 sj_jtet_kb_ettj
     /// </summary>
-    public class sj_jtet_kb_ettj
+    public class sj_jtet_kb_ettj : ModelBase
     {
         public string sjid;
         public string yhid;

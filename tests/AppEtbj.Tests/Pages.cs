@@ -15,6 +15,7 @@ namespace AppEtbj.Tests
 
         public static string Call(string page, string query)
         {
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("zh-CN");
             var writer = new StringWriter();
             var context = new HttpContext(new HttpRequest(page + ".ashx", "http://127.0.0.1/" + page + ".ashx", query), new HttpResponse(writer));
             new ActionHandler().ProcessRequest(context);
@@ -29,6 +30,15 @@ namespace AppEtbj.Tests
         public static object Single(string sql)
         {
             return DbHelper.GetSingle(sql);
+        }
+
+        /// <summary>
+        /// Registers a child through jbzlSave (born csrq, registered jdrq) and answers its code.
+        /// </summary>
+        public static string SaveChild(string etid, string csrq, string jdrq = null)
+        {
+            return (string)Json("ChildHealthHandler", Operator + "&action=jbzlSave&etid=" + etid + "&xm=" + HttpUtility.UrlEncode("儿童" + etid)
+                + "&xb=1&csrq=" + csrq + (jdrq == null ? "" : "&jdrq=" + jdrq) + "&jkda_bh=jk" + etid + "&hkdz_arrdqid=330100&gsd_arrdqid=330100&gsdwid=3301001")["code"];
         }
     }
 }
