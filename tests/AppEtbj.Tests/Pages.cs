@@ -13,6 +13,13 @@ namespace AppEtbj.Tests
     {
         public const string Operator = "czyid=1001&czy_ksid=01";
 
+        static Pages()
+        {
+            // Reads the test configuration before the first HttpContext is made: after that, Mono's
+            // ConfigurationManager looks for the Web.config of a web application, which a test has not.
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(DbHelper).TypeHandle);
+        }
+
         public static string Call(string page, string query)
         {
             System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("zh-CN");
