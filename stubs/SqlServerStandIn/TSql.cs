@@ -2,6 +2,7 @@
 // Only the forms that a line of the project's code sends are rewritten; functions that T-SQL
 // has and PostgreSQL lacks (isnull, getdate, len, ...) are defined in compat.sql instead.
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 
@@ -36,6 +37,7 @@ namespace SqlServerStandIn
             s = CapitalAlias.Replace(s, m => m.Groups[1].Value.ToLowerInvariant() == m.Groups[1].Value ? m.Value : "as \"" + m.Groups[1].Value + "\"");
             s = Tops(s);
             s = ForXmls(s);
+            s = Unions(s);
             return Placeholder.Replace(s, m => literals[int.Parse(m.Groups[1].Value)]);
         }
 
@@ -50,6 +52,52 @@ namespace SqlServerStandIn
                 s = s.Substring(0, m.Index) + "select" + m.Groups[1].Value + " " + s.Substring(m.Index + m.Length);
             }
             return s;
+        }
+
+        /// <summary>
+        /// In a select a union b union c, PostgreSQL types each column pairwise from the left, so a column
+        /// that is a bare null in both of the first two branches becomes text before a later branch types
+        /// it. The branches of a plain union (a set) are put in an order where a typed branch comes early.
+        /// </summary>
+        private static string Unions(string s)
+        {
+            var parts = Regex.Split(s, @"\s+union\s+(?!all\b)", RegexOptions.IgnoreCase);
+            if (parts.Length < 3 || parts.Any(p => Depth(p) != 0) || Regex.IsMatch(parts.Last(), @"\border\s+by\b(?![^(]*\))", RegexOptions.IgnoreCase)) return s;
+            var rest = parts.Skip(1).ToList();
+            var order = new List<string> { parts[0] };
+            var nulls = NullColumns(parts[0]);
+            while (rest.Count > 0)
+            {
+                string next = rest.OrderBy(p => NullColumns(p).Count(nulls.Contains)).First();
+                nulls = nulls.Where(NullColumns(next).Contains).ToList();
+                order.Add(next);
+                rest.Remove(next);
+            }
+            return string.Join(" union ", order);
+        }
+
+        private static List<int> NullColumns(string select)
+        {
+            var columns = new List<int>();
+            int depth = 0, n = 0, start = 0;
+            string list = Regex.Match(select, @"^\s*select\s+(.*?)\sfrom\s", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
+            for (int i = 0; i <= list.Length; i++)
+            {
+                if (i < list.Length && list[i] == '(') depth++;
+                else if (i < list.Length && list[i] == ')') depth--;
+                else if (i == list.Length || (list[i] == ',' && depth == 0))
+                {
+                    if (Regex.IsMatch(list.Substring(start, i - start), @"^\s*null(\s+as\s+\w+)?\s*$", RegexOptions.IgnoreCase)) columns.Add(n);
+                    n++;
+                    start = i + 1;
+                }
+            }
+            return columns;
+        }
+
+        private static int Depth(string s)
+        {
+            return s.Count(c => c == '(') - s.Count(c => c == ')');
         }
 
         /// <summary>(select x from ... for xml path('')) becomes (select string_agg(x, '') from ...).</summary>

@@ -168,6 +168,7 @@ namespace AppEtbj.Tests
         [InlineData("action=GetDuplicateIdNumbers&dqid=330100")]
         [InlineData("action=GetIdNumberRecords&tzgl=1")]
         [InlineData("action=GetArchiveRecords&dqid=330100")]
+        [InlineData("action=GetHealthCheckReport&nf=2024")]
         [InlineData("action=GetChildRegistryList&dqid=330100&nf=2025")]
         [InlineData("action=wjdet42&dqid=330100&dqlx=jtzz&day=1&kh=K1")]
         [InlineData("action=cfJdet&mq_xm_com=1")]
