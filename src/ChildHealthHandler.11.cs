@@ -459,10 +459,5 @@ namespace AppEtbj
         /// <summary>
         /// 转义SQL字符串中的单引号
         /// </summary>
-        private static string EscapeSql(string value)
-        {
-            // Single quotes are doubled for SQL string literals. A null input stays null.
-            return value == null ? null : value.Replace("'", "''");
-        }
     }
 }

@@ -52,7 +52,7 @@ namespace AppEtbj
                         // Sort order and column go straight into the SQL text, so they are only
                         // taken when IsSafeSort accepts them. Otherwise the default of newest
                         // first by jdrq stays. They are only read when rows is also sent.
-                        if (!string.IsNullOrEmpty(requst["sortOrder"]) && IsSafeSort(requst["sortOrder"], requst["sortName"]))
+                        if (!string.IsNullOrEmpty(requst["sortOrder"]) && IsSafeSingleColumnSort(requst["sortOrder"], requst["sortName"]))
                         {
                             sortorder = requst["sortOrder"];
                             sortname = requst["sortName"];
@@ -372,19 +372,9 @@ as rowid,* from "+DbHelper._ET+".dbo.sj_etbj_gweza_sfjl where zt=0) as sfjl  on 
         }
 
         /// <summary>
-        /// 转义SQL字符串中的单引号
-        /// </summary>
-        private static string EscapeSqlText(string value)
-        {
-            // Doubles single quotes so the value stays inside its SQL string literal. A null input
-            // is returned as null.
-            return value == null ? null : value.Replace("'", "''");
-        }
-
-        /// <summary>
         /// 校验排序方式与排序列名
         /// </summary>
-        private static bool IsSafeSort(string order, string name)
+        private static bool IsSafeSingleColumnSort(string order, string name)
         {
             // Only asc or desc in any case is accepted, and the column name may hold only letters,
             // digits, underscores and dots. That allows a table-qualified name such as gweza.jdrq.
@@ -435,7 +425,7 @@ as rowid,* from "+DbHelper._ET+".dbo.sj_etbj_gweza_sfjl where zt=0) as sfjl  on 
                         // positive, unlike the exam list, which falls back to 50.
                         _pageSize = 1500;
                     }
-                    if (!string.IsNullOrEmpty(requst["sortOrder"]) && IsSafeSort(requst["sortOrder"], requst["sortName"]))
+                    if (!string.IsNullOrEmpty(requst["sortOrder"]) && IsSafeSingleColumnSort(requst["sortOrder"], requst["sortName"]))
                     {
                         sortorder = requst["sortOrder"];
                         sortname = requst["sortName"];

@@ -18,7 +18,7 @@ namespace AppEtbj
         /// inside a SQL string literal that is itself nested in another quoted string, where quotes
         /// are already written as ''.
         /// </summary>
-        private static string SqlText(string value)
+        private static string SqlTextNested(string value)
         {
             // A null value stays null, so a caller concatenating the result gets an empty piece of
             // text.
@@ -107,19 +107,19 @@ namespace AppEtbj
                     if (!string.IsNullOrEmpty(requst["gsdwid"]))
                     {
                         // Prefix match, so a unit id also matches every id that starts with it.
-                        sbWhere.Append(" and xse.gsdwid like ''" + SqlText(requst["gsdwid"]) +"%''");
+                        sbWhere.Append(" and xse.gsdwid like ''" + SqlTextNested(requst["gsdwid"]) +"%''");
                     }
                     if (!string.IsNullOrEmpty(requst["nf"]))
                     {
-                        sbWhere.Append(" and year(slsc.rq)=''" + SqlText(requst["nf"]) + "''");
+                        sbWhere.Append(" and year(slsc.rq)=''" + SqlTextNested(requst["nf"]) + "''");
                     }
                     if (!string.IsNullOrEmpty(requst["xm"]))
                     {
-                        sbWhere.Append(" and xse.xm=''" + SqlText(requst["xm"]) + "''");
+                        sbWhere.Append(" and xse.xm=''" + SqlTextNested(requst["xm"]) + "''");
                     }
                     if (!string.IsNullOrEmpty(requst["zrys"]))
                     {
-                        sbWhere.Append(" and slsc.jcys=''" + SqlText(requst["zrys"]) + "''");
+                        sbWhere.Append(" and slsc.jcys=''" + SqlTextNested(requst["zrys"]) + "''");
                     }
                     // Always appended, so this method never returns children who already have a
                     // screening record with zt=0.
@@ -206,7 +206,7 @@ namespace AppEtbj
                     #region 查询参数
                     // The region id passes through ShorDqid before escaping; when dqlx matches
                     // none of the cases the region filter is dropped entirely.
-                    string strFilter = SqlText(JString.ShorDqid(requst["dqid"]));//查询条件中的地区
+                    string strFilter = SqlTextNested(JString.ShorDqid(requst["dqid"]));//查询条件中的地区
                     string strdqlx = requst["dqlx"];//查询地区类型
 
                     // The operator id comes from the session rather than the request, which limits
@@ -242,22 +242,22 @@ namespace AppEtbj
                     //档案号
                     if (!string.IsNullOrEmpty(requst["kh"]))
                     {
-                        sbWhere.Append(" and jbzl.kh=''" + SqlText(requst["kh"]) + "''");
+                        sbWhere.Append(" and jbzl.kh=''" + SqlTextNested(requst["kh"]) + "''");
                     }
 
                     //姓名
                     if (!string.IsNullOrEmpty(requst["xm"]))
                     {
-                        sbWhere.Append(" and xse.xm=''" + SqlText(requst["xm"]) + "''");
+                        sbWhere.Append(" and xse.xm=''" + SqlTextNested(requst["xm"]) + "''");
                     }
                     //性别
                     if (!string.IsNullOrEmpty(requst["xb"]))
                     {
-                        sbWhere.Append(" and xse.xb=''" + SqlText(requst["xb"]) + "''");
+                        sbWhere.Append(" and xse.xb=''" + SqlTextNested(requst["xb"]) + "''");
                     }
                     if (!string.IsNullOrEmpty(requst["jsyyid"]))
                     {
-                        sbWhere.Append(" and xse.jsyyid = ''" + SqlText(requst["jsyyid"]) + "''");
+                        sbWhere.Append(" and xse.jsyyid = ''" + SqlTextNested(requst["jsyyid"]) + "''");
                     }
                     //出生日期
                     if (!string.IsNullOrEmpty(requst["csrq"]))
@@ -280,7 +280,7 @@ namespace AppEtbj
                     //母亲姓名
                     if (!string.IsNullOrEmpty(requst["mq_xm"]))
                     {
-                        sbWhere.Append(" and xse.mq_xm = ''" + SqlText(requst["mq_xm"]) + "''");
+                        sbWhere.Append(" and xse.mq_xm = ''" + SqlTextNested(requst["mq_xm"]) + "''");
                     }
 
                     //查询范围
@@ -402,11 +402,11 @@ namespace AppEtbj
                     //儿童姓名
                     if (!string.IsNullOrEmpty(requst["xm"]))
                     {
-                        sbWhere.Append(" and xse.xm = ''" + SqlText(requst["xm"]) + "''");
+                        sbWhere.Append(" and xse.xm = ''" + SqlTextNested(requst["xm"]) + "''");
                     }
                     if (!string.IsNullOrEmpty(requst["lbmc"]))
                     {
-                        sbWhere.Append(" and yytz.lbmc = ''" + SqlText(requst["lbmc"]) + "''");
+                        sbWhere.Append(" and yytz.lbmc = ''" + SqlTextNested(requst["lbmc"]) + "''");
                     }
 
                     if (!string.IsNullOrEmpty(requst["qtts"]))
@@ -490,9 +490,9 @@ namespace AppEtbj
                     {
                         // The unit condition is wrapped in parentheses so the optional OR with
                         // gsdwid cannot escape the surrounding ANDs.
-                        sbWhere.Append(" and (jbzl.jdyyid = ''" + SqlText(requst["jddwid"]) + "''");
+                        sbWhere.Append(" and (jbzl.jdyyid = ''" + SqlTextNested(requst["jddwid"]) + "''");
                         if (!string.IsNullOrEmpty(requst["gsdwid"]))
-                        { sbWhere.Append(" or  xse.gsdwid = ''" + SqlText(requst["gsdwid"]) + "''"); }
+                        { sbWhere.Append(" or  xse.gsdwid = ''" + SqlTextNested(requst["gsdwid"]) + "''"); }
                         sbWhere.Append(")");
                     }
                     //归属地
@@ -500,9 +500,9 @@ namespace AppEtbj
                     {
                         // The household-registration filter is applied only when gsd_dqid is also
                         // sent; hkdz_dqid alone adds nothing.
-                        sbWhere.Append(" and (xse.gsd_dqid like ''" + SqlText(m_gsd_dqid) + "%''");
+                        sbWhere.Append(" and (xse.gsd_dqid like ''" + SqlTextNested(m_gsd_dqid) + "%''");
                         if (!string.IsNullOrEmpty(requst["hkdz_dqid"]))
-                        { sbWhere.Append(" and xse.hkdz_dqid like ''" + SqlText(m_hkdz_dqid) + "%''"); }
+                        { sbWhere.Append(" and xse.hkdz_dqid like ''" + SqlTextNested(m_hkdz_dqid) + "%''"); }
                         sbWhere.Append(")");
                     }
                     #endregion 查询参数
@@ -616,7 +616,7 @@ SELECT tjid as sjid,jkjc.etid,    qc,xss,xss_pj,jkjc.jcjg, qgsc_zs,qgsc_zc,qgsc_
                         else
                         {
                             // The category filter applies only to sj_jtet_kb_ettj rows.
-                            strwherezh = strwherezh + " and jkjc.tjlb = ''" + SqlText(tjlb) + "''";//查询是哪个类型的体检报告
+                            strwherezh = strwherezh + " and jkjc.tjlb = ''" + SqlTextNested(tjlb) + "''";//查询是哪个类型的体检报告
                             if (!string.IsNullOrEmpty(requst["sjfw"]))
                             {
                                 if (requst["sjfw"] == "最后一次体检")

@@ -124,14 +124,7 @@ namespace AppEtbj
             return result;
         }
 
-        private static string EscapeSqlText(string value)
-        {
-            // Single quotes are doubled so the value stays inside one SQL string literal. Null
-            // passes through as null.
-            return value == null ? null : value.Replace("'", "''");
-        }
-
-        private static bool IsSortColumn(string name)
+        private static bool IsLetterDigitSortColumn(string name)
         {
             if (string.IsNullOrEmpty(name)) return false;
             foreach (char c in name)
@@ -308,7 +301,7 @@ namespace AppEtbj
                                 orderFiled = order;
                             }
                             string column = requst["sortName"];
-                            if (IsSortColumn(column))
+                            if (IsLetterDigitSortColumn(column))
                             {
                                 sortName = column;
                             }
@@ -402,7 +395,7 @@ namespace AppEtbj
                                 orderFiled = order;
                             }
                             string column = requst["sortName"];
-                            if (IsSortColumn(column))
+                            if (IsLetterDigitSortColumn(column))
                             {
                                 sortName = column;
                             }

@@ -1,5 +1,8 @@
+using System.Data;
 using System.Web;
 using DataModels;
+using JDBGeneral;
+using Newtonsoft.Json.Linq;
 
 namespace AppYcf
 {
@@ -15,6 +18,42 @@ namespace AppYcf
         {
             requst = res;
             Czy = (loginCzy)_Czy;
+        }
+
+        /// <summary>
+        /// 医嘱检查：就诊（字段 zd 等于 zdz）下的医嘱记录，放在 yzjc 中
+        /// </summary>
+        public static JObject yzBgdObj(loginCzy czy, MaternalPersonInfo grxx, VisitRecord jzjl, string zd, string zdz, string jzkh)
+        {
+            DataTable dt = DbHelper.Query("select * from " + DbHelper._ET + ".dbo.sj_fybj_yzjl where yhid=@yhid and " + zd + "=@zdz and zt=0",
+                DbHelper.Parameter("@yhid", czy.yhid), DbHelper.Parameter("@zdz", zdz)).Tables[0];
+            return new JObject { { "yzjc", JArray.FromObject(dt) } };
+        }
+    }
+
+    /// <summary>
+    /// 外院检查报告
+    /// </summary>
+    public class ParentVisitSurveyReport
+    {
+        private loginCzy Czy;
+        private HttpRequest requst;
+
+        public ParentVisitSurveyReport(HttpRequest res, object _Czy)
+        {
+            requst = res;
+            Czy = (loginCzy)_Czy;
+        }
+
+        /// <summary>
+        /// 本人在其他单位就诊时的医嘱记录，放在 list 中
+        /// </summary>
+        public JObject wybgdObj(MaternalPersonInfo grxx, VisitRecord jzjl, string jzid, string jzkh)
+        {
+            DataTable dt = DbHelper.Query("select yzjl.* from " + DbHelper._ET + ".dbo.sj_fybj_yzjl yzjl inner join " + DbHelper._ET + ".dbo.sj_fybj_jzjl jzjl on jzjl.jzid=yzjl.jzid"
+                + " where yzjl.yhid=@yhid and jzjl.grid=@grid and jzjl.dwid<>@dwid and yzjl.zt=0",
+                DbHelper.Parameter("@yhid", Czy.yhid), DbHelper.Parameter("@grid", grxx == null ? jzjl.grid : grxx.grid), DbHelper.Parameter("@dwid", Czy.dwid)).Tables[0];
+            return new JObject { { "list", JArray.FromObject(dt) } };
         }
     }
 }
