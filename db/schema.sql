@@ -4,7 +4,7 @@
 -- 操作员、权限、单位、地区、科室
 create table dm_xtgl_czy (czyid varchar(50) primary key, yhid varchar(50), dwid varchar(50), xm varchar(50), mc varchar(50), ryid varchar(50), lxdh varchar(50), zt smallint default 0);
 create table dm_xtgl_czyqx (yhid varchar(50), czyid varchar(50), bm varchar(100), czfs varchar(20));
-create table dm_xtgl_dwdm (dwid varchar(50) primary key, yhid varchar(50), mc varchar(100), dqid varchar(20), dqid_xq varchar(20), gl_jb int, zt smallint default 0);
+create table dm_xtgl_dwdm (dwid varchar(50) primary key, yhid varchar(50), mc varchar(100), dqid varchar(20), dqid_xq varchar(20), gl_jb int, xzdqid varchar(20), zt smallint default 0);
 create table dm_xtgl_xzdq (dqid varchar(20) primary key, yhid varchar(50), dqmc varchar(100), dqfhmc varchar(200), arrdqid varchar(100), xian varchar(50), xiang varchar(50), cun varchar(50), xzdqid varchar(20), zt smallint default 0);
 create table dm_xtgl_dwdm_bmks (ksid varchar(50) primary key, yhid varchar(50), dwid varchar(50), mc varchar(100), zt smallint default 0);
 
@@ -169,24 +169,6 @@ create table sj_et_tzda (
     nf int,                    -- 年份 (shown as tznf)
     zt smallint default 0);
 
--- 高危儿专案. .3.cs:483, .30.cs:155-171
-create table sj_etbj_gweza (
-    gwezaid varchar(50) primary key, yhid varchar(50), dwid varchar(50), etid varchar(50),
-    gwlb varchar(200),         -- 高危类别
-    jddwmc varchar(100),       -- 建档单位名称
-    jdys varchar(50),          -- 建档医生
-    ja smallint,               -- 结案 (gweza.ja=0/1)
-    zabh varchar(50),          -- 专案编号 (copied into sj_etbj_gwetz.bh)
-    zhg varchar(50),           -- copied into sj_etbj_gwetz.zhg (string there)
-    ly varchar(100),           -- 来源; only in the gwewhere builder of .30.cs:141/143, which no query uses
-    zt smallint default 0);
-
--- 高危儿专案 归属医生. .3.cs:484, .30.cs:155/165
-create table sj_etbj_gweza_gwys (
-    gwezaid varchar(50), yhid varchar(50),
-    gwys varchar(100),         -- 归属医生 (name; .30 strips '<gwys>' from it)
-    zt smallint default 0);
-
 -- 集体儿童 学籍 (kindergarten enrolment). .4.cs:626/630
 create table sj_jtet_xj (
     xjid varchar(50) primary key, yhid varchar(50), dwid varchar(50), etid varchar(50),
@@ -210,7 +192,7 @@ create table sj_ycf_ck_xsedj (
 create table sj_jtet_yey (
     yeyid varchar(50) primary key, yhid varchar(50), dwid varchar(50),
     gsdwid_zxxx varchar(50),
-    zt smallint default 0);
+    zt smallint default 0, mc varchar(100), gsd_dqid varchar(20));
 
 -- fun_sznl(出生日期, 日期, 类型) -> 实足年龄 text. Called once: .4.cs:626 "fun_sznl(xse.csrq,getdate(),'2') as sznl".
 -- Same rule as BusinessLogic.ChildBasicBusiness.SZNL: whole months (one less when the day of month is not reached),
@@ -310,6 +292,219 @@ create table sj_mz_ghdj (patientid varchar(50), xm varchar(50), xb varchar(10), 
     ghrq timestamp, ghksmc varchar(100), ghys varchar(50), js smallint default 0);
 create view vw_et_mzgzt_hs as select patientid,xm,xb,jzkh,jzid,mz,sfz_hm,nl,lxdh,csrq,gj,ghrq,ghksmc,ghys from sj_mz_ghdj where js = 1;
 create view vw_et_mzgzt_add as select patientid,xm,xb,jzkh,jzid,mz,sfz_hm,nl,lxdh,csrq,gj,ghrq,ghksmc,ghys from sj_mz_ghdj where js = 0;
+
+-- 体检膳食状态、高危儿专案及其高危因素、就诊记录、医嘱记录
+create table sj_etbj_tj_wyzt (
+    tjid varchar primary key, yhid varchar, cai varchar, cjczyid varchar, cjczyxm varchar, cjrq timestamp, dan varchar, dwid varchar,
+    dzp varchar, etid varchar, gan varchar, gxczyxm varchar, gxrq timestamp, jqid varchar, last_modified timestamp, mr varchar, nn varchar,
+    qtsm varchar, rou varchar, scczyid varchar, scczyxm varchar, scrq timestamp, sctx varchar, sg varchar, tshhw varchar, ygy varchar,
+    zt smallint, yu varchar, qt varchar);
+create table sj_etbj_gweza (
+    gwezaid varchar primary key, yhid varchar, bz varchar, cjczyxm varchar, cjrq timestamp, clcs varchar, dqgljb int, dqgljgid varchar,
+    dqgljgmc varchar, dwid varchar, dyb varchar, dybid varchar, etid varchar, glys varchar, gwlb varchar, gxczyxm varchar, gxrq timestamp,
+    ja smallint, jadwmc varchar, jarq timestamp, jays varchar, jayy varchar, jddwid varchar, jddwmc varchar, jdrq timestamp, jdys varchar,
+    last_modified timestamp, lrr varchar, ly varchar, nl smallint, old_gljb int, old_gljgid varchar, sznl varchar, wyfs varchar,
+    xxb smallint, xxb_jdczyxm varchar, xxb_jdrq timestamp, yl int, zabh varchar, zdpd smallint, zg smallint, zgdwmc varchar, zgrq timestamp,
+    zgys varchar, zgyy varchar, zhg varchar, zhg_qt varchar, zt smallint, zygwe_bjlb varchar, zygwe_bjmc varchar, zygwe_dyb varchar,
+    zygwe_dybid varchar, zygwe_jj varchar, zygwe_la smallint, zygwe_laczy varchar, zygwe_ladwid varchar, zygwe_ladwmc varchar,
+    zygwe_lasj timestamp, zygwe_nf varchar, zygwe_qxlaczy varchar, zygwe_qxlasj timestamp, zygwe_yeyid varchar, zygwe_yeymc varchar);
+create table sj_etbj_gweza_gwys (
+    sjid varchar primary key, yhid varchar, bz varchar, dwid varchar, dyb varchar, dybid varchar, fxdwid varchar, fxdwmc varchar,
+    fxsj timestamp, fxys varchar, gwezaid varchar, gwys varchar, gwys_mx varchar, ja smallint, jadwid varchar, jadwmc varchar,
+    jarq timestamp, jays varchar, jayy varchar, last_modified timestamp, ly varchar, scczyid varchar, scczyxm varchar, scrq timestamp,
+    xh smallint, yslb varchar, zdlbdm varchar, zhg varchar, zt smallint);
+create table sj_fybj_jzjl (
+    jzid varchar primary key, yhid varchar, bssm varchar, cbzd varchar, daid varchar, dwid varchar, dyb varchar, dybid varchar, ghid varchar,
+    grid varchar, jzdh varchar, jzkh varchar, jzksid varchar, jzksmc varchar, jzlb varchar, jzrq timestamp, jzys varchar, jzysid varchar,
+    jzyy varchar, jzyyid varchar, last_modified timestamp, mkid varchar, patientid varchar, process varchar, wxcf smallint, wxyz smallint,
+    zdjl varchar, zdksid varchar, zdysid varchar, zssm varchar, zt smallint);
+create table sj_fybj_yzjl (
+    yzid varchar primary key, yhid varchar, jzid varchar, last_modified timestamp, process varchar, zt smallint);
+
+-- 生长标准 (WHO2006 curves). Columns: .11.cs:337-415, .12.cs:76-89/352-354, .64.cs:158/185/209/239-241.
+-- The joins with sj_etbj_jkjc use et_3..et3, pjz unqualified, and tz/sc/tw/etid unqualified too, so these
+-- tables must NOT get columns named tz, sc, tw, etid, rq or zt (zt would make ".. where jkjc.zt=0" fine but
+-- an unqualified zt ambiguous; none is used).
+create table bz_et_nlsg (   -- 年龄-身高(身长)
+    dl varchar(20), xb varchar(10), yl int,
+    et_3 numeric(10,3), et_2 numeric(10,3), et_1 numeric(10,3), pjz numeric(10,3),
+    et1 numeric(10,3), et2 numeric(10,3), et3 numeric(10,3),
+    primary key (dl, xb, yl));
+create table bz_et_nltz (   -- 年龄-体重
+    dl varchar(20), xb varchar(10), yl int,
+    et_3 numeric(10,3), et_2 numeric(10,3), et_1 numeric(10,3), pjz numeric(10,3),
+    et1 numeric(10,3), et2 numeric(10,3), et3 numeric(10,3),
+    primary key (dl, xb, yl));
+create table bz_et_sgtz (   -- 身高-体重; matched on exact height: sgtz.sg = jkjc.sc (.11.cs:398), sg='..' (.12.cs:354)
+    dl varchar(20), xb varchar(10), sg numeric(6,1),
+    et_3 numeric(10,3), et_2 numeric(10,3), et_1 numeric(10,3), pjz numeric(10,3),
+    et1 numeric(10,3), et2 numeric(10,3), et3 numeric(10,3),
+    primary key (dl, xb, sg));
+create table bz_et_nltw (   -- 年龄-头围; .64.cs:240 max(yl) where yl<=n
+    dl varchar(20), xb varchar(10), yl int,
+    et_3 numeric(10,3), et_2 numeric(10,3), et_1 numeric(10,3), pjz numeric(10,3),
+    et1 numeric(10,3), et2 numeric(10,3), et3 numeric(10,3),
+    primary key (dl, xb, yl));
+
+-- 保健指导 by age in months: .12.cs:482 "select szfy,zltlpy,hlwy,zltlfy,ylyd from bz_et_bjzs where qsyl<=N and zzyl>=N".
+create table bz_et_bjzs (
+    bjzsid varchar(50) primary key,
+    qsyl int,                  -- 起始月龄
+    zzyl int,                  -- 终止月龄
+    szfy text,                 -- 生长发育
+    zltlpy text,               -- 智力/体格 (the code reads zltlpy and zltlfy crosswise, .12.cs:488/490)
+    hlwy text,                 -- 护理喂养
+    zltlfy text,
+    ylyd text);                -- 营养/运动
+
+-- 视力筛查 批次定义: .10.cs:74 "select pc from bz_et_slsc_pcdy where pcmc='..' and zt=0 and ty=0";
+-- pc is read with Convert.ToByte.
+create table bz_et_slsc_pcdy (
+    pcid varchar(50) primary key,
+    pc smallint,               -- 批次号 (0-255)
+    pcmc varchar(100),         -- 批次名称 (= sj_et_slsc.pc_mc)
+    ty smallint default 0,     -- 停用
+    zt smallint default 0);
+
+-- 保健指导 topics (动作/语言/环境/膳食/护理): .63.cs:91-103
+-- "select bzzdid,bzzdmxid+'_dz' as id,xh,zd,sm,'动作方面' as lb from bz_et_bzzd_dz where 1=1 and sm ='..' or sm='..'
+--  union all ... order by lb,xh asc". bzzdmxid must be text (bzzdmxid+'_dz' is text +).
+create table bz_et_bzzd_dz (bzzdmxid varchar(50) primary key, bzzdid varchar(50), xh int, zd varchar(500), sm varchar(100));
+create table bz_et_bzzd_yy (bzzdmxid varchar(50) primary key, bzzdid varchar(50), xh int, zd varchar(500), sm varchar(100));
+create table bz_et_bzzd_hj (bzzdmxid varchar(50) primary key, bzzdid varchar(50), xh int, zd varchar(500), sm varchar(100));
+create table bz_et_bzzd_ss (bzzdmxid varchar(50) primary key, bzzdid varchar(50), xh int, zd varchar(500), sm varchar(100));
+create table bz_et_bzzd_hl (bzzdmxid varchar(50) primary key, bzzdid varchar(50), xh int, zd varchar(500), sm varchar(100));
+
+-- 疾病字典 大类/项目: .64.cs:336-337 "dm_jbzd_jbdl dl inner join dm_jbzd_jbxm xm on dl.lbid=xm.lbid and dl.zt=0 and xm.zt=0",
+-- fields "dl.dm, dl.mc, dl.lbid, xm.*", where dl.dm / dl.lbid, default sort dl.last_modified.
+-- xm's other columns are not named anywhere in src/ (xm.* only); xmid/dm/mc/xh are guesses.
+create table dm_jbzd_jbdl (
+    lbid varchar(50) primary key, yhid varchar(50), dm varchar(50), mc varchar(100), last_modified timestamp, zt smallint default 0);
+create table dm_jbzd_jbxm (
+    xmid varchar(50) primary key, yhid varchar(50), lbid varchar(50), dm varchar(50), mc varchar(200), xh int,
+    last_modified timestamp, zt smallint default 0);
+
+-- 本单位系统设置: BusinessLogic.bDmxtglxtszlocal.getDqz "select dqz from dm_xtgl_xtsz_local where yhid=@yhid and dwid=@dwid
+-- and csdm=@csdm" (.63.cs:355 asks csdm '302001' and compares dqz with "True").
+create table dm_xtgl_xtsz_local (
+    yhid varchar(50), dwid varchar(50), csdm varchar(50), dqz varchar(200), zt smallint default 0,
+    primary key (yhid, dwid, csdm));
+
+-- 高危儿专案 随访记录: .64.cs:448/495/528 (derived sfjl: gwezaid yyrq sfrq sfdwmc sfys sznl sffs sjmc zhg jbzd, zt=0),
+-- .65.cs:161-182 (sfjl.sfrq sffs zhg), .3.aspx.cs:83/101 (sfjl.rq jbzd zdjy sfdwmc sfys), :239/244 (sfjl.rq), :258 (sfjl.sjid).
+-- rq and sfrq are both kept: .3.aspx.cs reads sfjl.rq where .64/.65 read sfjl.sfrq (see report).
+create table sj_etbj_gweza_sfjl (
+    sjid varchar(50) primary key, yhid varchar(50), dwid varchar(50), gwezaid varchar(50),
+    sfrq timestamp,            -- 随访日期
+    rq timestamp,              -- only .3.aspx.cs uses this name (slip for sfrq?)
+    yyrq timestamp,            -- 下次预约日期
+    sznl varchar(50), sffs varchar(50), sjmc varchar(100), zhg varchar(50),
+    jbzd varchar(500), zdjy varchar(1000), sfdwmc varchar(100), sfys varchar(50),
+    last_modified timestamp, zt smallint default 0);
+
+-- 儿童保健 预约通知: .34.cs:394-437/513-514 (yytz.etid zt yyrq lbmc gb, yytz.*). Key sjid (.24.cs:680 GetModel by sjid).
+-- The AppointmentNotice model (.62.cs:640-700, outside the scope) will also write: cjczyid cjczyxm cjrq dxtz_bjzs dxtz_yy
+-- dyb dybid gbr gbrq gbyy jcdwid jcdwmc jcrq jcys lb lxdh sctx sy_xz tzlr xm yd yd_ddsj yd_dwid yd_dwmc yd_dyb yd_dybid
+-- yd_yydw yd_yyqn yydwid yydwmc yyfz yyrq_xqi yyys; replace this table by the model-based one when that model lands.
+create table sj_etbj_yytz (
+    sjid varchar(50) primary key, yhid varchar(50), dwid varchar(50), etid varchar(50),
+    yyrq timestamp, lbmc varchar(100),
+    gb smallint default 0,     -- 关闭 (yytz.gb=1)
+    last_modified timestamp, zt smallint default 0);
+
+-- 妇幼 预约通知 (vaccination appointments): .64.cs:451/474 "inner join sj_fybj_yytz yytz on xse.grid = yytz.daid and yytz.zt=0
+-- inner join dm_xtgl_dwdm dwdm on yytz.dwid = dwdm.dwid", fields yytz.yyrq, yytz.yyrq_xqi, yytz.yyfl; .65.cs:457/461 yytz.yyrq.
+-- Key yyid (.62.cs:531 dc[0].yyid).
+create table sj_fybj_yytz (
+    yyid varchar(50) primary key, yhid varchar(50), dwid varchar(50),
+    daid varchar(50),          -- 档案id = sj_et_xse.grid
+    yyrq timestamp, yyrq_xqi varchar(20), yyfl varchar(50),
+    last_modified timestamp, zt smallint default 0);
+
+-- 专案儿 (zeacx): .64.cs:477-478 "sj_etbj_zae zae inner join sj_et_xse xse on zae.etid=xse.etid", fields zae.zaid etid zabh ly bxhj
+-- jdrq jdyymc lbmc zays sg tz lyfs, fq_tz, mq_tz (unqualified; xse has neither); .65.cs:494/498 zae.jdrq.
+create table sj_etbj_zae (
+    zaid varchar(50) primary key, yhid varchar(50), dwid varchar(50), etid varchar(50),
+    zabh varchar(50), ly varchar(100), bxhj smallint, jdrq timestamp, jdyymc varchar(100), lbmc varchar(100),
+    zays varchar(50), sg numeric(6,1), tz numeric(6,2), lyfs varchar(100), fq_tz numeric(6,2), mq_tz numeric(6,2),
+    zt smallint default 0);
+
+-- 专案 高危儿 / 复诊 (zaefz): .64.cs:481-484 "sj_etbj_za_gwe zae ... inner join sj_etbj_za_gwefz zaefz on zaefz.zaid=zae.zaid and
+-- zaefz.zt=0", fields zae.zaid etid zabh, zaefz.fzrq sznl yyrq tz tz_lcpj1 sc sc_lcpj1 sgtz_lcpj1, fzdwmc fzys (unqualified);
+-- .65.cs:531/535 fzrq (unqualified), :540 zae.ja. sj_etbj_za_gwe must not get fzrq/fzdwmc/fzys.
+create table sj_etbj_za_gwe (
+    zaid varchar(50) primary key, yhid varchar(50), dwid varchar(50), etid varchar(50),
+    zabh varchar(50), ja smallint default 0, zt smallint default 0);
+create table sj_etbj_za_gwefz (
+    fzid varchar(50) primary key, yhid varchar(50), dwid varchar(50), zaid varchar(50),
+    fzrq timestamp, sznl varchar(50), yyrq timestamp,
+    tz numeric(6,2), tz_lcpj1 varchar(50), sc numeric(6,1), sc_lcpj1 varchar(50), sgtz_lcpj1 varchar(50),
+    fzdwmc varchar(100), fzys varchar(50), zt smallint default 0);
+
+-- 集体儿童 班级: .3.aspx.cs:95/106 "left join sj_jtet_bj bj on bj.bjid=ettj.bjid and bj.yeyid=yey.yeyid and bj.zt=0", bj.mc, bj.bh.
+create table sj_jtet_bj (
+    bjid varchar(50) primary key, yhid varchar(50), dwid varchar(50), yeyid varchar(50),
+    mc varchar(100), bh varchar(50), zt smallint default 0);
+
+-- =====================================================================================
+-- 3. 预约管理 (WeChat database _WX; the stand-in drops the database name)
+-- =====================================================================================
+-- Readers: .3.aspx.cs:444-536 QueryAppointments ("select * from vw_yygl_yyxx[_tt] zxyy where 1=1 and zxyy.yhid=..
+--   [yy_xmlx ksid yy_xmmc yyrq lxr xm lxr_dh yyzt ysmc yy_zje] order by yyrq|sortName", paging key yyid / yeyid);
+--   .3.aspx.cs:581/601 ListAppointmentDetails (sj_user_zxyy_ttxx / sj_user_zxyy_xmmx by yhid, yyid, [fylx], zt=0).
+-- Hints from .71.cs (outside the scope): sj_user_zxyy has yyid dybid dyb groupmc groupid(=幼儿园 yeyid) rq (the
+-- appointment day, compared as convert(varchar,rq,23)); sj_user_zxyy_ttxx is read by key yyid (rs_nan rs_nv ttmc lxr
+-- lxr_dh); the items carry xmid xmmc fylx je unit bcxm gxxm bz (sj_user_zxyy_xmmx_person).
+
+-- 预约 (one row per appointment, personal or group)
+create table sj_user_zxyy (
+    yyid varchar(50) primary key, yhid varchar(50), dwid varchar(50),
+    ksid varchar(50),          -- 科室 (personal ones are limited to the operator's ksid)
+    yy_xmlx varchar(10),       -- 个人 / 团体
+    rq timestamp,              -- 预约日期 (exposed as yyrq)
+    xm varchar(50),            -- 预约人 (child) name
+    lxr varchar(50), lxr_dh varchar(50),
+    yyzt varchar(20),          -- 预约状态
+    ysmc varchar(50),          -- 医生名称
+    dyb varchar(100), dybid varchar(50),
+    groupid varchar(50), groupmc varchar(100),   -- group appointments: 幼儿园 id (yeyid) and name
+    last_modified timestamp, zt smallint default 0);
+
+-- 团体信息 (key yyid, one per group appointment)
+create table sj_user_zxyy_ttxx (
+    yyid varchar(50) primary key, yhid varchar(50),
+    ttmc varchar(100),         -- 团体(幼儿园)名称
+    lxr varchar(50), lxr_dh varchar(50),
+    rs_nan int default 0, rs_nv int default 0,
+    last_modified timestamp, zt smallint default 0);
+
+-- 预约项目明细
+create table sj_user_zxyy_xmmx (
+    sjid varchar(50) primary key, yhid varchar(50), yyid varchar(50),
+    xmid varchar(50), xmmc varchar(200), fylx varchar(50), je numeric(12,2), unit varchar(20),
+    bcxm smallint default 0, gxxm smallint default 0, bz varchar(200),
+    last_modified timestamp, zt smallint default 0);
+
+-- 个人预约: yy_xmmc = the item names, yy_zje = the items' total (zxyy.yy_zje = '..' compares as numeric).
+create view vw_yygl_yyxx as
+select zxyy.yyid, zxyy.yhid, zxyy.dwid, zxyy.ksid, zxyy.yy_xmlx,
+       (select string_agg(xmmx.xmmc, ',' order by xmmx.xmmc) from sj_user_zxyy_xmmx xmmx where xmmx.yyid = zxyy.yyid and xmmx.zt = 0) as yy_xmmc,
+       (select sum(xmmx.je) from sj_user_zxyy_xmmx xmmx where xmmx.yyid = zxyy.yyid and xmmx.zt = 0) as yy_zje,
+       zxyy.rq as yyrq, zxyy.xm, zxyy.lxr, zxyy.lxr_dh, zxyy.yyzt, zxyy.ysmc, zxyy.dyb, zxyy.dybid
+from sj_user_zxyy zxyy
+where zxyy.zt = 0 and zxyy.yy_xmlx = '个人';
+
+-- 团体预约: paged by yeyid (= groupid); contact and head counts from the group's ttxx row.
+create view vw_yygl_yyxx_tt as
+select zxyy.yyid, zxyy.groupid as yeyid, coalesce(ttxx.ttmc, zxyy.groupmc) as yeymc,
+       zxyy.yhid, zxyy.dwid, zxyy.ksid, zxyy.yy_xmlx,
+       (select string_agg(xmmx.xmmc, ',' order by xmmx.xmmc) from sj_user_zxyy_xmmx xmmx where xmmx.yyid = zxyy.yyid and xmmx.zt = 0) as yy_xmmc,
+       (select sum(xmmx.je) from sj_user_zxyy_xmmx xmmx where xmmx.yyid = zxyy.yyid and xmmx.zt = 0) as yy_zje,
+       zxyy.rq as yyrq, zxyy.xm, coalesce(ttxx.lxr, zxyy.lxr) as lxr, coalesce(ttxx.lxr_dh, zxyy.lxr_dh) as lxr_dh,
+       ttxx.rs_nan, ttxx.rs_nv, zxyy.yyzt, zxyy.ysmc
+from sj_user_zxyy zxyy
+left join sj_user_zxyy_ttxx ttxx on ttxx.yyid = zxyy.yyid and ttxx.zt = 0
+where zxyy.zt = 0 and zxyy.yy_xmlx = '团体';
 
 -- Sample data: one region, one unit, one department, one operator with every right on every table.
 insert into dm_xtgl_xzdq (dqid, yhid, dqmc, dqfhmc) values ('330100', '1', '杭州市', '浙江省杭州市');

@@ -168,7 +168,7 @@ namespace AppEtbj
                     {
                         FilterWhere.Append(" and jkjc.fypg = '" + EscapeSql(requst["fypg"]) + "'  ");
                     }
-                    if (!string.IsNullOrEmpty(requst["  "]))
+                    if (!string.IsNullOrEmpty(requst["ysyj"]))
                     {
                         FilterWhere.Append(" and jkjc.ysyj like '%" + EscapeSql(requst["ysyj"]) + "%'  ");
                     }

@@ -485,9 +485,9 @@ namespace AppEtbj
                         for (int i = 0; i < ds_zs.Tables[0].Rows.Count; i++)
                         {
                             szfy = szfy + ds_zs.Tables[0].Rows[i]["szfy"].ToString() + "\r\n";
-                            zltlpy = zltlpy + ds_zs.Tables[0].Rows[i]["zltlfy"].ToString() + "\r\n";
+                            zltlpy = zltlpy + ds_zs.Tables[0].Rows[i]["zltlpy"].ToString() + "\r\n";
                             hlwy = hlwy + ds_zs.Tables[0].Rows[i]["hlwy"].ToString() + "\r\n";
-                            zltlfy = zltlfy + ds_zs.Tables[0].Rows[i]["zltlpy"].ToString() + "\r\n";
+                            zltlfy = zltlfy + ds_zs.Tables[0].Rows[i]["zltlfy"].ToString() + "\r\n";
                             ylyd = ylyd + ds_zs.Tables[0].Rows[i]["ylyd"].ToString() + "\r\n";
                         }
                         string zszd = JString.ReplaceAll(szfy.Replace(" ", "").Replace("—————————————————————————————————————", "")

@@ -223,7 +223,7 @@ namespace AppEtbj
                             sbWhere.Append(" and xse.jtzz_dqid like ''" + strFilter + "%''");
                             break;
                         case "gsd":
-                            sbWhere.Append(" and xse.dqid like ''" + strFilter + "%''");
+                            sbWhere.Append(" and xse.gsd_dqid like ''" + strFilter + "%''");
                             break;
                         case "mq_hkdz":
                             // This case filters on jbqk, which is left-joined, so children without

@@ -38,7 +38,7 @@ namespace AppEtbj
               whstr.Append(" and xse.jtzz_dqid like '" + dqid + "%'");
               break;
             case "gsd":
-              whstr.Append(" and xse.dqid like '" + dqid + "%'");
+              whstr.Append(" and xse.gsd_dqid like '" + dqid + "%'");
               break;
             case "or":
               whstr.Append(" and (dwdm.dqid like '" + dqid + "%' or xse.jtzz_dqid like '" + dqid + "%' or xse.hkdz_dqid like '" + dqid + "%')");
@@ -270,7 +270,7 @@ namespace AppEtbj
               whstr.Append(" and xse.jtzz_dqid like '" + dqid + "%'");
               break;
             case "gsd":
-              whstr.Append(" and xse.dqid like '" + dqid + "%'");
+              whstr.Append(" and xse.gsd_dqid like '" + dqid + "%'");
               break;
             case "or":
               whstr.Append(" and (dwdm.dqid like '" + dqid + "%' or xse.jtzz_dqid like '" + dqid + "%' or xse.hkdz_dqid like '" + dqid + "%')");
@@ -395,11 +395,11 @@ namespace AppEtbj
             jdrq2 = requst["jdrq"].Split(',').Length > 1 ? requst["jdrq"].Split(',')[1] : "";
             if (!string.IsNullOrEmpty(jdrq1))
             {
-              whstr.Append(" and xse.jdrq>='" + JGeneral.JString.GMTToLocal(jdrq1).ToString("yyyy-MM-dd") + "'");
+              whstr.Append(" and jbzl.jdrq>='" + JGeneral.JString.GMTToLocal(jdrq1).ToString("yyyy-MM-dd") + "'");
             }
             if (!string.IsNullOrEmpty(jdrq2))
             {
-              whstr.Append(" and xse.jdrq<'" + JGeneral.JString.GMTToLocal(jdrq2).AddDays(1).ToString("yyyy-MM-dd") + "'");
+              whstr.Append(" and jbzl.jdrq<'" + JGeneral.JString.GMTToLocal(jdrq2).AddDays(1).ToString("yyyy-MM-dd") + "'");
             }
           }
           if (!string.IsNullOrEmpty(requst["gsd_dqid"]))
