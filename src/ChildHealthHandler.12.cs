@@ -431,8 +431,8 @@ namespace AppEtbj
                             jsonObject.Add("sznl", jkjc.sznl);
                             jsonObject.Add("yyrq", jkjc.yyrq);
                             jsonObject.Add("yyys", jkjc.yyys);
-                            jsonObject.Add("tz", (jkjc.tz + 59).ToString() + jkjc.tz_lcpj6);
-                            jsonObject.Add("sc", (jkjc.sc + 59).ToString() + jkjc.sc_lcpj6);
+                            jsonObject.Add("tz", jkjc.tz.ToString() + jkjc.tz_lcpj6);
+                            jsonObject.Add("sc", jkjc.sc.ToString() + jkjc.sc_lcpj6);
                             jsonObject.Add("sgtz", jkjc.sgtz_lcpj6);
                             jsonObject.Add("xss", jkjc.xss);
                             jsonObject.Add("xss_pj", jkjc.xss_pj);

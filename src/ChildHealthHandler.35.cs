@@ -86,7 +86,7 @@ namespace AppEtbj
             #region 散居参检数据
             // An empty tjlb means no checkup type was chosen, so the home-care conditions and the
             // kindergarten conditions are both built.
-            if (string.IsNullOrEmpty(tjlb) || tjlb.Contains("散居儿童健康体检"))
+            if (string.IsNullOrEmpty(tjlb) || tjlb.Contains("散居儿童健康检查"))
             {
                 sjetSql += " and xse.zt=0 and jkjc.zt=0";
                 if (!string.IsNullOrEmpty(requst["bxhj"]))

@@ -440,7 +440,7 @@ namespace AppEtbj
                             innerJoinSQL_ = " " + DbHelper._ET + ".dbo.sj_et_xse xse " +
                               "  left join (select row_number() over (PARTITION by etid order by yyrq desc) as rowid,etid,yyrq,sznl,rq,jcdwmc,jcys from " +
                               DbHelper._ET + ".dbo.sj_etbj_jkjc  where zt=0 and yyrq is not null) as jkjc " +
-                              "   on xse.etid=jkjc.etid and xse.zt=0  " +
+                              "   on xse.etid=jkjc.etid and xse.zt=0 and jkjc.rowid=1 " +
                               "inner join " +
                               DbHelper._ET + ".dbo.sj_etbj_jbzl jbzl on jbzl.etid=xse.etid " +
                               "left join " +
@@ -487,7 +487,7 @@ namespace AppEtbj
                             innerJoinSQL_ = " " + DbHelper._ET + ".dbo.sj_et_xse xse " +
                                "  left join (select row_number() over (PARTITION by etid order by yyrq desc) as rowid,etid,yyrq,sznl,jcdwmc from " +
                                DbHelper._ET + ".dbo.sj_etbj_jkjc  where zt=0 and yyrq is not null) as jkjc " +
-                               "   on xse.etid=jkjc.etid and xse.zt=0  " +
+                               "   on xse.etid=jkjc.etid and xse.zt=0 and jkjc.rowid=1 " +
                                "inner join " +
                                DbHelper._ET + ".dbo.sj_etbj_jbzl jbzl on jbzl.etid=xse.etid " +
                                "inner join " +
@@ -520,7 +520,7 @@ namespace AppEtbj
                             innerJoinSQL_ = " " + DbHelper._ET + ".dbo.sj_et_xse xse " +
                                "  left join (select row_number() over (PARTITION by etid order by yyrq desc) as rowid,etid,yyrq,sznl,jcdwmc from " +
                                DbHelper._ET + ".dbo.sj_etbj_jkjc  where zt=0 and yyrq is not null) as jkjc " +
-                               "   on xse.etid=jkjc.etid and xse.zt=0  " +
+                               "   on xse.etid=jkjc.etid and xse.zt=0 and jkjc.rowid=1 " +
                                "inner join " +
                                DbHelper._ET + ".dbo.sj_etbj_jbzl jbzl on jbzl.etid=xse.etid " +
                                "inner join " +

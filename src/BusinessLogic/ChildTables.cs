@@ -55,11 +55,11 @@ namespace BusinessLogic
         }
 
         /// <summary>
-        /// 月龄
+        /// 年龄中不足一岁的月数
         /// </summary>
         public static int getMonths(DateTime csrq, DateTime rq)
         {
-            return getTotalMonths(csrq, rq);
+            return getTotalMonths(csrq, rq) % 12;
         }
 
         /// <summary>

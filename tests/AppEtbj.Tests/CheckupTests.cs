@@ -1,0 +1,97 @@
+using System;
+using System.Web;
+using JDBGeneral;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace AppEtbj.Tests
+{
+    public class CheckupTests
+    {
+        public CheckupTests()
+        {
+            DbHelper.ExecuteSql("delete from bz_et_nltz where dl='T4'; delete from bz_et_nlsg where dl='T4'; delete from bz_et_sgtz where dl='T4'; delete from bz_et_bzzd_dz where bzzdmxid='t4';"
+                + " insert into bz_et_nltz values ('T4','1',10,6.0,6.5,7.0,8.0,9.0,10.0,11.0); insert into bz_et_nlsg values ('T4','1',10,62,65,68,71,74,77,80);"
+                + " insert into bz_et_sgtz values ('T4','1',72.0,7.0,7.5,8.0,8.8,9.6,10.5,11.5); insert into bz_et_bzzd_dz (bzzdmxid,bzzdid,xh,zd,sm) values ('t4','d1',1,'独走练习','1岁3个月')");
+        }
+
+        private static JObject Chh(string query)
+        {
+            return Pages.Json("ChildHealthHandler", Pages.Operator + "&" + query);
+        }
+
+        private static string U(string text)
+        {
+            return HttpUtility.UrlEncode(text);
+        }
+
+        [Fact]
+        public void JkjcSaveWritesTheCheckupAndAHighRiskCaseThatReadJkjcReadsAndJkjcDeleteRemoves()
+        {
+            Pages.SaveChild("c401", "2024-03-15", "2024-04-01");
+            string save = "action=jkjcSave&etid=c401&rq=2025-01-20&tz=5&sc=72&tw=44&jcdwid=3301001&jcysid=1001&tgfypj=" + U("低体重,消瘦") + "&mr=" + U("母乳");
+            Assert.Equal("200", (string)Chh(save)["code"]);
+            Assert.Equal("该儿童当日已有检查记录存在!", (string)Chh(save)["msg"]);
+            string tjid = (string)Pages.Single("select tjid from sj_etbj_jkjc where etid='c401'");
+            Assert.Equal(1L, Pages.Single("select count(*) from sj_etbj_tj_wyzt where tjid='" + tjid + "'"));
+            Assert.Equal(1L, Pages.Single("select count(*) from sj_etbj_gweza where etid='c401'"));
+            Assert.Equal("200", (string)Chh("action=readJkjc&etid=c401&tjid=" + tjid)["code"]);
+            Assert.Equal("200", (string)Chh("action=JkjcDelete&etid=c401&tjid=" + tjid)["code"]);
+            Assert.Equal(1, Convert.ToInt32(Pages.Single("select zt from sj_etbj_jkjc where tjid='" + tjid + "'")));
+        }
+
+        [Fact]
+        public void TheReportsOfACheckupShowItsValuesAndStandards()
+        {
+            Pages.SaveChild("c402", "2024-03-15", "2024-04-01");
+            Chh("action=jkjcSave&etid=c402&rq=2025-01-20&tz=8.5&sc=72&tw=44&jcdwid=3301001&jcysid=1001&tgfypj=" + U("正常"));
+            string tjid = (string)Pages.Single("select tjid from sj_etbj_jkjc where etid='c402'");
+            Assert.StartsWith("8.5", (string)Chh("action=tjbgdPrint&etid=c402&tjid=" + tjid)["data"]["tz"]);
+            Assert.Equal("200", (string)Chh("action=tjqdPrint&etid=c402")["code"]);
+            Assert.Equal("200", (string)Chh("action=readBzz&etid=c402&tjid=" + tjid)["code"]);
+            Assert.Equal("200", (string)Chh("action=qxtPrint&tjid=" + tjid)["code"]);
+            Assert.Equal("200", (string)Chh("action=qxtPrints&etid=c402")["code"]);
+            Assert.Equal(1, (int)Chh("action=LoadCheckGrid&page=1&rows=10&xm=" + U("儿童c402"))["data"]["total"]);
+        }
+
+        [Fact]
+        public void SubmitAssessmentGradesWeightAgainstTheStandardRow()
+        {
+            Pages.SaveChild("c403", "2024-03-15", "2024-04-01");
+            var low = Chh("action=SubmitAssessment&etid=c403&f=2025-01-20&lcf=T4&bff=T4&lb=tz&h=72&w=6.2&fypj=");
+            Assert.Equal("200", (string)low["code"]);
+            Assert.Contains("低体重", low["data"].ToString());
+            Assert.DoesNotContain("低体重", Chh("action=SubmitAssessment&etid=c403&f=2025-01-20&lcf=T4&bff=T4&lb=tz&h=72&w=8.5&fypj=")["data"].ToString());
+        }
+
+        [Fact]
+        public void GetDevelopmentGuidanceFindsTheTopicsOfTheChildsAge()
+        {
+            Pages.SaveChild("c404", "2024-03-15", "2024-04-01");
+            Assert.Contains("独走练习", Chh("action=GetDevelopmentGuidance&lb=jktj&etid=c404&jcsj=2025-06-20")["data"].ToString());
+        }
+
+        [Fact]
+        public void QueryAppointmentsListsTheAppointmentsOfOneKind()
+        {
+            DbHelper.ExecuteSql("delete from sj_user_zxyy where yyid='t4y'; insert into sj_user_zxyy (yyid,yhid,dwid,ksid,yy_xmlx,rq,xm,zt) values ('t4y','1','3301001','01','个人','2025-05-01','王','0')");
+            Assert.Equal("200", (string)Chh("action=QueryAppointments&yy_xmlx=" + U("个人"))["code"]);
+            Assert.Equal("400", (string)Chh("action=QueryAppointments&yy_xmlx=" + U("团体") + "&yeyid=none")["code"]);
+        }
+
+        [Theory]
+        [InlineData("action=QueryBasicDictionary&page=1&pageSize=10")]
+        [InlineData("action=QueryComprehensiveGrid&lx=jkjc&gsd_dqid=330100")]
+        [InlineData("action=QueryComprehensiveGrid&lx=yytz&gsd_dqid=330100")]
+        [InlineData("action=QueryUnscheduledStudents&gsdwid=3301&page=1&pageSize=10")]
+        [InlineData("action=QueryStudentRecords&dqlx=hkdz&dqid=330100")]
+        [InlineData("action=QueryAppointmentNotices&gsd_dqid=330100")]
+        [InlineData("action=tjtjbSearch&tjlb=%e6%95%a3%e5%b1%85%e5%84%bf%e7%ab%a5%e5%81%a5%e5%ba%b7%e6%a3%80%e6%9f%a5")]
+        [InlineData("action=BrowseExamRecords&page=1&rows=10&ly=%e5%81%a5%e5%ba%b7%e4%bd%93%e6%a3%80")]
+        [InlineData("action=ListAppointmentDetails&yyid=none")]
+        public void EachCheckupListAnswers(string query)
+        {
+            Assert.Equal("200", (string)Chh(query)["code"]);
+        }
+    }
+}
