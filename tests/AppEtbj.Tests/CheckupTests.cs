@@ -3,6 +3,7 @@ using System.Web;
 using JDBGeneral;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static AppEtbj.Tests.Pages;
 
 namespace AppEtbj.Tests
 {
@@ -13,16 +14,6 @@ namespace AppEtbj.Tests
             DbHelper.ExecuteSql("delete from bz_et_nltz where dl='T4'; delete from bz_et_nlsg where dl='T4'; delete from bz_et_sgtz where dl='T4'; delete from bz_et_bzzd_dz where bzzdmxid='t4';"
                 + " insert into bz_et_nltz values ('T4','1',10,6.0,6.5,7.0,8.0,9.0,10.0,11.0); insert into bz_et_nlsg values ('T4','1',10,62,65,68,71,74,77,80);"
                 + " insert into bz_et_sgtz values ('T4','1',72.0,7.0,7.5,8.0,8.8,9.6,10.5,11.5); insert into bz_et_bzzd_dz (bzzdmxid,bzzdid,xh,zd,sm) values ('t4','d1',1,'独走练习','1岁3个月')");
-        }
-
-        private static JObject Chh(string query)
-        {
-            return Pages.Json("ChildHealthHandler", Pages.Operator + "&" + query);
-        }
-
-        private static string U(string text)
-        {
-            return HttpUtility.UrlEncode(text);
         }
 
         [Fact]

@@ -3,21 +3,12 @@ using System.Web;
 using JDBGeneral;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static AppEtbj.Tests.Pages;
 
 namespace AppEtbj.Tests
 {
     public class ChildRecordTests
     {
-        private static JObject Chh(string query)
-        {
-            return Pages.Json("ChildHealthHandler", Pages.Operator + "&" + query);
-        }
-
-        private static string U(string text)
-        {
-            return HttpUtility.UrlEncode(text);
-        }
-
         [Fact]
         public void JbzlSaveRegistersAChildThatJbzlReadAndSearchChildrenFind()
         {

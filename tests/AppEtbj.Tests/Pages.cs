@@ -34,6 +34,19 @@ namespace AppEtbj.Tests
             return JObject.Parse(Call(page, query));
         }
 
+        /// <summary>
+        /// Calls an action of ChildHealthHandler.ashx as the sample operator.
+        /// </summary>
+        public static JObject Chh(string query)
+        {
+            return Json("ChildHealthHandler", Operator + "&" + query);
+        }
+
+        public static string U(string text)
+        {
+            return HttpUtility.UrlEncode(text);
+        }
+
         public static object Single(string sql)
         {
             return DbHelper.GetSingle(sql);
