@@ -44,7 +44,7 @@ namespace AppEtbj
                     }
                     // Sorting is read only when pageSize is also sent. The pair is used only if
                     // IsSafeSort accepts it; otherwise the default slsc.rq desc stays.
-                    if (!string.IsNullOrEmpty(requst["sortOrder"]) && IsSafeSort(requst["sortOrder"], requst["sortName"]))
+                    if (!string.IsNullOrEmpty(requst["sortOrder"]) && IsSafeSortOptionalColumn(requst["sortOrder"], requst["sortName"]))
                     {
                         strOrder = requst["sortOrder"];
                         strSortName = requst["sortName"];
@@ -101,11 +101,11 @@ namespace AppEtbj
                 {
                     // Values in this where text use doubled quotes, and SqlText quadruples any
                     // quote inside the value, so both sit at the same quoting level.
-                    stbWhere.Append(" and jbzl.kh=''" + SqlText(requst["kh"].ToString()) + "''");
+                    stbWhere.Append(" and jbzl.kh=''" + SqlTextNested(requst["kh"].ToString()) + "''");
                 }
                 if (!string.IsNullOrEmpty(requst["xm"]))
                 {
-                    stbWhere.Append(" and xse.xm=''" + SqlText(requst["xm"].ToString()) + "''");
+                    stbWhere.Append(" and xse.xm=''" + SqlTextNested(requst["xm"].ToString()) + "''");
                 }
                 dqid = requst["dqid"];
                 dqlx = requst["dqlx"];
@@ -149,7 +149,7 @@ namespace AppEtbj
                 }
                 if (!string.IsNullOrEmpty(requst["dwid"]))
                 {
-                    stbWhere.Append(" and slsc.dwid=''" + SqlText(requst["dwid"].ToString()) + "''");
+                    stbWhere.Append(" and slsc.dwid=''" + SqlTextNested(requst["dwid"].ToString()) + "''");
                 }
                 // Only the two listed values filter; any other jzlx value adds nothing.
                 if (!string.IsNullOrEmpty(requst["jzlx"]))
@@ -163,7 +163,7 @@ namespace AppEtbj
                 }
                 if (!string.IsNullOrEmpty(requst["jzdwid"]))
                 {
-                    stbWhere.Append(" and slscjz.dwid=''" + SqlText(requst["jzdwid"].ToString()) + "''");
+                    stbWhere.Append(" and slscjz.dwid=''" + SqlTextNested(requst["jzdwid"].ToString()) + "''");
                 }
                 // Only screenings with a non-blank zz_zrjgmc are listed; NULL counts as blank
                 // through isnull.
@@ -224,7 +224,7 @@ namespace AppEtbj
                     {
                         _pageSize = 1500;
                     }
-                    if (!string.IsNullOrEmpty(requst["sortOrder"]) && IsSafeSort(requst["sortOrder"], requst["sortName"]))
+                    if (!string.IsNullOrEmpty(requst["sortOrder"]) && IsSafeSortOptionalColumn(requst["sortOrder"], requst["sortName"]))
                     {
                         strOrder = requst["sortOrder"];
                         strSortName = requst["sortName"];
@@ -241,19 +241,19 @@ namespace AppEtbj
                 #region  添加查询
                 if (!string.IsNullOrEmpty(requst["kh"]))
                 {
-                    stbWhere.Append(" and jbzl.kh=''" + SqlText(requst["kh"].ToString()) + "''");
+                    stbWhere.Append(" and jbzl.kh=''" + SqlTextNested(requst["kh"].ToString()) + "''");
                 }
                 if (!string.IsNullOrEmpty(requst["xm"]))
                 {
-                    stbWhere.Append(" and xse.xm=''" + SqlText(requst["xm"].ToString()) + "''");
+                    stbWhere.Append(" and xse.xm=''" + SqlTextNested(requst["xm"].ToString()) + "''");
                 }
                 if (!string.IsNullOrEmpty(requst["ywmc"]))
                 {
-                    stbWhere.Append(" and slsc.sjmc=''" + SqlText(requst["ywmc"].ToString()) + "''");
+                    stbWhere.Append(" and slsc.sjmc=''" + SqlTextNested(requst["ywmc"].ToString()) + "''");
                 }
                 if (!string.IsNullOrEmpty(requst["xb"]))
                 {
-                    stbWhere.Append(" and xse.xb=''" + SqlText(requst["xb"].ToString()) + "''");
+                    stbWhere.Append(" and xse.xb=''" + SqlTextNested(requst["xb"].ToString()) + "''");
                 }
                 string hklb = requst["hklb"];
                 // Household categories are prefixes of the operator's dqid: the first 2 characters
@@ -296,11 +296,11 @@ namespace AppEtbj
                 }
                 if (!string.IsNullOrEmpty(requst["fq_xm"]))
                 {
-                    stbWhere.Append(" and xse.fq_xm=''" + SqlText(requst["fq_xm"].ToString()) + "''");
+                    stbWhere.Append(" and xse.fq_xm=''" + SqlTextNested(requst["fq_xm"].ToString()) + "''");
                 }
                 if (!string.IsNullOrEmpty(requst["mq_xm"]))
                 {
-                    stbWhere.Append(" and xse.mq_xm=''" + SqlText(requst["mq_xm"].ToString()) + "''");
+                    stbWhere.Append(" and xse.mq_xm=''" + SqlTextNested(requst["mq_xm"].ToString()) + "''");
                 }
                 if (!string.IsNullOrEmpty(requst["rq"]))
                 {
@@ -389,28 +389,28 @@ namespace AppEtbj
                 }
                 if (!string.IsNullOrEmpty(requst["jcdwid"]))
                 {
-                    stbWhere.Append(" and ( slsc.dwid = ''" + SqlText(requst["jcdwid"]) + "'')");
+                    stbWhere.Append(" and ( slsc.dwid = ''" + SqlTextNested(requst["jcdwid"]) + "'')");
                 }
                 if (!string.IsNullOrEmpty(requst["jddwid"]))
                 {
                     // gsdwid is read only when jddwid is present, and is OR-ed inside the same
                     // parentheses so the pair forms one condition.
-                    stbWhere.Append(" and ( jbzl.jdyyid = ''" + SqlText(requst["jddwid"]) + "''");
+                    stbWhere.Append(" and ( jbzl.jdyyid = ''" + SqlTextNested(requst["jddwid"]) + "''");
 
                     if (!string.IsNullOrEmpty(requst["gsdwid"]))
                     {
-                        stbWhere.Append(" or  xse.gsdwid = ''" + SqlText(requst["gsdwid"]) + "''");
+                        stbWhere.Append(" or  xse.gsdwid = ''" + SqlTextNested(requst["gsdwid"]) + "''");
                     }
                     stbWhere.Append(")");
                 }
                 if (!string.IsNullOrEmpty(requst["gsd_dqid"]))
                 {
                     // hkdz_dqid is used only together with gsd_dqid, and either region may match.
-                    stbWhere.Append(" and ( xse.gsd_dqid = ''" + SqlText(requst["gsd_dqid"]) + "''");
+                    stbWhere.Append(" and ( xse.gsd_dqid = ''" + SqlTextNested(requst["gsd_dqid"]) + "''");
 
                     if (!string.IsNullOrEmpty(requst["hkdz_dqid"]))
                     {
-                        stbWhere.Append(" or  xse.hkdz_dqid = ''" + SqlText(requst["hkdz_dqid"]) + "''");
+                        stbWhere.Append(" or  xse.hkdz_dqid = ''" + SqlTextNested(requst["hkdz_dqid"]) + "''");
                     }
                     stbWhere.Append(")");
                 }
@@ -440,19 +440,10 @@ namespace AppEtbj
         }
 
         /// <summary>
-        /// Null passes through unchanged. Each single quote becomes four to match the doubled-quote
-        /// level of the where text.
-        /// </summary>
-        private static string SqlText(string value)
-        {
-            return value == null ? value : value.Replace("'", "''''");
-        }
-
-        /// <summary>
         /// Accepts only asc or desc in any case. The column name must be letters, digits,
         /// underscore or dot, such as slsc.rq. A null name is accepted.
         /// </summary>
-        private static bool IsSafeSort(string sortOrder, string sortName)
+        private static bool IsSafeSortOptionalColumn(string sortOrder, string sortName)
         {
             bool orderOk = string.Equals(sortOrder, "asc", StringComparison.OrdinalIgnoreCase)
                            || string.Equals(sortOrder, "desc", StringComparison.OrdinalIgnoreCase);

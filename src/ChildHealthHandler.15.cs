@@ -441,15 +441,6 @@ namespace AppEtbj
             return JString.CallBackCode(strCode, strMsg, "data", _json.ToString().TrimEnd(','));
         }
 
-        /// <summary>
-        /// A null value stays null. Each quote becomes four, because the value goes through two
-        /// levels of SQL string quoting.
-        /// </summary>
-        private static string EscapeSqlValue(string value)
-        {
-            return value == null ? null : value.Replace("'", "''''");
-        }
-
         #endregion
 
 

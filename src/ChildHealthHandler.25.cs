@@ -106,7 +106,7 @@ namespace AppEtbj
             return JString.CallBackCode(strCode, strMsg, "data", _json.ToString().TrimEnd(','));
         }
 
-        private string SqlValue(string key)
+        private string RequestSqlValue(string key)
         {
             string value = requst[key];
             return value == null ? null : value.Replace("'", "");
@@ -136,23 +136,23 @@ namespace AppEtbj
             }
             if (!string.IsNullOrEmpty((string)requst["kh"]))
             {
-                sb.Append(" and jbzl.kh=''" + SqlValue("kh") + "''");
+                sb.Append(" and jbzl.kh=''" + RequestSqlValue("kh") + "''");
             }
             if (!string.IsNullOrEmpty((string)requst["xm"]))
             {
-                sb.Append(" and xse.xm=''" + SqlValue("xm") + "''");
+                sb.Append(" and xse.xm=''" + RequestSqlValue("xm") + "''");
             }
             if (!string.IsNullOrEmpty((string)requst["xb"]))
             {
-                sb.Append(" and xse.xb=''" + SqlValue("xb") + "''");
+                sb.Append(" and xse.xb=''" + RequestSqlValue("xb") + "''");
             }
             if (!string.IsNullOrEmpty((string)requst["mq_xm"]))
             {
-                sb.Append(" and xse.mq_xm=''" + SqlValue("mq_xm") + "''");
+                sb.Append(" and xse.mq_xm=''" + RequestSqlValue("mq_xm") + "''");
             }
             if (!string.IsNullOrEmpty((string)requst["fq_xm"]))
             {
-                sb.Append(" and xse.fq_xm=''" + SqlValue("fq_xm") + "''");
+                sb.Append(" and xse.fq_xm=''" + RequestSqlValue("fq_xm") + "''");
             }
             if (!string.IsNullOrEmpty((string)requst["csrq"]))
             {
@@ -173,11 +173,11 @@ namespace AppEtbj
             }
             if (!string.IsNullOrEmpty((string)requst["fmfs"]))
             {
-                sb.Append(" and xse.fmfs=''" + SqlValue("fmfs") + "''");
+                sb.Append(" and xse.fmfs=''" + RequestSqlValue("fmfs") + "''");
             }
             if (!string.IsNullOrEmpty(requst["hjfl"]) && (string)requst["hjfl"] != "不限")
             {
-                sb.Append(" and xse.hjfl=''" + SqlValue("hjfl") + "''");
+                sb.Append(" and xse.hjfl=''" + RequestSqlValue("hjfl") + "''");
             }
 
             string hks = (string)requst["hklb"];
@@ -212,7 +212,7 @@ namespace AppEtbj
             }
             if (!string.IsNullOrEmpty((string)requst["jdys"]))
             {
-                sb.Append(" and jbzl.jdys=''" + SqlValue("jdys") + "''");
+                sb.Append(" and jbzl.jdys=''" + RequestSqlValue("jdys") + "''");
             }
             if (!string.IsNullOrEmpty((string)requst["nl"]))
             {
@@ -236,12 +236,12 @@ namespace AppEtbj
                 }
 
             }
-            string dqid = JString.ShorDqid(SqlValue("dqid"));
+            string dqid = JString.ShorDqid(RequestSqlValue("dqid"));
             string dqlx = (string)requst["dqlx"];
             sb.Append(" and  xse.zt=0 and jbzl.zt=0 and zzd.zt=0 and xse.yhid=''" + currentOperator.yhid + "'' ");
             if (!string.IsNullOrEmpty((string)requst["dwid"]))
             {
-                sb.Append(" and dwdm.dwid=''" + SqlValue("dwid") + "''");
+                sb.Append(" and dwdm.dwid=''" + RequestSqlValue("dwid") + "''");
             }
 
             switch (dqlx)
@@ -267,11 +267,11 @@ namespace AppEtbj
             }
             if (!string.IsNullOrEmpty((string)requst["gwlb"]))
             {
-                sb.Append(" and gweza.gwlb= ''" + SqlValue("gwlb") + "'' ");
+                sb.Append(" and gweza.gwlb= ''" + RequestSqlValue("gwlb") + "'' ");
             }
             if (!string.IsNullOrEmpty((string)requst["zhg"]) && (string)requst["zhg"] != "不限")
             {
-                sb.Append(" and gweza.zhg=''" + SqlValue("zhg") + "''");
+                sb.Append(" and gweza.zhg=''" + RequestSqlValue("zhg") + "''");
             }
             if (!string.IsNullOrEmpty((string)requst["ja"]) && (string)requst["ja"] != "不限")
             {
@@ -298,7 +298,7 @@ namespace AppEtbj
             if (!string.IsNullOrEmpty((string)requst["gwys"]))
             {
                 sb.Append(" and  ( select  gwys from   " + DbHelper._ET + ".dbo.sj_etbj_gweza_gwys where gwezaid=gweza.gwezaid  and zt=0  )like " +
-                    "''%" + SqlValue("gwys") + "%'' ");
+                    "''%" + RequestSqlValue("gwys") + "%'' ");
             }
             if (!string.IsNullOrEmpty((string)requst["zcrq"]))
             {
@@ -338,32 +338,32 @@ namespace AppEtbj
             if (!string.IsNullOrEmpty((string)requst["zr_jgid"]))
             {
 
-                sb.Append(" and zzd.zr_jgid=''" + SqlValue("zr_jgid") + "''");
+                sb.Append(" and zzd.zr_jgid=''" + RequestSqlValue("zr_jgid") + "''");
 
             }
             if (!string.IsNullOrEmpty((string)requst["jddwid"]))
             {
-                sb.Append(" and ( jbzl.jdyyid = ''" + SqlValue("jddwid") + "''");
+                sb.Append(" and ( jbzl.jdyyid = ''" + RequestSqlValue("jddwid") + "''");
                 if (!string.IsNullOrEmpty((string)requst["gsdwid"]))
                 {
-                    sb.Append(" or  xse.gsdwid = ''" + SqlValue("gsdwid") + "''");
+                    sb.Append(" or  xse.gsdwid = ''" + RequestSqlValue("gsdwid") + "''");
                 }
                 if (!string.IsNullOrEmpty((string)requst["jsyyid"]))
                 {
-                    sb.Append(" or  xse.jsyyid = ''" + SqlValue("jsyyid") + "''");
+                    sb.Append(" or  xse.jsyyid = ''" + RequestSqlValue("jsyyid") + "''");
                 }
                 sb.Append(")");
             }
             if (!string.IsNullOrEmpty((string)requst["gsd_dqid"]))
             {
-                sb.Append(" and ( xse.gsd_dqid = ''" + SqlValue("gsd_dqid") + "''");
+                sb.Append(" and ( xse.gsd_dqid = ''" + RequestSqlValue("gsd_dqid") + "''");
                 if (!string.IsNullOrEmpty((string)requst["hkdz_dqid"]))
                 {
-                    sb.Append(" or  xse.hkdz_dqid = ''" + SqlValue("hkdz_dqid") + "''");
+                    sb.Append(" or  xse.hkdz_dqid = ''" + RequestSqlValue("hkdz_dqid") + "''");
                 }
                 if (!string.IsNullOrEmpty((string)requst["jtzz_dqid"]))
                 {
-                    sb.Append(" or  jbzl.jtzz_dqid = ''" + SqlValue("jtzz_dqid") + "''");
+                    sb.Append(" or  jbzl.jtzz_dqid = ''" + RequestSqlValue("jtzz_dqid") + "''");
                 }
                 sb.Append(")");
 

@@ -13,13 +13,6 @@ namespace AppEtbj
 {
     public partial class ChildHealthHandler
     {
-        private static string EscapeSql(string value)
-        {
-            // Doubling single quotes lets the value sit inside a quoted SQL literal; null passes
-            // through unchanged.
-            return value == null ? null : value.Replace("'", "''");
-        }
-
         public string QueryScreening()
         {
             try

@@ -12,15 +12,6 @@ namespace AppEtbj
 {
     public partial class ChildHealthHandler
     {
-        /// <summary>
-        /// Single quotes are doubled so that the value can sit inside a quoted SQL literal. A null
-        /// value stays null.
-        /// </summary>
-        private static string EscapeSql(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
-
         public string HandleReportRequest()
         {
             try

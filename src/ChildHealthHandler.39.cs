@@ -17,11 +17,6 @@ namespace AppEtbj
 {
     public partial class ChildHealthHandler
     {
-        private static string EscapeSqlValue(string value)
-        {
-            return value?.Replace("'", "''");
-        }
-
         public string BuildReportResponse2()
         {
             try
@@ -76,9 +71,9 @@ namespace AppEtbj
                     rq2 = JString.GMTToLocal(requst["rq2"]).ToString();
                 if (dbComm.bLoginCzy.AppCheckOperator(currentOperator, "sj_etbj_bb_slsc", "browse", ref strCode, ref strMsg))
                 {
-                    _sb_where.Append(" and year(slsc.rq)='" + EscapeSqlValue(bbnf) + "' ");
-                    _sb_where1.Append(" and nf='" + EscapeSqlValue(bbnf) + "'  ");
-                    _sb_where2.Append(" and nf='" + EscapeSqlValue(bbnf) + "'  ");
+                    _sb_where.Append(" and year(slsc.rq)='" + EscapeSqlText(bbnf) + "' ");
+                    _sb_where1.Append(" and nf='" + EscapeSqlText(bbnf) + "'  ");
+                    _sb_where2.Append(" and nf='" + EscapeSqlText(bbnf) + "'  ");
                     if (!string.IsNullOrEmpty(rq1))
                     {
                         _sb_where.Append(@" and slsc.rq>='" + rq1 + "'");
@@ -141,7 +136,7 @@ namespace AppEtbj
                     if (!string.IsNullOrEmpty(requst["tzzt"]))
                     {
                         if (requst["tzzt"] != "不限")
-                            _sb_where.Append(@" and tzda.ly='" + EscapeSqlValue(requst["tzzt"]) + "'");
+                            _sb_where.Append(@" and tzda.ly='" + EscapeSqlText(requst["tzzt"]) + "'");
                     }
 
                     switch (hklb)
@@ -150,56 +145,56 @@ namespace AppEtbj
                             {
                                 _sb_where1.Append(@" and hklb='bxian'");
                                 _sb_where2.Append(@" and hklb='bxian'");
-                                _sb_where.Append(" and xse.hkdz_dqid like '" + EscapeSqlValue(gsd_arrdqid.Substring(0, 6)) + "%'");
+                                _sb_where.Append(" and xse.hkdz_dqid like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 6)) + "%'");
                                 break;
                             }
                         case "wxian":
                             {
                                 _sb_where1.Append(@" and hklb='wxian'");
                                 _sb_where2.Append(@" and hklb='wxian'");
-                                _sb_where.Append(" and (xse.hkdz_dqid like '" + EscapeSqlValue(gsd_arrdqid.Substring(0, 2)) + "%' and xse.hkdz_dqid not like '" + EscapeSqlValue(gsd_arrdqid.Substring(0, 6)) + "%') ");
+                                _sb_where.Append(" and (xse.hkdz_dqid like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 2)) + "%' and xse.hkdz_dqid not like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 6)) + "%') ");
                                 break;
                             }
                         case "bsewx":
                             {
                                 _sb_where1.Append(@" and hklb='bsewx'");
                                 _sb_where2.Append(@" and hklb='bsewx'");
-                                _sb_where.Append(" and (xse.hkdz_dqid like '" + EscapeSqlValue(gsd_arrdqid.Substring(0, 2)) + "%' and  xse.hkdz_dqid not like '" + EscapeSqlValue(gsd_arrdqid.Substring(0, 6)) + "%')");
+                                _sb_where.Append(" and (xse.hkdz_dqid like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 2)) + "%' and  xse.hkdz_dqid not like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 6)) + "%')");
                                 break;
                             }
                         case "wseng":
                             {
                                 _sb_where1.Append(@" and hklb='wseng'");
                                 _sb_where2.Append(@" and hklb='wseng'");
-                                _sb_where.Append(" and xse.hkdz_dqid not like '" + EscapeSqlValue(gsd_arrdqid.Substring(0, 2)) + "%'");
+                                _sb_where.Append(" and xse.hkdz_dqid not like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 2)) + "%'");
                                 break;
                             }
                         case "bshi":
                             {
                                 _sb_where1.Append(@" and hklb='bshi'");
                                 _sb_where2.Append(@" and hklb='bshi'");
-                                _sb_where.Append(" and (xse.hkdz_dqid like '" + EscapeSqlValue(gsd_arrdqid.Substring(0, 2)) + "%' and xse.hkdz_dqid  like '" + EscapeSqlValue(gsd_arrdqid.Substring(0, 4)) + "%') ");
+                                _sb_where.Append(" and (xse.hkdz_dqid like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 2)) + "%' and xse.hkdz_dqid  like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 4)) + "%') ");
                                 break;
                             }
                         case "wshi":
                             {
                                 _sb_where1.Append(@" and hklb='wshi'");
                                 _sb_where2.Append(@" and hklb='wshi'");
-                                _sb_where.Append(" and (xse.hkdz_dqid like '" + EscapeSqlValue(gsd_arrdqid.Substring(0, 2)) + "%' and xse.hkdz_dqid not like '" + EscapeSqlValue(gsd_arrdqid.Substring(0, 4)) + "%') ");
+                                _sb_where.Append(" and (xse.hkdz_dqid like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 2)) + "%' and xse.hkdz_dqid not like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 4)) + "%') ");
                                 break;
                             }
                         case "bswx":
                             {
                                 _sb_where1.Append(@" and hklb='bswx'");
                                 _sb_where2.Append(@" and hklb='bswx'");
-                                _sb_where.Append(" and (xse.hkdz_dqid like '" + EscapeSqlValue(gsd_arrdqid.Substring(0, 2)) + "%' and xse.hkdz_dqid  like '" + EscapeSqlValue(gsd_arrdqid.Substring(0, 4)) + "%') and xse.hkdz_dqid not  like '" + EscapeSqlValue(gsd_arrdqid.Substring(0, 6)) + "%' ");
+                                _sb_where.Append(" and (xse.hkdz_dqid like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 2)) + "%' and xse.hkdz_dqid  like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 4)) + "%') and xse.hkdz_dqid not  like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 6)) + "%' ");
                                 break;
                             }
                         case "bsws":
                             {
                                 _sb_where1.Append(@" and hklb='bsws'");
                                 _sb_where2.Append(@" and hklb='bsws'");
-                                _sb_where.Append(" and ((xse.hkdz_dqid like '" + EscapeSqlValue(gsd_arrdqid.Substring(0, 6)) + "%') or (xse.hkdz_dqid like '" + EscapeSqlValue(gsd_arrdqid.Substring(0, 2)) + "%' and xse.hkdz_dqid not like '" + EscapeSqlValue(gsd_arrdqid.Substring(0, 4)) + "%'))");
+                                _sb_where.Append(" and ((xse.hkdz_dqid like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 6)) + "%') or (xse.hkdz_dqid like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 2)) + "%' and xse.hkdz_dqid not like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 4)) + "%'))");
                                 break;
                             }
                         case "不限":
@@ -260,9 +255,9 @@ namespace AppEtbj
                         }
                     }
 
-                    _sb_where.Append("  and xse.gsd_dqid like '" + EscapeSqlValue(gsd_arrdqid) + "%' ");
-                    _sb_where1.Append(" and dqid like '" + EscapeSqlValue(gsd_arrdqid) + "%' ");
-                    _sb_where2.Append(" and dqid like '" + EscapeSqlValue(gsd_arrdqid) + "%' ");
+                    _sb_where.Append("  and xse.gsd_dqid like '" + EscapeSqlText(gsd_arrdqid) + "%' ");
+                    _sb_where1.Append(" and dqid like '" + EscapeSqlText(gsd_arrdqid) + "%' ");
+                    _sb_where2.Append(" and dqid like '" + EscapeSqlText(gsd_arrdqid) + "%' ");
                     if(nlms=="按儿童实际年龄")
                     {
                         nlms = "sjnl";
@@ -284,8 +279,8 @@ namespace AppEtbj
                     }
                     if (!string.IsNullOrEmpty(fwly))
                     {
-                        _sb_where1.Append(" and fwly ='" + EscapeSqlValue(fwly) + "' ");
-                        _sb_where2.Append(" and fwly ='" + EscapeSqlValue(fwly) + "' ");
+                        _sb_where1.Append(" and fwly ='" + EscapeSqlText(fwly) + "' ");
+                        _sb_where2.Append(" and fwly ='" + EscapeSqlText(fwly) + "' ");
                     }
                     string xqdw = requst["xqdw"];
                     string qxdw = requst["qxdw"];
@@ -303,13 +298,13 @@ namespace AppEtbj
                             {
                                 if (i == 0)
                                 {
-                                    xqdw_strwhere += "'" + EscapeSqlValue(jsonstr["value"].ToString()) + "'";
-                                    qxdw_strwhere += "'" + EscapeSqlValue(jsonstr["value"].ToString()) + "'";
+                                    xqdw_strwhere += "'" + EscapeSqlText(jsonstr["value"].ToString()) + "'";
+                                    qxdw_strwhere += "'" + EscapeSqlText(jsonstr["value"].ToString()) + "'";
                                 }
                                 else
                                 {
-                                    xqdw_strwhere += ",'" + EscapeSqlValue(jsonstr["value"].ToString()) + "'";
-                                    qxdw_strwhere += ",'" + EscapeSqlValue(jsonstr["value"].ToString()) + "'";
+                                    xqdw_strwhere += ",'" + EscapeSqlText(jsonstr["value"].ToString()) + "'";
+                                    qxdw_strwhere += ",'" + EscapeSqlText(jsonstr["value"].ToString()) + "'";
                                 }
                             }
                         }
@@ -323,13 +318,13 @@ namespace AppEtbj
                                 {
                                     if (j == 0 && xqdwOption.Count == 0)
                                     {
-                                        xqdw_strwhere += "'" + EscapeSqlValue(jsonstr1["value"].ToString()) + "'";
-                                        qxdw_strwhere += "'" + EscapeSqlValue(jsonstr1["value"].ToString()) + "'";
+                                        xqdw_strwhere += "'" + EscapeSqlText(jsonstr1["value"].ToString()) + "'";
+                                        qxdw_strwhere += "'" + EscapeSqlText(jsonstr1["value"].ToString()) + "'";
                                     }
                                     else
                                     {
-                                        xqdw_strwhere += ",'" + EscapeSqlValue(jsonstr1["value"].ToString()) + "'";
-                                        qxdw_strwhere += ",'" + EscapeSqlValue(jsonstr1["value"].ToString()) + "'";
+                                        xqdw_strwhere += ",'" + EscapeSqlText(jsonstr1["value"].ToString()) + "'";
+                                        qxdw_strwhere += ",'" + EscapeSqlText(jsonstr1["value"].ToString()) + "'";
                                     }
                                 }
                             }
@@ -341,11 +336,11 @@ namespace AppEtbj
                     {
                         if (funname == "数据查询")
                         {
-                            _sb_where1.Append(" and bblx='" + EscapeSqlValue(bblx) + "'");
+                            _sb_where1.Append(" and bblx='" + EscapeSqlText(bblx) + "'");
                             if (!string.IsNullOrEmpty(yf))
                             {
                                  
-                                _sb_where1.Append(" and yf='" + EscapeSqlValue(yf) + "'");
+                                _sb_where1.Append(" and yf='" + EscapeSqlText(yf) + "'");
                             }
                             strbuilder.Append(@" select ROW_NUMBER() OVER (PARTITION BY sjid ORDER BY cjrq DESC) as xh,");
                             strbuilder.Append(@" sjid,yhid,nf,yf,yyid,yymc,glzt,ja,zc,nlms,sjly,fwly,ets06,ets6,jcs06,");
@@ -368,7 +363,7 @@ namespace AppEtbj
                         {
                             strbuilder.Append(@" select a.nf,getdate() as cjrq,a.sjid,a.yyid,a.yymc,a.xh,sum(a.ets06) as ets06 ,sum(a.dzjds) as dzjds ,sum(a.jcs06) as jcs06 ");
                             strbuilder.Append(@"  ,sum(a.ycs06) as ycs06   ,sum(a.zzs06) as zzs06   ,sum(a.ets6) as ets6  ,sum(a.jcs6) as jcs6 ,sum(a.bls6) as bls6     from ( ");
-                            strbuilder.Append(@" select  '" + EscapeSqlValue(bbnf) + "' as nf,   '' as  sjid,dwdm.dwid as yyid,dwdm.mc as yymc,ROW_NUMBER() OVER (PARTITION BY slsc.scid ORDER BY slsc.rq DESC) as xh,");
+                            strbuilder.Append(@" select  '" + EscapeSqlText(bbnf) + "' as nf,   '' as  sjid,dwdm.dwid as yyid,dwdm.mc as yymc,ROW_NUMBER() OVER (PARTITION BY slsc.scid ORDER BY slsc.rq DESC) as xh,");
                             strbuilder.Append(@" count(distinct xse.etid) as ets06  ,");
                             strbuilder.Append(@" sum(case when jbzl.jd=1 then 1 else 0 end) as dzjds  ,");
                             strbuilder.Append(@" count( distinct case when slsc.scid is not null then jbzl.etid end ) as jcs06  ,");
@@ -481,9 +476,9 @@ namespace AppEtbj
                                     string yfsql = string.Empty;
                                     if (bblx != "khnbb" && bblx != "nbb")
                                     {
-                                        yfsql = " and yf='" + EscapeSqlValue(yf) + "'";
+                                        yfsql = " and yf='" + EscapeSqlText(yf) + "'";
                                     }
-                                    object objsjid = DbHelper.GetSingle(@"select top 1 sjid from " + DbHelper._ET + ".dbo.sj_etbj_bb_slsc where yyid='" + EscapeSqlValue(jsonstr["yyid"].ToString()) + "' and bblx='" + EscapeSqlValue(bblx) + "' and nf='" + EscapeSqlValue(bbnf) + "'" + yfsql + " and dl='" + EscapeSqlValue(tjfs) + "' and zt=0");
+                                    object objsjid = DbHelper.GetSingle(@"select top 1 sjid from " + DbHelper._ET + ".dbo.sj_etbj_bb_slsc where yyid='" + EscapeSqlText(jsonstr["yyid"].ToString()) + "' and bblx='" + EscapeSqlText(bblx) + "' and nf='" + EscapeSqlText(bbnf) + "'" + yfsql + " and dl='" + EscapeSqlText(tjfs) + "' and zt=0");
                                     if (objsjid != null)
                                     {
                                         ChildHealthRecord model = dbComm.ChildHealthRecordService.GetModel(currentOperator.yhid, objsjid.ToString());
@@ -622,11 +617,11 @@ namespace AppEtbj
                                 ordersql = " order by slsc.yyid";
 
                             }
-                            _sb_where1.Append(" and bblx='" + EscapeSqlValue(bblx) + "'");
+                            _sb_where1.Append(" and bblx='" + EscapeSqlText(bblx) + "'");
                             if (!string.IsNullOrEmpty(yf))
                             {
                               
-                                _sb_where1.Append(" and yf='" + EscapeSqlValue(yf) + "'");
+                                _sb_where1.Append(" and yf='" + EscapeSqlText(yf) + "'");
                             }
                             strbuilder.Append(@" select " + dqsql + " slsc.nf,");
                             strbuilder.Append(@" sjid,yhid,slsc.nf,slsc.yf,slsc.yyid,glzt,slsc.ja,slsc.zc,nlms,slsc.sjly,fwly,ets06,ets6,jcs06,");

@@ -562,4 +562,41 @@ namespace BusinessLogic
             return dqz == null ? null : dqz.ToString();
         }
     }
+
+    /// <summary>
+    /// 系统设置
+    /// </summary>
+    public class bDmxtglxtsz : bTable<bDmxtglxtsz, SystemSetting>
+    {
+        public bDmxtglxtsz() : base(DbHelper._DM, "dm_xtgl_xtsz", "csdm") { }
+
+        /// <summary>
+        /// 按参数代码取设置（参数代码在前）
+        /// </summary>
+        public new static SystemSetting GetModel(string csdm, string yhid)
+        {
+            return bTable<bDmxtglxtsz, SystemSetting>.GetModel(yhid, csdm);
+        }
+    }
+
+    /// <summary>
+    /// 视力筛查统计报表
+    /// </summary>
+    public class ChildHealthRecordService : bTable<ChildHealthRecordService, ChildHealthRecord>
+    {
+        public ChildHealthRecordService() : base(DbHelper._ET, "sj_etbj_bb_slsc", "sjid") { }
+    }
+
+    /// <summary>
+    /// 高危儿专案转诊
+    /// </summary>
+    public class bSjetbjgwezazzd : bTable<bSjetbjgwezazzd, InfantReferral>
+    {
+        public bSjetbjgwezazzd() : base(DbHelper._ET, "sj_etbj_gweza_zzd", "sjid") { }
+    }
+
+    public class bRzsjetbjgwezazzd : bRzTable<bRzsjetbjgwezazzd, InfantReferral>
+    {
+        public bRzsjetbjgwezazzd() : base("sj_etbj_gweza_zzd", "sjid") { }
+    }
 }

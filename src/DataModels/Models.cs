@@ -70,4 +70,14 @@ namespace DataModels
         public decimal u_y_1;
         public decimal u_y_2;
     }
+
+    /// <summary>
+    /// 系统设置 dm_xtgl_xtsz
+    /// </summary>
+    public class SystemSetting : ModelBase
+    {
+        public string csdm;
+        public string yhid;
+        public string dqz;
+    }
 }
