@@ -4,7 +4,7 @@
 -- 操作员、权限、单位、地区、科室
 create table dm_xtgl_czy (czyid varchar(50) primary key, yhid varchar(50), dwid varchar(50), xm varchar(50), mc varchar(50), ryid varchar(50), lxdh varchar(50), zt smallint default 0);
 create table dm_xtgl_czyqx (yhid varchar(50), czyid varchar(50), bm varchar(100), czfs varchar(20));
-create table dm_xtgl_dwdm (dwid varchar(50) primary key, yhid varchar(50), mc varchar(100), dqid varchar(20), dqid_xq varchar(20), gl_jb int, xzdqid varchar(20), zt smallint default 0);
+create table dm_xtgl_dwdm (dwid varchar(50) primary key, yhid varchar(50), mc varchar(100), dqid varchar(20), dqid_xq varchar(20), gl_jb int, xzdqid varchar(20), gl smallint default 0, zt smallint default 0);
 create table dm_xtgl_xzdq (dqid varchar(20) primary key, yhid varchar(50), dqmc varchar(100), dqfhmc varchar(200), arrdqid varchar(100), xian varchar(50), xiang varchar(50), cun varchar(50), xzdqid varchar(20), zt smallint default 0);
 create table dm_xtgl_dwdm_bmks (ksid varchar(50) primary key, yhid varchar(50), dwid varchar(50), mc varchar(100), zt smallint default 0);
 
@@ -167,7 +167,8 @@ create table sj_et_tzda (
     ja smallint,               -- 结案 (tzda.ja=0/1)
     lrgldwmc varchar(100),     -- 录入管理单位名称 (shown as tzdw)
     nf int,                    -- 年份 (shown as tznf)
-    zt smallint default 0);
+    zt smallint default 0,
+    zc smallint default 0, ly varchar(50));
 
 -- 集体儿童 学籍 (kindergarten enrolment). .4.cs:626/630
 create table sj_jtet_xj (
@@ -286,12 +287,10 @@ left join sj_et_xse_jbqk jbqk on jbqk.etid = xse.etid and jbqk.zt = 0
 left join dm_xtgl_dwdm gsdw on gsdw.dwid = xse.gsdwid
 where zd.zt = 0;
 
--- vw_et_mzgzt_hs / vw_et_mzgzt_add: registrations of the outpatient worktable (门诊工作台), settled and current.
+-- registrations of the outpatient worktable (门诊工作台), js: settled
 create table sj_mz_ghdj (patientid varchar(50), xm varchar(50), xb varchar(10), jzkh varchar(50), jzid varchar(50),
     mz varchar(20), sfz_hm varchar(50), nl varchar(20), lxdh varchar(50), csrq timestamp, gj varchar(50),
     ghrq timestamp, ghksmc varchar(100), ghys varchar(50), js smallint default 0);
-create view vw_et_mzgzt_hs as select patientid,xm,xb,jzkh,jzid,mz,sfz_hm,nl,lxdh,csrq,gj,ghrq,ghksmc,ghys from sj_mz_ghdj where js = 1;
-create view vw_et_mzgzt_add as select patientid,xm,xb,jzkh,jzid,mz,sfz_hm,nl,lxdh,csrq,gj,ghrq,ghksmc,ghys from sj_mz_ghdj where js = 0;
 
 -- 体检膳食状态、高危儿专案及其高危因素、就诊记录、医嘱记录
 create table sj_etbj_tj_wyzt (
@@ -505,6 +504,80 @@ select zxyy.yyid, zxyy.groupid as yeyid, coalesce(ttxx.ttmc, zxyy.groupmc) as ye
 from sj_user_zxyy zxyy
 left join sj_user_zxyy_ttxx ttxx on ttxx.yyid = zxyy.yyid and ttxx.zt = 0
 where zxyy.zt = 0 and zxyy.yy_xmlx = '团体';
+
+-- 视力筛查统计报表、转诊、系统设置；地区、单位名称
+create table sj_etbj_bb_slsc (
+    sjid varchar primary key, yhid varchar, bblx varchar, bll6 numeric, bls6 int, cjczyxm varchar, cjrq timestamp, dl varchar, dqid varchar,
+    dwid varchar, dzjds int, ets06 int, ets6 int, fwly varchar, gsdxd varchar, hklb varchar, ja varchar, jcl06 numeric, jcl6 numeric,
+    jcs06 int, jcs6 int, nf varchar, nlms varchar, sd smallint, sd_czyxm varchar, sdsj timestamp, sjly varchar, tjsj1 timestamp,
+    tjsj2 timestamp, ycl06 numeric, ycs06 int, yf varchar, yyid varchar, yymc varchar, zc varchar, zt smallint, zzl06 numeric, zzs06 int, glzt varchar, js smallint default 0);
+create table sj_etbj_gweza_zzd (
+    sjid varchar primary key, yhid varchar, bz varchar, cjczyxm varchar, cjrq timestamp, dwid varchar, gwezaid varchar,
+    last_modified timestamp, zc_gljgid varchar, zc_gljgmc varchar, zc_jws varchar, zc_xbs varchar, zc_zljg varchar, zc_zz varchar,
+    zcrq timestamp, zh smallint, zh_jcjg varchar, zh_jgid varchar, zh_jgmc varchar, zh_rq timestamp, zh_zdjg varchar, zh_zlkfjy varchar,
+    zh_zybah varchar, zh_zzys varchar, zr_jgid varchar, zr_jgmc varchar, zr_jjyy varchar, zr_js smallint, zr_jsrq timestamp, zr_jsys varchar,
+    zr_jzys varchar, zr_qr smallint, zr_shsj timestamp, zr_shyj varchar, zr_shys varchar, zt smallint, zzdja smallint, zzdja_jgid varchar,
+    zzdja_jgmc varchar, zzdja_rq timestamp, zzys varchar);
+
+create table dm_xtgl_xtsz (csdm varchar primary key, yhid varchar, dqz varchar);
+create or replace function fun_pub_getdqmc(p_dqid text) returns varchar
+language sql stable as $$ select xzdq.dqmc from dm_xtgl_xzdq xzdq where xzdq.dqid = p_dqid $$;
+
+-- fun_pub_getdwmc(单位id) -> 单位名称. Calls: .38.cs:644 fun_pub_getdwmc(dwdm.dwid), .39.cs:616
+-- fun_pub_getdwmc(slsc.yyid) (sj_etbj_bb_slsc.yyid = dm_xtgl_dwdm.dwid, .38.cs:666 "dwdm.dwid=slsc.yyid").
+create or replace function fun_pub_getdwmc(p_dwid text) returns varchar
+language sql stable as $$ select dwdm.mc from dm_xtgl_dwdm dwdm where dwdm.dwid = p_dwid $$;
+
+-- vw_et_mzgzt_hs / vw_et_mzgzt_add: registrations of sj_mz_ghdj with the child's record status
+create view vw_et_mzgzt_hs as
+select g.patientid, g.xm, g.xb, g.jzkh, g.jzid, g.mz, g.sfz_hm, g.nl, g.lxdh, g.csrq, g.gj, g.ghrq, g.ghksmc, g.ghys,
+       xse.grid, jbzl.dwid, xse.hkdz_dqfhmc, xse.hkdz_dqid, xse.jtzz_dqid, jbqk.mq_hkdz_dqid,
+       case when jbzl.jd = 1 then '已建档' else '未建档' end as jd,
+       case when jbzl.ja = 1 then '已结案' else '未结案' end as ja,
+       case when jbzl.zc = 1 then '已转出' else '未转出' end as zc,
+       gweza.gwezaid, zae.zaid,
+       case when gweza.gwezaid is not null then '是' else '否' end as gwe,
+       (select string_agg(replace(gwys.gwys, '<gwys>', '') || ';', '' order by gwys.xh)
+          from sj_etbj_gweza_gwys gwys where gwys.gwezaid = gweza.gwezaid and gwys.zt = 0) as gwys,
+       (select count(*) from sj_et_jtfs jtfs where jtfs.etid = g.patientid and jtfs.zt = 0) as jtfscs,
+       (select count(*) from sj_etbj_gweza_sfjl sfjl where sfjl.gwezaid = gweza.gwezaid and sfjl.zt = 0) as sfcs,
+       (select count(*) from sj_etbj_jkjc jkjc where jkjc.etid = g.patientid and jkjc.zt = 0) as jkjccs
+from sj_mz_ghdj g
+left join sj_et_xse xse on xse.etid = g.patientid and xse.zt = 0
+left join sj_etbj_jbzl jbzl on jbzl.etid = g.patientid and jbzl.zt = 0
+left join sj_et_xse_jbqk jbqk on jbqk.etid = g.patientid and jbqk.zt = 0
+left join lateral (select gweza.gwezaid from sj_etbj_gweza gweza
+                   where gweza.etid = g.patientid and gweza.zt = 0 and coalesce(gweza.ja, 0) = 0
+                   order by gweza.cjrq desc nulls last limit 1) gweza on true
+left join lateral (select zae.zaid from sj_etbj_za_gwe zae
+                   where zae.etid = g.patientid and zae.zt = 0 and coalesce(zae.ja, 0) = 0
+                   order by zae.zaid desc limit 1) zae on true
+where g.js = 1;
+
+create view vw_et_mzgzt_add as
+select g.patientid, g.xm, g.xb, g.jzkh, g.jzid, g.mz, g.sfz_hm, g.nl, g.lxdh, g.csrq, g.gj, g.ghrq, g.ghksmc, g.ghys,
+       xse.grid, jbzl.dwid, xse.hkdz_dqfhmc, xse.hkdz_dqid, xse.jtzz_dqid, jbqk.mq_hkdz_dqid,
+       case when jbzl.jd = 1 then '已建档' else '未建档' end as jd,
+       case when jbzl.ja = 1 then '已结案' else '未结案' end as ja,
+       case when jbzl.zc = 1 then '已转出' else '未转出' end as zc,
+       gweza.gwezaid, zae.zaid,
+       case when gweza.gwezaid is not null then '是' else '否' end as gwe,
+       (select string_agg(replace(gwys.gwys, '<gwys>', '') || ';', '' order by gwys.xh)
+          from sj_etbj_gweza_gwys gwys where gwys.gwezaid = gweza.gwezaid and gwys.zt = 0) as gwys,
+       (select count(*) from sj_et_jtfs jtfs where jtfs.etid = g.patientid and jtfs.zt = 0) as jtfscs,
+       (select count(*) from sj_etbj_gweza_sfjl sfjl where sfjl.gwezaid = gweza.gwezaid and sfjl.zt = 0) as sfcs,
+       (select count(*) from sj_etbj_jkjc jkjc where jkjc.etid = g.patientid and jkjc.zt = 0) as jkjccs
+from sj_mz_ghdj g
+left join sj_et_xse xse on xse.etid = g.patientid and xse.zt = 0
+left join sj_etbj_jbzl jbzl on jbzl.etid = g.patientid and jbzl.zt = 0
+left join sj_et_xse_jbqk jbqk on jbqk.etid = g.patientid and jbqk.zt = 0
+left join lateral (select gweza.gwezaid from sj_etbj_gweza gweza
+                   where gweza.etid = g.patientid and gweza.zt = 0 and coalesce(gweza.ja, 0) = 0
+                   order by gweza.cjrq desc nulls last limit 1) gweza on true
+left join lateral (select zae.zaid from sj_etbj_za_gwe zae
+                   where zae.etid = g.patientid and zae.zt = 0 and coalesce(zae.ja, 0) = 0
+                   order by zae.zaid desc limit 1) zae on true
+where g.js = 0;
 
 -- Sample data: one region, one unit, one department, one operator with every right on every table.
 insert into dm_xtgl_xzdq (dqid, yhid, dqmc, dqfhmc) values ('330100', '1', '杭州市', '浙江省杭州市');

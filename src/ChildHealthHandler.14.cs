@@ -263,33 +263,33 @@ namespace AppEtbj
                 switch (hklb)
                 {
                     case "县内":
-                        stbWhere.Append(" and xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 6) + "%'");
+                        stbWhere.Append(" and xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 6) + "%''");
                         break;
                     case "县外":
-                        stbWhere.Append(" and (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 6) + "%') ");
+                        stbWhere.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 6) + "%'') ");
                         break;
                     case "市内":
-                        stbWhere.Append(" and (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and xse.hkdz_dqid  like '" + currentOperator.dqid.Substring(0, 4) + "%') ");
+                        stbWhere.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid  like ''" + currentOperator.dqid.Substring(0, 4) + "%'') ");
                         break;
                     case "市外":
-                        stbWhere.Append(" and (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 4) + "%') ");
+                        stbWhere.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 4) + "%'') ");
                         break;
                     case "省外":
-                        stbWhere.Append(" and xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 2) + "%'");
+                        stbWhere.Append(" and xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 2) + "%''");
                         break;
                     case "市内县外":
-                        stbWhere.Append(" and (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%'"
-                                            + " and xse.hkdz_dqid  like '" + currentOperator.dqid.Substring(0, 4) + "%' and xse.hkdz_dqid not  like '" + currentOperator.dqid.Substring(0, 6) + "%') ");
+                        stbWhere.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%''"
+                                            + " and xse.hkdz_dqid  like ''" + currentOperator.dqid.Substring(0, 4) + "%'' and xse.hkdz_dqid not  like ''" + currentOperator.dqid.Substring(0, 6) + "%'') ");
                         break;
                     case "省内县外":
-                        stbWhere.Append(" and (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%'"
-                                           + " and  xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 6) + "%')");
+                        stbWhere.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%''"
+                                           + " and  xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 6) + "%'')");
                         break;
                     // This case matches the operator's own 6-character prefix or the wider prefix
                     // outside the 4-character one, joined by OR.
                     case "省内市外":
-                        stbWhere.Append(" and ((xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 6) + "%') or"
-                                           + " (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 4) + "%'))");
+                        stbWhere.Append(" and ((xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 6) + "%'') or"
+                                           + " (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 4) + "%''))");
                         break;
                     default:
                         break;

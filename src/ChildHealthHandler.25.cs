@@ -125,13 +125,13 @@ namespace AppEtbj
                 if (!string.IsNullOrEmpty(jdrqks))
                 {
                     jt = JString.GMTToLocal(jdrqks);
-                    sb.Append(" and xse.jdrq>=''" + jt.ToString("yyyy-MM-dd") + "''");
+                    sb.Append(" and jbzl.jdrq>=''" + jt.ToString("yyyy-MM-dd") + "''");
                 }
                 if (!string.IsNullOrEmpty(jdrqjs))
                 {
                     jt = JString.GMTToLocal(jdrqjs);
                     jt = jt.AddDays(1);
-                    sb.Append(" and xse.jdrq<''" + jt.ToString("yyyy-MM-dd") + "''");
+                    sb.Append(" and jbzl.jdrq<''" + jt.ToString("yyyy-MM-dd") + "''");
                 }
             }
             if (!string.IsNullOrEmpty((string)requst["kh"]))
@@ -186,28 +186,28 @@ namespace AppEtbj
             switch (hks)
             {
                 case "县内":
-                    sb.Append(" and xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 6) + "%'");
+                    sb.Append(" and xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 6) + "%''");
                     break;
                 case "县外":
-                    sb.Append(" and (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 6) + "%') ");
+                    sb.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 6) + "%'') ");
                     break;
                 case "市内":
-                    sb.Append(" and (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and xse.hkdz_dqid  like '" + currentOperator.dqid.Substring(0, 4) + "%') ");
+                    sb.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid  like ''" + currentOperator.dqid.Substring(0, 4) + "%'') ");
                     break;
                 case "市外":
-                    sb.Append(" and (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 4) + "%') ");
+                    sb.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 4) + "%'') ");
                     break;
                 case "省外":
-                    sb.Append(" and xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 2) + "%'");
+                    sb.Append(" and xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 2) + "%''");
                     break;
                 case "市内县外":
-                    sb.Append(" and (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and xse.hkdz_dqid  like '" + currentOperator.dqid.Substring(0, 4) + "%' and xse.hkdz_dqid not  like '" + currentOperator.dqid.Substring(0, 6) + "%') ");
+                    sb.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid  like ''" + currentOperator.dqid.Substring(0, 4) + "%'' and xse.hkdz_dqid not  like ''" + currentOperator.dqid.Substring(0, 6) + "%'') ");
                     break;
                 case "省内县外":
-                    sb.Append(" and (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and  xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 6) + "%')");
+                    sb.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and  xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 6) + "%'')");
                     break;
                 case "省内市外":
-                    sb.Append(" and ((xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 6) + "%') or (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 4) + "%'))");
+                    sb.Append(" and ((xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 6) + "%'') or (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 4) + "%''))");
                     break;
             }
             if (!string.IsNullOrEmpty((string)requst["jdys"]))
@@ -253,7 +253,7 @@ namespace AppEtbj
                     sb.Append(" and xse.jtzz_dqid like ''" + dqid + "%''");
                     break;
                 case "gsd":
-                    sb.Append(" and xse.dqid like ''" + dqid + "%''");
+                    sb.Append(" and xse.gsd_dqid like ''" + dqid + "%''");
                     break;
                 case "mq_hkdz":
                     sb.Append(" and jbqk.mq_hkdz_dqid ''" + dqid + "%''");
@@ -282,7 +282,7 @@ namespace AppEtbj
             }
             if (!string.IsNullOrEmpty((string)requst["bdwzc"]))
             {
-                sb.Append(" and zzd.zc_gljgid='" + currentOperator.dwid + "' ");
+                sb.Append(" and zzd.zc_gljgid=''" + currentOperator.dwid + "'' ");
             }
             if (!string.IsNullOrEmpty((string)requst["tzgl"]))
             {
