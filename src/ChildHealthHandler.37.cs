@@ -222,10 +222,10 @@ namespace AppEtbj
                     // by OR.
                     if (!string.IsNullOrEmpty(requst["gsd_dqid"]))
                     {
-                        strSql.Append(" and (xse.gsd_dqid = '" + gsd_dqid + "' ");
+                        strSql.Append(" and (xse.gsd_dqid like '" + gsd_dqid + "%' ");
                         if (!string.IsNullOrEmpty(requst["hkdz_dqid"]))
                         {
-                            strSql.Append(" or  xse.hkdz_dqid = '" + hkdz_dqid + "' ");
+                            strSql.Append(" or  xse.hkdz_dqid like '" + hkdz_dqid + "%' ");
                         }
                         strSql.Append(" )");
                     }

@@ -539,7 +539,7 @@ namespace AppEtbj
                                         slsc.sjid = JImportData.GetTableid(currentOperator.dwid);
                                         slsc.bblx = bblx;
                                         slsc.dqid = ssdq;
-                                        slsc.hklb = hklb;
+                                        slsc.hklb = hklb == "不限" ? "all" : hklb;
                                         // A new record is always stored with dl "gsdw", whatever
                                         // tjfs was, and with gsdxd "all".
                                         slsc.dl = "gsdw";

@@ -522,7 +522,7 @@ namespace AppEtbj
                                         model.sjid = JImportData.GetTableid(currentOperator.dwid);
                                         model.bblx = bblx;
                                         model.dqid = gsd_arrdqid;
-                                        model.hklb = hklb;
+                                        model.hklb = hklb == "不限" ? "all" : hklb;
                                         model.dl = tjfs;
                                         model.bblx = bblx;
                                         model.dqid = gsd_arrdqid;
@@ -617,11 +617,11 @@ namespace AppEtbj
                                 ordersql = " order by slsc.yyid";
 
                             }
-                            _sb_where1.Append(" and bblx='" + EscapeSqlText(bblx) + "'");
+                            _sb_where2.Append(" and bblx='" + EscapeSqlText(bblx) + "'");
                             if (!string.IsNullOrEmpty(yf))
                             {
                               
-                                _sb_where1.Append(" and yf='" + EscapeSqlText(yf) + "'");
+                                _sb_where2.Append(" and yf='" + EscapeSqlText(yf) + "'");
                             }
                             strbuilder.Append(@" select " + dqsql + " slsc.nf,");
                             strbuilder.Append(@" sjid,yhid,slsc.nf,slsc.yf,slsc.yyid,glzt,slsc.ja,slsc.zc,nlms,slsc.sjly,fwly,ets06,ets6,jcs06,");

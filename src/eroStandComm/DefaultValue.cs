@@ -8,7 +8,7 @@ namespace eroStandComm
     public static class DefaultValue
     {
         public static readonly byte DefaultValueForByte = 255;
-        public static readonly decimal DefaultValueForDecimal = -1m;
+        public static readonly decimal DefaultValueForDecimal = -18428m;
         public static readonly int DefaultValueForInt = -18428;
         public static readonly short DefaultValueForInt16 = -18428;
         public static readonly short DefaultValueForSmallInt = -18428;
