@@ -318,7 +318,7 @@ create table sj_fybj_jzjl (
     jzyy varchar, jzyyid varchar, last_modified timestamp, mkid varchar, patientid varchar, process varchar, wxcf smallint, wxyz smallint,
     zdjl varchar, zdksid varchar, zdysid varchar, zssm varchar, zt smallint);
 create table sj_fybj_yzjl (
-    yzid varchar primary key, yhid varchar, jzid varchar, last_modified timestamp, process varchar, zt smallint);
+    yzid varchar primary key, yhid varchar, jzid varchar, last_modified timestamp, process varchar, zt smallint, xh int);
 
 -- 生长标准 (WHO2006 curves). Columns: .11.cs:337-415, .12.cs:76-89/352-354, .64.cs:158/185/209/239-241.
 -- The joins with sj_etbj_jkjc use et_3..et3, pjz unqualified, and tz/sc/tw/etid unqualified too, so these
@@ -406,27 +406,37 @@ create table sj_etbj_gweza_sfjl (
 -- dyb dybid gbr gbrq gbyy jcdwid jcdwmc jcrq jcys lb lxdh sctx sy_xz tzlr xm yd yd_ddsj yd_dwid yd_dwmc yd_dyb yd_dybid
 -- yd_yydw yd_yyqn yydwid yydwmc yyfz yyrq_xqi yyys; replace this table by the model-based one when that model lands.
 create table sj_etbj_yytz (
-    sjid varchar(50) primary key, yhid varchar(50), dwid varchar(50), etid varchar(50),
-    yyrq timestamp, lbmc varchar(100),
-    gb smallint default 0,     -- 关闭 (yytz.gb=1)
-    last_modified timestamp, zt smallint default 0);
+    sjid varchar(50) primary key, yhid varchar(50), cjczyid varchar(50), cjczyxm varchar(50), cjrq timestamp, dwid varchar(50),
+    dxtz_bjzs smallint, dxtz_yy smallint, dyb varchar(100), dybid varchar(50), etid varchar(50),
+    gb smallint default 0,     -- 关闭 (.34.cs yytz.gb=1)
+    gbr varchar(50), gbrq timestamp, gbyy varchar(200),
+    jcdwid varchar(50), jcdwmc varchar(100), jcrq timestamp, jcys varchar(50), last_modified timestamp, lb varchar(50),
+    lbmc varchar(100), lxdh varchar(50), scczyid varchar(50), scczyxm varchar(50), scrq timestamp, sctx varchar(200),
+    sy_xz smallint, tzlr varchar(1000), xm varchar(50), yd smallint, yd_ddsj timestamp, yd_dwid varchar(50), yd_dwmc varchar(100),
+    yd_dyb varchar(100), yd_dybid varchar(50), yd_yydw smallint, yd_yyqn smallint, yydwid varchar(50), yydwmc varchar(100),
+    yyfz varchar(50), yyrq timestamp, yyrq_xqi varchar(20), yyys varchar(50), zt smallint default 0);
 
 -- 妇幼 预约通知 (vaccination appointments): .64.cs:451/474 "inner join sj_fybj_yytz yytz on xse.grid = yytz.daid and yytz.zt=0
 -- inner join dm_xtgl_dwdm dwdm on yytz.dwid = dwdm.dwid", fields yytz.yyrq, yytz.yyrq_xqi, yytz.yyfl; .65.cs:457/461 yytz.yyrq.
 -- Key yyid (.62.cs:531 dc[0].yyid).
 create table sj_fybj_yytz (
-    yyid varchar(50) primary key, yhid varchar(50), dwid varchar(50),
+    yyid varchar(50) primary key, yhid varchar(50),
     daid varchar(50),          -- 档案id = sj_et_xse.grid
-    yyrq timestamp, yyrq_xqi varchar(20), yyfl varchar(50),
-    last_modified timestamp, zt smallint default 0);
+    day int, dwid varchar(50), dyb varchar(100), dybid varchar(50), last_modified timestamp, wxts varchar(200),
+    xxtx smallint, yyfl varchar(50), yyrq timestamp, yyrq_jgts varchar(20), yyrq_sd_value varchar(20), yyrq_sj varchar(10),
+    yyrq_xqi varchar(20), zt smallint default 0);
 
 -- 专案儿 (zeacx): .64.cs:477-478 "sj_etbj_zae zae inner join sj_et_xse xse on zae.etid=xse.etid", fields zae.zaid etid zabh ly bxhj
 -- jdrq jdyymc lbmc zays sg tz lyfs, fq_tz, mq_tz (unqualified; xse has neither); .65.cs:494/498 zae.jdrq.
 create table sj_etbj_zae (
-    zaid varchar(50) primary key, yhid varchar(50), dwid varchar(50), etid varchar(50),
-    zabh varchar(50), ly varchar(100), bxhj smallint, jdrq timestamp, jdyymc varchar(100), lbmc varchar(100),
-    zays varchar(50), sg numeric(6,1), tz numeric(6,2), lyfs varchar(100), fq_tz numeric(6,2), mq_tz numeric(6,2),
-    zt smallint default 0);
+    zaid varchar(50) primary key, yhid varchar(50), bxhj varchar(10), cjczyid varchar(50), cjczyxm varchar(50), cjrq timestamp,
+    dwid varchar(50), etid varchar(50), gxczyxm varchar(50), gxrq timestamp, jdrq timestamp, jdys varchar(50), jdyyid varchar(50),
+    jdyymc varchar(100), jqid varchar(50), last_modified timestamp, lb varchar(20), lbmc varchar(100), ly varchar(100),
+    nl smallint, sg numeric(6,1), sznl varchar(50), tb_ysc smallint, tjid varchar(50), tz numeric(6,2), yl smallint,
+    zabh varchar(50), zays varchar(500), zdpd smallint, zt smallint default 0,
+    ja smallint default 0,     -- 结案
+    zg smallint default 0,     -- 转归
+    lyfs varchar(100), fq_tz numeric(6,2), mq_tz numeric(6,2));
 
 -- 专案 高危儿 / 复诊 (zaefz): .64.cs:481-484 "sj_etbj_za_gwe zae ... inner join sj_etbj_za_gwefz zaefz on zaefz.zaid=zae.zaid and
 -- zaefz.zt=0", fields zae.zaid etid zabh, zaefz.fzrq sznl yyrq tz tz_lcpj1 sc sc_lcpj1 sgtz_lcpj1, fzdwmc fzys (unqualified);
@@ -467,6 +477,7 @@ create table sj_user_zxyy (
     ysmc varchar(50),          -- 医生名称
     dyb varchar(100), dybid varchar(50),
     groupid varchar(50), groupmc varchar(100),   -- group appointments: 幼儿园 id (yeyid) and name
+    qx smallint default 0,     -- 取消 (.66.cs:320 qx=0)
     last_modified timestamp, zt smallint default 0);
 
 -- 团体信息 (key yyid, one per group appointment)
@@ -527,6 +538,123 @@ language sql stable as $$ select xzdq.dqmc from dm_xtgl_xzdq xzdq where xzdq.dqi
 -- fun_pub_getdwmc(slsc.yyid) (sj_etbj_bb_slsc.yyid = dm_xtgl_dwdm.dwid, .38.cs:666 "dwdm.dwid=slsc.yyid").
 create or replace function fun_pub_getdwmc(p_dwid text) returns varchar
 language sql stable as $$ select dwdm.mc from dm_xtgl_dwdm dwdm where dwdm.dwid = p_dwid $$;
+
+-- 就诊医嘱、化验与影像、医嘱代码；检查模板、化验检查、服务项目、睡眠问卷；预约通知、专案、在线预约
+create table dm_xtgl_yzdm (
+    yzid varchar(50) primary key, yhid varchar(50), dwid varchar(50), dm varchar(50), mc varchar(200), lb varchar(50),
+    yzfl varchar(20), jcdd varchar(200), zysx varchar(500), dw varchar(20), dj numeric(12,2), xh int, yyfl varchar(50),
+    sdmc varchar(50), sd1 numeric(10,2), sd2 numeric(10,2), sddw varchar(10), last_modified timestamp, zt smallint default 0);
+create table dm_et_hyjc_mb (mbid varchar primary key, yhid varchar, dm varchar, mbmc varchar, mblb_mc varchar, zt smallint);
+create table sj_etzqfz_smws_jmyyewj (pcid varchar primary key, yhid varchar, bbh timestamp, bjzt varchar, bzbb varchar, cjczyxm varchar,
+    cjrq timestamp, dwid varchar, etid varchar, glsm varchar, jcdwid varchar, jcdwmc varchar, jcys varchar, jcysid varchar,
+    last_modified timestamp, nl smallint, pcjg varchar, pcsj timestamp, pcwb smallint, pj varchar, qt varchar, rshfsj_f smallint,
+    rshfsj_s smallint, rskl varchar, rssj_f smallint, rssj_s smallint, scczyid varchar, scczyxm varchar, scrq timestamp, smdd varchar,
+    smdd_qt varchar, smsj_f_bt smallint, smsj_f_ws smallint, smsj_s_bt smallint, smsj_s_ws smallint, smzs varchar, smzsj smallint,
+    sznl varchar, xinqi varchar, yl int, yszd varchar, yxcs smallint, yxsj_bzd smallint, yxsj_f smallint, yxsj_s smallint, yyrq timestamp,
+    zt smallint);
+create table sj_et_hyjc (jcid varchar primary key, yhid varchar, bbh timestamp, cjczyxm varchar, cjrq timestamp, cysj timestamp,
+    dwid varchar, dyb varchar, dybid varchar, etid varchar, gxczyxm varchar, gxrq timestamp, hysj timestamp, hyys varchar, jcdh varchar,
+    jcdwid varchar, jcdwmc varchar, jcsd varchar, last_modified timestamp, mbdm varchar, mzh varchar, shsj timestamp, shys varchar,
+    sjxm varchar, sjys varchar, zt smallint);
+create table sj_et_hyjc_mx (sjid varchar primary key, yhid varchar, bbh timestamp, ckbz varchar, dw varchar, dx smallint, etid varchar,
+    jcdh varchar, jcid varchar, jg varchar, last_modified timestamp, lbmc varchar, mc varchar, pj varchar, xmdm varchar, xmid varchar,
+    zt smallint);
+create table sj_etbj_fwxm (sjid varchar primary key, yhid varchar, bbh timestamp, bfxm smallint, cjczyxm varchar, cjrq timestamp,
+    dm varchar, dwid varchar, etid varchar, fwdwid varchar, fwdwmc varchar, fwlb varchar, fwsj timestamp, jf numeric, jqid varchar,
+    last_modified timestamp, mc varchar, nl smallint, nldw varchar, sd varchar, sdmc varchar, sjb varchar, sjbid varchar, xh smallint,
+    xmid varchar, zfxm smallint, zt smallint);
+
+create table dm_et_hyjc_mbmx (sjid varchar primary key, yhid varchar, mbid varchar, xmid varchar, zt smallint);
+create table dm_hyjcxm (xmid varchar primary key, yhid varchar, lbmc varchar, xmdm varchar, mc varchar, dw varchar, ckbz varchar, zt smallint);
+create table dm_et_fwxm (xmid varchar primary key, yhid varchar, dl varchar, dm varchar, mc varchar, sd varchar, sdmc varchar, sd1 numeric, sd2 numeric,
+    sddw varchar, dqid_xian varchar, xh smallint, jf numeric, bfxm smallint, zfxm smallint, zt smallint);
+create table dm_xtgl_zxyyxm (sjid varchar primary key, yhid varchar, mc varchar, zt smallint, rqfl varchar(50), tsrq varchar(50), qsnl numeric(10,2), zznl numeric(10,2), nldw varchar(10));
+create table dm_xtgl_zxyyxm_mx (mxid varchar primary key, sjid varchar, yhid varchar, xmmc varchar, zt smallint);
+
+create table dm_xtgl_yzdm_mx (
+    mxid varchar(50) primary key, yhid varchar(50), ckz varchar(200), dw varchar(50), mc varchar(200), xh int,
+    yzid varchar(50), zt smallint default 0);
+
+-- 化验结果 [_ET]: base table of vw_fybj_yzjl_hyjg (no model; one row per item of an order)
+create table sj_fybj_yzjl_hyjg (
+    jgid varchar(50) primary key, yhid varchar(50), yzid varchar(50), jzid varchar(50), mxid varchar(50),
+    jg varchar(200),           -- 结果
+    jgts varchar(20),          -- 结果提示 (↑ ↓)
+    last_modified timestamp, zt smallint default 0);
+
+-- 影像检查结果 (ImagingExamRecord) [_ET]: "yzid = .. and jzid = .. and yxlr is not null order by img desc" (.16.cs:451)
+create table sj_fybj_yzjl_yxjc (
+    yxid varchar(50) primary key, yhid varchar(50), img smallint, jglx varchar(50), jzid varchar(50), shsj timestamp,
+    shys varchar(50), yxjg varchar, yxjl varchar, yxlr varchar, yzid varchar(50), zxsj timestamp, zxys varchar(50));
+
+-- 影像检查图像 (ImagingImageRecord) [_ET]: "yxid = .." (.16.cs:464); img is the image's address
+create table sj_fybj_yzjl_yxjc_yx (
+    sjid varchar(50) primary key, yhid varchar(50), img varchar, yxid varchar(50));
+
+-- 医嘱记录 with the code's class and name; "select distinct yzfl .. where jzid = .." (.16.cs:298)
+create view vw_fybj_yzjl as
+select yzjl.yzid, yzjl.yhid, yzjl.jzid, yzjl.xh, yzjl.process, yzjl.last_modified,
+       yzdm.yzfl, yzdm.mc as yzmc
+from sj_fybj_yzjl yzjl
+left join dm_xtgl_yzdm yzdm on yzdm.yzid = yzjl.yzid
+where yzjl.zt = 0;
+
+-- 申请单: "where jzid = .. and yzfl = '化验'|'影像' order by xh asc", reads mc, jcdd, bzsm (.16.cs:325-346)
+create view vw_fybj_yzjl_sqd as
+select yzjl.yzid, yzjl.yhid, yzjl.jzid, yzjl.xh, yzjl.process,
+       yzdm.yzfl, yzdm.mc, yzdm.jcdd, yzdm.zysx as bzsm
+from sj_fybj_yzjl yzjl
+inner join dm_xtgl_yzdm yzdm on yzdm.yzid = yzjl.yzid
+where yzjl.zt = 0;
+
+-- 报告单 (OrderReportView, bVwfybjyzjlbgd): "yhid = .. and jzid = .." (.16.cs:411); only 化验 and 影像 are reported
+create view vw_fybj_yzjl_bgd as
+select yzid, yhid, jzid, xh, process, yzfl, yzmc
+from vw_fybj_yzjl
+where yzfl in ('化验', '影像');
+
+-- 化验结果 (LabResultView, bVwfybjyzjlhyjg): "yhid = .. and yzid = .." (.16.cs:429); item name, unit, range from the code's items
+create view vw_fybj_yzjl_hyjg as
+select hyjg.jgid, hyjg.yhid, hyjg.yzid, hyjg.jzid, hyjg.mxid, mx.xh, mx.mc, mx.dw, mx.ckz, hyjg.jg, hyjg.jgts
+from sj_fybj_yzjl_hyjg hyjg
+left join dm_xtgl_yzdm_mx mx on mx.mxid = hyjg.mxid
+where hyjg.zt = 0;
+
+create table sj_fybj_yytz_yyqd (
+    sjid varchar(50) primary key, yhid varchar(50), dwid varchar(50), yyid varchar(50), yzid varchar(50),
+    bzsm varchar(500), last_modified timestamp, zt smallint default 0);
+
+create table sj_user_zxyy_xmmx_person (
+    sjid varchar(50) primary key, yhid varchar(50), bcxm smallint default 0, bz varchar(200),
+    fwxmid varchar(50),        -- 服务项目 = dm_xtgl_zxyyxm.sjid (.66.cs GetHealthReport fwxmid)
+    fylx varchar(50), gxxm smallint default 0, je numeric(12,2), last_modified timestamp, unit varchar(20),
+    xmid varchar(50), xmmc varchar(200), yyid varchar(50), zt smallint default 0);
+
+create table sj_userinfo_bind (
+    sjid varchar(50) primary key, yhid varchar(50), openid varchar(100),
+    dyb varchar(100), dybid varchar(50),   -- 绑定的档案: sj_et_xse / sj_etbj_jbzl / sj_ycf_jbzl and its id
+    last_modified timestamp, zt smallint default 0);
+
+create view vw_yygl_xmlist as
+select xmmx.sjid, xmmx.yyid, zxyy.yhid, zxyy.dwid, zxyy.dybid as etid, zxyy.dyb, zxyy.xm, zxyy.rq as yyrq,
+       xmmx.xmid, xmmx.xmmc, xmmx.fylx, xmmx.je, xmmx.unit, xmmx.bcxm, xmmx.gxxm, xmmx.bz,
+       zxyyxm.mc as fwxmmc, zxyyxm.rqfl, zxyyxm.tsrq, zxyyxm.qsnl, zxyyxm.zznl, zxyyxm.nldw
+from sj_user_zxyy_xmmx xmmx
+inner join sj_user_zxyy zxyy on zxyy.yyid = xmmx.yyid and zxyy.zt = 0
+left join dm_xtgl_zxyyxm zxyyxm on zxyyxm.sjid = xmmx.xmid and zxyyxm.zt = 0
+where xmmx.zt = 0;
+
+create or replace function proc_pub_yysdqd(p_yyfl text, p_dwid text, p_sd text, p_sddw text)
+returns table ("key" varchar, bzsm varchar, yzid varchar, yhid varchar, dwid varchar, dm varchar, mc varchar, lb varchar,
+    dw varchar, dj numeric, xh int, yyfl varchar, sdmc varchar, sd1 numeric, sd2 numeric, sddw varchar, zt smallint)
+language sql stable as $$
+    select yzdm.yzid, cast('' as varchar), yzdm.yzid, yzdm.yhid, yzdm.dwid, yzdm.dm, yzdm.mc, yzdm.lb, yzdm.dw, yzdm.dj, yzdm.xh,
+           yzdm.yyfl, yzdm.sdmc, yzdm.sd1, yzdm.sd2, yzdm.sddw, yzdm.zt
+    from dm_xtgl_yzdm yzdm
+    where yzdm.zt = 0 and yzdm.dwid = p_dwid and yzdm.yyfl = p_yyfl and yzdm.sddw = p_sddw
+      and cast(nullif(trim(p_sd), '') as numeric) between yzdm.sd1 and yzdm.sd2
+    order by yzdm.xh, yzdm.yzid
+$$;
 
 -- vw_et_mzgzt_hs / vw_et_mzgzt_add: registrations of sj_mz_ghdj with the child's record status
 create view vw_et_mzgzt_hs as

@@ -487,16 +487,6 @@ namespace AppEtbj
 
         #endregion
 
-        /// <summary>
-        /// 转义SQL字符串中的单引号
-        /// </summary>
-        private static string EscapeSqlText(string value)
-        {
-            // Doubles single quotes so the value stays inside a quoted SQL literal. A null input
-            // gives null.
-            return value == null ? null : value.Replace("'", "''");
-        }
-
         #endregion
 
         /**********************************************

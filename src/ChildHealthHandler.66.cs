@@ -16,14 +16,6 @@ namespace AppEtbj
 {
     public partial class ChildHealthHandler
     {
-        /// <summary>
-        /// 转义SQL字符串中的单引号
-        /// </summary>
-        private static string SqlText(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
-
         #region 预约项目报告
 
         public string GetHealthReport()

@@ -645,9 +645,5 @@ namespace AppEtbj
             return result;
         }
 
-        private static string EscapeSql(string value)
-        {
-            return value == null ? value : value.Replace("'", "''");
-        }
     }
 }

@@ -1,5 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Web;
+using BusinessLogic;
 using DataModels;
 using JDBGeneral;
 using Newtonsoft.Json.Linq;
@@ -18,6 +21,33 @@ namespace AppYcf
         {
             requst = res;
             Czy = (loginCzy)_Czy;
+        }
+
+        /// <summary>
+        /// 医嘱保存：list 为医嘱的 json 数组，按 yzid 已有的更新、没有的新建，都归入就诊 jzid；listRz 得到更新前的医嘱
+        /// </summary>
+        public List<OrderRecord> yzjlSave(string jzid, string jzdh, string list, string yz_zxsj, ref List<OrderRecord> listRz)
+        {
+            List<OrderRecord> models = new List<OrderRecord>();
+            foreach (JObject item in JArray.Parse(list))
+            {
+                string yzid = (string)item["yzid"];
+                OrderRecord model = string.IsNullOrEmpty(yzid) ? null : bSjfybjyzjl.GetModel(Czy.yhid, yzid);
+                if (model != null)
+                {
+                    listRz.Add(bSjfybjyzjl.GetModel(Czy.yhid, yzid));
+                }
+                else
+                {
+                    model = new OrderRecord { yzid = string.IsNullOrEmpty(yzid) ? JImportData.GetTableid(Czy.dwid) : yzid, yhid = Czy.yhid };
+                }
+                model.jzid = jzid;
+                model.process = (string)item["process"] ?? model.process;
+                model.zt = 0;
+                model.last_modified = DateTime.Now;
+                models.Add(model);
+            }
+            return models;
         }
 
         /// <summary>

@@ -20,9 +20,10 @@ namespace SqlServerStandIn
         private static readonly Regex CapitalAlias = new Regex(@"\bas\s+([A-Za-z_]\w*)", RegexOptions.Compiled);
         private static readonly Regex NumberWord = new Regex(@"(?<![\w.])(\d+)(?=[A-Za-z_])", RegexOptions.Compiled);
         private static readonly Regex ForXml = new Regex(@"\bfor\s+xml\s+path\s*\(\s*\u0001\d+\u0001\s*\)", I);
+        private static readonly Regex Exec = new Regex(@"^\s*exec(?:ute)?\s+(\w+)\s*(.*?)\s*;?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline | RegexOptions.Compiled);
         private static readonly Regex TypeName = new Regex(@"\bas\s+(datetime|smalldatetime|nvarchar|nchar|ntext|bit|tinyint|money|float)\b", I);
 
-        /// <summary>T-SQL text in, PostgreSQL text out.</summary>
+        /// <summary>T-SQL text in, PostgreSQL text out; exec proc 'a', 'b' becomes select * from proc('a', 'b').</summary>
         public static string Rewrite(string sql)
         {
             if (string.IsNullOrEmpty(sql)) return sql;
@@ -30,6 +31,7 @@ namespace SqlServerStandIn
             string s = Literal.Replace(sql, m => { literals.Add(m.Value); return "\u0001" + (literals.Count - 1) + "\u0001"; });
             s = DboName.Replace(s, "");
             s = NumberWord.Replace(s, "$1 ");
+            s = Exec.Replace(s, "select * from $1($2)");
             s = Bracket.Replace(s, "\"$1\"");
             s = DateUnit.Replace(s, m => m.Groups[1].Value + "('" + m.Groups[2].Value.ToLowerInvariant() + "',");
             s = Converts(s);
