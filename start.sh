@@ -10,6 +10,7 @@ scripts/db.sh appetbj
 dotnet build AppEtbj.csproj -nologo -v q
 mkdir -p $RUN
 export MONO_IOMAP=all
+export TZ=Asia/Shanghai
 nohup fastcgi-mono-server4 /applications=/:"$PWD/web" /socket=tcp:127.0.0.1:$FCGI_PORT /printlog=false > $RUN/fastcgi.log 2>&1 &
 echo $! > $RUN/fastcgi.pid
 sed -e "s|@PORT@|$PORT|; s|@ROOT@|$PWD/web|; s|@FCGI@|$FCGI_PORT|; s|@RUN@|$RUN|g" web/nginx.conf > $RUN/nginx.conf

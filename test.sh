@@ -3,4 +3,5 @@
 set -e
 cd "$(dirname "$0")"
 scripts/db.sh appetbj_test --fresh
+export TZ=Asia/Shanghai
 dotnet test tests/AppEtbj.Tests -nologo
