@@ -318,7 +318,7 @@ create table sj_fybj_jzjl (
     jzyy varchar, jzyyid varchar, last_modified timestamp, mkid varchar, patientid varchar, process varchar, wxcf smallint, wxyz smallint,
     zdjl varchar, zdksid varchar, zdysid varchar, zssm varchar, zt smallint);
 create table sj_fybj_yzjl (
-    yzid varchar primary key, yhid varchar, jzid varchar, last_modified timestamp, process varchar, zt smallint, xh int);
+    yzjlid varchar primary key, yhid varchar, jzid varchar, yzid varchar, xh int, last_modified timestamp, process varchar, zt smallint);
 
 -- 生长标准 (WHO2006 curves). Columns: .11.cs:337-415, .12.cs:76-89/352-354, .64.cs:158/185/209/239-241.
 -- The joins with sj_etbj_jkjc use et_3..et3, pjz unqualified, and tz/sc/tw/etid unqualified too, so these

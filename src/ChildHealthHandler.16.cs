@@ -255,6 +255,8 @@ namespace AppEtbj
                     if (string.IsNullOrEmpty(strMsg))
                     {
                         DbHelper.ExecuteSqlTran(list);
+                        strCode = StatusCode._200;
+                        strMsg = "数据删除成功";
                         Task task = new Task(() =>
                         {
                             try

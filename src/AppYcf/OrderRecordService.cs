@@ -24,7 +24,7 @@ namespace AppYcf
         }
 
         /// <summary>
-        /// 医嘱保存：list 为医嘱的 json 数组，按 yzid 已有的更新、没有的新建，都归入就诊 jzid；listRz 得到更新前的医嘱
+        /// 医嘱保存：list 为医嘱的 json 数组（yzid 为医嘱代码），本次就诊已有的医嘱更新、没有的新建；listRz 得到更新前的医嘱
         /// </summary>
         public List<OrderRecord> yzjlSave(string jzid, string jzdh, string list, string yz_zxsj, ref List<OrderRecord> listRz)
         {
@@ -32,16 +32,16 @@ namespace AppYcf
             foreach (JObject item in JArray.Parse(list))
             {
                 string yzid = (string)item["yzid"];
-                OrderRecord model = string.IsNullOrEmpty(yzid) ? null : bSjfybjyzjl.GetModel(Czy.yhid, yzid);
+                OrderRecord model = bSjfybjyzjl.GetModel(Czy.yhid, jzid, yzid);
                 if (model != null)
                 {
-                    listRz.Add(bSjfybjyzjl.GetModel(Czy.yhid, yzid));
+                    listRz.Add(bSjfybjyzjl.GetModel(Czy.yhid, jzid, yzid));
                 }
                 else
                 {
-                    model = new OrderRecord { yzid = string.IsNullOrEmpty(yzid) ? JImportData.GetTableid(Czy.dwid) : yzid, yhid = Czy.yhid };
+                    model = new OrderRecord { yzjlid = JImportData.GetTableid(Czy.dwid), yhid = Czy.yhid, jzid = jzid, yzid = yzid };
                 }
-                model.jzid = jzid;
+                model.xh = (int?)item["xh"] ?? model.xh;
                 model.process = (string)item["process"] ?? model.process;
                 model.zt = 0;
                 model.last_modified = DateTime.Now;
@@ -82,7 +82,7 @@ namespace AppYcf
         {
             DataTable dt = DbHelper.Query("select yzjl.* from " + DbHelper._ET + ".dbo.sj_fybj_yzjl yzjl inner join " + DbHelper._ET + ".dbo.sj_fybj_jzjl jzjl on jzjl.jzid=yzjl.jzid"
                 + " where yzjl.yhid=@yhid and jzjl.grid=@grid and jzjl.dwid<>@dwid and yzjl.zt=0",
-                DbHelper.Parameter("@yhid", Czy.yhid), DbHelper.Parameter("@grid", grxx == null ? jzjl.grid : grxx.grid), DbHelper.Parameter("@dwid", Czy.dwid)).Tables[0];
+                DbHelper.Parameter("@yhid", Czy.yhid), DbHelper.Parameter("@grid", grxx != null ? grxx.grid : jzjl != null ? jzjl.grid : null), DbHelper.Parameter("@dwid", Czy.dwid)).Tables[0];
             return new JObject { { "list", JArray.FromObject(dt) } };
         }
     }

@@ -9,7 +9,15 @@ namespace BusinessLogic
     /// </summary>
     public class bSjfybjyzjl : bTable<bSjfybjyzjl, OrderRecord>
     {
-        public bSjfybjyzjl() : base(DbHelper._ET, "sj_fybj_yzjl", "yzid") { }
+        public bSjfybjyzjl() : base(DbHelper._ET, "sj_fybj_yzjl", "yzjlid") { }
+
+        /// <summary>
+        /// 就诊中某医嘱代码的医嘱
+        /// </summary>
+        public static OrderRecord GetModel(string yhid, string jzid, string yzid)
+        {
+            return Select(yhid, " and jzid=@jzid and yzid=@yzid", DbHelper.Parameter("@jzid", jzid), DbHelper.Parameter("@yzid", yzid)).FirstOrDefault();
+        }
     }
 
     /// <summary>

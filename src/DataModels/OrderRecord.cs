@@ -7,9 +7,11 @@ namespace DataModels
     /// </summary>
     public class OrderRecord : ModelBase
     {
-        public string yzid;
+        public string yzjlid;
         public string yhid;
         public string jzid;
+        public string yzid;
+        public int xh;
         public DateTime last_modified;
         public string process;
         public byte zt;
