@@ -547,11 +547,6 @@ namespace AppEtbj
             return (value == null) ? value : value.Replace("'", "''");
         }
 
-        private static string SafeSortOrder(string value)
-        {
-            return string.Equals(value, "asc", StringComparison.OrdinalIgnoreCase) ? "asc" : "desc";
-        }
-
         private static string SafeSortName(string value, string fallback)
         {
             if (string.IsNullOrEmpty(value))

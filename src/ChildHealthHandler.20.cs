@@ -200,7 +200,7 @@ namespace AppEtbj
                     // jddwid match and is ignored when jddwid is empty.
                     if (!string.IsNullOrEmpty(requst["jddwid"]))
                     {
-                        strWhere.Append(" and ( jbzl.jdyyid = '" + SqlLiteral(requst["jddwid"]) + "'");
+                        strWhere.Append(" and ( jbzl.jddwid = '" + SqlLiteral(requst["jddwid"]) + "'");
                         if (!string.IsNullOrEmpty(requst["gsdwid"]))
                         {
                             strWhere.Append(" or  xse.gsdwid = '" + SqlLiteral(requst["gsdwid"]) + "'");
@@ -426,16 +426,6 @@ namespace AppEtbj
         }
 
         /// <summary>
-        /// 转义SQL字符串中的单引号
-        /// </summary>
-        private static string SqlLiteral(string value)
-        {
-            // A null value stays null, and each single quote is doubled so that it cannot end the
-            // SQL literal early.
-            return value == null ? null : value.Replace("'", "''");
-        }
-
-        /// <summary>
         /// 只允许asc或desc作为排序方式
         /// </summary>
         private static string SafeSortOrder(string value, string fallback)
@@ -449,20 +439,5 @@ namespace AppEtbj
             return fallback;
         }
 
-        /// <summary>
-        /// 只允许字母、数字、下划线和点组成的排序字段
-        /// </summary>
-        private static string SafeSortName(string value, string fallback)
-        {
-            // Only letters, digits, underscores and dots are allowed, so a column name such as
-            // scjl.scsj passes while spaces, commas and quotes fall back to the default.
-            // char.IsLetterOrDigit also accepts non-Latin letters.
-            if (string.IsNullOrEmpty(value)) return fallback;
-            foreach (char c in value)
-            {
-                if (!(char.IsLetterOrDigit(c) || c == '_' || c == '.')) return fallback;
-            }
-            return value;
-        }
     }
 }

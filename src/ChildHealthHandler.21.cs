@@ -232,14 +232,14 @@ namespace AppEtbj
                         // The unit filters are joined by OR inside one group of brackets, so a row
                         // matches if any given unit matches. gsdwid and gldwid only widen the
                         // match when jddwid is also present.
-                        strWhere.Append(" and ( jbzl.jdyyid = ''" + EscapeWhereValue(requst["jddwid"]) + "''");
+                        strWhere.Append(" and ( jbzl.jddwid = ''" + EscapeWhereValue(requst["jddwid"]) + "''");
                         if (!string.IsNullOrEmpty(requst["gsdwid"]))
                         {
                             strWhere.Append(" or  xse.gsdwid = ''" + EscapeWhereValue(requst["gsdwid"]) + "''");
                         }
                         if (!string.IsNullOrEmpty(requst["gldwid"]))
                         {
-                            strWhere.Append(" or  jbzl.jdyyid = ''" + EscapeWhereValue(requst["gldwid"]) + "''");
+                            strWhere.Append(" or  jbzl.jddwid = ''" + EscapeWhereValue(requst["gldwid"]) + "''");
                         }
                         // Closes the bracket opened for the unit group. It must stay inside this
                         // if, or the brackets in the clause would not match.

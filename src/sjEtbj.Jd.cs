@@ -50,7 +50,7 @@ namespace AppEtbj
                         // The requested sort is applied only inside the pageSize branch. A request
                         // that sends sortOrder without pageSize keeps the default of zdsj
                         // descending.
-                        if (!String.IsNullOrEmpty(requst["sortOrder"]) && IsSafeSort(requst["sortOrder"], requst["sortName"]))
+                        if (!String.IsNullOrEmpty(requst["sortOrder"]) && IsSafeIdentifierSort(requst["sortOrder"], requst["sortName"]))
                         {
                             _orderBy = requst["sortOrder"];
                             _sortName = requst["sortName"];
@@ -94,23 +94,23 @@ namespace AppEtbj
                     }
                     if (!String.IsNullOrEmpty(requst["xm"]))
                     {
-                        _SqlWhere.Append(" and xse.xm=''" + SqlText(requst["xm"]) + "''");
+                        _SqlWhere.Append(" and xse.xm=''" + SqlTextNested(requst["xm"]) + "''");
                     }
                     if (!String.IsNullOrEmpty(requst["xb"]))
                     {
-                        _SqlWhere.Append(" and xse.xb=''" + SqlText(requst["xb"]) + "''");
+                        _SqlWhere.Append(" and xse.xb=''" + SqlTextNested(requst["xb"]) + "''");
                     }
                     if (!String.IsNullOrEmpty(requst["fq_xm"]))
                     {
-                        _SqlWhere.Append(" and xse.fq_xm=''" + SqlText(requst["fq_xm"]) + "''");
+                        _SqlWhere.Append(" and xse.fq_xm=''" + SqlTextNested(requst["fq_xm"]) + "''");
                     }
                     if (!String.IsNullOrEmpty(requst["mq_xm"]))
                     {
-                        _SqlWhere.Append(" and xse.mq_xm=''" + SqlText(requst["mq_xm"]) + "''");
+                        _SqlWhere.Append(" and xse.mq_xm=''" + SqlTextNested(requst["mq_xm"]) + "''");
                     }
                     if (!String.IsNullOrEmpty(requst["zdjg"]))
                     {
-                        _SqlWhere.Append(" and zdjl.zdjg=''" + SqlText(requst["zdjg"]) + "''");
+                        _SqlWhere.Append(" and zdjl.zdjg=''" + SqlTextNested(requst["zdjg"]) + "''");
                     }
 
                    
@@ -150,7 +150,7 @@ namespace AppEtbj
                 
             
                     //指定区域
-                    String _dqguid = SqlText(JString.ShorDqid(requst["dqid"]));
+                    String _dqguid = SqlTextNested(JString.ShorDqid(requst["dqid"]));
                     String _dqfieldName = requst["dqlx"];
                     // These two conditions are always appended, whatever filters were sent. They
                     // limit results to live rows (zt=0) that belong to the operator's yhid.
@@ -183,14 +183,14 @@ namespace AppEtbj
                         // it with OR, and only when jsyyid is given. Without jsyyid, those two
                         // parameters are ignored. The closing parenthesis is always appended once
                         // the group is opened.
-                        _SqlWhere.Append(" and ( xse.jsyyid = ''" + SqlText(requst["jsyyid"]) + "''");
+                        _SqlWhere.Append(" and ( xse.jsyyid = ''" + SqlTextNested(requst["jsyyid"]) + "''");
                         if (!String.IsNullOrEmpty(requst["gsdwid"]))
                         {
-                            _SqlWhere.Append(" or  xse.gsdwid = ''" + SqlText(requst["gsdwid"]) + "''");
+                            _SqlWhere.Append(" or  xse.gsdwid = ''" + SqlTextNested(requst["gsdwid"]) + "''");
                         }
                         if (!String.IsNullOrEmpty(requst["zddwid"]))
                         {
-                            _SqlWhere.Append(" or  zdjl.zddwid = ''" + SqlText(requst["zddwid"]) + "''");
+                            _SqlWhere.Append(" or  zdjl.zddwid = ''" + SqlTextNested(requst["zddwid"]) + "''");
                         }
                         _SqlWhere.Append(")");
                     }
@@ -198,10 +198,10 @@ namespace AppEtbj
                     {
                         // The same OR-group pattern applies here: hkdz_dqid widens the match only
                         // when gsd_dqid is present.
-                        _SqlWhere.Append(" and ( xse.gsd_dqid = ''" + SqlText(requst["gsd_dqid"]) + "''");
+                        _SqlWhere.Append(" and ( xse.gsd_dqid = ''" + SqlTextNested(requst["gsd_dqid"]) + "''");
                         if (!String.IsNullOrEmpty(requst["hkdz_dqid"]))
                         {
-                            _SqlWhere.Append(" or  xse.hkdz_dqid = ''" + SqlText(requst["hkdz_dqid"]) + "''");
+                            _SqlWhere.Append(" or  xse.hkdz_dqid = ''" + SqlTextNested(requst["hkdz_dqid"]) + "''");
                         }
                         _SqlWhere.Append(")");
                     }
@@ -265,7 +265,7 @@ namespace AppEtbj
                         // A zero or negative page size falls back to 1500. A custom sort is
                         // honoured only when pageSize is sent.
                         if (_pageSize < 1) _pageSize = 1500;
-                        if (!String.IsNullOrEmpty(requst["sortOrder"]) && IsSafeSort(requst["sortOrder"], requst["sortName"]))
+                        if (!String.IsNullOrEmpty(requst["sortOrder"]) && IsSafeIdentifierSort(requst["sortOrder"], requst["sortName"]))
                         {
                             _orderBy = requst["sortOrder"];
                             _sortName = requst["sortName"];
@@ -306,23 +306,23 @@ namespace AppEtbj
                     }
                     if (!String.IsNullOrEmpty(requst["xm"]))
                     {
-                        _SqlWhere.Append(" and xse.xm=''" + SqlText(requst["xm"]) + "''");
+                        _SqlWhere.Append(" and xse.xm=''" + SqlTextNested(requst["xm"]) + "''");
                     }
                     if (!String.IsNullOrEmpty(requst["xb"]))
                     {
-                        _SqlWhere.Append(" and xse.xb=''" + SqlText(requst["xb"]) + "''");
+                        _SqlWhere.Append(" and xse.xb=''" + SqlTextNested(requst["xb"]) + "''");
                     }
                     if (!String.IsNullOrEmpty(requst["fq_xm"]))
                     {
-                        _SqlWhere.Append(" and xse.fq_xm=''" + SqlText(requst["fq_xm"]) + "''");
+                        _SqlWhere.Append(" and xse.fq_xm=''" + SqlTextNested(requst["fq_xm"]) + "''");
                     }
                     if (!String.IsNullOrEmpty(requst["mq_xm"]))
                     {
-                        _SqlWhere.Append(" and xse.mq_xm=''" + SqlText(requst["mq_xm"]) + "''");
+                        _SqlWhere.Append(" and xse.mq_xm=''" + SqlTextNested(requst["mq_xm"]) + "''");
                     }
                     if (!String.IsNullOrEmpty(requst["fmfs"]))
                     {
-                        _SqlWhere.Append(" and xse.fmfs=''" + SqlText(requst["fmfs"]) + "''");
+                        _SqlWhere.Append(" and xse.fmfs=''" + SqlTextNested(requst["fmfs"]) + "''");
                     }
 
                     switch (requst["hklb"])
@@ -354,7 +354,7 @@ namespace AppEtbj
                     }
                     if (!String.IsNullOrEmpty(requst["jdys"]))
                     {
-                        _SqlWhere.Append(" and jbzl.jdys=''" + SqlText(requst["jdys"]) + "''");
+                        _SqlWhere.Append(" and jbzl.jdys=''" + SqlTextNested(requst["jdys"]) + "''");
                     }
                     if (!String.IsNullOrEmpty(requst["nl"]))
                     {
@@ -381,7 +381,7 @@ namespace AppEtbj
                         }
                     }
                     //指定区域
-                    String _dqguid = SqlText(JString.ShorDqid(requst["dqid"]));
+                    String _dqguid = SqlTextNested(JString.ShorDqid(requst["dqid"]));
                     String _dqfieldName = requst["dqlx"];
                     // The filters on live children (zt=0) and on the operator's yhid are always
                     // applied.
@@ -419,20 +419,20 @@ namespace AppEtbj
                     {
                         // jbzlEt is left-joined. Filtering on its yeyid therefore drops children
                         // that have no live sj_etbj_jbzl row.
-                        _SqlWhere.Append(" and jbzlEt.yeyid=''" + SqlText(requst["yeyid"]) + "''");
+                        _SqlWhere.Append(" and jbzlEt.yeyid=''" + SqlTextNested(requst["yeyid"]) + "''");
                     }
                     if (!String.IsNullOrEmpty(requst["jddwid"]))
                     {
                         // jddwid opens the OR group. gsdwid and gldwid only widen it, and they are
                         // ignored when jddwid is absent.
-                        _SqlWhere.Append(" and ( jbzl.jdyyid = ''" + SqlText(requst["jddwid"]) + "''");
+                        _SqlWhere.Append(" and ( jbzl.jddwid = ''" + SqlTextNested(requst["jddwid"]) + "''");
                         if (!String.IsNullOrEmpty(requst["gsdwid"]))
                         {
-                            _SqlWhere.Append(" or  xse.gsdwid = ''" + SqlText(requst["gsdwid"]) + "''");
+                            _SqlWhere.Append(" or  xse.gsdwid = ''" + SqlTextNested(requst["gsdwid"]) + "''");
                         }
                         if (!String.IsNullOrEmpty(requst["gldwid"]))
                         {
-                            _SqlWhere.Append(" or  jbzl.jdyyid = ''" + SqlText(requst["gldwid"]) + "''");
+                            _SqlWhere.Append(" or  jbzl.jddwid = ''" + SqlTextNested(requst["gldwid"]) + "''");
                         }
                         {
                             _SqlWhere.Append(")");
@@ -442,10 +442,10 @@ namespace AppEtbj
                     {
                         // hkdz_dqid is OR-ed with gsd_dqid and has an effect only when gsd_dqid is
                         // given.
-                        _SqlWhere.Append(" and ( xse.gsd_dqid = ''" + SqlText(requst["gsd_dqid"]) + "''");
+                        _SqlWhere.Append(" and ( xse.gsd_dqid = ''" + SqlTextNested(requst["gsd_dqid"]) + "''");
                         if (!String.IsNullOrEmpty(requst["hkdz_dqid"]))
                         {
-                            _SqlWhere.Append(" or  xse.hkdz_dqid = ''" + SqlText(requst["hkdz_dqid"]) + "''");
+                            _SqlWhere.Append(" or  xse.hkdz_dqid = ''" + SqlTextNested(requst["hkdz_dqid"]) + "''");
                         }
                         {
                             _SqlWhere.Append(")");
@@ -477,23 +477,12 @@ namespace AppEtbj
         }
 
         /// <summary>
-        /// Doubles each single quote twice, to '''' rather than ''. The WHERE text writes every
-        /// literal as a pair of quotes ('' ... ''), so the clause is itself held inside another
-        /// quoted string. A quote in user input must survive both levels of unescaping. Null passes
-        /// through as null.
-        /// </summary>
-        private static string SqlText(string value)
-        {
-            return value == null ? null : value.Replace("'", "''''");
-        }
-
-        /// <summary>
         /// Sort values are pasted straight into ORDER BY, so they are whitelisted rather than
         /// escaped. The order must be "asc" or "desc", case-insensitive and trimmed. The name must
         /// be a plain identifier, optionally dotted, such as "zdjl.zdsj". Anything else keeps the
         /// default sort.
         /// </summary>
-        private static bool IsSafeSort(string sortOrder, string sortName)
+        private static bool IsSafeIdentifierSort(string sortOrder, string sortName)
         {
             if (sortOrder == null || sortName == null) return false;
             string order = sortOrder.Trim().ToLowerInvariant();
