@@ -489,7 +489,7 @@ namespace AppEtbj
                             break;
 
                         case "gsd":
-                            builder.Append(" and xse.dqid like '" + strdqid + "%'");
+                            builder.Append(" and xse.gsd_dqid like '" + strdqid + "%'");
                             break;
 
                         case "mq_hkdz":

@@ -184,7 +184,7 @@ namespace AppEtbj
                             strWhere.Append(" and xse.jtzz_dqid like '" + dqid + "%'");
                             break;
                         case "gsd":
-                            strWhere.Append(" and xse.dqid like '" + dqid + "%'");
+                            strWhere.Append(" and xse.gsd_dqid like '" + dqid + "%'");
                             break;
                         case "mq_hkdz":
                             strWhere.Append(" and jbqk.mq_hkdz_dqid '" + dqid + "%'");
@@ -370,7 +370,7 @@ namespace AppEtbj
                             strWhere.Append(" and xse.jtzz_dqid like '" + dqid + "%'");
                             break;
                         case "gsd":
-                            strWhere.Append(" and xse.dqid like '" + dqid + "%'");
+                            strWhere.Append(" and xse.gsd_dqid like '" + dqid + "%'");
                             break;
                         case "mq_hkdz":
                             strWhere.Append(" and jbqk.mq_hkdz_dqid '" + dqid + "%'");

@@ -215,7 +215,7 @@ namespace AppEtbj
                             strWhere.Append(" and xse.jtzz_dqid like ''" + strdqbm + "%''");
                             break;
                         case "gsd":
-                            strWhere.Append(" and xse.dqid like ''" + strdqbm + "%''");
+                            strWhere.Append(" and xse.gsd_dqid like ''" + strdqbm + "%''");
                             break;
                         case "mq_hkdz":
                             strWhere.Append(" and jbqk.mq_hkdz_dqid ''" + strdqbm + "%''");
@@ -452,7 +452,7 @@ namespace AppEtbj
                             strWhere.Append(" and xse.jtzz_dqid like ''" + strdqbm + "%''");
                             break;
                         case "gsd":
-                            strWhere.Append(" and xse.dqid like ''" + strdqbm + "%''");
+                            strWhere.Append(" and xse.gsd_dqid like ''" + strdqbm + "%''");
                             break;
                         case "mq_hkdz":
                             strWhere.Append(" and jbqk.mq_hkdz_dqid ''" + strdqbm + "%''");

@@ -931,10 +931,6 @@ namespace AppEtbj
         #endregion
 
         #region SQL 字符串转义
-        private static string EscapeSqlLiteral(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
         #endregion
     }
 }

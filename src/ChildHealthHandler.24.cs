@@ -525,11 +525,6 @@ namespace AppEtbj
             return sbstr.ToString();
         }
 
-        private static string EscapeSql(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
-
         public string readSfjl()
         {
             try

@@ -585,14 +585,6 @@ namespace AppEtbj
         }
 
         /// <summary>
-        /// Doubles single quotes for one level of SQL literal. Null stays null.
-        /// </summary>
-        private static string EscapeSqlLiteral(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
-
-        /// <summary>
         /// Two levels of escaping, for values that end up inside a literal which is itself inside
         /// another literal.
         /// </summary>

@@ -54,7 +54,7 @@ namespace AppEtbj
                             // Any value other than "asc" (case ignored) becomes "desc", so only
                             // those two words ever reach the query.
                             order = string.Equals(requst["sortOrder"], "asc", StringComparison.OrdinalIgnoreCase) ? "asc" : "desc";
-                            sort = SafeSortName(requst["sortName"], sort);
+                            sort = SafeSortNameAscii(requst["sortName"], sort);
                         }
                     }
 
@@ -98,32 +98,32 @@ namespace AppEtbj
                     //检查方式
                     if (!string.IsNullOrEmpty(requst["sffs"]))
                     {
-                        strWhere.Append(" and sfjl.sffs=''" + SqlSafe(requst["sffs"]) + "'' ");
+                        strWhere.Append(" and sfjl.sffs=''" + SqlValue(requst["sffs"]) + "'' ");
                     }
 
                     //新生儿卡号
                     if (!string.IsNullOrEmpty(requst["kh"]))
                     {
-                        strWhere.Append(" and jbzl.kh=''" + SqlSafe(requst["kh"]) + "'' ");
+                        strWhere.Append(" and jbzl.kh=''" + SqlValue(requst["kh"]) + "'' ");
                     }
 
                     //基本情况
                     if (!string.IsNullOrEmpty(requst["xm"]))
                     {
-                        strWhere.Append(" and xse.xm=''" + SqlSafe(requst["xm"]) + "'' ");
+                        strWhere.Append(" and xse.xm=''" + SqlValue(requst["xm"]) + "'' ");
                     }
 
                     if (!string.IsNullOrEmpty(requst["xb"]))
                     {
-                        strWhere.Append(" and xse.xb=''" + SqlSafe(requst["xb"]) + "'' ");
+                        strWhere.Append(" and xse.xb=''" + SqlValue(requst["xb"]) + "'' ");
                     }
                     if (!string.IsNullOrEmpty(requst["mq_xm"]))
                     {
-                        strWhere.Append(" and xse.mq_xm=''" + SqlSafe(requst["mq_xm"]) + "'' ");
+                        strWhere.Append(" and xse.mq_xm=''" + SqlValue(requst["mq_xm"]) + "'' ");
                     }
                     if (!string.IsNullOrEmpty(requst["fq_xm"]))
                     {
-                        strWhere.Append(" and xse.fq_xm=''" + SqlSafe(requst["fq_xm"]) + "'' ");
+                        strWhere.Append(" and xse.fq_xm=''" + SqlValue(requst["fq_xm"]) + "'' ");
                     }
 
                     if (!string.IsNullOrEmpty(requst["csrq"]))
@@ -146,7 +146,7 @@ namespace AppEtbj
                     if (!string.IsNullOrEmpty(requst["hjfl"]))
                     {
                         // "不限" means no restriction and adds no condition.
-                        if (requst["hjfl"] != "不限") strWhere.Append(" and xse.hjfl=''" + SqlSafe(requst["hjfl"]) + "'' ");
+                        if (requst["hjfl"] != "不限") strWhere.Append(" and xse.hjfl=''" + SqlValue(requst["hjfl"]) + "'' ");
                     }
                    //户籍类别
                     string hklb = requst["hklb"];
@@ -185,7 +185,7 @@ namespace AppEtbj
                     //随访医生
                     if (!string.IsNullOrEmpty(requst["sfys"]))
                     {
-                        strWhere.Append(" and sfjl.sfys=''" + SqlSafe(requst["sfys"]) + "'' ");
+                        strWhere.Append(" and sfjl.sfys=''" + SqlValue(requst["sfys"]) + "'' ");
                     }
 
                     //年龄
@@ -259,13 +259,13 @@ namespace AppEtbj
                     //高危类别
                     if (!string.IsNullOrEmpty(requst["gwlb"]))
                     {
-                        strWhere.Append(" and gweza.gwlb= ''" + SqlSafe(requst["gwlb"]) + "'' ");
+                        strWhere.Append(" and gweza.gwlb= ''" + SqlValue(requst["gwlb"]) + "'' ");
                     }
 
                     //上次检查结果
                     if (!string.IsNullOrEmpty(requst["zhg"])&& requst["zhg"]!="不限")
                     {
-                        strWhere.Append(" and gweza.zhg=''" + SqlSafe(requst["zhg"]) + "''");
+                        strWhere.Append(" and gweza.zhg=''" + SqlValue(requst["zhg"]) + "''");
                     }
 
                     //结案
@@ -334,12 +334,12 @@ namespace AppEtbj
                     {
                         // Matches the risk-factor text of the open gwys row as a substring, so a
                         // partial name also matches.
-                        strWhere.Append(" and  ( select  gwys from   " + DbHelper._ET + ".dbo.sj_etbj_gweza_gwys where gwezaid=gweza.gwezaid  and zt=0  )like '%" + SqlSafe(requst["gwys"]) + "%' ");
+                        strWhere.Append(" and  ( select  gwys from   " + DbHelper._ET + ".dbo.sj_etbj_gweza_gwys where gwezaid=gweza.gwezaid  and zt=0  )like '%" + SqlValue(requst["gwys"]) + "%' ");
                     }
                     //处理措施
                     if (!string.IsNullOrEmpty(requst["clcs"]))
                     {
-                        strWhere.Append(" and gweza.clcs= ''" + SqlSafe(requst["clcs"]) + "'' ");
+                        strWhere.Append(" and gweza.clcs= ''" + SqlValue(requst["clcs"]) + "'' ");
                     }
 
                     //查询范围
@@ -357,7 +357,7 @@ namespace AppEtbj
                         }
                         else
                         {
-                            strWhere.Append(" and gweza.ly=''" + SqlSafe(requst["daly"]) + "'' ");
+                            strWhere.Append(" and gweza.ly=''" + SqlValue(requst["daly"]) + "'' ");
                         }
                     }
                     if (!string.IsNullOrEmpty(requst["zyet"]))
@@ -374,14 +374,14 @@ namespace AppEtbj
 
                     if (!string.IsNullOrEmpty(requst["glys"]))
                     {
-                        strWhere.Append(" and gweza.glys =''" + SqlSafe(requst["glys"]) + "'' ");
+                        strWhere.Append(" and gweza.glys =''" + SqlValue(requst["glys"]) + "'' ");
                     }
                     if (!string.IsNullOrEmpty(requst["sfdwid"]))
                     {
                         // This opens a parenthesised OR group. The ")" is appended only inside the
                         // jddwid block below, so the group is closed only when jddwid is also
                         // supplied.
-                        strWhere.Append(" and ( sfjl.sfdwid = ''" + SqlSafe(requst["sfdwid"]) + "''");
+                        strWhere.Append(" and ( sfjl.sfdwid = ''" + SqlValue(requst["sfdwid"]) + "''");
 
                     }
                     
@@ -390,11 +390,11 @@ namespace AppEtbj
                     {
                         if (!string.IsNullOrEmpty(requst["gsdwid"]))
                         {
-                            strWhere.Append(" or  xse.gsdwid = ''" + SqlSafe(requst["gsdwid"]) + "''");
+                            strWhere.Append(" or  xse.gsdwid = ''" + SqlValue(requst["gsdwid"]) + "''");
                         }
                         if (!string.IsNullOrEmpty(requst["dqgljgid"]))
                         {
-                            strWhere.Append(" or  gweza.dqgljgid = ''" + SqlSafe(requst["dqgljgid"]) + "''");
+                            strWhere.Append(" or  gweza.dqgljgid = ''" + SqlValue(requst["dqgljgid"]) + "''");
                         }
                         // Closes the group opened under sfdwid. gsdwid and dqgljgid are OR-ed into
                         // that group only when they are present.
@@ -487,19 +487,9 @@ namespace AppEtbj
         }
 
         /// <summary>
-        /// 去除查询值中的单引号
-        /// </summary>
-        private static string SqlSafe(string value)
-        {
-            // Removes every single quote, so a value cannot close the literal it is placed in.
-            // Null passes through as null.
-            return value == null ? null : value.Replace("'", "");
-        }
-
-        /// <summary>
         /// 排序字段只允许字母、数字、下划线和点
         /// </summary>
-        private static string SafeSortName(string name, string fallback)
+        private static string SafeSortNameAscii(string name, string fallback)
         {
             if (string.IsNullOrEmpty(name)) return name;
             // A sort name may contain only letters, digits, "_" and ".". Anything else is replaced

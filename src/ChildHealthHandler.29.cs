@@ -60,7 +60,7 @@ namespace AppEtbj
                         if (!string.IsNullOrEmpty(requst["sortOrder"]))
                         {
                             SortOrder = SortDirection(requst["sortOrder"]);//datagrid插件回发过来的分页排序方式 desc为倒序 asc为正序
-                            sortName = SortField(requst["sortName"], sortName);  //datagrid插件回发过来的分页排序字段
+                            sortName = SortFieldOrDefault(requst["sortName"], sortName);  //datagrid插件回发过来的分页排序字段
                         }
                     }
                     if (_pageCurrent > 0)
@@ -94,7 +94,7 @@ namespace AppEtbj
                     {
                         if (requst["glzt"] == "已管")
                         {
-                            where.Append(" and gwetz.etid is not null and gwetz.nf=''" + SqlValue(requst["bbnf"]) + "''");
+                            where.Append(" and gwetz.etid is not null and gwetz.nf=''" + SqlTextNested(requst["bbnf"]) + "''");
                         }
                     }
                     #endregion
@@ -167,7 +167,7 @@ namespace AppEtbj
                         if (!string.IsNullOrEmpty(requst["sortOrder"]))
                         {
                             SortOrder = SortDirection(requst["sortOrder"]);//datagrid插件回发过来的分页排序方式 desc为倒序 asc为正序
-                            sortName = SortField(requst["sortName"], sortName);  //datagrid插件回发过来的分页排序字段
+                            sortName = SortFieldOrDefault(requst["sortName"], sortName);  //datagrid插件回发过来的分页排序字段
                         }
                     }
                     if (_pageCurrent > 0)
@@ -196,13 +196,13 @@ namespace AppEtbj
                         // '2020-01-01' and csrq < '2020-02-01'.
                         if (!string.IsNullOrEmpty(csrqm)) { where.Append(" and xse.csrq<''" + JString.GMTToLocal(csrqm).AddDays(1).ToString("yyyy-MM-dd") + "''"); }
                     }
-                    if (!string.IsNullOrEmpty(requst["kh"])) { where.Append(" and jbzl.kh=''" + SqlValue(requst["kh"]) + "'' "); }
-                    if (!string.IsNullOrEmpty(requst["xm"])) { where.Append(" and xse.xm=''" + SqlValue(requst["xm"]) + "'' "); }
-                    if (!string.IsNullOrEmpty(requst["xb"])) { where.Append(" and xse.xb=''" + SqlValue(requst["xb"]) + "'' "); }
-                    if (!string.IsNullOrEmpty(requst["mq_xm"])) { where.Append(" and xse.mq_xm=''" + SqlValue(requst["mq_xm"]) + "'' "); }
-                    if (!string.IsNullOrEmpty(requst["fq_xm"])) { where.Append(" and xse.fq_xm=''" + SqlValue(requst["fq_xm"]) + "'' "); }
+                    if (!string.IsNullOrEmpty(requst["kh"])) { where.Append(" and jbzl.kh=''" + SqlTextNested(requst["kh"]) + "'' "); }
+                    if (!string.IsNullOrEmpty(requst["xm"])) { where.Append(" and xse.xm=''" + SqlTextNested(requst["xm"]) + "'' "); }
+                    if (!string.IsNullOrEmpty(requst["xb"])) { where.Append(" and xse.xb=''" + SqlTextNested(requst["xb"]) + "'' "); }
+                    if (!string.IsNullOrEmpty(requst["mq_xm"])) { where.Append(" and xse.mq_xm=''" + SqlTextNested(requst["mq_xm"]) + "'' "); }
+                    if (!string.IsNullOrEmpty(requst["fq_xm"])) { where.Append(" and xse.fq_xm=''" + SqlTextNested(requst["fq_xm"]) + "'' "); }
 
-                    if (!string.IsNullOrEmpty(requst["gsdwid"])) { where1.Append(" and djtz.gsdwid=''" + SqlValue(requst["gsdwid"]) + "'' "); }
+                    if (!string.IsNullOrEmpty(requst["gsdwid"])) { where1.Append(" and djtz.gsdwid=''" + SqlTextNested(requst["gsdwid"]) + "'' "); }
                     if (!string.IsNullOrEmpty(requst["ja"]))
                     {
                         if (requst["ja"] == "已结案") where1.Append(" and djtz.ja=1 ");
@@ -256,11 +256,11 @@ namespace AppEtbj
                         // This concatenates the child's active risk factors, like the gwys column,
                         // and then does a substring match. A factor whose name contains another
                         // factor's name also matches.
-                        if (requst["gwys"] != "不限") where.Append(@" and ( select replace(gwys,''<gwys>'','''')+'';''  from   " + DbHelper._ET + ".dbo.sj_etbj_gweza_gwys where gwezaid=gweza.gwezaid  and zt=0 FOR XML PATH('''')) like ''%" + SqlValue(requst["gwys"]) + "%''");
+                        if (requst["gwys"] != "不限") where.Append(@" and ( select replace(gwys,''<gwys>'','''')+'';''  from   " + DbHelper._ET + ".dbo.sj_etbj_gweza_gwys where gwezaid=gweza.gwezaid  and zt=0 FOR XML PATH('''')) like ''%" + SqlTextNested(requst["gwys"]) + "%''");
                     }
                     if (!string.IsNullOrEmpty(requst["tznf"]))
                     {
-                        if (requst["tznf"] != "不限") where.Append(" and djtz.nf=''" + SqlValue(requst["tznf"]) + "'' ");
+                        if (requst["tznf"] != "不限") where.Append(" and djtz.nf=''" + SqlTextNested(requst["tznf"]) + "'' ");
                     }
                     string tzlb = requst["tzlb"];  //台账户籍类别
                     // This uses the stored ledger hklb codes. These are the same codes gwetzAciton
@@ -279,7 +279,7 @@ namespace AppEtbj
                         if (requst["daly"] == "散居") { where.Append(" and gweza.ly=''健康体检'' "); }
                         if (requst["daly"] == "集体") { where.Append(" and (gweza.ly=''在园体检'' or gweza.ly=''入园体检'' ) "); }
                     }
-                    if (!string.IsNullOrEmpty(requst["jdys"])) { where.Append(" and gweza.jdys=''" + SqlValue(requst["jdys"]) + "'' "); }
+                    if (!string.IsNullOrEmpty(requst["jdys"])) { where.Append(" and gweza.jdys=''" + SqlTextNested(requst["jdys"]) + "'' "); }
                     if (!string.IsNullOrEmpty(requst["zc"]))
                     {
                         if (requst["zc"] == "是") where1.Append(" and djtz.zc = 1"); else if (requst["zc"] == "否") where1.Append(" and djtz.zc = 0");
@@ -332,18 +332,6 @@ namespace AppEtbj
         #endregion 助力儿童和家庭清单列表
 
         /// <summary>
-        /// 转义拼入动态SQL的查询值
-        /// </summary>
-        private static string SqlValue(string value)
-        {
-            // Each quote becomes four, so it still reads as one escaped quote after the text is
-            // unquoted once more. This matches the doubled quotes in the where strings. Null is
-            // returned as null and never reaches a condition, because every caller checks
-            // IsNullOrEmpty first.
-            return value == null ? value : value.Replace("'", "''''");
-        }
-
-        /// <summary>
         /// 排序方式只允许asc或desc
         /// </summary>
         private static string SortDirection(string value)
@@ -356,7 +344,7 @@ namespace AppEtbj
         /// <summary>
         /// 排序字段只允许字段名
         /// </summary>
-        private static string SortField(string value, string defaultValue)
+        private static string SortFieldOrDefault(string value, string defaultValue)
         {
             // A dot is allowed so that alias-qualified columns such as "xse.csrq" still pass.
             // Anything else, including spaces or brackets, falls back to the default column.

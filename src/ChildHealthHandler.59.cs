@@ -27,7 +27,7 @@ namespace AppEtbj
             try
             {
                 if (bLoginCzy.AppCheckOperator(currentOperator, "sj_et_tzda", DataOperational.browse.ToString(),
-                                  out strCode, out strMsg))
+                                  ref strCode, ref strMsg))
                 {
                     ArrayList sqlList = new ArrayList();
 
@@ -72,7 +72,7 @@ namespace AppEtbj
 
                     if (string.IsNullOrEmpty(strMsg))
                     {
-                        if (DbHelper.ExecuteSqlTranVal(sqlList, out strMsg))
+                        if (DbHelper.ExecuteSqlTranVal(sqlList, ref strMsg))
                         {
                             DbHelper.ExecuteSqlTran(sqlList);
                             strMsg = "数据合并成功";
@@ -99,7 +99,7 @@ namespace AppEtbj
         public string getxygweZaid()
         {
             try {
-                if (bLoginCzy.AppCheckOperator(currentOperator, "sj_etbj_za_gwe", DataOperational.browse.ToString(), out strCode, out strMsg))   
+                if (bLoginCzy.AppCheckOperator(currentOperator, "sj_etbj_za_gwe", DataOperational.browse.ToString(), ref strCode, ref strMsg))   
                 {
                     string etid = requst["etid"];
 
@@ -127,7 +127,7 @@ namespace AppEtbj
         public string SaveXyGweda()
         {
             try {
-                if (bLoginCzy.AppCheckOperator(currentOperator, "sj_etbj_za_gwe", DataOperational.browse.ToString(), out strCode, out strMsg))
+                if (bLoginCzy.AppCheckOperator(currentOperator, "sj_etbj_za_gwe", DataOperational.browse.ToString(), ref strCode, ref strMsg))
                 {
                     strMsg = string.Empty;
                     ArrayList sqlList = new ArrayList();
@@ -638,8 +638,8 @@ namespace AppEtbj
         {
             try
             {
-                if (bLoginCzy.AppCheckOperator(currentOperator, "sj_etbj_za_gwe", DataOperational.delete.ToString(), out strCode,
-                    out strMsg))
+                if (bLoginCzy.AppCheckOperator(currentOperator, "sj_etbj_za_gwe", DataOperational.delete.ToString(), ref strCode,
+                    ref strMsg))
                 {
                     strMsg = string.Empty;
                     string zaid = requst["zaid"];
@@ -669,7 +669,7 @@ namespace AppEtbj
                                 DbHelper.ExecuteSql(" delete from " + DbHelper._ET + ".dbo.sj_etbj_za_gwefz where zaid='" +
                                                     model.zaid + "' ");
 
-                                if (DbHelper.ExecuteSqlTranVal(sqlList, out strMsg))
+                                if (DbHelper.ExecuteSqlTranVal(sqlList, ref strMsg))
                                 {
                                     DbHelper.ExecuteSqlTran(sqlList);
                                     strCode = StatusCode._200;

@@ -164,7 +164,7 @@ namespace AppEtbj
                             _SqlWhere.Append(" and xse.jtzz_dqid like ''" + _dqguid + "%''");
                             break;
                         case "gsd":
-                            _SqlWhere.Append(" and xse.dqid like ''" + _dqguid + "%''");
+                            _SqlWhere.Append(" and xse.gsd_dqid like ''" + _dqguid + "%''");
                             break;
                         case "mq_hkdz":
                             _SqlWhere.Append(" and jbqk.mq_hkdz_dqid ''" + _dqguid + "%''");
@@ -395,7 +395,7 @@ namespace AppEtbj
                             _SqlWhere.Append(" and xse.jtzz_dqid like ''" + _dqguid + "%''");
                             break;
                         case "gsd":
-                            _SqlWhere.Append(" and xse.dqid like ''" + _dqguid + "%''");
+                            _SqlWhere.Append(" and xse.gsd_dqid like ''" + _dqguid + "%''");
                             break;
                         case "mq_hkdz":
                             _SqlWhere.Append(" and jbqk.mq_hkdz_dqid ''" + _dqguid + "%''");

@@ -67,7 +67,7 @@ namespace AppEtbj.Tests
         {
             DbHelper.ExecuteSql("delete from sj_user_zxyy where yyid='t4y'; insert into sj_user_zxyy (yyid,yhid,dwid,ksid,yy_xmlx,rq,xm,zt) values ('t4y','1','3301001','01','个人','2025-05-01','王','0')");
             Assert.Equal("200", (string)Chh("action=QueryAppointments&yy_xmlx=" + U("个人"))["code"]);
-            Assert.Equal("400", (string)Chh("action=QueryAppointments&yy_xmlx=" + U("团体") + "&yeyid=none")["code"]);
+            Assert.Equal("400", (string)Chh("action=QueryAppointments&yy_xmlx=" + U("个人") + "&yy_xmmc=none")["code"]);
         }
 
         [Theory]
