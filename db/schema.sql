@@ -162,13 +162,13 @@ create table sj_jtet_kb_ettj (
 -- 台账档案 (ledger of managed children). .4.cs:630, .7.cs:387, .30.cs:122, .33.cs:285-290/329/535-547/552-573/659-663,
 -- .35.cs:79/83. No key column is used in scope.
 create table sj_et_tzda (
-    etid varchar(50), yhid varchar(50), dwid varchar(50),
-    zrys varchar(50),          -- 责任医生 (name; compared with a request value)
-    ja smallint,               -- 结案 (tzda.ja=0/1)
-    lrgldwmc varchar(100),     -- 录入管理单位名称 (shown as tzdw)
-    nf int,                    -- 年份 (shown as tznf)
-    zt smallint default 0,
-    zc smallint default 0, ly varchar(50));
+    etid varchar not null, yhid varchar, bh int, bxian smallint, csqx smallint, dwid varchar, gsdwid varchar,
+    hc smallint, hkdz_dqfhmc varchar, hkdz_dqid varchar, hkdz_mx varchar, hklb varchar, ja smallint default 0,
+    jarq timestamp, jayy varchar, jkda_jdrq timestamp, jkdabh smallint, lrgldwmc varchar, lrglrq timestamp,
+    lset smallint, ly varchar, lydm varchar, lywyfs varchar, nf int, sd smallint, sdczyid varchar, sdczyjb int,
+    sdsj timestamp, xs_bbtnz smallint, xs_jd smallint, xs_qt smallint, xs_tlsc smallint, xsefs varchar,
+    xsepsf smallint, zc smallint default 0, zg_etsw smallint, zg_xsesw smallint, zg_xsesw_7t smallint, zrys varchar,
+    zt smallint default 0);
 
 -- 集体儿童 学籍 (kindergarten enrolment). .4.cs:626/630
 create table sj_jtet_xj (
@@ -191,9 +191,22 @@ create table sj_ycf_ck_xsedj (
 -- 幼儿园. Only its alias "yey" appears: .35.cs:187 "yey.gsdwid_zxxx" (the join is built by a caller outside the
 -- scope; yeyid as its key is a guess from sj_jtet_kb_ettj.yeyid).
 create table sj_jtet_yey (
-    yeyid varchar(50) primary key, yhid varchar(50), dwid varchar(50),
-    gsdwid_zxxx varchar(50),
-    zt smallint default 0, mc varchar(100), gsd_dqid varchar(20));
+    yeyid varchar primary key, yhid varchar, bans smallint, bjsmj numeric, bjssbqq smallint, bjys_jz smallint,
+    bjys_zz smallint, bm varchar, cjczyid varchar, cjczyxm varchar, cjfl varchar, dwid varchar, frdb varchar,
+    gsd_arrdqid varchar, gsd_dqfhmc varchar, gsd_dqid varchar, gsdwid_wsfwzx varchar, gsdwid_zxxx varchar,
+    gszxxx varchar, gxczyxm varchar, gxrq timestamp, jb varchar, jbqk_lb varchar, ksbj varchar,
+    last_modified timestamp, lxdh varchar, lxr varchar, mc varchar, mc_jc varchar, nf varchar, pjnl smallint,
+    pybm varchar, rs_bjy int, rs_byy smallint, rs_csy smallint, rs_js smallint, rs_qt smallint, rs_sgz int,
+    rs_whcd_bk smallint, rs_whcd_cz smallint, rs_whcd_dz smallint, rs_whcd_gz smallint, rs_yz smallint,
+    rs_zgzs smallint, sj varchar, sqtb int, ty smallint, wsbjhgdw smallint, wsbjtzs smallint, wsbjzdjq smallint,
+    xdz_arrdqid varchar, xdz_dqfhmc varchar, xdz_dqid varchar, xz varchar, yygl_dlss smallint, yygl_ssdcfx smallint,
+    zt smallint default 0, zyet_02 int, zyet_23 int, zyet_34 int, zyet_45 int, zyet_56 int, zyet_6 int, zyet_zs int,
+    zzjgdm varchar,
+    dz varchar, bjys_xm varchar, bjys_xb varchar, bjys_gznx varchar, bjys_sgpxsj varchar, bjys_zc varchar,
+    bjy_xm varchar, bjy_xb varchar, bjy_gznx varchar, bjy_sgpxsj varchar, bjy_zc varchar,
+    rs_byy_sgpxz int, rs_csy_sgpxz int,
+    jbqk_bjry_bjys_pxzwgq int, jbqk_bjry_bjys_pxzgq int, jbqk_bjry_bjys_wpx int,
+    jbqk_bjry_bjy_pxzwgq int, jbqk_bjry_bjy_pxzgq int, jbqk_bjry_bjy_wpx int);
 
 -- fun_sznl(出生日期, 日期, 类型) -> 实足年龄 text. Called once: .4.cs:626 "fun_sznl(xse.csrq,getdate(),'2') as sznl".
 -- Same rule as BusinessLogic.ChildBasicBusiness.SZNL: whole months (one less when the day of month is not reached),
@@ -393,13 +406,16 @@ create table dm_xtgl_xtsz_local (
 -- .65.cs:161-182 (sfjl.sfrq sffs zhg), .3.aspx.cs:83/101 (sfjl.rq jbzd zdjy sfdwmc sfys), :239/244 (sfjl.rq), :258 (sfjl.sjid).
 -- rq and sfrq are both kept: .3.aspx.cs reads sfjl.rq where .64/.65 read sfjl.sfrq (see report).
 create table sj_etbj_gweza_sfjl (
-    sjid varchar(50) primary key, yhid varchar(50), dwid varchar(50), gwezaid varchar(50),
-    sfrq timestamp,            -- 随访日期
-    rq timestamp,              -- only .3.aspx.cs uses this name (slip for sfrq?)
-    yyrq timestamp,            -- 下次预约日期
-    sznl varchar(50), sffs varchar(50), sjmc varchar(100), zhg varchar(50),
-    jbzd varchar(500), zdjy varchar(1000), sfdwmc varchar(100), sfys varchar(50),
-    last_modified timestamp, zt smallint default 0);
+    sjid varchar primary key, yhid varchar, cjrq timestamp, dwid varchar, gwezaid varchar, gxczyxm varchar,
+    gxrq timestamp, jbzd varchar, last_modified timestamp, lrr varchar, nl smallint, rq timestamp, sc numeric,
+    sc_lcpj1 varchar, sc_lcpj6 varchar, scczyid varchar, scczyxm varchar, scrq timestamp, sfdwid varchar,
+    sfdwmc varchar, sffs varchar, sfjl varchar, sfys varchar, sgtz_lcpj1 varchar, sgtz_lcpj6 varchar, sjmc varchar,
+    sznl varchar, tz numeric, tz_lcpj1 varchar, tz_lcpj6 varchar, xss smallint, xss_pj varchar, xxb_hgxdc smallint,
+    xxb_xxbhd_ysz numeric, xxb_xxbhd_yxz numeric, xxb_xzcc varchar, xxb_xztz smallint, xxb_xztz_jl varchar,
+    yl smallint, yyrq timestamp, yyrq_xingq varchar, yyys varchar, za_bjzd varchar, za_fpe smallint, za_glb smallint,
+    za_px smallint, za_xxb smallint, za_yybl smallint, zdjy varchar, zhg varchar, zhg_qt varchar, zt smallint default 0,
+    sfrq timestamp generated always as (rq) stored,
+    fwdx varchar);
 
 -- 儿童保健 预约通知: .34.cs:394-437/513-514 (yytz.etid zt yyrq lbmc gb, yytz.*). Key sjid (.24.cs:680 GetModel by sjid).
 -- The AppointmentNotice model (.62.cs:640-700, outside the scope) will also write: cjczyid cjczyxm cjrq dxtz_bjzs dxtz_yy
@@ -442,13 +458,36 @@ create table sj_etbj_zae (
 -- zaefz.zt=0", fields zae.zaid etid zabh, zaefz.fzrq sznl yyrq tz tz_lcpj1 sc sc_lcpj1 sgtz_lcpj1, fzdwmc fzys (unqualified);
 -- .65.cs:531/535 fzrq (unqualified), :540 zae.ja. sj_etbj_za_gwe must not get fzrq/fzdwmc/fzys.
 create table sj_etbj_za_gwe (
-    zaid varchar(50) primary key, yhid varchar(50), dwid varchar(50), etid varchar(50),
-    zabh varchar(50), ja smallint default 0, zt smallint default 0);
+    zaid varchar(50) primary key, yhid varchar(50), blxhd smallint, bscsr varchar(500), cjczyxm varchar(50), cjrq timestamp,
+    dwid varchar(50), etid varchar(50), fzjc varchar(500), gwejd smallint, gwfj_jb smallint, gwfj_mc varchar(50),
+    gwys_ch varchar(500), gwys_cq varchar(500), gwys_cs varchar(500), gwys_qt varchar(500), gxczyxm varchar(50), gxrq timestamp,
+    hd_jsts int, hd_shts int, hd_zts int, ja smallint default 0, jadwmc varchar(200), jarq timestamp, jays varchar(50),
+    jayy varchar(500), jddwid varchar(50), jddwmc varchar(200), jdrq timestamp, jdys varchar(50), jztl_sznl varchar(50),
+    jztl_yl numeric(10,2), last_modified timestamp, lybsc_cl varchar(500), lybsc_clcs varchar(500), lybsc_fww_szzc varchar(500),
+    lybsc_fww_szzc_yc smallint, lybsc_fww_tt varchar(500), lybsc_fww_tt_yc smallint, lybsc_jzl_ysz varchar(500),
+    lybsc_jzl_ysz_yc smallint, lybsc_jzl_yxz varchar(500), lybsc_jzl_yxz_yc smallint, lybsc_jzl_zsz varchar(500),
+    lybsc_jzl_zsz_yc smallint, lybsc_jzl_zxz varchar(500), lybsc_jzl_zxz_yc smallint, lybsc_qt varchar(500),
+    lybsc_stjc_rlfy varchar(500), lybsc_stjc_rlfy_yc smallint, lybsc_stjc_sfy varchar(500), lybsc_stjc_sfy_yc smallint,
+    lybsc_stjc_tfy varchar(500), lybsc_stjc_tfy_yc smallint, lybsc_yczs varchar(500), lybsc_yczs_yc smallint,
+    lybsc_yww_lqtt varchar(500), lybsc_yww_lqtt_yc smallint, nl smallint, scdwid varchar(50), scdwmc varchar(200),
+    scsj timestamp, scys varchar(50), sznl varchar(50), yl smallint, zabh varchar(50), zd varchar(500), zg smallint,
+    zgdwmc varchar(200), zgrq timestamp, zgys varchar(50), zgyy varchar(500), zhg varchar(50), zqyc_45ybzw smallint,
+    zqyc_6ybxt smallint, zqyc_jnfz smallint, zqyc_prkl smallint, zqyc_qt smallint, zqyc_smyc smallint, zqyc_xdt smallint,
+    zqyc_yczssm smallint, zqyc_zfyds smallint, zqyc_ztycyl smallint, zt smallint default 0);
 create table sj_etbj_za_gwefz (
-    fzid varchar(50) primary key, yhid varchar(50), dwid varchar(50), zaid varchar(50),
-    fzrq timestamp, sznl varchar(50), yyrq timestamp,
-    tz numeric(6,2), tz_lcpj1 varchar(50), sc numeric(6,1), sc_lcpj1 varchar(50), sgtz_lcpj1 varchar(50),
-    fzdwmc varchar(100), fzys varchar(50), zt smallint default 0);
+    fzid varchar(50) primary key, yhid varchar(50), dwid varchar(50), fzdwid varchar(50), fzdwmc varchar(200), fzrq timestamp,
+    fzys varchar(50), gwys_ch varchar(500), gwys_cq varchar(500), gwys_cs varchar(500), gycs varchar(500), jztl_sznl varchar(50),
+    jztl_yl numeric(10,2), last_modified timestamp, lybsc_cl varchar(500), lybsc_clcs varchar(500), lybsc_fww_szzc varchar(500),
+    lybsc_fww_szzc_yc smallint, lybsc_fww_tt varchar(500), lybsc_fww_tt_yc smallint, lybsc_jzl_ysz varchar(500),
+    lybsc_jzl_ysz_yc smallint, lybsc_jzl_yxz varchar(500), lybsc_jzl_yxz_yc smallint, lybsc_jzl_zsz varchar(500),
+    lybsc_jzl_zsz_yc smallint, lybsc_jzl_zxz varchar(500), lybsc_jzl_zxz_yc smallint, lybsc_qt varchar(500),
+    lybsc_stjc_rlfy varchar(500), lybsc_stjc_rlfy_yc smallint, lybsc_stjc_sfy varchar(500), lybsc_stjc_sfy_yc smallint,
+    lybsc_stjc_tfy varchar(500), lybsc_stjc_tfy_yc smallint, lybsc_yczs varchar(500), lybsc_yczs_yc smallint,
+    lybsc_yww_lqtt varchar(500), lybsc_yww_lqtt_yc smallint, lybsc_zz varchar(500), nl smallint, qtjc varchar(500),
+    sc numeric(6,1), sc_lcpj1 varchar(50), sc_lcpj6 varchar(500), sgtz_lcpj1 varchar(50), sgtz_lcpj6 varchar(500),
+    sjydjc varchar(500), sznl varchar(50), tgfypj varchar(500), tz numeric(6,2), tz_lcpj1 varchar(50), tz_lcpj6 varchar(500),
+    xlfypg varchar(500), yl smallint, yyrq timestamp, yyrq_xiqi varchar(50), zaid varchar(50), zg varchar(50), zhpg varchar(500),
+    zt smallint default 0, gsdwid varchar(50));
 
 -- 集体儿童 班级: .3.aspx.cs:95/106 "left join sj_jtet_bj bj on bj.bjid=ettj.bjid and bj.yeyid=yey.yeyid and bj.zt=0", bj.mc, bj.bh.
 create table sj_jtet_bj (
@@ -817,6 +856,17 @@ create table sj_et_xxb_hgxdc (
     jtzz_dqfhmc varchar, jtzz_dqid varchar, jtzz_mx varchar, jzs varchar, jzs_mx varchar, mq_nl smallint, mq_whcd varchar,
     nl smallint, scczyxm varchar, scrq timestamp, sznl varchar, yc smallint, ycs varchar, ycs_mx varchar, yl smallint, yq_xg varchar,
     yq_ys varchar, yq_yyjc varchar, yz varchar, yz_gfjc varchar, yz_hb varchar, yz_yd varchar, yz_yw varchar, zt smallint);
+
+-- 高危儿统计报表
+create table sj_etbj_bb_gweza (
+    sjid varchar(50) primary key, yhid varchar(50), bblx varchar(50), cjczyxm varchar(50), dl varchar(50), dqfhjc varchar(200),
+    dqfhmc varchar(200), dqid varchar(50), dqmc varchar(200), dwid varchar(50), fw varchar(50), gll numeric(10,2), gls int,
+    gxczyxm varchar(50), gxrq timestamp, hklb varchar(50), ja_dm smallint, ja_mc varchar(50), jas int, jxdntzgl varchar(500),
+    last_modified timestamp, ls_csdtz int, ls_fffx int, ls_fxdgr int, ls_fy int, ls_hdqglb int, ls_hfqglb int, ls_qdpx int,
+    ls_qt int, ls_xtjx int, ls_xxb int, ls_yybl_dtz int, ls_yybl_szch int, ls_yybl_xs int, ls_yybl_yzyybl int, ls_zc int,
+    ls_zls int, ls_zx int, ls_zzdpx int, ly varchar(50), nf varchar(50), qsrq timestamp, sd smallint, sd_czyxm varchar(50),
+    sjjb int, sjjbmc varchar(50), xzdqid varchar(50), xzs int, yf varchar(50), zs int, zt smallint default 0, zzrq timestamp,
+    ja smallint generated always as (ja_dm) stored);
 
 -- vw_et_mzgzt_hs / vw_et_mzgzt_add: registrations of sj_mz_ghdj with the child's record status
 create view vw_et_mzgzt_hs as
