@@ -4,8 +4,8 @@
 -- 操作员、权限、单位、地区、科室
 create table dm_xtgl_czy (czyid varchar(50) primary key, yhid varchar(50), dwid varchar(50), xm varchar(50), mc varchar(50), ryid varchar(50), lxdh varchar(50), zt smallint default 0);
 create table dm_xtgl_czyqx (yhid varchar(50), czyid varchar(50), bm varchar(100), czfs varchar(20));
-create table dm_xtgl_dwdm (dwid varchar(50) primary key, yhid varchar(50), mc varchar(100), dqid varchar(20), dqid_xq varchar(20), gl_jb int, xzdqid varchar(20), gl smallint default 0, zt smallint default 0);
-create table dm_xtgl_xzdq (dqid varchar(20) primary key, yhid varchar(50), dqmc varchar(100), dqfhmc varchar(200), arrdqid varchar(100), xian varchar(50), xiang varchar(50), cun varchar(50), xzdqid varchar(20), zt smallint default 0);
+create table dm_xtgl_dwdm (dwid varchar(50) primary key, yhid varchar(50), mc varchar(100), dqid varchar(20), dqid_xq varchar(20), gl_jb int, xzdqid varchar(20), gl smallint default 0, zt smallint default 0, dm varchar(50));
+create table dm_xtgl_xzdq (dqid varchar(20) primary key, yhid varchar(50), dqmc varchar(100), dqfhmc varchar(200), arrdqid varchar(100), xian varchar(50), xiang varchar(50), cun varchar(50), xzdqid varchar(20), zt smallint default 0, ty smallint default 0);
 create table dm_xtgl_dwdm_bmks (ksid varchar(50) primary key, yhid varchar(50), dwid varchar(50), mc varchar(100), zt smallint default 0);
 
 -- 健康卡、孕产妇基本资料
@@ -70,7 +70,7 @@ create table sj_etbj_jkjc (
     tl_z varchar, tsjc_sjxt varchar, tw numeric, tw_pj varchar, tz numeric, tz_bfpj1 varchar, tz_bfpj2 varchar, tz_lcpj1 varchar,
     tz_lcpj2 varchar, tz_lcpj6 varchar, wg_sl_you numeric, wg_sl_zuo numeric, wssd int, wyfs varchar, xf varchar, xf_yc_mx varchar,
     xinqi varchar, xss smallint, xss_pj varchar, xtxkgjsc varchar, yan_btt varchar, yl int, ys smallint, ysyj varchar, yszd varchar,
-    ywg varchar, ywg_mx varchar, yyrq timestamp, yyys varchar, zdlr varchar, zt smallint, zz varchar, zz_jgks varchar, zz_yy varchar);
+    ywg varchar, ywg_mx varchar, yyrq timestamp, yyys varchar, zdlr varchar, zt smallint, zz varchar, zz_jgks varchar, zz_yy varchar, jb_qt smallint);
 create table sj_et_jtfs (
     sjid varchar primary key, yhid varchar, aspf_bx smallint, bi varchar, bi_yc varchar, cjczyid varchar, cjczyxm varchar, cjrq timestamp,
     cncs smallint, cnl int, csqk_cq smallint, csqk_pgc smallint, csqk_qt smallint, csqk_qt_mx varchar, csqk_sc smallint, csqk_sdt smallint,
@@ -867,6 +867,118 @@ create table sj_etbj_bb_gweza (
     ls_zls int, ls_zx int, ls_zzdpx int, ly varchar(50), nf varchar(50), qsrq timestamp, sd smallint, sd_czyxm varchar(50),
     sjjb int, sjjbmc varchar(50), xzdqid varchar(50), xzs int, yf varchar(50), zs int, zt smallint default 0, zzrq timestamp,
     ja smallint generated always as (ja_dm) stored);
+
+-- 台账随访、异动；儿童统计报表
+-- 台账体检随访 (ledger checkups): ChildFollowUpRecord / bSjettzsf, key tjid. .57.cs:388-470 (tzsf, tzsfdelete),
+-- GetFollowUpGrid .57.cs:561-600 (select * where zt=0 and yhid=.. and etid=.. order by tjrq).
+create table sj_et_tzsf (
+    tjid varchar primary key, yhid varchar, cjczyxm varchar, cjrq timestamp, dwid varchar, etid varchar, gwys varchar,
+    gxczyxm varchar, gxrq timestamp, nl smallint, sgtz_lcpj1 varchar, sgtz_lcpj2 varchar, sgtz_lcpj6 varchar, sznl varchar,
+    tgfypj varchar, tjdwid varchar, tjdwmc varchar, tjrq timestamp, tjys varchar, tz numeric, tz_lcpj1 varchar,
+    tz_lcpj2 varchar, tz_lcpj6 varchar, xss smallint, xss_pj varchar, yl int, zt smallint default 0);
+
+-- 台账动态 (the child's latest ledger status: 本县/外流/失访/幼儿园): ChildTrackingDetail / bSjettzdt, key etid.
+-- .57.cs:141-185 (lrgl) and 231-272 (dtbg) build a new row without any id and write it with
+-- InsertUpdateSqlForValue, so the only key that works is etid: one row per child, overwritten on each change.
+create table sj_et_tzdt (
+    etid varchar primary key, yhid varchar, dtdm varchar, dtmc varchar, dwid varchar, dz_mx varchar,
+    last_gxczyxm varchar, last_modified timestamp, rq timestamp, tzdt varchar, zt smallint default 0);
+
+-- vw_et_tzda (cxlb=tzcx) and vw_et_tzda_jbzl (cxlb=xxcx): BuildRecordGrid .56.cs:17-300, select * paged on etid,
+-- default order csrq. Filter columns: csrq kh xm xb mq_xm fq_xm gsdwid ja(1/0) hkdz_dqid jtzz_dqid gsd_dqid
+-- fq_hkdz_dqid mq_hkdz_dqid dqid nl zt glzt(已管理/未管理) lrgldwmc ly nf hklb zrys. The rest are display columns.
+--   nl: full years at today (台账年龄 0..6, 7+).
+--   dqid: region of the owning unit (dm_xtgl_dwdm.dqid); a guess, the code only ORs/ANDs it with the other regions.
+--   fq_hkdz_dqid: no table holds the father's household region (sj_et_xse and sj_et_xse_jbqk have none): null, so
+--     dqlx=以上都是 (all regions alike) finds nothing.
+-- vw_et_tzda: one row per ledger row of a live child; zt is the ledger's (qxgl sets it to 1, .57.cs:195), so
+-- delete=已删除 lists the children taken off the ledger; glzt follows zt. ja, hklb, ly, nf, zrys are the ledger's.
+create view vw_et_tzda as
+select tzda.etid, xse.yhid, tzda.bh, jbzl.kh, xse.xm, xse.xb, xse.csrq, xse.mq_xm, xse.fq_xm, xse.lxdh, xse.lxdh_mq,
+       date_part('year', age(localtimestamp, xse.csrq))::int as nl, jbzl.sznl,
+       tzda.gsdwid, gsdw.mc as gsdwmc, gsdw.dqid, xse.gsd_dqid, xse.gsd_dqfhmc,
+       coalesce(tzda.hkdz_dqid, xse.hkdz_dqid) as hkdz_dqid, coalesce(tzda.hkdz_dqfhmc, xse.hkdz_dqfhmc) as hkdz_dqfhmc,
+       coalesce(tzda.hkdz_mx, xse.hkdz_mx) as hkdz_mx, xse.jtzz_dqid, xse.jtzz_dqfhmc, xse.jtzz_mx,
+       jbqk.mq_hkdz_dqid, cast(null as varchar) as fq_hkdz_dqid,
+       tzda.hklb, tzda.nf, tzda.ly, tzda.lydm, tzda.lrglrq, tzda.lrgldwmc, tzda.zrys, tzda.ja, tzda.jarq, tzda.jayy,
+       tzda.sd, tzda.lset, tzda.hc, dt.dtmc, dt.rq as dtrq,
+       case when tzda.zt = 0 then '已管理' else '未管理' end as glzt, tzda.zt
+from sj_et_tzda tzda
+inner join sj_et_xse xse on xse.etid = tzda.etid and xse.zt = 0
+left join sj_etbj_jbzl jbzl on jbzl.etid = tzda.etid and jbzl.zt = 0
+left join sj_et_xse_jbqk jbqk on jbqk.etid = tzda.etid and jbqk.zt = 0
+left join sj_et_tzdt dt on dt.etid = tzda.etid and dt.zt = 0
+left join dm_xtgl_dwdm gsdw on gsdw.dwid = tzda.gsdwid;
+
+-- vw_et_tzda_jbzl: every child with a care record (sj_etbj_jbzl), managed or not; zt is the child's (sj_et_xse.zt),
+-- glzt = whether a live ledger row exists, ledger columns (bh hklb nf ly lrgldwmc zrys ...) null when not managed,
+-- so gldt=在管 (lrgldwmc is not null) keeps the managed ones. ja is the care record's (jbzl.ja).
+create view vw_et_tzda_jbzl as
+select xse.etid, xse.yhid, tzda.bh, jbzl.kh, xse.xm, xse.xb, xse.csrq, xse.mq_xm, xse.fq_xm, xse.lxdh, xse.lxdh_mq,
+       date_part('year', age(localtimestamp, xse.csrq))::int as nl, jbzl.sznl,
+       xse.gsdwid, gsdw.mc as gsdwmc, gsdw.dqid, xse.gsd_dqid, xse.gsd_dqfhmc,
+       xse.hkdz_dqid, xse.hkdz_dqfhmc, xse.hkdz_mx, xse.jtzz_dqid, xse.jtzz_dqfhmc, xse.jtzz_mx,
+       jbqk.mq_hkdz_dqid, cast(null as varchar) as fq_hkdz_dqid,
+       tzda.hklb, tzda.nf, tzda.ly, tzda.lydm, tzda.lrglrq, tzda.lrgldwmc, tzda.zrys, jbzl.ja, jbzl.jarq, jbzl.jayy,
+       jbzl.jdrq, jbzl.jdys, tzda.sd, tzda.lset, tzda.hc, dt.dtmc, dt.rq as dtrq,
+       case when tzda.etid is not null then '已管理' else '未管理' end as glzt, xse.zt
+from sj_et_xse xse
+inner join sj_etbj_jbzl jbzl on jbzl.etid = xse.etid and jbzl.zt = 0
+left join sj_et_tzda tzda on tzda.etid = xse.etid and tzda.zt = 0
+left join sj_et_xse_jbqk jbqk on jbqk.etid = xse.etid and jbqk.zt = 0
+left join sj_et_tzdt dt on dt.etid = xse.etid and dt.zt = 0
+left join dm_xtgl_dwdm gsdw on gsdw.dwid = xse.gsdwid;
+
+-- issue 9 (b): report tables of ChildHealthHandler.36/.40/.58/.aspx (models ReportRecord, ReportRecord2, ReportRecord3)
+
+-- 儿童数统计报表（二测四查数据统计） (ReportRecord)
+create table sj_etbj_bb_ets (
+    sjid varchar(50) primary key, yhid varchar(50), bblx varchar(50), cjczyxm varchar(50), cjsj timestamp, dl varchar(50),
+    dqdm varchar(50), dqfhmc varchar(200), dqid varchar(50), dqmc varchar(200), dwid varchar(50), glzt varchar(50),
+    gsdxd varchar(50), hj int, hj_bm int, hj_n int, hj_v int, hklb varchar(50), ja varchar(50), nf varchar(50), nl00 int,
+    nl00_bm int, nl00_n int, nl00_v int, nl01 int, nl01_bm int, nl01_n int, nl01_v int, nl02 int, nl02_bm int, nl02_n int,
+    nl02_v int, nl03 int, nl03_bm int, nl03_n int, nl03_v int, nl04 int, nl04_bm int, nl04_n int, nl04_v int, nl05 int,
+    nl05_bm int, nl05_n int, nl05_v int, nl06 int, nl06_bm int, nl06_n int, nl06_v int, nl07 int, nl07_bm int, nl07_n int,
+    nl07_v int, nl08 int, nl08_bm int, nl08_n int, nl08_v int, nl09 int, nl09_bm int, nl09_n int, nl09_v int, nl10 int,
+    nl10_bm int, nl10_n int, nl10_v int, nl11 int, nl11_bm int, nl11_n int, nl11_v int, nl12 int, nl12_bm int, nl12_n int,
+    nl12_v int, nl13 int, nl13_bm int, nl13_n int, nl13_v int, nl14 int, nl14_bm int, nl14_n int, nl14_v int, nlfw varchar(50),
+    nlms varchar(50), sd smallint default 0, sdczyid varchar(50), sdczyjb int, sdsj timestamp, sjly varchar(50), tjsj timestamp,
+    yf varchar(50), zt smallint default 0);
+
+-- 儿童体检基本情况统计报表（基本情况清单） (ReportRecord2)
+create table sj_etbj_bb_jbqd (
+    sjid varchar(50) primary key, yhid varchar(50), bbh timestamp, bblx varchar(50), bz varchar(500), cxrs int, dl varchar(50),
+    dqfhjc varchar(200), dqfhmc varchar(200), dqid varchar(50), dqmc varchar(200), dwid varchar(50), fpl numeric(10,2),
+    gll numeric(10,2), hb_bc int, hb_bz varchar(500), hb_fp_qd int, hb_fp_zd int, hb_fp_zhd int, hb_glbhdq int, hb_glbhfq int,
+    hb_hxd_fy int, hb_hxd_sg int, hb_hxd_zy int, hb_jx int, hb_pfb int, hb_px_qd int, hb_px_zd int, hb_px_zhd int, hb_qt int,
+    hb_rs int, hb_wssqf int, hb_xhd_fx int, hb_xhd_qt int, hb_xs int, hb_xxg int, hb_yb_qt int, hb_yb_sy int, hb_yybl int,
+    hb_yybl_dtz int, hb_yybl_szch int, hb_yybl_xs int, hb_yybl_yzyybl int, hbet int, hbl numeric(10,2), hbls int,
+    hklb varchar(50), ja_dm smallint, ja_mc varchar(50), jket int, last_modified timestamp, nf varchar(50), only_cun smallint,
+    pxl numeric(10,2), qcl numeric(10,2), qd_bf int, qd_bj int, qd_bqty int, qd_dep int, qd_dts int, qd_dzz int, qd_fh int,
+    qd_glbhyz int, qd_gwwj int, qd_jmy int, qd_ls int, qd_qc int, qd_qt int, qd_rs int, qd_sq int, qsrq timestamp, sc_jzs int,
+    sc_pj1sd int, sc_pj2sd int, sc_pj3sd int, sc_pj_1sd int, sc_pj_2sd int, sc_pj_3sd int, sc_pj_jz int, sd smallint default 0,
+    sd_czyxm varchar(50), sgtz_jzs int, sgtz_pj1sd int, sgtz_pj2sd int, sgtz_pj3sd int, sgtz_pj_1sd int, sgtz_pj_2sd int,
+    sgtz_pj_3sd int, sgtz_pj_jz int, sjjb int, sjjbmc varchar(50), sjl numeric(10,2), sjrs int, ss varchar(50), tz_jzs int,
+    tz_pj1sd int, tz_pj2sd int, tz_pj3sd int, tz_pj_1sd int, tz_pj_2sd int, tz_pj_3sd int, tz_pj_jz int, xzdqid varchar(50),
+    yf varchar(50), yjrs int, ywlb varchar(50), yybll numeric(10,2), zt smallint default 0, zzrq timestamp);
+
+-- 儿童保健绩效报表 (ReportRecord3)
+create table sj_etbj_bb_jxgl (
+    sjid varchar(50) primary key, yhid varchar(50), bblx varchar(50), cjczyxm varchar(50), cjrq timestamp, dl varchar(50),
+    dwid varchar(50), etlb varchar(50), fwsj1 timestamp, fwsj2 timestamp, hklb varchar(50), jd_rs int, jk_rs int, jkjc_rs int,
+    ly varchar(50), nf varchar(50), ryjc_rs int, sd smallint default 0, sdczyid varchar(50), sdczyjb int, sdsj timestamp,
+    tjlx varchar(50), tzcp_rs int, xsefs_rs int, ybj_rs int, yf varchar(50), yyid varchar(50), yymc varchar(200),
+    zt smallint default 0, zyjc_rs int);
+
+-- Columns that these four handlers read on tables already in db/schema.sql but that schema.sql lacks
+-- ChildHealthHandler.36.cs:332 "case when jb_qt = '1'" in the branch over sj_etbj_jkjc (the sj_jtet_kb_ettj branch has it)
+-- ChildHealthHandler.aspx.cs BuildVisitStatisticsGrid, .aspx.cs:691 "xzdq.ty=0" and :656 "dwdm.dm as '代码'"
+
+-- 儿童当前未结案高危专案的高危因素（CHH.62、集体儿童）
+create or replace function etbj_getgwys_exists(p_etid text) returns varchar language sql stable as $$
+    select string_agg(g.gwys, '，' order by g.xh) from sj_etbj_gweza_gwys g
+    join sj_etbj_gweza z on z.gwezaid = g.gwezaid
+    where z.etid = p_etid and z.zt = 0 and z.ja = 0 and g.zt = 0 $$;
 
 -- vw_et_mzgzt_hs / vw_et_mzgzt_add: registrations of sj_mz_ghdj with the child's record status
 create view vw_et_mzgzt_hs as

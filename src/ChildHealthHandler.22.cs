@@ -388,7 +388,7 @@ namespace AppEtbj
                                                 {
                                                     gwzagwysMode.zdlbdm = "etbj_gweza_gwys_i";
                                                 }
-                                                if (gwzagwysMode.yslb == "II类")
+                                                if (gwzagwysMode.yslb == "Ⅱ类")
                                                 {
                                                     gwzagwysMode.zdlbdm = "etbj_gweza_gwys_ii";
                                                 }

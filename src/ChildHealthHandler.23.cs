@@ -470,7 +470,7 @@ namespace AppEtbj
                                         {
                                             model.zdlbdm = "etbj_gweza_gwys_i";
                                         }
-                                        if (model.yslb == "II类")
+                                        if (model.yslb == "Ⅱ类")
                                         {
                                             model.zdlbdm = "etbj_gweza_gwys_ii";
                                         }

@@ -817,14 +817,5 @@ namespace AppEtbj
             return JString.CallBackCode(strCode, strMsg, "data", _json.ToString().TrimEnd(','));
         }
 
-        /// <summary>
-        /// Doubles single quotes so that a value can sit inside a SQL string literal. Null is
-        /// returned unchanged.
-        /// </summary>
-        private static string EscapeSql(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
-
     }
 }

@@ -217,14 +217,14 @@ namespace AppEtbj
                             // These branches compare prefixes of the operator's dqid: 2, 4 and 6
                             // characters. A dqid shorter than 6 characters throws here, and the
                             // catch below returns that error message.
-                            case "县内": where1.Append(" and djtz.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 6) + "%'"); break;
-                            case "县外": where1.Append(" and (djtz.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and djtz.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 6) + "%') "); break;
-                            case "市内": where1.Append(" and (djtz.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and djtz.hkdz_dqid  like '" + currentOperator.dqid.Substring(0, 4) + "%') "); break;
-                            case "市内县外": where1.Append(" and (djtz.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and djtz.hkdz_dqid  like '" + currentOperator.dqid.Substring(0, 4) + "%' and djtz.hkdz_dqid not  like '" + currentOperator.dqid.Substring(0, 6) + "%') "); break;
-                            case "市外": where1.Append(" and (djtz.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and djtz.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 4) + "%') "); break;
-                            case "省内县外": where1.Append(" and (djtz.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and  djtz.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 6) + "%')"); break;
-                            case "省内市外": where1.Append(" and ((djtz.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 6) + "%') or (djtz.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and djtz.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 4) + "%'))"); break;
-                            case "省外": where1.Append(" and djtz.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 2) + "%'"); break;
+                            case "县内": where1.Append(" and djtz.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 6) + "%''"); break;
+                            case "县外": where1.Append(" and (djtz.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and djtz.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 6) + "%'') "); break;
+                            case "市内": where1.Append(" and (djtz.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and djtz.hkdz_dqid  like ''" + currentOperator.dqid.Substring(0, 4) + "%'') "); break;
+                            case "市内县外": where1.Append(" and (djtz.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and djtz.hkdz_dqid  like ''" + currentOperator.dqid.Substring(0, 4) + "%'' and djtz.hkdz_dqid not  like ''" + currentOperator.dqid.Substring(0, 6) + "%'') "); break;
+                            case "市外": where1.Append(" and (djtz.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and djtz.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 4) + "%'') "); break;
+                            case "省内县外": where1.Append(" and (djtz.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and  djtz.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 6) + "%'')"); break;
+                            case "省内市外": where1.Append(" and ((djtz.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 6) + "%'') or (djtz.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and djtz.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 4) + "%''))"); break;
+                            case "省外": where1.Append(" and djtz.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 2) + "%''"); break;
                         }
                     }
                     if (!string.IsNullOrEmpty(requst["gsd_xd"]))

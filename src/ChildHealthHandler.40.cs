@@ -107,7 +107,7 @@ namespace AppEtbj
                         strwhere2.Append(" and jbzl.jdrq<='" + strrq2 + "'");
                         strwhere2_jtfs.Append(" and jtfs.fsrq<='" + strrq2 + "'");
                         strwhere2_jkjc.Append(" and jkjc.rq<='" + strrq2 + "'");
-                        strwhere2_ettj.Append(" and ettj.rq<='" + strrq2 + "'");
+                        strwhere2_ettj.Append(" and ettj.tjrq<='" + strrq2 + "'");
                         strwhere2_slsc.Append(" and slsc.rq<='" + strrq2 + "'");
                     }
                     // "cun" restricts generation to children whose home-region id starts with the

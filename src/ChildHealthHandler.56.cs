@@ -50,7 +50,7 @@ namespace AppEtbj
                         {
                             orderBy = string.Equals(requst["sortOrder"], "asc", StringComparison.OrdinalIgnoreCase) ? "asc" : "desc";
 
-                            sortName = SafeSortName(requst["sortName"]);
+                            sortName = SafeSortNameNoDot(requst["sortName"]);
 
                         }
                     }
@@ -313,7 +313,7 @@ namespace AppEtbj
             return value == null ? null : value.Replace("'", "");
         }
 
-        private static string SafeSortName(string value)
+        private static string SafeSortNameNoDot(string value)
         {
             if (value == null)
             {

@@ -586,13 +586,5 @@ namespace AppEtbj
            
         }
 
-        /// <summary>
-        /// 转义SQL字符串中的单引号
-        /// </summary>
-        private static string SqlSafe(string value)
-        {
-            return value == null ? value : value.Replace("'", "''");
-        }
-
     }
 }

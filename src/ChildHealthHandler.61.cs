@@ -118,7 +118,7 @@ namespace AppEtbj
                     // The derived table numbers each fzid's follow-ups newest first by fzrq, and
                     // rowid=1 keeps only the first of them. Because the join is inner, a case with
                     // no follow-up where zt=0 is left out of this list.
-                    _table = DbHelper._ET + @".dbo.sj_etbj_za_gwe zae inner join " + DbHelper._ET + @".dbo.sj_et_xse xse on zae.etid=xse.etid  inner join " + DbHelper._ET + @".dbo.sj_etbj_jbzl jbzl on jbzl.etid=xse.etid and jbzl.zt=0  inner join  (select row_number() over (PARTITION by fzid order by fzrq desc) as rowid,fzdwmc,fzrq,zaid   from " + DbHelper._ET + @".dbo.sj_etbj_za_gwefz where zt=0 ) as gwefz  on gwefz.zaid=zae.zaid and  gwefz.rowid=1   ";
+                    _table = DbHelper._ET + @".dbo.sj_etbj_za_gwe zae inner join " + DbHelper._ET + @".dbo.sj_et_xse xse on zae.etid=xse.etid  inner join " + DbHelper._ET + @".dbo.sj_etbj_jbzl jbzl on jbzl.etid=xse.etid and jbzl.zt=0  inner join  (select row_number() over (PARTITION by zaid order by fzrq desc) as rowid,fzdwmc,fzrq,zaid   from " + DbHelper._ET + @".dbo.sj_etbj_za_gwefz where zt=0 ) as gwefz  on gwefz.zaid=zae.zaid and  gwefz.rowid=1   ";
                     _field = "xse.xm,xse.xb,xse.mq_xm,xse.csrq,xse.lxdh, gwefz.fzrq as fzrq,gwefz.fzdwmc as fzdwmc,jbzl.kh,xse.jtzz_dqfhmc,zae.* ";
                     ds = JImportData.JGetDataSet("zae.zaid",_table, _field, rowStart, rowEnd, "zae.jdrq", "desc", _where.ToString());
 
@@ -226,30 +226,30 @@ namespace AppEtbj
                         switch (requst["hklb"])
                         {
                             case "县内":
-                                _where.Append(" and xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 6) + "%'");
+                                _where.Append(" and xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 6) + "%''");
                                 break;
                             case "县外":
-                                _where.Append(" and (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 6) + "%') ");
+                                _where.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 6) + "%'') ");
                                 break;
                             case "市内":
-                                _where.Append(" and (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and xse.hkdz_dqid  like '" + currentOperator.dqid.Substring(0, 4) + "%') ");
+                                _where.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid  like ''" + currentOperator.dqid.Substring(0, 4) + "%'') ");
                                 break;
                             case "市外":
-                                _where.Append(" and (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 4) + "%') ");
+                                _where.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 4) + "%'') ");
                                 break;
                             case "省内":
                                 break;
                             case "省外":
-                                _where.Append(" and xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 2) + "%'");
+                                _where.Append(" and xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 2) + "%''");
                                 break;
                             case "市内县外":
-                                _where.Append(" and (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and xse.hkdz_dqid  like '" + currentOperator.dqid.Substring(0, 4) + "%' and xse.hkdz_dqid not  like '" + currentOperator.dqid.Substring(0, 6) + "%') ");
+                                _where.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid  like ''" + currentOperator.dqid.Substring(0, 4) + "%'' and xse.hkdz_dqid not  like ''" + currentOperator.dqid.Substring(0, 6) + "%'') ");
                                 break;
                             case "省内县外":
-                                _where.Append(" and (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and  xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 6) + "%')");
+                                _where.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and  xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 6) + "%'')");
                                 break;
                             case "省内市外":
-                                _where.Append(" and ((xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 6) + "%') or (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 4) + "%'))");
+                                _where.Append(" and ((xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 6) + "%'') or (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 4) + "%''))");
                                 break;
                         }
 
@@ -327,15 +327,15 @@ namespace AppEtbj
                                     _where.Append(" and xse.jtzz_dqid like ''" + address + "%''");
                                     break;
                                 case "管辖属地":
-                                    _where.Append(" and xse.dqid like ''" + address + "%''");
+                                    _where.Append(" and xse.gsd_dqid like ''" + address + "%''");
                                     break;
                                 // 以上都可 needs any one of the three region columns to match, while
                                 // 以上都是 needs all three.
                                 case "以上都可":
-                                    _where.Append(" and (xse.dqid like ''" + address + "%'' or xse.jtzz_dqid like ''" + address + "%'' or xse.hkdz_dqid like ''" + address + "%'')");
+                                    _where.Append(" and (xse.gsd_dqid like ''" + address + "%'' or xse.jtzz_dqid like ''" + address + "%'' or xse.hkdz_dqid like ''" + address + "%'')");
                                     break;
                                 case "以上都是":
-                                    _where.Append(" and (xse.dqid like ''" + address + "%'' and xse.jtzz_dqid like ''" + address + "%'' and xse.hkdz_dqid like ''" + address + "%'')");
+                                    _where.Append(" and (xse.gsd_dqid like ''" + address + "%'' and xse.jtzz_dqid like ''" + address + "%'' and xse.hkdz_dqid like ''" + address + "%'')");
                                     break;
                                 case "母亲户口地址":
                                     _where.Append(" and jbqk.mq_hkdz_dqid ''" + address + "%''");
@@ -374,7 +374,7 @@ namespace AppEtbj
                     if (!string.IsNullOrEmpty(requst["bdwjd"]))//是否本单位鉴定
                     {
                         if (requst["bdwjd"] == "是")
-                            _where.Append(" and zae.jddwid='" + currentOperator.dwid + "' ");
+                            _where.Append(" and zae.jddwid=''" + currentOperator.dwid + "'' ");
                     }
 
                     if (!string.IsNullOrEmpty(requst["tzgl"]))//是否停止管理
@@ -431,7 +431,7 @@ namespace AppEtbj
                     // case appears once per follow-up unless sjfw narrows it to rowid=1. gwetz is
                     // a left join, so cases with no registration row still appear, with null gwetz
                     // columns.
-                    _table = DbHelper._ET + @".dbo.sj_etbj_za_gwe zae inner join " + DbHelper._ET + @".dbo.sj_et_xse xse on zae.etid=xse.etid inner join " + DbHelper._ET + @".dbo.sj_etbj_jbzl jbzl on jbzl.etid=xse.etid and jbzl.zt=0left join " + DbHelper._ET + @".dbo.sj_etbj_gwetz gwetz on gwetz.etid=xse.etid and gwetz.zt=0 inner join  (select row_number() over (PARTITION by fzid order by fzrq desc) as rowid,* from " + DbHelper._ET + @".dbo.sj_etbj_za_gwefz where zt=0 ) as gwefz  on gwefz.zaid=zae.zaid    ";
+                    _table = DbHelper._ET + @".dbo.sj_etbj_za_gwe zae inner join " + DbHelper._ET + @".dbo.sj_et_xse xse on zae.etid=xse.etid inner join " + DbHelper._ET + @".dbo.sj_etbj_jbzl jbzl on jbzl.etid=xse.etid and jbzl.zt=0left join " + DbHelper._ET + @".dbo.sj_etbj_gwetz gwetz on gwetz.etid=xse.etid and gwetz.zt=0 inner join  (select row_number() over (PARTITION by zaid order by fzrq desc) as rowid,* from " + DbHelper._ET + @".dbo.sj_etbj_za_gwefz where zt=0 ) as gwefz  on gwefz.zaid=zae.zaid    ";
                     _field = "xse.xm,xse.xb,xse.csrq,xse.mq_xm,xse.fq_xm,xse.lxdh,xse.hjfl,jbzl.kh,gwefz.sznl as fznl, gwefz.fzrq as fzrq,gwefz.fzys,gwefz.fzdwmc as fzdwmc,zae.* ";
                     ds = JImportData.JGetDataSet("zae.zaid", _table, _field, rowStart, rowEnd, "zae.jdrq", "desc", _where.ToString());
 

@@ -16,11 +16,6 @@ namespace AppEtbj
     using BusinessLogic;
     public partial class ChildHealthHandler
     {
-        private static string EscapeSqlValue(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
-
         public string SaveReportRecords()
         {
             try
@@ -155,7 +150,7 @@ namespace AppEtbj
                                     yfv = requst["bbyf"];
                                 }
 
-                                Object ssExist = DbHelper.GetSingle(@"select top 1 sjid from " + DbHelper._ET + @".dbo.sj_etbj_bb_jbqd where xzdqid='" + EscapeSqlValue(dbq.xzdqid) + @"' and bblx='" + EscapeSqlValue(bblx) + @"' and nf='" + EscapeSqlValue(bbnf) + @"' and yf='" + EscapeSqlValue(yfv) + @"' and dl='" + EscapeSqlValue(tjfs) + @"' and ss='" + EscapeSqlValue(dbq.ss) + @"' and zt=0");
+                                Object ssExist = DbHelper.GetSingle(@"select top 1 sjid from " + DbHelper._ET + @".dbo.sj_etbj_bb_jbqd where xzdqid='" + EscapeSqlText(dbq.xzdqid) + @"' and bblx='" + EscapeSqlText(bblx) + @"' and nf='" + EscapeSqlText(bbnf) + @"' and yf='" + EscapeSqlText(yfv) + @"' and dl='" + EscapeSqlText(tjfs) + @"' and ss='" + EscapeSqlText(dbq.ss) + @"' and zt=0");
                                 if (ssExist != null)
                                 {
                                     ReportRecord2 jbl = BusinessLogic.bSjetbjbbjbqd.GetModel(currentOperator.yhid, ssExist.ToString());
@@ -506,19 +501,19 @@ namespace AppEtbj
 
                     if (!string.IsNullOrEmpty(bblx))
                     {
-                        strWhere = strWhere + "   and bblx='" + EscapeSqlValue(bblx) + "' ";
+                        strWhere = strWhere + "   and bblx='" + EscapeSqlText(bblx) + "' ";
                     }
                     if (!string.IsNullOrEmpty(sjly))
                     {
-                        strWhere = strWhere + "   and ywlb='" + EscapeSqlValue(sjly) + "' ";
+                        strWhere = strWhere + "   and ywlb='" + EscapeSqlText(sjly) + "' ";
                     }
                     if (!string.IsNullOrEmpty(bbnf))
                     {
-                        strWhere = strWhere + "   and jbqd.nf='" + EscapeSqlValue(bbnf) + "' ";
+                        strWhere = strWhere + "   and jbqd.nf='" + EscapeSqlText(bbnf) + "' ";
                     }
                     if (!string.IsNullOrEmpty(hklb))
                     {
-                        strWhere = strWhere + "   and hklb='" + EscapeSqlValue(hklb) + "' ";
+                        strWhere = strWhere + "   and hklb='" + EscapeSqlText(hklb) + "' ";
                     }
                     if (bblx == "nbb" || bblx == "khnbb")
                     {
@@ -526,7 +521,7 @@ namespace AppEtbj
                     }
                     if (!string.IsNullOrEmpty(bbyf))
                     {
-                        strWhere = strWhere + "   and yf='" + EscapeSqlValue(bbyf) + "' ";
+                        strWhere = strWhere + "   and yf='" + EscapeSqlText(bbyf) + "' ";
                     }
 
                     dqid = RegionBusiness.GetDqid(requst["dqid"]);
@@ -545,7 +540,7 @@ namespace AppEtbj
                         }
                         if (!string.IsNullOrEmpty(dqid))
                         {
-                            strWhere = strWhere + " and jbqd.xzdqid like '" + EscapeSqlValue(dqid) + "%'";
+                            strWhere = strWhere + " and jbqd.xzdqid like '" + EscapeSqlText(dqid) + "%'";
                         }
 
                     }
@@ -757,7 +752,7 @@ namespace AppEtbj
                 } 
                 if (!string.IsNullOrEmpty(requst["fsfs"]) && requst["fsfs"] != "不限")
                 {
-                    bdr.Append(" and fsfs_dm = '" + EscapeSqlValue(requst["fsfs"]) + "' ");
+                    bdr.Append(" and fsfs_dm = '" + EscapeSqlText(requst["fsfs"]) + "' ");
                 }
                 bdr.Append(" group by " + group);
                 bdr.Append(" order by " + group);

@@ -20,6 +20,8 @@ namespace SqlServerStandIn
         private static readonly Regex CapitalAlias = new Regex(@"\bas\s+([A-Za-z_]\w*)", RegexOptions.Compiled);
         private static readonly Regex NumberWord = new Regex(@"(?<![\w.])(\d+)(?=[A-Za-z_])", RegexOptions.Compiled);
         private static readonly Regex ForXml = new Regex(@"\bfor\s+xml\s+path\s*\(\s*\u0001\d+\u0001\s*\)", I);
+        // SQL Server sorts nulls as the lowest values: first when ascending, last when descending.
+        private static readonly Regex SortNulls = new Regex(@"\b(asc|desc)\b(?!\s+nulls)", I);
         private static readonly Regex Exec = new Regex(@"^\s*exec(?:ute)?\s+(\w+)\s*(.*?)\s*;?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline | RegexOptions.Compiled);
         private static readonly Regex TypeName = new Regex(@"\bas\s+(datetime|smalldatetime|nvarchar|nchar|ntext|bit|tinyint|money|float)\b", I);
 
@@ -37,6 +39,7 @@ namespace SqlServerStandIn
             s = Converts(s);
             s = TypeName.Replace(s, m => "as " + PgType(m.Groups[1].Value));
             s = CapitalAlias.Replace(s, m => m.Groups[1].Value.ToLowerInvariant() == m.Groups[1].Value ? m.Value : "as \"" + m.Groups[1].Value + "\"");
+            s = SortNulls.Replace(s, m => m.Value + (m.Value.ToLowerInvariant() == "asc" ? " nulls first" : " nulls last"));
             s = Tops(s);
             s = ForXmls(s);
             s = Unions(s);
