@@ -4,7 +4,7 @@
 -- 操作员、权限、单位、地区、科室
 create table dm_xtgl_czy (czyid varchar(50) primary key, yhid varchar(50), dwid varchar(50), xm varchar(50), mc varchar(50), ryid varchar(50), lxdh varchar(50), zt smallint default 0);
 create table dm_xtgl_czyqx (yhid varchar(50), czyid varchar(50), bm varchar(100), czfs varchar(20));
-create table dm_xtgl_dwdm (dwid varchar(50) primary key, yhid varchar(50), mc varchar(100), dqid varchar(20), dqid_xq varchar(20), gl_jb int, xzdqid varchar(20), gl smallint default 0, zt smallint default 0, dm varchar(50));
+create table dm_xtgl_dwdm (dwid varchar(50) primary key, yhid varchar(50), mc varchar(100), dqid varchar(20), dqid_xq varchar(20), gl_jb int, xzdqid varchar(20), gl smallint default 0, zt smallint default 0, dm varchar(50), gl_jbmc varchar(50));
 create table dm_xtgl_xzdq (dqid varchar(20) primary key, yhid varchar(50), dqmc varchar(100), dqfhmc varchar(200), arrdqid varchar(100), xian varchar(50), xiang varchar(50), cun varchar(50), xzdqid varchar(20), zt smallint default 0, ty smallint default 0);
 create table dm_xtgl_dwdm_bmks (ksid varchar(50) primary key, yhid varchar(50), dwid varchar(50), mc varchar(100), zt smallint default 0);
 
@@ -1033,7 +1033,7 @@ where g.js = 0;
 
 -- Sample data: one region, one unit, one department, one operator with every right on every table.
 insert into dm_xtgl_xzdq (dqid, yhid, dqmc, dqfhmc) values ('330100', '1', '杭州市', '浙江省杭州市');
-insert into dm_xtgl_dwdm (dwid, yhid, mc, dqid, dqid_xq, gl_jb) values ('3301001', '1', '市妇幼保健院', '330100', '330100', 3);
+insert into dm_xtgl_dwdm (dwid, yhid, mc, dqid, dqid_xq, gl_jb, gl_jbmc) values ('3301001', '1', '市妇幼保健院', '330100', '330100', 3, '市级');
 insert into dm_xtgl_dwdm_bmks (ksid, yhid, dwid, mc) values ('01', '1', '3301001', '儿童保健科');
 insert into dm_xtgl_czy (czyid, yhid, dwid, xm, mc, ryid, lxdh) values ('1001', '1', '3301001', '管理员', 'admin', '1001', '');
 insert into dm_xtgl_dwdm_ry (ryid, yhid, xm, dwid) values ('1001', '1', '管理员', '3301001');

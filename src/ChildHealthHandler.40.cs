@@ -256,7 +256,7 @@ namespace AppEtbj
                             // sjid is empty, so a later save goes through the lookup by facility
                             // and period. tzcp_rs is always 0 here.
                             strSql.Append(" select distinct  '" + sqlText(bbnf) + "' as nf,  '" + sqlText(hklb) + "' as hklb,'" + sqlText(etlb) + "' as etlb,    '' as  sjid,dwdm.dwid as yyid,dwdm.mc as yymc,ROW_NUMBER() OVER (PARTITION BY xse.etid ORDER BY xse.csrq DESC) as xh,");
-                            strSql.Append(" count(distinct case when jbzl.kh is not null and jbzl.kh!='不发卡' then jbzl.etid end ) as jk_rs  ,");
+                            strSql.Append(" count(distinct case when jbzl.kh is not null and jbzl.kh!='未发卡' then jbzl.etid end ) as jk_rs  ,");
                             strSql.Append(" count(distinct case when jbzl.jd =1 then jbzl.etid end ) as jd_rs  ,");
                             strSql.Append(" count(distinct case when jkjc.tjid is not null then jkjc.etid end ) as jkjc_rs  ,");
                             strSql.Append(" count(distinct case when jtfs.sjid is not null then jtfs.etid end ) as xsefs_rs  ,");

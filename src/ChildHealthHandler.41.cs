@@ -733,14 +733,6 @@ namespace AppEtbj
         }
 
         /// <summary>
-        /// 转义SQL文本中的单引号
-        /// </summary>
-        private static string EscapeSqlText(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
-
-        /// <summary>
         /// 转义嵌套在SQL字符串中的条件文本的单引号
         /// </summary>
         private static string EscapeNestedSqlText(string value)

@@ -18,14 +18,8 @@ namespace AppEtbj
 	/// 手机端处理类
 	/// 时间：2018-02-02
 	/// </summary>
-	public class ChildHealthHandler
+	public partial class ChildHealthHandler
 	{
-		#region 基础方法
-		private DataModels.loginCzy currentOperator;
-		private HttpRequest requst;
-		private string strCode, strMsg;
-		private StringBuilder _json;
-		#endregion
 
 		#region 食物复合
 		/// <summary>

@@ -26,13 +26,13 @@ namespace AppEtbj
             {
                 if (BusinessLogic.bLoginCzy.AppCheckOperator(currentOperator, "sj_yyfx_fxbg_zb", "browse", ref strCode, ref strMsg))
                 {
-                    string ssdcid = EscapeSqlValue(requst["ssdcid"]);
-                    string lb = EscapeSqlValue(requst["lb"]);
-                    string ry = EscapeSqlValue(requst["ry"]);
-                    string lbdm = EscapeSqlValue(requst["lbdm"]);
+                    string ssdcid = EscapeSqlText(requst["ssdcid"]);
+                    string lb = EscapeSqlText(requst["lb"]);
+                    string ry = EscapeSqlText(requst["ry"]);
+                    string lbdm = EscapeSqlText(requst["lbdm"]);
                     string type = requst["type"];
-                    string fxff = EscapeSqlValue(requst["fxff"]);
-                    string fxlx = EscapeSqlValue(requst["fxlx"]);
+                    string fxff = EscapeSqlText(requst["fxff"]);
+                    string fxlx = EscapeSqlText(requst["fxlx"]);
                     string zp = string.Empty;
                     string nllysy = string.Empty;
                     DataModels.ChildSurvey sj_Yyfx_Ssdc = new DataModels.ChildSurvey();
@@ -1170,11 +1170,6 @@ namespace AppEtbj
                 strMsg = JGeneral.JString.ReplaceAll(e.Message);
             }
             return JGeneral.JString.CallBackCode(strCode, strMsg, "data", msg);
-        }
-
-        private static string EscapeSqlValue(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
         }
 
     }

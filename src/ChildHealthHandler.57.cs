@@ -394,7 +394,6 @@ namespace AppEtbj
                             tzsf.yhid = currentOperator.yhid;
                             tzsf.tjid = JImportData.GetTableid(currentOperator.dwid);
                             tzsf.etid = xse.etid;
-                            tzsf.sznl = BusinessLogic.ChildBasicBusiness.SZNL(xse.csrq, tzsf.tjrq);
                             tzsf.dwid = currentOperator.dwid;
                             tzsf.cjrq = System.DateTime.Now;
                             tzsf.cjczyxm = currentOperator.xm;
@@ -410,6 +409,7 @@ namespace AppEtbj
                         {
                             tzsf.tjrq = JGeneral.JString.GMTToLocal(requst["tjrq"].ToString());
                         }
+                        tzsf.sznl = BusinessLogic.ChildBasicBusiness.SZNL(xse.csrq, tzsf.tjrq);
                         tzsf.nl = Convert.ToByte(BusinessLogic.ChildBasicBusiness.getYears(xse.csrq, tzsf.tjrq));
                         tzsf.yl = (int)Convert.ToByte(BusinessLogic.ChildBasicBusiness.getTotalMonths(xse.csrq, tzsf.tjrq));
                         if (!string.IsNullOrEmpty(requst["tjdwid"]) && IsNumberic(requst["tjdwid"]))

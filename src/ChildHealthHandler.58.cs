@@ -535,11 +535,11 @@ namespace AppEtbj
                                 zrfgql = " order by dwdm.dwid";
                             }
 
-                            _tjtj1.Append(" and bblx='" + SqlSafe(bblx) + "'");//月报类型
+                            _tjtj2.Append(" and bblx='" + SqlSafe(bblx) + "'");//月报类型
 
                             if (!string.IsNullOrEmpty(yf))//月份不为空则添加月份条件
                             {
-                                _tjtj1.Append(" and yf='" + SqlSafe(yf) + "'");
+                                _tjtj2.Append(" and yf='" + SqlSafe(yf) + "'");
                             }
 
 

@@ -603,6 +603,7 @@ namespace AppEtbj
                                 }
                             }
                             strdwsql += ")";
+                            strWhere += strdwsql;
                         }
                     }
                     else

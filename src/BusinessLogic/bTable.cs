@@ -119,7 +119,7 @@ namespace BusinessLogic
         {
             object value = f.GetValue(model);
             Type type = Nullable.GetUnderlyingType(f.FieldType) ?? f.FieldType;
-            if (value == null || (type.IsValueType && Equals(value, NoValue(type)) && type != typeof(bool)))
+            if (value == null || Equals(value, NoValue(type)))
             {
                 return type == typeof(string) ? "null" : "cast(null as " + SqlType(type) + ")";
             }
@@ -136,7 +136,7 @@ namespace BusinessLogic
             if (type == typeof(int)) return DefaultValue.DefaultValueForInt;
             if (type == typeof(short)) return DefaultValue.DefaultValueForInt16;
             if (type == typeof(DateTime)) return DefaultValue.DefaultValueForNullDate;
-            return type.IsValueType ? Activator.CreateInstance(type) : null;
+            return null;
         }
 
         private static string SqlType(Type type)

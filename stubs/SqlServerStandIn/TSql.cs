@@ -1,6 +1,7 @@
 // SQL Server stand-in: rewrites the T-SQL that the back end sends into PostgreSQL's SQL.
 // Only the forms that a line of the project's code sends are rewritten; functions that T-SQL
 // has and PostgreSQL lacks (isnull, getdate, len, ...) are defined in compat.sql instead.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -22,6 +23,8 @@ namespace SqlServerStandIn
         private static readonly Regex ForXml = new Regex(@"\bfor\s+xml\s+path\s*\(\s*\u0001\d+\u0001\s*\)", I);
         // SQL Server sorts nulls as the lowest values: first when ascending, last when descending.
         private static readonly Regex SortNulls = new Regex(@"\b(asc|desc)\b(?!\s+nulls)", I);
+        private static readonly Regex QuotedAlias = new Regex("\\bas\\s+\u0001(\\d+)\u0001", I);
+        private static readonly Regex CountCall = new Regex(@"\bcount\s*\(", I);
         private static readonly Regex Exec = new Regex(@"^\s*exec(?:ute)?\s+(\w+)\s*(.*?)\s*;?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline | RegexOptions.Compiled);
         private static readonly Regex TypeName = new Regex(@"\bas\s+(datetime|smalldatetime|nvarchar|nchar|ntext|bit|tinyint|money|float)\b", I);
 
@@ -35,6 +38,8 @@ namespace SqlServerStandIn
             s = NumberWord.Replace(s, "$1 ");
             s = Exec.Replace(s, "select * from $1($2)");
             s = Bracket.Replace(s, "\"$1\"");
+            s = QuotedAlias.Replace(s, m => { string l = literals[int.Parse(m.Groups[1].Value)]; return "as \"" + l.Substring(l.IndexOf('\'') + 1).TrimEnd('\'') + "\""; });
+            s = Counts(s);
             s = DateUnit.Replace(s, m => m.Groups[1].Value + "('" + m.Groups[2].Value.ToLowerInvariant() + "',");
             s = Converts(s);
             s = TypeName.Replace(s, m => "as " + PgType(m.Groups[1].Value));
@@ -103,6 +108,26 @@ namespace SqlServerStandIn
         private static int Depth(string s)
         {
             return s.Count(c => c == '(') - s.Count(c => c == ')');
+        }
+
+        /// <summary>count(...) is an int in T-SQL: cast(count(...) as int), so that sums and quotients of counts are whole numbers too.</summary>
+        private static string Counts(string s)
+        {
+            var result = new StringBuilder();
+            Match m;
+            int from = 0;
+            while ((m = CountCall.Match(s, from)).Success)
+            {
+                int depth = 0, i = m.Index + m.Length;
+                for (; i < s.Length; i++)
+                {
+                    if (s[i] == '(') depth++;
+                    else if (s[i] == ')') { if (depth == 0) break; depth--; }
+                }
+                result.Append(s, from, m.Index - from).Append("cast(").Append(s, m.Index, i + 1 - m.Index).Append(" as int)");
+                from = i + 1;
+            }
+            return result.Append(s.Substring(Math.Min(from, s.Length))).ToString();
         }
 
         /// <summary>(select x from ... for xml path('')) becomes (select string_agg(x, '') from ...).</summary>

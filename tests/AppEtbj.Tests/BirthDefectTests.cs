@@ -36,7 +36,7 @@ namespace AppEtbj.Tests
             Assert.Equal("200", Code("action=chd_zdDelete&etid=c701&sjid=" + Id("sj_et_xxb_zdjl", "c701")));
             Assert.Equal("200", Code("action=chd_zqtysDelete&etid=c701&sjid=" + Id("sj_et_xxb_zqs", "c701")));
             Assert.Equal("200", Code("action=chd_yexxDelete&etid=c701&yeid=" + Id("sj_et_xxb_yexx", "c701", "yeid")));
-            Assert.Equal(0L, Single("select count(*) from sj_et_xxb_yexx where etid='c701' and zt=0"));
+            Assert.Equal(0, Single("select count(*) from sj_et_xxb_yexx where etid='c701' and zt=0"));
             Assert.Equal("400", Code("action=chd_zdDelete&etid=c701"));
         }
 

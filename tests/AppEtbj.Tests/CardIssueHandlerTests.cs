@@ -25,8 +25,8 @@ namespace AppEtbj.Tests
             Assert.Equal("K200", Pages.Single("select kh from sj_fybj_kxx where kxxid='tk2'"));
             Assert.Equal("K100", Pages.Single("select kh from sj_ycf_jbzl where ycfid='t1'"));
             Assert.Equal("K0", Pages.Single("select kh from sj_ycf_jbzl where ycfid='t2'"));
-            Assert.Equal(1L, Pages.Single("select count(*) from rz_sjbg where zjid='t1' and czfs='edit'"));
-            Assert.Equal(1L, Pages.Single("select count(*) from rz_sjbg where zjid='tk2' and czfs='edit'"));
+            Assert.Equal(1, Pages.Single("select count(*) from rz_sjbg where zjid='t1' and czfs='edit'"));
+            Assert.Equal(1, Pages.Single("select count(*) from rz_sjbg where zjid='tk2' and czfs='edit'"));
         }
 
         [Fact]
@@ -44,7 +44,7 @@ namespace AppEtbj.Tests
             var json = Pages.Json("CardIssueHandler", Pages.Operator + "&action=CancelCard&kxxid=tk2&zxyy=lost");
             Assert.Equal("200", (string)json["code"]);
             Assert.Equal("1,1,lost", Pages.Single("select zxk || ',' || zt || ',' || zxyy from sj_fybj_kxx where kxxid='tk2'"));
-            Assert.Equal(1L, Pages.Single("select count(*) from rz_sjbg where zjid='tk2' and czsm='卡注销成功'"));
+            Assert.Equal(1, Pages.Single("select count(*) from rz_sjbg where zjid='tk2' and czsm='卡注销成功'"));
             Assert.Equal("400", (string)Pages.Json("CardIssueHandler", Pages.Operator + "&action=CancelCard&kxxid=none")["code"]);
         }
 

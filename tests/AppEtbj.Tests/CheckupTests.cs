@@ -24,8 +24,8 @@ namespace AppEtbj.Tests
             Assert.Equal("200", (string)Chh(save)["code"]);
             Assert.Equal("该儿童当日已有检查记录存在!", (string)Chh(save)["msg"]);
             string tjid = (string)Pages.Single("select tjid from sj_etbj_jkjc where etid='c401'");
-            Assert.Equal(1L, Pages.Single("select count(*) from sj_etbj_tj_wyzt where tjid='" + tjid + "'"));
-            Assert.Equal(1L, Pages.Single("select count(*) from sj_etbj_gweza where etid='c401'"));
+            Assert.Equal(1, Pages.Single("select count(*) from sj_etbj_tj_wyzt where tjid='" + tjid + "'"));
+            Assert.Equal(1, Pages.Single("select count(*) from sj_etbj_gweza where etid='c401'"));
             Assert.Equal("200", (string)Chh("action=readJkjc&etid=c401&tjid=" + tjid)["code"]);
             Assert.Equal("200", (string)Chh("action=JkjcDelete&etid=c401&tjid=" + tjid)["code"]);
             Assert.Equal(1, Convert.ToInt32(Pages.Single("select zt from sj_etbj_jkjc where tjid='" + tjid + "'")));

@@ -13,8 +13,8 @@ namespace AppEtbj.Tests
         public void JbzlSaveRegistersAChildThatJbzlReadAndSearchChildrenFind()
         {
             Assert.Equal("200", Pages.SaveChild("c301", "2024-03-15", "2024-04-01"));
-            Assert.Equal(1L, Pages.Single("select count(*) from sj_fybj_grxx where grid=(select grid from sj_et_xse where etid='c301')"));
-            Assert.Equal(1L, Pages.Single("select count(*) from sj_et_xse_jbqk where etid='c301'"));
+            Assert.Equal(1, Pages.Single("select count(*) from sj_fybj_grxx where grid=(select grid from sj_et_xse where etid='c301')"));
+            Assert.Equal(1, Pages.Single("select count(*) from sj_et_xse_jbqk where etid='c301'"));
             Assert.Equal("儿童c301", (string)Chh("action=jbzlRead&etid=c301")["data"]["xm"]);
             Assert.Equal(1, (int)Chh("action=SearchChildren&lx=skcx&xm=" + U("儿童c301"))["data"]["total"]);
             Assert.Equal(1, (int)Chh("action=SearchChildren&lx=xsecx&xm=" + U("儿童c301"))["data"]["total"]);
@@ -83,7 +83,7 @@ namespace AppEtbj.Tests
         {
             Pages.SaveChild("c307", "2024-03-15", "2024-04-01");
             Assert.Equal("200", (string)Chh("action=zcSave&etid=c307&lx=zc&zc_arrdqid=330100&zcrq=2024-05-01&zcdwid=3301001&zcysid=1001&zcyy=" + U("搬家"))["code"]);
-            Assert.Equal(1L, Pages.Single("select count(*) from sj_etbj_zcjl where etid='c307' and zt=0"));
+            Assert.Equal(1, Pages.Single("select count(*) from sj_etbj_zcjl where etid='c307' and zt=0"));
             Assert.Equal("200", (string)Chh("action=readZcgl&etid=c307")["code"]);
             Assert.Equal("没有找到对应的转出记录!", (string)Chh("action=zcSave&etid=c307&lx=qx")["msg"]);
         }
@@ -110,7 +110,7 @@ namespace AppEtbj.Tests
             string grid = (string)Pages.Single("select grid from sj_et_xse where etid='c309'");
             Assert.Equal("200", (string)Chh("action=MergeChildCards2&blketid=c309&blkgrid=" + grid + "&hbketid=c310&hbkgrid=x")["code"]);
             Assert.Equal("200", (string)Chh("action=MergeChildCards&blketid=c309&blkgrid=" + grid + "&hbketid=c311")["code"]);
-            Assert.Equal(2L, Pages.Single("select count(*) from sj_et_xse where etid in ('c310','c311') and zt=1"));
+            Assert.Equal(2, Pages.Single("select count(*) from sj_et_xse where etid in ('c310','c311') and zt=1"));
             Assert.Equal("400", (string)Chh("action=MergeChildCards&blketid=c309")["code"]);
         }
 
@@ -134,7 +134,7 @@ namespace AppEtbj.Tests
             string data = "[{\"etid\":\"c314\",\"zabh\":\"ZA314\",\"gwezaid\":\"z314\",\"ja\":false,\"zc\":false,\"zhg\":\"是\"},"
                 + "{\"etid\":\"c315\",\"zabh\":\"ZA315\",\"gwezaid\":\"z315\",\"ja\":false,\"zc\":false,\"zhg\":\"否\"}]";
             Assert.Equal("200", (string)Chh("action=gwetzWhAciton&data=" + U(data))["code"]);
-            Assert.Equal(2L, Pages.Single("select count(*) from sj_etbj_gwetz where etid in ('c314','c315')"));
+            Assert.Equal(2, Pages.Single("select count(*) from sj_etbj_gwetz where etid in ('c314','c315')"));
             Assert.Equal("400", (string)Chh("action=gwetzWhAciton&data=" + U(data))["code"]);
         }
 

@@ -29,7 +29,7 @@ namespace AppEtbj.Tests
             SaveChild("c601", "2024-03-15", "2024-04-01");
             Assert.Equal("200", Visit("c601", "[{\"yzid\":\"t6yz1\",\"xh\":1},{\"yzid\":\"t6yz2\",\"xh\":2}]"));
             string jzid = (string)Single("select jzid from sj_fybj_jzjl where dybid='c601'");
-            Assert.Equal(2L, Single("select count(*) from sj_fybj_yzjl where jzid='" + jzid + "'"));
+            Assert.Equal(2, Single("select count(*) from sj_fybj_yzjl where jzid='" + jzid + "'"));
             Assert.Equal("200", (string)Chh("action=yzPrintView&jzid=" + jzid + "&xb=1&csrq=2024-03-15&xm=" + U("儿童"))["code"]);
             Assert.Equal("200", (string)Chh("action=yzBgdPrintView&jzid=" + jzid + "&jzkh=khc601&xb=1&csrq=2024-03-15")["code"]);
             Assert.Equal("200", (string)Chh("action=jzjlInit&jzid=" + jzid + "&etid=c601&csrq=2024-03-15")["code"]);
@@ -47,7 +47,7 @@ namespace AppEtbj.Tests
             Assert.Equal("200", (string)Chh("action=yytzInit&dyb=sj_etbj_jkjc&dybid=" + tjid + "&etid=c602&yyrq=2027-01-05&yyfl=" + U("儿童体检"))["code"]);
             string save = "action=yytzSaveCallBack&dyb=sj_etbj_jkjc&dybid=" + tjid + "&etid=c602&lb=jkjc&jcrq=2026-12-05&jcdwid=3301001&yyrq=2027-01-05&yyrq_xqi=2&yydwid=3301001&yd=false&sy_xz=true&dxtz_yy=true&gb=false&lbmc=" + U("健康检查");
             Assert.Equal("200", (string)Chh(save)["code"]);
-            Assert.Equal(1L, Single("select count(*) from sj_etbj_yytz where dybid='" + tjid + "'"));
+            Assert.Equal(1, Single("select count(*) from sj_etbj_yytz where dybid='" + tjid + "'"));
             Assert.Equal("400", (string)Chh(save.Replace("yd=false", "yd=abc"))["code"]);
         }
 
@@ -57,7 +57,7 @@ namespace AppEtbj.Tests
             SaveChild("c603", "2024-03-15", "2024-04-01");
             string rows = "[{\"jcid\":\"\",\"etid\":\"c603\",\"cysj\":\"2024-05-01 09:00\",\"sjxm\":\"血常规\",\"dyb\":\"sj_etbj_tj\",\"dybid\":\"t603\",\"jcdh\":\"d1\",\"data\":[{\"sjid\":\"\",\"mc\":\"血红蛋白\",\"jg\":\"120\",\"xmid\":\"x1\"},{\"sjid\":\"\",\"mc\":\"白细胞\",\"jg\":\"7\",\"xmid\":\"x2\"}]}]";
             Assert.Equal("200", (string)Chh("action=hyxmSave&etid=c603&rows=" + U(rows))["code"]);
-            Assert.Equal(2L, Single("select count(*) from sj_et_hyjc_mx where jcid=(select jcid from sj_et_hyjc where dybid='t603')"));
+            Assert.Equal(2, Single("select count(*) from sj_et_hyjc_mx where jcid=(select jcid from sj_et_hyjc where dybid='t603')"));
             Assert.Contains("血红蛋白", Chh("action=hyjcRead&etid=c603&dybid=t603")["data"].ToString());
         }
 
@@ -77,7 +77,7 @@ namespace AppEtbj.Tests
         {
             SaveChild("c605", "2024-03-15", "2024-04-01");
             Assert.Equal("200", (string)Chh("action=SaveAppointment&etid=c605&pcsj=2024-06-01&pcwb=1&nl=0&yl=3&smsj_s_ws=8&yxcs=2&jcdwid=3301001&jcysid=1001&yyrq=2024-06-15&pcjg=" + U("正常"))["code"]);
-            Assert.Equal(1L, Single("select count(*) from sj_etzqfz_smws_jmyyewj where etid='c605'"));
+            Assert.Equal(1, Single("select count(*) from sj_etzqfz_smws_jmyyewj where etid='c605'"));
             Assert.Equal("400", (string)Chh("action=SaveAppointment&etid=c605&nl=abc&jcysid=1001")["code"]);
         }
 
