@@ -980,6 +980,568 @@ create or replace function etbj_getgwys_exists(p_etid text) returns varchar lang
     join sj_etbj_gweza z on z.gwezaid = g.gwezaid
     where z.etid = p_etid and z.zt = 0 and z.ja = 0 and g.zt = 0 $$;
 
+-- 营养分析：膳食调查、进餐与食物登记、食物编码、分析报告
+-- issue 10 (c): nutrition analysis report (营养分析报告) of ChildHealthHandler.44 (GenerateNutritionReport) and its
+-- readers in .45 (GetAnalysisReportList/-View) and .42 (.42.cs:406/417/450 read sj_yyfx_fxbg_zb).
+-- Models and b* classes: src/BusinessLogic/NutritionTables3.cs.
+-- Reads tables of issue 10 (a) (sj_yyfx_ssdc, sj_yyfx_jcdj, sj_yyfx_sw) and (b) (dm_yyfx_swbm); the two functions at the
+-- end are plpgsql, so they may be created before those tables, but they run only once those exist.
+-- Nutrient codes (bm of dm_yyfx_yypj; columns of dm_yyfx_swbm per 100 g, of dm_yyfx_yyxq, sj_yyfx_yyxq, sj_yyfx_swxhmx and of
+-- vw_yyfx_view): nl sf dbz zf ssxw tshhw hf hlbs va vb1 vb2 nks vb6 vb12 ys vc vd ve jia na gai mei tie meng xin tong lin xi zfs dgc ajs_zl ajs_yl ajs_liang ajs_lai ajs_guang ajs_bb ajs_luo ajs_su ajs_se ajs_jie ajs_jing ajs_zu ajs_bin ajs_td ajs_gu ajs_gan ajs_pu ajs_si.
+
+-- ---------------------------------------------------------------- report tables, written on 保存 (.44.cs:875-1133)
+-- 报告主表 NutritionReportIndicator / bSjyyfxfxbgzb, key yyfxid (.44.cs:877-898; GetModel .45.cs:133; filters zt, ssdcid
+-- .42.cs:450/.44.cs:895; list .45.cs:96 reads yyfx.* and filters qsrq zzrq fxrq ts). ts/zrrs Convert.ToInt32, dates DateTime.
+create table sj_yyfx_fxbg_zb (
+    yyfxid varchar primary key, yhid varchar, bbh timestamp, cjczyid varchar, cjczyxm varchar, cjrq timestamp,
+    dwid varchar, fxrq timestamp, last_modified timestamp, qsrq timestamp, sctx varchar, ssdcid varchar, ts int,
+    zp varchar, zrrs int, zt smallint default 0, zzrq timestamp);
+
+-- 营养素评价 NutritionEvaluation / bSjyyfxfxbgyypj, key yypjid (.44.cs:903-923): sjsrl/tjsrl/bfb Convert.ToDouble -> double,
+-- ypj = true -> bool.
+create table sj_yyfx_fxbg_yypj (
+    yypjid varchar primary key, yhid varchar, bbh timestamp, bfb double precision, bm varchar, cjczyid varchar,
+    cjczyxm varchar, cjrq timestamp, dw varchar, dwid varchar, last_modified timestamp, mc varchar, pj varchar,
+    sctx varchar, sjsrl double precision, tjsrl double precision, ypj smallint, yyfxid varchar, zt smallint default 0);
+
+-- 能量来源 EnergySourceReport / bSjyyfxfxbgnlly, key nllyid (.44.cs:932-950); values from the posted nllyList.
+create table sj_yyfx_fxbg_nlly (
+    nllyid varchar primary key, yhid varchar, bbh timestamp, bfb numeric, bm varchar, cjczyid varchar, cjczyxm varchar,
+    cjrq timestamp, dwid varchar, last_modified timestamp, mc varchar, pj varchar, sctx varchar, srl numeric,
+    tjz1 numeric, tjz2 numeric, yyfxid varchar, zt smallint default 0);
+
+-- 蛋白质来源 ProteinSourceReport / bSjyyfxfxbgdbzly, key dbzlyid (.44.cs:1084-1102); sy_xz = false -> bool.
+create table sj_yyfx_fxbg_dbzly (
+    dbzlyid varchar primary key, yhid varchar, bbh timestamp, bfb numeric, cjczyid varchar, cjczyxm varchar,
+    cjrq timestamp, dwid varchar, last_modified timestamp, mc varchar, pj varchar, sctx varchar, srl numeric,
+    sy_xz smallint, tjz1 numeric, tjz2 numeric, yyfxid varchar, zt smallint default 0);
+
+-- 三餐供能比 EnergyDistribution / bSjyyfxfxbgnlfb, key nlfbid (.44.cs:1113-1131, not for 询问法).
+create table sj_yyfx_fxbg_nlfb (
+    nlfbid varchar primary key, yhid varchar, bbh timestamp, bfb numeric, cb varchar, cjczyid varchar, cjczyxm varchar,
+    cjrq timestamp, dwid varchar, last_modified timestamp, pj varchar, sctx varchar, srl numeric, sy_xz smallint,
+    tjz1 numeric, tjz2 numeric, yyfxid varchar, zt smallint default 0);
+
+-- 食物份量 FoodConsumptionSummary / bSjyyfxfxbgswxhfn, key swxhfnid (.44.cs:960-977).
+create table sj_yyfx_fxbg_swxhfn (
+    swxhfnid varchar primary key, yhid varchar, bbh timestamp, bfb numeric, cjczyid varchar, cjczyxm varchar,
+    cjrq timestamp, dwid varchar, last_modified timestamp, lb varchar, nl numeric, rj numeric, sctx varchar,
+    yyfxid varchar, zl numeric, zt smallint default 0);
+
+-- 食物消耗份量 FoodConsumption / bSjyyfxswxhfn, key swxhfnid: the same rows again, same ids (.44.cs:979-994).
+create table sj_yyfx_swxhfn (
+    swxhfnid varchar primary key, yhid varchar, bbh timestamp, bfb numeric, cjczyid varchar, cjczyxm varchar,
+    cjrq timestamp, dwid varchar, lb varchar, nl numeric, rj numeric, yyfxid varchar, zl numeric,
+    zt smallint default 0);
+
+-- 食物消耗明细 FoodConsumptionDetail / bSjyyfxswxhmx, key swxhmxid (.44.cs:1002-1075): the posted swfhmxList, i.e. the rows of
+-- vw_yyfx_view(..,'sj_yyfx_swxhmx',..) sent back. sc 登记生重, yssc 折算生食重, dw/zw 动物/植物蛋白 (guesses, see the function).
+create table sj_yyfx_swxhmx (
+    swxhmxid varchar primary key, yhid varchar, ajs_bb numeric, ajs_bin numeric, ajs_gan numeric, ajs_gu numeric,
+    ajs_guang numeric, ajs_jie numeric, ajs_jing numeric, ajs_lai numeric, ajs_liang numeric, ajs_luo numeric,
+    ajs_pu numeric, ajs_se numeric, ajs_si numeric, ajs_su numeric, ajs_td numeric, ajs_yl numeric, ajs_zl numeric,
+    ajs_zu numeric, bbh timestamp, cb varchar, cjczyid varchar, cjczyxm varchar, cjrq timestamp, dbz numeric,
+    dgc numeric, dl varchar, dw numeric, dwid varchar, gai numeric, hf numeric, hlbs numeric, jia numeric, lin numeric,
+    mc varchar, mei numeric, meng numeric, na numeric, nks numeric, nl numeric, rj numeric, sc numeric, sf numeric,
+    ssxw numeric, swid varchar, tie numeric, tong numeric, tshhw numeric, va numeric, vb1 numeric, vb12 numeric,
+    vb2 numeric, vb6 numeric, vc numeric, vd numeric, ve numeric, xi numeric, xin numeric, xl varchar, ys numeric,
+    yssc numeric, yyfxid varchar, zf numeric, zfs numeric, zl numeric, zt smallint default 0, zw numeric);
+
+-- ---------------------------------------------------------------- working tables of 生成 (fxlx = 'qt', .44.cs:316-497)
+-- 指标临时表 IndicatorTemp / bSjyyfxzbtemp, key ssdcid: one row per survey, deleted and written again on each 生成
+-- (.44.cs:316-422): diners per meal (zc 早 zhc 午 wc 晚 dx 点心) and age band, rrs 折合人日数, zrrs their sum. All Convert.ToInt32.
+-- Zc1213 etc. are written with capitals; PostgreSQL folds them to lower case.
+create table sj_yyfx_zbtemp (
+    ssdcid varchar primary key, yhid varchar, dx0 int, dx1011 int, dx1112 int, dx12 int, dx1213 int, dx13 int,
+    dx16 int, dx18 int, dx20 int, dx23 int, dx34 int, dx45 int, dx450 int, dx5 int, dx56 int, dx60 int, dx67 int,
+    dx78 int, dx89 int, dx910 int, rrs0 int, rrs1011 int, rrs1112 int, rrs12 int, rrs1213 int, rrs13 int, rrs16 int,
+    rrs18 int, rrs20 int, rrs23 int, rrs34 int, rrs45 int, rrs450 int, rrs5 int, rrs56 int, rrs60 int, rrs67 int,
+    rrs78 int, rrs89 int, rrs910 int, wc0 int, wc1011 int, wc1112 int, wc12 int, wc1213 int, wc13 int, wc16 int,
+    wc18 int, wc20 int, wc23 int, wc34 int, wc45 int, wc450 int, wc5 int, wc56 int, wc60 int, wc67 int, wc78 int,
+    wc89 int, wc910 int, zc0 int, zc1011 int, zc1112 int, zc12 int, zc1213 int, zc13 int, zc16 int, zc18 int, zc20 int,
+    zc23 int, zc34 int, zc45 int, zc450 int, zc5 int, zc56 int, zc60 int, zc67 int, zc78 int, zc89 int, zc910 int,
+    zhc0 int, zhc1011 int, zhc1112 int, zhc12 int, zhc1213 int, zhc13 int, zhc16 int, zhc18 int, zhc20 int, zhc23 int,
+    zhc34 int, zhc45 int, zhc450 int, zhc5 int, zhc56 int, zhc60 int, zhc67 int, zhc78 int, zhc89 int, zhc910 int,
+    zrrs int);
+
+-- 营养需求 NutrientDetail / bSjyyfxyyxq (.44.cs:426-497): per age band with 人日数 > 0, the row of dm_yyfx_yyxq with each
+-- double column multiplied by the band's 人日数, read back through JSON into NutrientDetail (so yyxqid, yhid, lb, ry, qsnl,
+-- zznl, zt are the code row's), with ssdcid and bbh set. The code row's key yyxqid comes along, so the same yyxqid appears
+-- once per survey: the primary key is (yyxqid, ssdcid); 生成 deletes the survey's rows (ssdcid and yhid) first.
+-- Read as "select sum(<bm>) from sj_yyfx_yyxq where ssdcid=" (.44.cs:539). Double columns as in dm_yyfx_yyxq.
+create table sj_yyfx_yyxq (
+    yyxqid varchar, yhid varchar, ajs_bb double precision, ajs_bin double precision, ajs_gan double precision,
+    ajs_gu double precision, ajs_guang double precision, ajs_jie double precision, ajs_jing double precision,
+    ajs_lai double precision, ajs_liang double precision, ajs_luo double precision, ajs_pu double precision,
+    ajs_se double precision, ajs_si double precision, ajs_su double precision, ajs_td double precision,
+    ajs_yl double precision, ajs_zl double precision, ajs_zu double precision, bbh timestamp, cjrq timestamp,
+    dbz double precision, dgc double precision, gai double precision, gxrq timestamp, hf double precision,
+    hlbs double precision, jia double precision, lb varchar, lin double precision, mei double precision,
+    meng double precision, na double precision, nks double precision, nl double precision, qsnl double precision,
+    ry varchar, sc smallint, sf double precision, ssdcid varchar, ssxw double precision, tie double precision,
+    tong double precision, tshhw double precision, va double precision, vb1 double precision, vb12 double precision,
+    vb2 double precision, vb6 double precision, vc double precision, vd double precision, ve double precision,
+    xi double precision, xin double precision, ys double precision, zf double precision, zfs double precision,
+    zt smallint default 0, zznl double precision, primary key (yyxqid, ssdcid));
+
+-- ---------------------------------------------------------------- code tables
+-- 评价标准值 NutrientStandard / bDmyyfxbzz, key bzzid: GetModelFilter "zt=0 and lb= and xm='yys_'|'nlly_'|'dbzly_'|'nlfb_'+code"
+-- (.44.cs:604/690/742/834); bzz1..3 compared with double values -> double. lb 儿童 / 成年.
+create table dm_yyfx_bzz (
+    bzzid varchar primary key, yhid varchar, bzz1 double precision, bzz2 double precision, bzz3 double precision,
+    lb varchar, xm varchar, zt smallint default 0);
+
+-- 推荐食物 DietAdvice / bDmyyfxtjsw, key tjswid: "zt=0 and ry='<lb>' and nl='<szn>' and bm= and bz='<pj>'" (.44.cs:799); reads yys bz tjsw.
+-- nl compared with ChildSurvey.szn (short).
+create table dm_yyfx_tjsw (
+    tjswid varchar primary key, yhid varchar, bm varchar, bz varchar, nl smallint, ry varchar, tjsw varchar,
+    yys varchar, zt smallint default 0);
+
+-- 推荐食谱 NutritionRecommendation / bDmyyfxyhdy, key yhdyid: "zt=0 and Cxmc= and Qsnl='<szn>'" (.44.cs:815, .45.cs:183),
+-- serialized whole as tjspList; members besides cxmc, qsnl, zt are a guess (cb 餐别, mc 名称, nr 内容, xh, zznl).
+create table dm_yyfx_yhdy (
+    yhdyid varchar primary key, yhid varchar, cb varchar, cxmc varchar, mc varchar, nr varchar, qsnl smallint, xh int,
+    zt smallint default 0, zznl smallint);
+
+-- 营养素评价项目 (no model; .44.cs:501 "select*from dm_yyfx_yypj where ypj=1 and zt=0 and lb='儿童'|'成年'" as JSON,
+-- reads bm mc dw). bm is a nutrient code (list at the top): it names a column of vw_yyfx_view's 'sj_yyfx_fxbg_zb' row, of
+-- sj_yyfx_yyxq, and with _n / _v of dm_yyfx_yyxq.
+create table dm_yyfx_yypj (
+    yypjid varchar primary key, yhid varchar, bm varchar, dw varchar, lb varchar, mc varchar, xh int, ypj smallint default 1,
+    zt smallint default 0);
+
+-- 营养需求标准 (no model; .44.cs:432-456 and .44.cs:502): per lb (儿童/成年), ry and age qsnl..zznl, the daily need of each
+-- nutrient: <code> for a group (multiplied by 人日数 when 生成 for 'qt': only columns whose type reads as System.Double are
+-- multiplied, so they are double precision), <code>_n for a boy/man and <code>_v for a girl/woman (read for 'gt' by the
+-- survey's xb). Every column here other than the double ones goes through JSON into NutrientDetail (.44.cs:489), so no
+-- other nullable non-text column: qsnl/zznl are not null; sc (删除标记) is set to 0 and bbh/cjrq/gxrq to now there.
+create table dm_yyfx_yyxq (
+    yyxqid varchar primary key, yhid varchar, lb varchar, ry varchar, qsnl double precision not null default 0,
+    zznl double precision not null default 0, sc smallint default 0, zt smallint default 0, bbh timestamp, cjrq timestamp,
+    gxrq timestamp,
+    nl double precision, nl_n double precision, nl_v double precision, sf double precision, sf_n double precision,
+    sf_v double precision, dbz double precision, dbz_n double precision, dbz_v double precision, zf double precision,
+    zf_n double precision, zf_v double precision, ssxw double precision, ssxw_n double precision,
+    ssxw_v double precision, tshhw double precision, tshhw_n double precision, tshhw_v double precision,
+    hf double precision, hf_n double precision, hf_v double precision, hlbs double precision, hlbs_n double precision,
+    hlbs_v double precision, va double precision, va_n double precision, va_v double precision, vb1 double precision,
+    vb1_n double precision, vb1_v double precision, vb2 double precision, vb2_n double precision,
+    vb2_v double precision, nks double precision, nks_n double precision, nks_v double precision, vb6 double precision,
+    vb6_n double precision, vb6_v double precision, vb12 double precision, vb12_n double precision,
+    vb12_v double precision, ys double precision, ys_n double precision, ys_v double precision, vc double precision,
+    vc_n double precision, vc_v double precision, vd double precision, vd_n double precision, vd_v double precision,
+    ve double precision, ve_n double precision, ve_v double precision, jia double precision, jia_n double precision,
+    jia_v double precision, na double precision, na_n double precision, na_v double precision, gai double precision,
+    gai_n double precision, gai_v double precision, mei double precision, mei_n double precision,
+    mei_v double precision, tie double precision, tie_n double precision, tie_v double precision,
+    meng double precision, meng_n double precision, meng_v double precision, xin double precision,
+    xin_n double precision, xin_v double precision, tong double precision, tong_n double precision,
+    tong_v double precision, lin double precision, lin_n double precision, lin_v double precision, xi double precision,
+    xi_n double precision, xi_v double precision, zfs double precision, zfs_n double precision, zfs_v double precision,
+    dgc double precision, dgc_n double precision, dgc_v double precision, ajs_zl double precision,
+    ajs_zl_n double precision, ajs_zl_v double precision, ajs_yl double precision, ajs_yl_n double precision,
+    ajs_yl_v double precision, ajs_liang double precision, ajs_liang_n double precision, ajs_liang_v double precision,
+    ajs_lai double precision, ajs_lai_n double precision, ajs_lai_v double precision, ajs_guang double precision,
+    ajs_guang_n double precision, ajs_guang_v double precision, ajs_bb double precision, ajs_bb_n double precision,
+    ajs_bb_v double precision, ajs_luo double precision, ajs_luo_n double precision, ajs_luo_v double precision,
+    ajs_su double precision, ajs_su_n double precision, ajs_su_v double precision, ajs_se double precision,
+    ajs_se_n double precision, ajs_se_v double precision, ajs_jie double precision, ajs_jie_n double precision,
+    ajs_jie_v double precision, ajs_jing double precision, ajs_jing_n double precision, ajs_jing_v double precision,
+    ajs_zu double precision, ajs_zu_n double precision, ajs_zu_v double precision, ajs_bin double precision,
+    ajs_bin_n double precision, ajs_bin_v double precision, ajs_td double precision, ajs_td_n double precision,
+    ajs_td_v double precision, ajs_gu double precision, ajs_gu_n double precision, ajs_gu_v double precision,
+    ajs_gan double precision, ajs_gan_n double precision, ajs_gan_v double precision, ajs_pu double precision,
+    ajs_pu_n double precision, ajs_pu_v double precision, ajs_si double precision, ajs_si_n double precision,
+    ajs_si_v double precision);
+
+-- ---------------------------------------------------------------- functions
+-- yyfx_swsr(ssdcid): each food eaten in a survey's live days (sj_yyfx_jcdj zt=0, sj_yyfx_sw zt=0) with its food code row:
+-- sc 登记生重 (sz), yssc 折算生食重 (scsz), zl the amount counted = scsz when weighed (> 0) else sz (询问法/记账法), and each
+-- nutrient = zl * per-100-g value / 100. Protein by origin, from the food's 大类 dl (a guess, no column says it):
+-- dw animal (肉 禽 畜 乳 奶 蛋 鱼 虾 蟹 贝 水产), zw plant (all other), dd beans (dl with 豆, part of zw).
+create or replace function yyfx_swsr(p_ssdcid text)
+returns table (cb text, swid text, mc text, dl text, xl text, sc numeric, yssc numeric, zl numeric,
+    dw numeric, zw numeric, dd numeric,
+    nl numeric, sf numeric, dbz numeric, zf numeric, ssxw numeric, tshhw numeric, hf numeric, hlbs numeric, va numeric, vb1 numeric,
+    vb2 numeric, nks numeric, vb6 numeric, vb12 numeric, ys numeric, vc numeric, vd numeric, ve numeric, jia numeric, na numeric,
+    gai numeric, mei numeric, tie numeric, meng numeric, xin numeric, tong numeric, lin numeric, xi numeric, zfs numeric, dgc numeric,
+    ajs_zl numeric, ajs_yl numeric, ajs_liang numeric, ajs_lai numeric, ajs_guang numeric, ajs_bb numeric, ajs_luo numeric, ajs_su numeric, ajs_se numeric, ajs_jie numeric,
+    ajs_jing numeric, ajs_zu numeric, ajs_bin numeric, ajs_td numeric, ajs_gu numeric, ajs_gan numeric, ajs_pu numeric, ajs_si numeric)
+language plpgsql stable as $$
+#variable_conflict use_column
+begin
+    return query
+    select cast(sw.cb as text), cast(sw.swid as text), cast(coalesce(nullif(sw.swmc, ''), bm.mc) as text), cast(bm.dl as text), cast(bm.xl as text), coalesce(sw.sz, 0), coalesce(sw.scsz, 0), a.g,
+           case when a.animal then a.g * coalesce(bm.dbz, 0) / 100 else 0 end,
+           case when a.animal then 0 else a.g * coalesce(bm.dbz, 0) / 100 end,
+           case when a.bean and not a.animal then a.g * coalesce(bm.dbz, 0) / 100 else 0 end,
+           a.g * coalesce(bm.nl, 0) / 100,
+           a.g * coalesce(bm.sf, 0) / 100,
+           a.g * coalesce(bm.dbz, 0) / 100,
+           a.g * coalesce(bm.zf, 0) / 100,
+           a.g * coalesce(bm.ssxw, 0) / 100,
+           a.g * coalesce(bm.tshhw, 0) / 100,
+           a.g * coalesce(bm.hf, 0) / 100,
+           a.g * coalesce(bm.hlbs, 0) / 100,
+           a.g * coalesce(bm.va, 0) / 100,
+           a.g * coalesce(bm.vb1, 0) / 100,
+           a.g * coalesce(bm.vb2, 0) / 100,
+           a.g * coalesce(bm.nks, 0) / 100,
+           a.g * coalesce(bm.vb6, 0) / 100,
+           a.g * coalesce(bm.vb12, 0) / 100,
+           a.g * coalesce(bm.ys, 0) / 100,
+           a.g * coalesce(bm.vc, 0) / 100,
+           a.g * coalesce(bm.vd, 0) / 100,
+           a.g * coalesce(bm.ve, 0) / 100,
+           a.g * coalesce(bm.jia, 0) / 100,
+           a.g * coalesce(bm.na, 0) / 100,
+           a.g * coalesce(bm.gai, 0) / 100,
+           a.g * coalesce(bm.mei, 0) / 100,
+           a.g * coalesce(bm.tie, 0) / 100,
+           a.g * coalesce(bm.meng, 0) / 100,
+           a.g * coalesce(bm.xin, 0) / 100,
+           a.g * coalesce(bm.tong, 0) / 100,
+           a.g * coalesce(bm.lin, 0) / 100,
+           a.g * coalesce(bm.xi, 0) / 100,
+           a.g * coalesce(bm.zfs, 0) / 100,
+           a.g * coalesce(bm.dgc, 0) / 100,
+           a.g * coalesce(bm.ajs_zl, 0) / 100,
+           a.g * coalesce(bm.ajs_yl, 0) / 100,
+           a.g * coalesce(bm.ajs_liang, 0) / 100,
+           a.g * coalesce(bm.ajs_lai, 0) / 100,
+           a.g * coalesce(bm.ajs_guang, 0) / 100,
+           a.g * coalesce(bm.ajs_bb, 0) / 100,
+           a.g * coalesce(bm.ajs_luo, 0) / 100,
+           a.g * coalesce(bm.ajs_su, 0) / 100,
+           a.g * coalesce(bm.ajs_se, 0) / 100,
+           a.g * coalesce(bm.ajs_jie, 0) / 100,
+           a.g * coalesce(bm.ajs_jing, 0) / 100,
+           a.g * coalesce(bm.ajs_zu, 0) / 100,
+           a.g * coalesce(bm.ajs_bin, 0) / 100,
+           a.g * coalesce(bm.ajs_td, 0) / 100,
+           a.g * coalesce(bm.ajs_gu, 0) / 100,
+           a.g * coalesce(bm.ajs_gan, 0) / 100,
+           a.g * coalesce(bm.ajs_pu, 0) / 100,
+           a.g * coalesce(bm.ajs_si, 0) / 100
+    from sj_yyfx_jcdj jcdj
+    inner join sj_yyfx_sw sw on sw.jcdjid = jcdj.jcdjid and sw.zt = 0
+    left join dm_yyfx_swbm bm on bm.swid = sw.swid
+    cross join lateral (select case when coalesce(sw.scsz, 0) > 0 then sw.scsz else coalesce(sw.sz, 0) end as g,
+                               coalesce(bm.dl, '') ~ '(肉|禽|畜|乳|奶|蛋|鱼|虾|蟹|贝|水产)' as animal,
+                               coalesce(bm.dl, '') ~ '豆' as bean) a
+    where jcdj.ssdcid = p_ssdcid and jcdj.zt = 0;
+end
+$$;
+
+-- 餐别编码 for the meal names of sj_yyfx_sw.cb / sj_yyfx_jcrs.cb; the 三餐供能比 standard is dm_yyfx_bzz xm = 'nlfb_' + code.
+create or replace function yyfx_cbdm(p_cb text) returns varchar language sql immutable as $$
+    select cast(case p_cb when '早餐' then 'zc' when '午餐' then 'zhc' when '晚餐' then 'wc' when '点心' then 'dx' else 'qt' end as varchar)
+$$;
+
+-- vw_yyfx_view (a procedure in the original despite its name): "exec vw_yyfx_view '<ssdcid>','<table>','<fxlx>','<fxff>'"
+-- (.44.cs:503/642/659/678/731/821), which the stand-in sends as select * from vw_yyfx_view(...). One function has one
+-- row type, and the six callers read different columns, so it returns ONE WIDE ROW TYPE, the union of what they read, and
+-- each table name fills the columns its caller reads (the rest null):
+--   'sj_yyfx_fxbg_zb'    one row (always, also with no food): jcts, zrs (both parsed with Convert.ToInt32 on 保存, so int)
+--                        and one column per nutrient code (the caller tests Columns.Contains(bm) and reads Rows[0][bm])
+--   'sj_yyfx_swxhfn'     per food 大类: dl, zl, rj, nl (energy), bfb (percent of energy)
+--   'sj_yyfx_swxhmx'     per food and meal: every column is sent to the page and posted back as FoodConsumptionDetail, so
+--                        the columns carry that model's names (swid dl xl mc cb zl rj sc yssc dw zw and the nutrients);
+--                        the extra ones (jcts zrs bm cbdm srl bfb) come along and are ignored when posted back
+--   'sj_yyfx_fxbg_nlly'  蛋白质/脂肪/糖: bm (dbz/zf/tshhw, standard xm nlly_<bm>), mc, srl kcal (4/9/4 per g), bfb percent of their sum
+--   'sj_yyfx_fxbg_dbzly' 动物蛋白 dw / 豆类蛋白 dd / 优质蛋白 yz (= dw + dd; .44.cs:750 tests mc = '优质蛋白') / 其他蛋白 qt:
+--                        bm (standard xm dbzly_<bm>), mc, srl g, bfb percent of all protein
+--   'sj_yyfx_fxbg_nlfb'  per meal: cb, cbdm (standard xm nlfb_<cbdm>), srl kcal, bfb percent of energy
+-- (json would have served all in one column, but the callers read named columns of the DataTable, so it can't.)
+-- Amounts: sums over the survey's foods (yyfx_swsr), then "per person" with one factor for every caller so that srl,
+-- rj and each nutrient are on the basis the caller compares them with:
+--   fxlx 'gt' (one child): per day = total / days; zrs = 1. The caller compares with the daily need dm_yyfx_yyxq <code>_n/_v.
+--   otherwise (group, 'qt'): total * days / 总人日数 (sj_yyfx_zbtemp.zrrs, written by the same 生成 just before); zrs =
+--   that 总人日数. The caller's need is sum(sj_yyfx_yyxq.<code>) * days / 人日数 (.44.cs:544), i.e. the weighted daily need
+--   times the days, so intake on the same basis is per average diner over the survey's days.
+-- jcts = the survey's live days (sj_yyfx_jcdj). fxff (分析方法) is taken and not needed: the amount counted (zl of
+-- yyfx_swsr) is the weighed raw amount when there is one, else the registered raw weight. Values rounded to 2 places,
+-- sums coalesced to 0 (the callers Convert.ToDouble them).
+create or replace function vw_yyfx_view(p_ssdcid text, p_table text, p_type text, p_method text)
+returns table (
+    jcts int, zrs int, bm text, mc text, cb text, cbdm text, swid text, dl text, xl text, zl numeric, rj numeric,
+    sc numeric, yssc numeric, dw numeric, zw numeric, srl numeric, bfb numeric, nl numeric, sf numeric, dbz numeric,
+    zf numeric, ssxw numeric, tshhw numeric, hf numeric, hlbs numeric, va numeric, vb1 numeric, vb2 numeric,
+    nks numeric, vb6 numeric, vb12 numeric, ys numeric, vc numeric, vd numeric, ve numeric, jia numeric, na numeric,
+    gai numeric, mei numeric, tie numeric, meng numeric, xin numeric, tong numeric, lin numeric, xi numeric,
+    zfs numeric, dgc numeric, ajs_zl numeric, ajs_yl numeric, ajs_liang numeric, ajs_lai numeric, ajs_guang numeric,
+    ajs_bb numeric, ajs_luo numeric, ajs_su numeric, ajs_se numeric, ajs_jie numeric, ajs_jing numeric, ajs_zu numeric,
+    ajs_bin numeric, ajs_td numeric, ajs_gu numeric, ajs_gan numeric, ajs_pu numeric, ajs_si numeric)
+language plpgsql stable as $$
+#variable_conflict use_column
+declare
+    v_days int;
+    v_zrs int;
+    v_f numeric;
+begin
+    select count(*) into v_days from sj_yyfx_jcdj j where j.ssdcid = p_ssdcid and j.zt = 0;
+    if p_type = 'gt' then
+        v_zrs := 1;
+        v_f := 1.0 / greatest(v_days, 1);
+    else
+        select coalesce(max(t.zrrs), 0) into v_zrs from sj_yyfx_zbtemp t where t.ssdcid = p_ssdcid;
+        v_f := case when v_zrs > 0 then cast(greatest(v_days, 1) as numeric) / v_zrs else 1 end;
+    end if;
+
+    if p_table = 'sj_yyfx_fxbg_zb' then
+        return query
+        select v_days, v_zrs, cast(null as text), cast(null as text), cast(null as text), cast(null as text),
+           cast(null as text), cast(null as text), cast(null as text), round(coalesce(sum(r.zl), 0), 2),
+           round(coalesce(sum(r.zl), 0) * v_f, 2), round(coalesce(sum(r.sc), 0), 2), round(coalesce(sum(r.yssc), 0), 2),
+           round(coalesce(sum(r.dw), 0) * v_f, 2), round(coalesce(sum(r.zw), 0) * v_f, 2), cast(null as numeric),
+           cast(null as numeric), round(coalesce(sum(r.nl), 0) * v_f, 2), round(coalesce(sum(r.sf), 0) * v_f, 2),
+           round(coalesce(sum(r.dbz), 0) * v_f, 2), round(coalesce(sum(r.zf), 0) * v_f, 2),
+           round(coalesce(sum(r.ssxw), 0) * v_f, 2), round(coalesce(sum(r.tshhw), 0) * v_f, 2),
+           round(coalesce(sum(r.hf), 0) * v_f, 2), round(coalesce(sum(r.hlbs), 0) * v_f, 2),
+           round(coalesce(sum(r.va), 0) * v_f, 2), round(coalesce(sum(r.vb1), 0) * v_f, 2),
+           round(coalesce(sum(r.vb2), 0) * v_f, 2), round(coalesce(sum(r.nks), 0) * v_f, 2),
+           round(coalesce(sum(r.vb6), 0) * v_f, 2), round(coalesce(sum(r.vb12), 0) * v_f, 2),
+           round(coalesce(sum(r.ys), 0) * v_f, 2), round(coalesce(sum(r.vc), 0) * v_f, 2),
+           round(coalesce(sum(r.vd), 0) * v_f, 2), round(coalesce(sum(r.ve), 0) * v_f, 2),
+           round(coalesce(sum(r.jia), 0) * v_f, 2), round(coalesce(sum(r.na), 0) * v_f, 2),
+           round(coalesce(sum(r.gai), 0) * v_f, 2), round(coalesce(sum(r.mei), 0) * v_f, 2),
+           round(coalesce(sum(r.tie), 0) * v_f, 2), round(coalesce(sum(r.meng), 0) * v_f, 2),
+           round(coalesce(sum(r.xin), 0) * v_f, 2), round(coalesce(sum(r.tong), 0) * v_f, 2),
+           round(coalesce(sum(r.lin), 0) * v_f, 2), round(coalesce(sum(r.xi), 0) * v_f, 2),
+           round(coalesce(sum(r.zfs), 0) * v_f, 2), round(coalesce(sum(r.dgc), 0) * v_f, 2),
+           round(coalesce(sum(r.ajs_zl), 0) * v_f, 2), round(coalesce(sum(r.ajs_yl), 0) * v_f, 2),
+           round(coalesce(sum(r.ajs_liang), 0) * v_f, 2), round(coalesce(sum(r.ajs_lai), 0) * v_f, 2),
+           round(coalesce(sum(r.ajs_guang), 0) * v_f, 2), round(coalesce(sum(r.ajs_bb), 0) * v_f, 2),
+           round(coalesce(sum(r.ajs_luo), 0) * v_f, 2), round(coalesce(sum(r.ajs_su), 0) * v_f, 2),
+           round(coalesce(sum(r.ajs_se), 0) * v_f, 2), round(coalesce(sum(r.ajs_jie), 0) * v_f, 2),
+           round(coalesce(sum(r.ajs_jing), 0) * v_f, 2), round(coalesce(sum(r.ajs_zu), 0) * v_f, 2),
+           round(coalesce(sum(r.ajs_bin), 0) * v_f, 2), round(coalesce(sum(r.ajs_td), 0) * v_f, 2),
+           round(coalesce(sum(r.ajs_gu), 0) * v_f, 2), round(coalesce(sum(r.ajs_gan), 0) * v_f, 2),
+           round(coalesce(sum(r.ajs_pu), 0) * v_f, 2), round(coalesce(sum(r.ajs_si), 0) * v_f, 2)
+        from yyfx_swsr(p_ssdcid) r;
+    elsif p_table = 'sj_yyfx_swxhfn' then
+        return query
+        select v_days, v_zrs, cast(null as text), cast(null as text), cast(null as text), cast(null as text),
+           cast(null as text), coalesce(nullif(r.dl, ''), cast('其他' as text)), cast(null as text), round(sum(r.zl), 2),
+           round(coalesce(sum(r.zl), 0) * v_f, 2), round(sum(r.sc), 2), round(sum(r.yssc), 2),
+           round(coalesce(sum(r.dw), 0) * v_f, 2), round(coalesce(sum(r.zw), 0) * v_f, 2),
+           round(coalesce(sum(r.nl), 0) * v_f, 2),
+           case when t.nl > 0 then round(coalesce(sum(r.nl), 0) * 100 / t.nl, 2) else 0 end,
+           round(coalesce(sum(r.nl), 0) * v_f, 2), round(coalesce(sum(r.sf), 0) * v_f, 2),
+           round(coalesce(sum(r.dbz), 0) * v_f, 2), round(coalesce(sum(r.zf), 0) * v_f, 2),
+           round(coalesce(sum(r.ssxw), 0) * v_f, 2), round(coalesce(sum(r.tshhw), 0) * v_f, 2),
+           round(coalesce(sum(r.hf), 0) * v_f, 2), round(coalesce(sum(r.hlbs), 0) * v_f, 2),
+           round(coalesce(sum(r.va), 0) * v_f, 2), round(coalesce(sum(r.vb1), 0) * v_f, 2),
+           round(coalesce(sum(r.vb2), 0) * v_f, 2), round(coalesce(sum(r.nks), 0) * v_f, 2),
+           round(coalesce(sum(r.vb6), 0) * v_f, 2), round(coalesce(sum(r.vb12), 0) * v_f, 2),
+           round(coalesce(sum(r.ys), 0) * v_f, 2), round(coalesce(sum(r.vc), 0) * v_f, 2),
+           round(coalesce(sum(r.vd), 0) * v_f, 2), round(coalesce(sum(r.ve), 0) * v_f, 2),
+           round(coalesce(sum(r.jia), 0) * v_f, 2), round(coalesce(sum(r.na), 0) * v_f, 2),
+           round(coalesce(sum(r.gai), 0) * v_f, 2), round(coalesce(sum(r.mei), 0) * v_f, 2),
+           round(coalesce(sum(r.tie), 0) * v_f, 2), round(coalesce(sum(r.meng), 0) * v_f, 2),
+           round(coalesce(sum(r.xin), 0) * v_f, 2), round(coalesce(sum(r.tong), 0) * v_f, 2),
+           round(coalesce(sum(r.lin), 0) * v_f, 2), round(coalesce(sum(r.xi), 0) * v_f, 2),
+           round(coalesce(sum(r.zfs), 0) * v_f, 2), round(coalesce(sum(r.dgc), 0) * v_f, 2),
+           round(coalesce(sum(r.ajs_zl), 0) * v_f, 2), round(coalesce(sum(r.ajs_yl), 0) * v_f, 2),
+           round(coalesce(sum(r.ajs_liang), 0) * v_f, 2), round(coalesce(sum(r.ajs_lai), 0) * v_f, 2),
+           round(coalesce(sum(r.ajs_guang), 0) * v_f, 2), round(coalesce(sum(r.ajs_bb), 0) * v_f, 2),
+           round(coalesce(sum(r.ajs_luo), 0) * v_f, 2), round(coalesce(sum(r.ajs_su), 0) * v_f, 2),
+           round(coalesce(sum(r.ajs_se), 0) * v_f, 2), round(coalesce(sum(r.ajs_jie), 0) * v_f, 2),
+           round(coalesce(sum(r.ajs_jing), 0) * v_f, 2), round(coalesce(sum(r.ajs_zu), 0) * v_f, 2),
+           round(coalesce(sum(r.ajs_bin), 0) * v_f, 2), round(coalesce(sum(r.ajs_td), 0) * v_f, 2),
+           round(coalesce(sum(r.ajs_gu), 0) * v_f, 2), round(coalesce(sum(r.ajs_gan), 0) * v_f, 2),
+           round(coalesce(sum(r.ajs_pu), 0) * v_f, 2), round(coalesce(sum(r.ajs_si), 0) * v_f, 2)
+        from yyfx_swsr(p_ssdcid) r
+        cross join (select coalesce(sum(y.nl), 0) as nl from yyfx_swsr(p_ssdcid) y) t
+        group by coalesce(nullif(r.dl, ''), cast('其他' as text)), t.nl
+        order by 8;
+    elsif p_table = 'sj_yyfx_swxhmx' then
+        return query
+        select v_days, v_zrs, cast(null as text), r.mc, r.cb, cast(yyfx_cbdm(r.cb) as text), r.swid, r.dl, r.xl,
+           round(sum(r.zl), 2), round(coalesce(sum(r.zl), 0) * v_f, 2), round(sum(r.sc), 2), round(sum(r.yssc), 2),
+           round(coalesce(sum(r.dw), 0) * v_f, 2), round(coalesce(sum(r.zw), 0) * v_f, 2),
+           round(coalesce(sum(r.nl), 0) * v_f, 2),
+           case when t.nl > 0 then round(coalesce(sum(r.nl), 0) * 100 / t.nl, 2) else 0 end,
+           round(coalesce(sum(r.nl), 0) * v_f, 2), round(coalesce(sum(r.sf), 0) * v_f, 2),
+           round(coalesce(sum(r.dbz), 0) * v_f, 2), round(coalesce(sum(r.zf), 0) * v_f, 2),
+           round(coalesce(sum(r.ssxw), 0) * v_f, 2), round(coalesce(sum(r.tshhw), 0) * v_f, 2),
+           round(coalesce(sum(r.hf), 0) * v_f, 2), round(coalesce(sum(r.hlbs), 0) * v_f, 2),
+           round(coalesce(sum(r.va), 0) * v_f, 2), round(coalesce(sum(r.vb1), 0) * v_f, 2),
+           round(coalesce(sum(r.vb2), 0) * v_f, 2), round(coalesce(sum(r.nks), 0) * v_f, 2),
+           round(coalesce(sum(r.vb6), 0) * v_f, 2), round(coalesce(sum(r.vb12), 0) * v_f, 2),
+           round(coalesce(sum(r.ys), 0) * v_f, 2), round(coalesce(sum(r.vc), 0) * v_f, 2),
+           round(coalesce(sum(r.vd), 0) * v_f, 2), round(coalesce(sum(r.ve), 0) * v_f, 2),
+           round(coalesce(sum(r.jia), 0) * v_f, 2), round(coalesce(sum(r.na), 0) * v_f, 2),
+           round(coalesce(sum(r.gai), 0) * v_f, 2), round(coalesce(sum(r.mei), 0) * v_f, 2),
+           round(coalesce(sum(r.tie), 0) * v_f, 2), round(coalesce(sum(r.meng), 0) * v_f, 2),
+           round(coalesce(sum(r.xin), 0) * v_f, 2), round(coalesce(sum(r.tong), 0) * v_f, 2),
+           round(coalesce(sum(r.lin), 0) * v_f, 2), round(coalesce(sum(r.xi), 0) * v_f, 2),
+           round(coalesce(sum(r.zfs), 0) * v_f, 2), round(coalesce(sum(r.dgc), 0) * v_f, 2),
+           round(coalesce(sum(r.ajs_zl), 0) * v_f, 2), round(coalesce(sum(r.ajs_yl), 0) * v_f, 2),
+           round(coalesce(sum(r.ajs_liang), 0) * v_f, 2), round(coalesce(sum(r.ajs_lai), 0) * v_f, 2),
+           round(coalesce(sum(r.ajs_guang), 0) * v_f, 2), round(coalesce(sum(r.ajs_bb), 0) * v_f, 2),
+           round(coalesce(sum(r.ajs_luo), 0) * v_f, 2), round(coalesce(sum(r.ajs_su), 0) * v_f, 2),
+           round(coalesce(sum(r.ajs_se), 0) * v_f, 2), round(coalesce(sum(r.ajs_jie), 0) * v_f, 2),
+           round(coalesce(sum(r.ajs_jing), 0) * v_f, 2), round(coalesce(sum(r.ajs_zu), 0) * v_f, 2),
+           round(coalesce(sum(r.ajs_bin), 0) * v_f, 2), round(coalesce(sum(r.ajs_td), 0) * v_f, 2),
+           round(coalesce(sum(r.ajs_gu), 0) * v_f, 2), round(coalesce(sum(r.ajs_gan), 0) * v_f, 2),
+           round(coalesce(sum(r.ajs_pu), 0) * v_f, 2), round(coalesce(sum(r.ajs_si), 0) * v_f, 2)
+        from yyfx_swsr(p_ssdcid) r
+        cross join (select coalesce(sum(y.nl), 0) as nl from yyfx_swsr(p_ssdcid) y) t
+        group by r.cb, r.swid, r.mc, r.dl, r.xl, t.nl
+        order by position(yyfx_cbdm(r.cb) in 'zc zhc wc dx qt'), r.dl, r.mc, r.swid;
+    elsif p_table = 'sj_yyfx_fxbg_nlly' then
+        return query
+        select v_days, v_zrs, x.bm, x.mc, cast(null as text), cast(null as text), cast(null as text), cast(null as text),
+           cast(null as text), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), round(x.e * v_f, 2),
+           case when s.tot > 0 then round(x.e * 100 / s.tot, 2) else 0 end, cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric)
+        from (select coalesce(sum(y.dbz), 0) * 4 as p, coalesce(sum(y.zf), 0) * 9 as f, coalesce(sum(y.tshhw), 0) * 4 as c
+              from yyfx_swsr(p_ssdcid) y) v
+        cross join lateral (select v.p + v.f + v.c as tot) s
+        cross join lateral (values (1, cast('dbz' as text), cast('蛋白质' as text), v.p), (2, 'zf', '脂肪', v.f),
+                                   (3, 'tshhw', '糖', v.c)) x(xh, bm, mc, e)
+        order by x.xh;
+    elsif p_table = 'sj_yyfx_fxbg_dbzly' then
+        return query
+        select v_days, v_zrs, x.bm, x.mc, cast(null as text), cast(null as text), cast(null as text), cast(null as text),
+           cast(null as text), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), round(x.g * v_f, 2),
+           case when s.dbz > 0 then round(x.g * 100 / s.dbz, 2) else 0 end, cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric)
+        from (select coalesce(sum(y.dbz), 0) as dbz, coalesce(sum(y.dw), 0) as dw, coalesce(sum(y.dd), 0) as dd
+              from yyfx_swsr(p_ssdcid) y) s
+        cross join lateral (values (1, cast('dw' as text), cast('动物蛋白' as text), s.dw), (2, 'dd', '豆类蛋白', s.dd),
+                                   (3, 'yz', '优质蛋白', s.dw + s.dd), (4, 'qt', '其他蛋白', greatest(s.dbz - s.dw - s.dd, 0))) x(xh, bm, mc, g)
+        order by x.xh;
+    elsif p_table = 'sj_yyfx_fxbg_nlfb' then
+        return query
+        select v_days, v_zrs, cast(null as text), cast(null as text), r.cb, cast(yyfx_cbdm(r.cb) as text),
+           cast(null as text), cast(null as text), cast(null as text), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           round(coalesce(sum(r.nl), 0) * v_f, 2),
+           case when t.nl > 0 then round(coalesce(sum(r.nl), 0) * 100 / t.nl, 2) else 0 end, cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric), cast(null as numeric),
+           cast(null as numeric), cast(null as numeric), cast(null as numeric)
+        from yyfx_swsr(p_ssdcid) r
+        cross join (select coalesce(sum(y.nl), 0) as nl from yyfx_swsr(p_ssdcid) y) t
+        group by r.cb, t.nl
+        order by position(yyfx_cbdm(r.cb) in 'zc zhc wc dx qt'), r.cb;
+    end if;
+end
+$$;
+
+-- issue 10 (b): code table of ChildHealthHandler.43 (食物编码; model FoodCode, class bDmyyfxswbm)
+
+-- 营养分析食物编码（食物成分表） (FoodCode)
+create table dm_yyfx_swbm (
+    swid varchar(50) primary key, yhid varchar(50), ajs_bb numeric(12,4), ajs_bin numeric(12,4), ajs_gan numeric(12,4),
+    ajs_gu numeric(12,4), ajs_guang numeric(12,4), ajs_jie numeric(12,4), ajs_jing numeric(12,4), ajs_lai numeric(12,4),
+    ajs_liang numeric(12,4), ajs_luo numeric(12,4), ajs_pu numeric(12,4), ajs_se numeric(12,4), ajs_si numeric(12,4),
+    ajs_su numeric(12,4), ajs_td numeric(12,4), ajs_yl numeric(12,4), ajs_zl numeric(12,4), ajs_zu numeric(12,4),
+    bh varchar(50), dbz numeric(12,4), dgc numeric(12,4), dl varchar(50), gai numeric(12,4), hf numeric(12,4),
+    hlbs numeric(12,4), jia numeric(12,4), lin numeric(12,4), mc varchar(100), mei numeric(12,4), meng numeric(12,4),
+    na numeric(12,4), nks numeric(12,4), nl numeric(12,4), pysx varchar(100), sf numeric(12,4), ssxw numeric(12,4),
+    tie numeric(12,4), tong numeric(12,4), tshhw numeric(12,4), va numeric(12,4), vb1 numeric(12,4), vb12 numeric(12,4),
+    vb2 numeric(12,4), vb6 numeric(12,4), vc numeric(12,4), vd numeric(12,4), ve numeric(12,4), xi numeric(12,4),
+    xin numeric(12,4), xl varchar(50), ys numeric(12,4), zf numeric(12,4), zfs numeric(12,4), zt smallint default 0);
+
+-- issue 10 (a): nutrition analysis (营养分析) survey tables of ChildHealthHandler.41/.42
+-- (models ChildSurvey, MealRecord, MealSurvey, MealDiner in src/BusinessLogic/NutritionTables.cs)
+-- and the view vw_ssdc_gtetcx (.42.cs:396).
+
+-- 膳食调查 (ChildSurvey / bSjyyfxssdc, key ssdcid). Written by xwffxSave .41.cs:293-445 (fields from ssdjWriteModel
+-- .43.cs:30-72), deleted (zt=1) by xwffxDelete .42.cs:122; listed by ChildSurveyGrid .42.cs:278-432 (filters mc xb ry
+-- szn szy etid lb fxff cxmc rq dwid), .45.cs:96 (mc fbt fxff cxmc dwid). szn/szy/nl/yl: Convert.ToInt16 (.43.cs:49-65).
+create table sj_yyfx_ssdc (
+    ssdcid varchar primary key, yhid varchar, bbh timestamp, cjczyid varchar, cjczyxm varchar, cjrq timestamp, csrq timestamp,
+    cxmc varchar, dwid varchar, etid varchar, fbt varchar, fxff varchar, gxczyxm varchar, gxrq timestamp, lb varchar, mc varchar,
+    nl smallint, rq timestamp, ry varchar, sc numeric, scczyid varchar, scczyxm varchar, scrq timestamp, sctx varchar,
+    sgtz_pj varchar, szn smallint, szy smallint, tz numeric, xb varchar, yl smallint, zt smallint default 0);
+
+-- 就餐登记, one row per survey day (MealRecord / bSjyyfxjcdj, key jcdjid): .41.cs:353-376 and jcdjSave .41.cs:483-731;
+-- "该日已有就餐记录存在" checks ssdcid + CONVERT(varchar, rq, 23) (.41.cs:677).
+create table sj_yyfx_jcdj (
+    jcdjid varchar primary key, yhid varchar, bbh timestamp, cjczyid varchar, cjczyxm varchar, cjrq timestamp, dwid varchar,
+    dx varchar, gxczyxm varchar, gxrq timestamp, rq timestamp, sctx varchar, ssdcid varchar, wc varchar, xqi varchar, zc varchar,
+    zhc varchar, zt smallint default 0);
+
+-- 就餐食物 (MealSurvey / bSjyyfxsw, key jcswid): swdjSave .42.cs:19-120, jcdjSave .41.cs:606-672, swfhAction .43.cs:114-150.
+-- sz 生重, shz 熟重, syz 剩余量, scsz 折算生食重 = (shz - syz) * sz / shz (.43.cs:134): C# double, kept as numeric.
+-- fh 复核 is a bool (smallint 0/1).
+create table sj_yyfx_sw (
+    jcswid varchar primary key, yhid varchar, bbh timestamp, cb varchar, cjczyid varchar, cjczyxm varchar, cjrq timestamp,
+    cm varchar, dwid varchar, fh smallint default 0, gxrq timestamp, jcdjid varchar, scsz numeric, shz numeric, swid varchar,
+    swmc varchar, syz numeric, sz numeric, zt smallint default 0);
+
+-- 就餐人数 (MealDiner / bSjyyfxjcrs, key jcdjrsid): per meal (cb 早餐/午餐/晚餐/点心), age nl (C# double: (double)szn,
+-- .41.cs:562; compared with 1..60 at .42.cs:597) and person group ry, rs diners. Rewritten by jcdjSave
+-- ("delete ... where jcdjid=", .41.cs:551/578); read by .42.cs:465/598 and .44.cs:133.
+create table sj_yyfx_jcrs (
+    jcdjrsid varchar primary key, yhid varchar, bbh timestamp, cb varchar, cjczyid varchar, cjczyxm varchar, cjrq timestamp,
+    dwid varchar, jcdjid varchar, lb varchar, nl numeric, rs int, ry varchar, zt smallint default 0);
+
+-- vw_ssdc_gtetcx (个体儿童查询): ChildSurveyGrid with type=查询 and cxmc=et (.42.cs:394-400):
+--   "select ssdc.* from vw_ssdc_gtetcx ssdc inner join dm_xtgl_dwdm dwdm on ssdc.dwid=dwdm.dwid and dwdm.zt=0",
+--   paged on ssdc.ssdcid, order by csrq desc; filters ssdc.mc xb ry szn szy etid lb fxff cxmc dwid, dwdm.dqid
+--   (no zt filter is added there, so the view keeps live surveys only; no date filter in that branch).
+-- One row per child: its latest live survey, as the twin branch for other groups keeps the latest survey per name
+-- ("row_number() over (PARTITION by mc order by rq desc) ... rowid=1", .42.cs:404). A child is its etid, or its
+-- name when the survey has no etid; partitioned also by cxmc and fxff so the cxmc/fxff filters, applied after the view,
+-- do not hide a child whose latest survey is of another kind (a guess).
+-- Display columns as in the other branches (.42.cs:408/418): sznl, fxwb (1 = analysis report exists), yyfxid; plus
+-- kh, sfz_hm, lxdh of the child (MealRegistrationGrid adds sfz_hm and lxdh, .42.cs:477-478).
+-- NOTE: reads sj_yyfx_fxbg_zb (NutritionReportIndicator, the CHH.44 helper's table): create this view after it.
+create view vw_ssdc_gtetcx as
+select ssdc.ssdcid, ssdc.yhid, ssdc.bbh, ssdc.cjczyid, ssdc.cjczyxm, ssdc.cjrq, coalesce(ssdc.csrq, xse.csrq) as csrq,
+       ssdc.cxmc, ssdc.dwid, ssdc.etid, ssdc.fbt, ssdc.fxff, ssdc.gxczyxm, ssdc.gxrq, ssdc.lb, ssdc.mc, ssdc.nl, ssdc.rq,
+       ssdc.ry, ssdc.sc, ssdc.scczyid, ssdc.scczyxm, ssdc.scrq, ssdc.sctx, ssdc.sgtz_pj, ssdc.szn, ssdc.szy, ssdc.tz,
+       ssdc.xb, ssdc.yl, ssdc.zt,
+       jbzl.kh, xse.sfz_hm, xse.lxdh,
+       fun_sznl(coalesce(ssdc.csrq, xse.csrq), localtimestamp, '2') as sznl,
+       case when zb.yyfxid is not null then 1 else 0 end as fxwb, zb.yyfxid
+from (select s.*, row_number() over (partition by s.cxmc, s.fxff, coalesce(nullif(s.etid, ''), s.mc)
+                                     order by s.rq desc, s.cjrq desc) as rowid
+      from sj_yyfx_ssdc s where s.zt = 0) ssdc
+left join sj_et_xse xse on xse.etid = ssdc.etid and xse.zt = 0
+left join sj_etbj_jbzl jbzl on jbzl.etid = ssdc.etid and jbzl.zt = 0
+left join lateral (select z.yyfxid from sj_yyfx_fxbg_zb z where z.ssdcid = ssdc.ssdcid and z.zt = 0
+                   order by z.cjrq desc limit 1) zb on true
+where ssdc.rowid = 1;
+
 -- vw_et_mzgzt_hs / vw_et_mzgzt_add: registrations of sj_mz_ghdj with the child's record status
 create view vw_et_mzgzt_hs as
 select g.patientid, g.xm, g.xb, g.jzkh, g.jzid, g.mz, g.sfz_hm, g.nl, g.lxdh, g.csrq, g.gj, g.ghrq, g.ghksmc, g.ghys,
