@@ -1542,6 +1542,109 @@ left join lateral (select z.yyfxid from sj_yyfx_fxbg_zb z where z.ssdcid = ssdc.
                    order by z.cjrq desc limit 1) zb on true
 where ssdc.rowid = 1;
 
+-- 儿童早期发展（一）：神经心理、NBNA、20项、交流技能、DDST、智力测验、Gesell
+-- issue 11 (a): 儿童早期发展 of ChildHealthHandler.45-47: NBNA, 0～1岁神经运动20项, 交流技能检查表, DDST 发育测量, 多动症问卷明细 (.51)
+-- (models and b* classes in src/BusinessLogic/DevelopmentTables.cs). Bit columns are smallint.
+
+-- 筛查项目主表 (AdhdScreening / bSjetzqfzpcxm, key pcid): NBNA .45.cs:214-355 (pcdm etzqfz_sjxt_nbna), 神经运动20项 .46.cs:26-143
+-- (etzqfz_sjxt_20x), 多动症问卷 .51.cs:183-460 (etzqfz_xwpd_ddz_asq/_cbcl); fields from pcxmWriteModel .45.cs:616-660 and ddzWriteModel
+-- .51.cs:334-400: nl Convert.ToByte, yl (int)Convert.ToInt16 (.51.cs:344), nl_jztl_yl Convert.ToInt32, zjf Convert.ToDecimal.
+-- Grids (.45.cs:426-520, .46.cs:202-285, .51.cs:462-566) filter pcxm.rq, pcjl, pcmc, pcdm, pcxm.zt and sort rq.
+create table sj_etzqfz_pcxm (pcid varchar primary key, yhid varchar, bz varchar, cjczyxm varchar, cjrq timestamp, dwid varchar,
+    etid varchar, gxczyxm varchar, gxrq timestamp, last_modified timestamp, nl smallint, nl_jztl_sznl varchar, nl_jztl_yl int,
+    pcdm varchar, pcdw varchar, pcdwid varchar, pcjg varchar, pcjl varchar, pcmc varchar, pcys varchar, rq timestamp,
+    sznl varchar, tjid varchar, ycqk varchar, yl int, yyrq timestamp, yyys varchar, zdjy varchar, zjf numeric,
+    zt smallint default 0);
+
+-- 筛查明细 (AdhdItem / bSjetzqfzpcmx, key sjid; table name from the class name): .51.cs:230-285, read by pcid order by xh (.51.cs:585).
+-- xh (int)Convert.ToInt16, pf Convert.ToByte, ypc bool.
+create table sj_etzqfz_pcmx (sjid varchar primary key, yhid varchar, bbh timestamp, dwid varchar, jg varchar, jl varchar,
+    last_modified timestamp, mc varchar, pcdm varchar, pcid varchar, pf smallint, xh int, ypc smallint, zt smallint default 0);
+
+-- NBNA 明细 (bSjetzqfzsjxtnbnapcmx, key sjid): .45.cs:264-307, read by pcid order by xh (.45.cs:554). xh Convert.ToInt16, pf Convert.ToByte.
+create table sj_etzqfz_sjxt_nbna_pcmx (sjid varchar primary key, yhid varchar, bbh timestamp, bz varchar, dm varchar,
+    dwid varchar, jg varchar, last_modified timestamp, lb varchar, mc varchar, pcid varchar, pf smallint, xh smallint,
+    ypc smallint, zt smallint default 0);
+
+-- 神经运动20项明细 (MotorItemDetail / bSjetzqfzsjxt20xmx, key sjid; table name from the class name): .46.cs:75-117, read by pcid
+-- order by xh (.46.cs:332). xh Convert.ToInt16.
+create table sj_etzqfz_sjxt_20xmx (sjid varchar primary key, yhid varchar, bbh timestamp, bz varchar, dm varchar, dwid varchar,
+    jg varchar, jl varchar, last_modified timestamp, mc varchar, pcid varchar, xh smallint, ycqk varchar, ypc smallint,
+    zt smallint default 0);
+
+-- 交流技能检查表 (ExamListEntry / bSjetzqfzsjxtexlb, key pcid): xsesjExlbSave .46.cs:382-452, etlbWriteModel .46.cs:454-517
+-- (ver = 2 literal: int; yl/yl2 Convert.ToByte or Convert.ToInt16; *_fys Convert.ToInt16; *_zl, zl, sg, tz Convert.ToDecimal);
+-- grid .47.cs:17-102 filters exlb.rq, pj_zl, pj_dj and sorts rq.
+create table sj_etzqfz_sjxt_exlb (pcid varchar primary key, yhid varchar, bjzd varchar, bz varchar, cjczyxm varchar,
+    cjrq timestamp, dt varchar, dwid varchar, dyd_fys smallint, dyd_zl numeric, etid varchar, fys smallint, gxczyxm varchar,
+    gxrq timestamp, jxdz_fys smallint, jxdz_zl numeric, last_modified timestamp, nl smallint, nl_jztl_sznl varchar,
+    nl_jztl_yl int, pcdw varchar, pcdwid varchar, pcys varchar, pj_dj varchar, pj_zl varchar, rq timestamp, rzsp_fys smallint,
+    rzsp_zl numeric, sg numeric, sjxw_fys smallint, sjxw_zl numeric, sznl varchar, tz numeric, ver int, yl smallint,
+    yl2 smallint, yy_fys smallint, yy_zl numeric, yyrq timestamp, yyys varchar, zcyl smallint, zdjy varchar, zl numeric,
+    zt smallint default 0);
+
+-- 儿童发育测量 DDST 主表 (ScreeningRecord4 / bSjetzqfzddst, key pcid): xseDdstSave .47.cs:178-325, ddstWriteModel .47.cs:336-389
+-- (yl Convert.ToByte/ToInt16, yl_d Convert.ToDecimal); grid xseDdstGrid .48.cs:80-180 filters ddst.rq, pcjl, ddst.etid and sorts rq.
+create table sj_etzqfz_ddst (pcid varchar primary key, yhid varchar, bz varchar, cjczyxm varchar, cjrq timestamp, dwid varchar,
+    etid varchar, last_modified timestamp, nl smallint, nl_jztl_sznl varchar, nl_jztl_yl int, pcdw varchar, pcdwid varchar,
+    pcjl varchar, pcys varchar, rq timestamp, sznl varchar, yl smallint, yl_d numeric, yyrq timestamp, yyrq_xq varchar,
+    yyys varchar, zdjy varchar, zt smallint default 0);
+
+-- DDST 明细 (ScreeningItem / bSjetzqfzddstmx, key sjid; callers pass sjid first: .47.cs:224, .47.cs:413, .48.cs:38):
+-- .47.cs:220-280, xseDdstXmSave .47.cs:395-490 (xh Convert.ToInt32 at .47.cs:439), read by pcid (.48.cs:227). tg25/tg90 decimal, fych bool.
+create table sj_etzqfz_ddstmx (sjid varchar primary key, yhid varchar, bbh timestamp, dwid varchar, fych smallint, jgdm varchar,
+    last_modified timestamp, lbdm varchar, lbmc varchar, mc varchar, pcid varchar, pcjg varchar, tg25 numeric, tg90 numeric,
+    xh int, zt smallint default 0);
+
+-- DDST 常模 (code table, read only by SQL): ddstXmList .47.cs:578-591 "select '' as sjid,lbdm,lbmc,xh,mc,ddstbz,tg25,tg75,tg90,xw,hs,ls,pcsj,
+-- pcyl,yl1,yl2,pcsj_dw,xmmc ... where zt=0 and yhid=.. and '<月龄>' between yl1 and yl2 [and lbmc=..] [and tg25<='<月龄>']" (月龄 a double
+-- such as 13.5); dfzbChart .47.cs:621 "select distinct lbmc ... where zt=0" and dfzChildren .47.cs:643 "select * ... where zt=0 and
+-- lbmc=.." (reads xh, mc, tg25, tg75, tg90). tg*, yl1, yl2 numeric (compared with the month age; tg25/tg90 go to ScreeningItem decimals).
+-- The key name cmid is a guess (the code never reads it: it selects '' as sjid).
+create table dm_etzqfz_ddstcm (cmid varchar(50) primary key, yhid varchar(50), lbdm varchar(50), lbmc varchar(100), xh int, mc varchar(500),
+    ddstbz varchar(100), tg25 numeric(10,2), tg75 numeric(10,2), tg90 numeric(10,2), xw varchar(100), hs varchar(100), ls varchar(100),
+    pcsj varchar(100), pcyl varchar(100), yl1 numeric(10,2), yl2 numeric(10,2), pcsj_dw varchar(20), xmmc varchar(200), zt smallint default 0);
+
+-- dm_etzqfz_exlb_bjzd (交流技能保健指导, read by .48.cs:305/329) is in /tmp/issue11_b.sql, not repeated here.
+
+-- 儿童早期发展：智力测验、智能发育筛查、Gesell 发育诊断 (CHH.48-51); models in src/BusinessLogic/DevelopmentTables2.cs
+-- 智力测验 (TaskRecord): .48.cs:342-600, .49.cs:26-560; grids filter rwzc.rq/dl/zlpj/whcd/zy/xm/xb, sort rq
+create table sj_etzqfz_rwzc (pcid varchar primary key, yhid varchar, bfdj numeric, bz varchar, cjczyxm varchar, cjrq timestamp,
+    csrq timestamp, dl varchar, dwid varchar, dwmc varchar, etid varchar, iq varchar, jssj timestamp, kssj timestamp,
+    last_modified timestamp, nl smallint, pcdw varchar, pcdwid varchar, pcys varchar, rq timestamp, sznl varchar, whcd varchar,
+    xb varchar, xl varchar, xm varchar, yl smallint, ys varchar, zf smallint, zldj smallint, zlpj varchar, zt smallint, zy varchar);
+-- 智力测验明细 (TaskItem): read by pcid and zt=0
+create table sj_etzqfz_rwzcmx (sjid varchar primary key, yhid varchar, dwid varchar, pcid varchar, th smallint,
+    z1_da smallint, z1_df smallint, z2_da smallint, z2_df smallint, z3_da smallint, z3_df smallint,
+    z4_da smallint, z4_df smallint, z5_da smallint, z5_df smallint, z6_da smallint, z6_df smallint, zt smallint);
+-- 智能发育筛查 (YearlyRecord): .49.cs:562-660, .50.cs:19-290; grid filters etznfz.rq/pgjg/pgwb
+create table sj_etzqfz_zlcy_etznfz (pcid varchar primary key, yhid varchar, bjzd varchar, bz varchar, cjczyxm varchar, cjrq timestamp,
+    csr varchar, dt_dyd varchar, dt_jxdz varchar, dt_shxw varchar, dt_synl varchar, dt_yy varchar, dtwb smallint, dwid varchar,
+    dyd smallint, etid varchar, gxczyxm varchar, gxrq timestamp, jxdz smallint, jztl_sznl varchar, jztl_yl2 numeric,
+    last_modified timestamp, nl smallint, pcdw varchar, pcdwid varchar, pcys varchar, pgjg varchar, pgsm varchar, pgwb smallint,
+    rq timestamp, sg numeric, shxw smallint, synl smallint, sznl varchar, tz numeric, yl smallint, yl2 smallint, ysyj varchar,
+    yy smallint, yyrq timestamp, yyys varchar, zcyl smallint, zl numeric, zs smallint, zt smallint);
+-- Gesell 发育诊断 (sj_etzqfz_gesell): .50.cs:290-585, .51.cs:22-180; grid filters gesell.rq/wb
+create table sj_etzqfz_gesell (pcid varchar primary key, yhid varchar, bjzd varchar, bz varchar, cjczyid varchar, cjrq timestamp,
+    csr varchar, csrgx varchar, dwid varchar, dyd_fzs smallint, dyd_pj varchar, dyd_zl numeric, etid varchar, grsh_fzs smallint,
+    grsh_pj varchar, grsh_zl smallint, gxczyxm varchar, gxrq timestamp, jxdz_fzs smallint, jxdz_pj varchar, jxdz_zl numeric,
+    jztl_sznl varchar, jztl_yl numeric, jztl_zl smallint, last_modified timestamp, nldw varchar, rq timestamp, scdwid varchar,
+    scdwmc varchar, scys varchar, syx_fzs smallint, syx_pj varchar, syx_zl numeric, sznl varchar, wb smallint, yl smallint,
+    yy_fzs smallint, yy_pj varchar, yy_zl smallint, yyrq timestamp, yyrq_xinq varchar, zc smallint, zl int, zt smallint);
+create table sj_etzqfz_gesell_mx (sjid varchar primary key, yhid varchar, bz varchar, jl varchar, pcid varchar, sdid varchar,
+    xh smallint, xmid varchar, xmmc varchar, zt smallint);
+create table sj_etzqfz_gesell_sd (sdid varchar primary key, yhid varchar, dl varchar, dldm varchar, dlmc varchar, hl smallint,
+    pcid varchar, qd smallint, yl numeric, zl numeric, zt smallint);
+
+-- 心理保健指导项目 by age: .48.cs:260 "select distinct yl from bz_et_xlbzd where zt=0", .48.cs:285 "select * ... where zt=0 and yl='..'";
+-- written out as {"yl":"..","sjid":"..","xmmc":"..","xmlr":"..","fs":N} (fs unquoted, so numeric).
+create table bz_et_xlbzd (sjid varchar(50) primary key, yl varchar(20), xmmc varchar(200), xmlr varchar(1000), fs int,
+    zt smallint default 0);
+-- 儿童早期发展 保健指导 by age and kind: .48.cs:305 "select distinct lb ... where zt=0 and yl='..'",
+-- .48.cs:329 "select * ... where zt=0 and lb='..' and yl='..'"; written out as {"xh","sjid","lb","zd"}.
+create table dm_etzqfz_exlb_bjzd (sjid varchar(50) primary key, yl varchar(20), lb varchar(100), xh int, zd text,
+    zt smallint default 0);
+
 -- vw_et_mzgzt_hs / vw_et_mzgzt_add: registrations of sj_mz_ghdj with the child's record status
 create view vw_et_mzgzt_hs as
 select g.patientid, g.xm, g.xb, g.jzkh, g.jzid, g.mz, g.sfz_hm, g.nl, g.lxdh, g.csrq, g.gj, g.ghrq, g.ghksmc, g.ghys,

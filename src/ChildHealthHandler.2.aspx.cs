@@ -18,10 +18,6 @@ namespace AppEtbj
 {
     public partial class ChildHealthHandler
     {
-        private static string EscapeSqlText(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
         public string shllRead()
         {
             JObject jobject = new JObject();

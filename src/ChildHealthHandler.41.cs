@@ -221,7 +221,7 @@ namespace AppEtbj
                     {
                         if (!string.IsNullOrEmpty(requst["gsdwid"]))
                         {
-                            strWhere.Append(" or  xse.gsdwid = ''" + EscapeNestedSqlText(requst["gsdwid"]) + "''");
+                            strWhere.Append(" and ( xse.gsdwid = ''" + EscapeNestedSqlText(requst["gsdwid"]) + "''");
                         }
                         strWhere.Append("  or  slsc.dwid = ''" + EscapeNestedSqlText(requst["jcdwid"]) + "''   )");
                     }

@@ -34,14 +34,6 @@ namespace AppEtbj
 
         #endregion
 
-        /// <summary>
-        /// 转义SQL字符串值中的单引号
-        /// </summary>
-        private static string EscapeSqlLiteral(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
-
         #region 营养分析报告查询
         /// <summary>
         /// 营养分析报告查询

@@ -657,9 +657,5 @@ namespace AppEtbj
             return str1;
         }
 
-        private static string StripQuotes(string value)
-        {
-            return value == null ? null : value.Replace("'", "");
-        }
     }
 }

@@ -68,15 +68,15 @@ namespace AppEtbj
                     }
                     if (!string.IsNullOrEmpty(requst["xm"]))
                     {
-                        sbFilter.Append(" and xse.xm='" + SqlValue(requst["xm"]) + "'");
+                        sbFilter.Append(" and xse.xm='" + EscapeSqlText(requst["xm"]) + "'");
                     }
                     if (!string.IsNullOrEmpty(requst["xb"]))
                     {
-                        sbFilter.Append(" and xse.xb='" + SqlValue(requst["xb"]) + "'");
+                        sbFilter.Append(" and xse.xb='" + EscapeSqlText(requst["xb"]) + "'");
                     }
                     if (!string.IsNullOrEmpty(requst["mq_xm"]))
                     {
-                        sbFilter.Append(" and xse.mq_xm='" + SqlValue(requst["mq_xm"]) + "'");
+                        sbFilter.Append(" and xse.mq_xm='" + EscapeSqlText(requst["mq_xm"]) + "'");
                     }
                     if (!string.IsNullOrEmpty(requst["wb"]))
                     {
@@ -88,7 +88,7 @@ namespace AppEtbj
 
                     if (!string.IsNullOrEmpty(requst["etid"]))
                     {
-                        sbFilter.Append(" and xse.etid='" + SqlValue(requst["etid"]) + "' ");
+                        sbFilter.Append(" and xse.etid='" + EscapeSqlText(requst["etid"]) + "' ");
                     }
                     strTable = DbHelper._ET + ".dbo.sj_etzqfz_gesell gesell " +
                         "inner join " + DbHelper._ET + ".dbo.sj_et_xse xse on gesell.etid=xse.etid " +
@@ -127,12 +127,12 @@ namespace AppEtbj
                     json.Merge(JObject.Parse(JsonHelper.SerializeObject(model)));
                 }
 
-                List<sj_etzqfz_gesell_sd> listsd = BusinessLogic.bSjetzqfzgesellsd.GetModelFilter(currentOperator.yhid, " and  pcid='" + SqlValue(pcid) + "' and zt=0");
+                List<sj_etzqfz_gesell_sd> listsd = BusinessLogic.bSjetzqfzgesellsd.GetModelFilter(currentOperator.yhid, " and  pcid='" + EscapeSqlText(pcid) + "' and zt=0");
                 if (listsd.Count > 0)
                 {
                     json.Add("gesellSdList", JArray.Parse(JsonConvert.SerializeObject(listsd)));
                 }
-                List<sj_etzqfz_gesell_mx> listmx = BusinessLogic.bSjetzqfzgesellmx.GetModelFilter(currentOperator.yhid, " and  pcid='" + SqlValue(pcid) + "' and zt=0");
+                List<sj_etzqfz_gesell_mx> listmx = BusinessLogic.bSjetzqfzgesellmx.GetModelFilter(currentOperator.yhid, " and  pcid='" + EscapeSqlText(pcid) + "' and zt=0");
                 if (listmx.Count > 0)
                 {
                     json.Add("gesellMxList", JArray.Parse(JsonConvert.SerializeObject(listmx)));
@@ -493,15 +493,15 @@ namespace AppEtbj
                     }
                     if (!string.IsNullOrEmpty(requst["xm"]))
                     {
-                        sbFilter.Append(" and xse.xm='" + SqlValue(requst["xm"]) + "'");
+                        sbFilter.Append(" and xse.xm='" + EscapeSqlText(requst["xm"]) + "'");
                     }
                     if (!string.IsNullOrEmpty(requst["xb"]))
                     {
-                        sbFilter.Append(" and xse.xb='" + SqlValue(requst["xb"]) + "'");
+                        sbFilter.Append(" and xse.xb='" + EscapeSqlText(requst["xb"]) + "'");
                     }
                     if (!string.IsNullOrEmpty(requst["mq_xm"]))
                     {
-                        sbFilter.Append(" and xse.mq_xm='" + SqlValue(requst["mq_xm"]) + "'");
+                        sbFilter.Append(" and xse.mq_xm='" + EscapeSqlText(requst["mq_xm"]) + "'");
                     }
                     if (!string.IsNullOrEmpty(requst["csrq"]))
                     {
@@ -519,16 +519,16 @@ namespace AppEtbj
                    
                     if (!string.IsNullOrEmpty(requst["pcjl"]))
                     {
-                        sbFilter.Append(" and pcjl='" + SqlValue(requst["pcjl"]) + "' ");
+                        sbFilter.Append(" and pcjl='" + EscapeSqlText(requst["pcjl"]) + "' ");
                     }
                     
                     if (!string.IsNullOrEmpty(requst["pcmc"]))
                     {
-                        sbFilter.Append(" and pcmc like '%" + SqlValue(requst["pcmc"]) + "%' ");
+                        sbFilter.Append(" and pcmc like '%" + EscapeSqlText(requst["pcmc"]) + "%' ");
                     }
                     if (!string.IsNullOrEmpty(requst["pcdm"]))
                     {
-                        sbFilter.Append(" and pcdm = '" + SqlValue(requst["pcdm"]) + "' ");
+                        sbFilter.Append(" and pcdm = '" + EscapeSqlText(requst["pcdm"]) + "' ");
                     }
                     else
                         sbFilter.Append(" and (pcdm='etzqfz_xwpd_ddz_cbcl' or pcdm='etzqfz_xwpd_ddz_asq' )");
@@ -536,7 +536,7 @@ namespace AppEtbj
 
                     if (!string.IsNullOrEmpty(requst["etid"]))
                     {
-                        sbFilter.Append(" and xse.etid='" + SqlValue(requst["etid"])+"'");
+                        sbFilter.Append(" and xse.etid='" + EscapeSqlText(requst["etid"])+"'");
                     }
                     if (type == "查询")
                     {
@@ -582,7 +582,7 @@ namespace AppEtbj
                     json.Merge(JObject.Parse(JsonHelper.SerializeObject(modelpcxm)));
                 }
 
-                List<AdhdItem> list = BusinessLogic.bSjetzqfzpcmx.GetModelFilter(currentOperator.yhid, "   and zt=0 and pcid='" + SqlValue(pcid) + "' order by xh asc ");
+                List<AdhdItem> list = BusinessLogic.bSjetzqfzpcmx.GetModelFilter(currentOperator.yhid, "   and zt=0 and pcid='" + EscapeSqlText(pcid) + "' order by xh asc ");
                 if (list.Count > 0)
                 {
 
@@ -633,9 +633,5 @@ namespace AppEtbj
             return CallBackCode(strCode, strMsg, "data", _json.ToString().TrimEnd(','));
         }
 
-        private static string SqlValue(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
     }
 }

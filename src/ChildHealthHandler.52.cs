@@ -326,15 +326,15 @@ namespace AppEtbj
                     }
                     if (!string.IsNullOrEmpty(requst["xm"]))
                     {//模糊匹配
-                        strWhere.Append(" and xse.xm like ''%" + SqlSafe(requst["xm"]) + "%''");
+                        strWhere.Append(" and xse.xm like ''%" + SqlValue(requst["xm"]) + "%''");
                     }
                     if (!string.IsNullOrEmpty(requst["xb"]))
                     {
-                        strWhere.Append(" and xse.xb=''" + SqlSafe(requst["xb"]) + "''");
+                        strWhere.Append(" and xse.xb=''" + SqlValue(requst["xb"]) + "''");
                     }
                     if (!string.IsNullOrEmpty(requst["mq_xm"]))
                     {//模糊匹配
-                        strWhere.Append(" and xse.mq_xm like ''%" + SqlSafe(requst["mq_xm"]) + "%''");
+                        strWhere.Append(" and xse.mq_xm like ''%" + SqlValue(requst["mq_xm"]) + "%''");
                     }
                     if (!string.IsNullOrEmpty(requst["csrq"]))
                     {
@@ -347,15 +347,15 @@ namespace AppEtbj
                     }
                     if (!string.IsNullOrEmpty(requst["pcjl"]))
                     {
-                        strWhere.Append(" and pcxm.pcjl=''" + SqlSafe(requst["pcjl"]) + "'' ");
+                        strWhere.Append(" and pcxm.pcjl=''" + SqlValue(requst["pcjl"]) + "'' ");
                     }
                     if (!string.IsNullOrEmpty(requst["pcmc"]))
                     {//模糊匹配
-                        strWhere.Append(" and pcmc like ''%" + SqlSafe(requst["pcmc"]) + "%'' ");
+                        strWhere.Append(" and pcmc like ''%" + SqlValue(requst["pcmc"]) + "%'' ");
                     }
                     if (!string.IsNullOrEmpty(requst["pcdm"]))
                     {
-                        strWhere.Append(" and  pcxm.pcdm = ''" + SqlSafe(requst["pcdm"]) + "'' ");
+                        strWhere.Append(" and  pcxm.pcdm = ''" + SqlValue(requst["pcdm"]) + "'' ");
                     }
                     else
                         //如果没有传pcdm  返回全部临床性评定
@@ -363,7 +363,7 @@ namespace AppEtbj
                     strWhere.Append(" and pcxm.zt=0 ");
 
                     if (!string.IsNullOrEmpty(requst["etid"]))
-                        strWhere.Append(" and xse.etid=''" + SqlSafe(requst["etid"]) + "''");
+                        strWhere.Append(" and xse.etid=''" + SqlValue(requst["etid"]) + "''");
 
                     //判断是否查询 如果是查询  则取最近的一条pcxm
                     if (strType == "查询")
@@ -417,7 +417,7 @@ namespace AppEtbj
                 }
                 //评测信息子表
                 List<DataModels.sj_etzqfz_xwpd_gdzmx> modelDetail = new List<DataModels.sj_etzqfz_xwpd_gdzmx>();
-                modelDetail = BusinessLogic.bSjetzqfzxwpdgdzmx.GetModelFilter(currentOperator.yhid, "   and zt=0 and pcid='"+SqlSafe(str_pcid)+"' order by xh asc ");
+                modelDetail = BusinessLogic.bSjetzqfzxwpdgdzmx.GetModelFilter(currentOperator.yhid, "   and zt=0 and pcid='"+SqlValue(str_pcid)+"' order by xh asc ");
                 if (modelDetail.Count > 0)
                 {
                     JsonObject.Add("pcxm_mxList", JArray.Parse(JsonConvert.SerializeObject(modelDetail)));
@@ -472,15 +472,6 @@ namespace AppEtbj
             return strJson;
         }
 
-        /// <summary>
-        /// 去除拼接到查询条件中的单引号
-        /// </summary>
-        /// <param name="value"></param>
-        /// <returns></returns>
-        private static string SqlSafe(string value)
-        {
-            return string.IsNullOrEmpty(value) ? value : value.Replace("'", "");
-        }
         #endregion
 
         #region 学习障碍评定

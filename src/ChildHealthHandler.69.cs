@@ -48,7 +48,7 @@ namespace AppEtbj
                         if (!string.IsNullOrEmpty(requst["sortOrder"]))
                         {
                             Order = requst["sortOrder"].Equals("asc", StringComparison.OrdinalIgnoreCase) ? "asc" : "desc";
-                            idOrderName = SafeSortName(requst["sortName"], idOrderName);
+                            idOrderName = SafeSortNameOrNull(requst["sortName"], idOrderName);
                         }
                     }
                     if (_pageCurrent > 0)
@@ -494,7 +494,7 @@ namespace AppEtbj
                         if (!string.IsNullOrEmpty(requst["sortOrder"]))
                         {
                             Order = requst["sortOrder"].Equals("asc", StringComparison.OrdinalIgnoreCase) ? "asc" : "desc";
-                            idOrderName = SafeSortName(requst["sortName"], idOrderName);
+                            idOrderName = SafeSortNameOrNull(requst["sortName"], idOrderName);
                         }
                     }
                     if (_pageCurrent > 0)
@@ -577,23 +577,9 @@ namespace AppEtbj
         }
         #endregion
         /// <summary>
-        /// 去除查询值中的单引号
-        /// </summary>
-        private static string StripQuotes(string value)
-        {
-            return value == null ? null : value.Replace("'", "");
-        }
-        /// <summary>
-        /// 转义SQL字符串常量中的单引号
-        /// </summary>
-        private static string EscapeSqlLiteral(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
-        /// <summary>
         /// 排序字段只允许字母、数字、下划线和点
         /// </summary>
-        private static string SafeSortName(string value, string fallback)
+        private static string SafeSortNameOrNull(string value, string fallback)
         {
             if (value == null)
             {

@@ -47,9 +47,18 @@ namespace JDBGeneral
     }
 
     /// <summary>
-    /// 操作员权限（ChildHealthHandler.51 以 using static 引入，未用其成员）
+    /// 以 using static 引入的公共方法（ChildHealthHandler.51 直接调用 CallBackCode、ReplaceAll）
     /// </summary>
     public static class JCzyqx
     {
+        public static string CallBackCode(string code, string msg, string name, string data)
+        {
+            return JGeneral.JString.CallBackCode(code, msg, name, data);
+        }
+
+        public static string ReplaceAll(string text)
+        {
+            return JGeneral.JString.ReplaceAll(text);
+        }
     }
 }
