@@ -1645,6 +1645,112 @@ create table bz_et_xlbzd (sjid varchar(50) primary key, yl varchar(20), xmmc var
 create table dm_etzqfz_exlb_bjzd (sjid varchar(50) primary key, yl varchar(20), lb varchar(100), xh int, zd text,
     zt smallint default 0);
 
+-- 儿童早期发展（二）：行为与孤独症量表、注意、学习障碍、睡眠、感觉统合
+-- 儿童早期发展评定（二）：气质测评、孤独症评定、社会生活能力评定、学习障碍评定 [_ET]（CHH.2.aspx, CHH.52–55）
+-- 气质测评（models PersonAssessment, sj_etzqfz_rgcy_qzlbmx; pgjg: filter of GetScreeningGrid .2.aspx.cs:391）
+create table sj_etzqfz_rgcy_qzlb (pcid varchar primary key, yhid varchar, bbh timestamp, bz varchar, cjczyxm varchar, cjrq timestamp,
+    dwid varchar, etid varchar, last_modified timestamp, lbdm varchar, lbmc varchar, nl smallint, nl_jztl_sznl varchar, nl_jztl_yl int,
+    pcdw varchar, pcdwid varchar, pcys varchar, pgjg varchar, qzlx varchar, rq timestamp, scczyxm varchar, scnl varchar, scrq timestamp,
+    sg numeric, sznl varchar, tz numeric,
+    v1_jg numeric, v1_jl varchar, v2_jg numeric, v2_jl varchar, v3_jg numeric, v3_jl varchar, v4_jg numeric, v4_jl varchar,
+    v5_jg numeric, v5_jl varchar, v6_jg numeric, v6_jl varchar, v7_jg numeric, v7_jl varchar, v8_jg numeric, v8_jl varchar,
+    v9_jg numeric, v9_jl varchar, wb smallint, xb varchar, yl int, yl1 int, yl2 int, yyrq timestamp, yyys varchar, zdjy varchar,
+    zt smallint default 0);
+create table sj_etzqfz_rgcy_qzlbmx (sjid varchar primary key, yhid varchar, bbh timestamp, bsy smallint, dm varchar, dwid varchar,
+    jg varchar, last_modified timestamp, lbdm varchar, mc varchar, pcid varchar, pf smallint, xh smallint, zt smallint default 0);
+-- 气质常模（AssessmentStandard；zt: CHH.55:44）与气质类别保健指导（QualityRemarkItem；wd, lb, zt: GetCriteriaList CHH.54:477-485）
+create table dm_etzqfz_qzcm (lbid varchar primary key, yhid varchar, v1_pjz numeric, v2_pjz numeric, v3_pjz numeric, v4_pjz numeric,
+    v5_pjz numeric, v6_pjz numeric, v7_pjz numeric, v8_pjz numeric, v9_pjz numeric, zt smallint default 0);
+create table dm_etzqfz_bjzd_qzlb (dm varchar primary key, yhid varchar, bjzd varchar, bjzd_ex varchar, lb varchar, wd varchar,
+    zt smallint default 0);
+-- 测评方法代码（GetDispatchCodeGrid CHH.55:367-388: xmid, xh, mc, fldm, lb）
+create table dm_etzqfz_pcffdm (xmid varchar primary key, yhid varchar, fldm varchar, lb varchar, mc varchar, xh int, zt smallint default 0);
+
+-- 孤独症评定（sj_etzqfz_xwpd_gdz, sj_etzqfz_xwpd_gdzmx; CHH.52, CHH.70）
+create table sj_etzqfz_xwpd_gdz (pcid varchar primary key, yhid varchar, bbh timestamp, bz varchar, cjczyxm varchar, cjrq timestamp,
+    dwid varchar, etid varchar, jf_gj int, jf_jw int, jf_yd int, jf_yy int, jf_zg int, last_modified timestamp, nl smallint,
+    nl_jztl_sznl varchar, nl_jztl_yl int, pcdm varchar, pcdw varchar, pcdwid varchar, pcjl varchar, pcmc varchar, pcys varchar,
+    rq timestamp, scczyxm varchar, scrq timestamp, sznl varchar, yl smallint, yyrq timestamp, yyys varchar, zdjy varchar, zjf int,
+    zt smallint default 0);
+create table sj_etzqfz_xwpd_gdzmx (sjid varchar primary key, yhid varchar, bbh timestamp, cz smallint, dwid varchar, jl varchar,
+    last_modified timestamp, lb varchar, mc varchar, pcdm varchar, pcid varchar, pf smallint, xh smallint, zt smallint default 0);
+
+-- 社会生活能力评定（AssessmentRecord, AssessmentDetail; CHH.53, CHH.2.aspx）
+create table sj_etzqfz_xwpd_sm (pcid varchar primary key, yhid varchar, bjzd varchar, bz varchar, cf smallint, cjczyxm varchar,
+    cjrq timestamp, csr varchar, df1 smallint, df2 smallint, df3 smallint, df4 smallint, df5 smallint, df6 smallint, dtwb smallint,
+    dwid varchar, etid varchar, jztl_sznl varchar, jztl_yl smallint, last_modified timestamp, nl smallint, pcdw varchar, pcdwid varchar,
+    pcys varchar, pgjg varchar, pgsm varchar, pgwb smallint, rq timestamp, scczyxm varchar, scrq timestamp, sg numeric, sznl varchar,
+    yl smallint, ysyj varchar, yyrq timestamp, yyys varchar, zc_fz smallint, zf smallint, zt smallint default 0);
+create table sj_etzqfz_xwpd_smmx (sjid varchar primary key, yhid varchar, df smallint, etid varchar, fz smallint, lb smallint,
+    lbdm varchar, mc varchar, pcid varchar, xh smallint, xmid varchar, zt smallint default 0);
+-- 社会生活能力量表题目（shllxmList CHH.2.aspx:94-121: sjid, fz, yl1, yl2, xh; lb, mc: the item's category and text, as the
+-- detail rows carry them）
+create table dm_etzqfz_shshnl (sjid varchar primary key, yhid varchar, fz smallint, lb smallint, mc varchar, xh int, yl1 int, yl2 int,
+    zt smallint default 0);
+
+-- 学习障碍评定（ChildRecord2, RecordDetail; CHH.52, CHH.53）
+create table sj_etzqfz_xxza (pcid varchar primary key, yhid varchar, bz varchar, cjczyxm varchar, cjrq timestamp, csr varchar,
+    csr_gx varchar, dwid varchar, etid varchar, jf_fyy smallint, jf_w1 smallint, jf_w2 smallint, jf_w3 smallint, jf_w4 smallint,
+    jf_w5 smallint, jf_yy smallint, last_modified timestamp, nl smallint, pcdwid varchar, pcdwmc varchar, pcys varchar,
+    pd_fyyza smallint, pd_xxza smallint, pd_yyza smallint, rq timestamp, scczyxm varchar, scrq timestamp, sznl varchar, wb smallint,
+    yl smallint, zdjy varchar, zjf smallint, zt smallint default 0);
+create table sj_etzqfz_xxzamx (sjid varchar primary key, yhid varchar, bbh timestamp, da varchar, df smallint, dwid varchar,
+    etid varchar, pcid varchar, pcsj timestamp, th smallint, tmmc varchar, wdmc varchar, xmid varchar, xmid_f varchar,
+    zt smallint default 0);
+-- 学习障碍量表题目树（xxzaTmtree CHH.53:236-290: xmid_f=0 is compared as a number, so the ids are int; df is written
+-- unquoted into JSON for lb=3, so it has a default）
+create table dm_etzqfz_xxza (xmid int primary key, yhid varchar, xmid_f int default 0, th int, mc varchar, lb smallint,
+    df int default 0, ty smallint default 0);
+
+-- 气质测评评分（CHH.54 ScoreAssessment: exec proc_qzcppf 'pcid'，读一行 v1..v9）：每个维度 v1..v9（明细 dm）的得分 =
+-- 该维度有评分的题的评分之和 / 其中非"不适用"(bsy) 的题数，保留两位小数 —— 与同一动作中按前端 data 现算的算法一致；
+-- 没有可计分的题时为 0（调用方对每列都 Convert.ToDecimal，空值会使整次评分失败）
+create or replace function proc_qzcppf(p_pcid text)
+returns table (v1 numeric, v2 numeric, v3 numeric, v4 numeric, v5 numeric, v6 numeric, v7 numeric, v8 numeric, v9 numeric)
+language sql stable as $$
+    select coalesce(round(cast(sum(mx.pf) filter (where mx.dm = 'v1') as numeric)
+                / nullif(count(*) filter (where mx.dm = 'v1' and coalesce(mx.bsy, 0) <> 1), 0), 2), 0),
+           coalesce(round(cast(sum(mx.pf) filter (where mx.dm = 'v2') as numeric)
+                / nullif(count(*) filter (where mx.dm = 'v2' and coalesce(mx.bsy, 0) <> 1), 0), 2), 0),
+           coalesce(round(cast(sum(mx.pf) filter (where mx.dm = 'v3') as numeric)
+                / nullif(count(*) filter (where mx.dm = 'v3' and coalesce(mx.bsy, 0) <> 1), 0), 2), 0),
+           coalesce(round(cast(sum(mx.pf) filter (where mx.dm = 'v4') as numeric)
+                / nullif(count(*) filter (where mx.dm = 'v4' and coalesce(mx.bsy, 0) <> 1), 0), 2), 0),
+           coalesce(round(cast(sum(mx.pf) filter (where mx.dm = 'v5') as numeric)
+                / nullif(count(*) filter (where mx.dm = 'v5' and coalesce(mx.bsy, 0) <> 1), 0), 2), 0),
+           coalesce(round(cast(sum(mx.pf) filter (where mx.dm = 'v6') as numeric)
+                / nullif(count(*) filter (where mx.dm = 'v6' and coalesce(mx.bsy, 0) <> 1), 0), 2), 0),
+           coalesce(round(cast(sum(mx.pf) filter (where mx.dm = 'v7') as numeric)
+                / nullif(count(*) filter (where mx.dm = 'v7' and coalesce(mx.bsy, 0) <> 1), 0), 2), 0),
+           coalesce(round(cast(sum(mx.pf) filter (where mx.dm = 'v8') as numeric)
+                / nullif(count(*) filter (where mx.dm = 'v8' and coalesce(mx.bsy, 0) <> 1), 0), 2), 0),
+           coalesce(round(cast(sum(mx.pf) filter (where mx.dm = 'v9') as numeric)
+                / nullif(count(*) filter (where mx.dm = 'v9' and coalesce(mx.bsy, 0) <> 1), 0), 2), 0)
+    from sj_etzqfz_rgcy_qzlbmx mx
+    where mx.pcid = p_pcid and mx.zt = 0 and mx.pf is not null
+$$;
+
+-- 睡眠习惯问卷、问卷明细、题目代码；感觉统合评定与常模（src/BusinessLogic/BehaviourTables2.cs）
+create table sj_etzqfz_smws_smxgwj (pcid varchar primary key, yhid varchar, bbh timestamp, bjzt varchar, bzbb varchar, cjczyxm varchar,
+    cjrq timestamp, df int, dtwb smallint, dwid varchar, etid varchar, jcdwid varchar, jcdwmc varchar, jcys varchar, jcysid varchar,
+    last_modified timestamp, nl smallint, pcsj timestamp, pj varchar, qt varchar, scczyid varchar, scczyxm varchar, scrq timestamp,
+    smsj_pj_f smallint, smsj_pj_s smallint, smsj_ps_f smallint, smsj_ps_s smallint, smsj_zm_f smallint, smsj_zm_s smallint,
+    sznl varchar, xinqi varchar, yl int, yszd varchar, yyrq timestamp, zt smallint);
+create table sj_etzqfz_smws_smxgwjmx (mxid varchar primary key, yhid varchar, cz_czyid varchar, czsj timestamp, df smallint,
+    last_modified timestamp, lbdm varchar, pcid varchar, qz_mc varchar, qz_z smallint, smxgwtid varchar, wt varchar, xh int, zt smallint);
+create table dm_etzqfz_smxgwt (smxgwtid varchar primary key, yhid varchar, bzbb varchar, da1 varchar, da2 varchar, da3 varchar,
+    da4 varchar, da5 varchar, df_da1 smallint, df_da2 smallint, df_da3 smallint, df_da4 smallint, df_da5 smallint, lbdm varchar,
+    lbmc varchar, wt varchar, xh int, yl1 int, yl2 int, zldm varchar, zlmc varchar, zt smallint);
+create table sj_etzqfz_gjth (pcid varchar primary key, yhid varchar, bbh timestamp, bjzt varchar, btg_bzf int, btg_ysf int, bzbb varchar,
+    cjczyxm varchar, cjfy_bzf int, cjfy_ysf int, cjrq timestamp, dlet_bzf int, dlet_ysf int, dtwb smallint, dwid varchar, etid varchar,
+    jcdwid varchar, jcdwmc varchar, jcys varchar, jcysid varchar, last_modified timestamp, nl smallint, pcsj timestamp, pj_btg varchar,
+    pj_cjfy varchar, pj_dlet varchar, pj_qtgl varchar, pj_xxnl varchar, qt varchar, qtgl_bzf int, qtgl_ysf int, scczyid varchar,
+    scczyxm varchar, scrq timestamp, sznl varchar, xinqi varchar, xxnl_bzf int, xxnl_ysf int, yl int, yszd varchar, yyrq timestamp,
+    zf_bzf int, zf_ysf int, zt smallint);
+-- yl1、yl2、zt：CHH.70 的查询条件（月龄 between yl1 and yl2, zt=0），模型中没有
+create table dm_etzqfz_gjthcm (cmid varchar primary key, yhid varchar, btg_ysf int, bzf int, cjfy_ysf int, qtgl_ysf int, xxnl_ysf int,
+    yl1 numeric, yl2 numeric, zt smallint);
+
 -- vw_et_mzgzt_hs / vw_et_mzgzt_add: registrations of sj_mz_ghdj with the child's record status
 create view vw_et_mzgzt_hs as
 select g.patientid, g.xm, g.xb, g.jzkh, g.jzid, g.mz, g.sfz_hm, g.nl, g.lxdh, g.csrq, g.gj, g.ghrq, g.ghksmc, g.ghys,

@@ -80,11 +80,11 @@ namespace AppEtbj
                     }
                     if (!string.IsNullOrEmpty(requst["whcd"]))
                     {
-                        strCondition.Append(" and rwzc.whcd='" + StripQuotes(requst["whcd"]) + "' ");
+                        strCondition.Append(" and rwzc.whcd=''" + StripQuotes(requst["whcd"]) + "'' ");
                     }
                     if (!string.IsNullOrEmpty(requst["zy"]))
                     {
-                        strCondition.Append(" and rwzc.zy='" + StripQuotes(requst["zy"]) + "' ");
+                        strCondition.Append(" and rwzc.zy=''" + StripQuotes(requst["zy"]) + "'' ");
                     }
                     strTableName = DbHelper._ET + ".dbo.sj_etzqfz_rwzc rwzc inner join " + DbHelper._ET + ".dbo.sj_et_xse xse on rwzc.etid=xse.etid " +
                         " inner join " + DbHelper._ET + ".dbo.sj_etbj_jbzl jbzl on jbzl.etid=xse.etid and jbzl.zt=0 ";
@@ -130,10 +130,10 @@ namespace AppEtbj
                     obj.Remove("etid");
                     obj.Remove("sznl");
                     obj.Add("etid", xseModel.etid);
-                    obj.Add("xm", xseModel.xm);
-                    obj.Add("xb", xseModel.xb);
+                    obj["xm"] = xseModel.xm;
+                    obj["xb"] = xseModel.xb;
                     obj.Add("mz", xseModel.mz);
-                    obj.Add("csrq", xseModel.csrq);
+                    obj["csrq"] = xseModel.csrq;
                     obj.Add("jkda_bh", xseModel.jkda_bh);
                     obj.Add("sfz_hm", xseModel.sfz_hm);
                     obj.Add("cszm_bh", xseModel.cszm_bh);
@@ -497,11 +497,11 @@ namespace AppEtbj
                     }
                     if (!string.IsNullOrEmpty(requst["whcd"]))
                     {
-                        strCondition.Append(" and rwzc.whcd='" + StripQuotes(requst["whcd"]) + "' ");
+                        strCondition.Append(" and rwzc.whcd=''" + StripQuotes(requst["whcd"]) + "'' ");
                     }
                     if (!string.IsNullOrEmpty(requst["zy"]))
                     {
-                        strCondition.Append(" and rwzc.zy='" + StripQuotes(requst["zy"]) + "' ");
+                        strCondition.Append(" and rwzc.zy=''" + StripQuotes(requst["zy"]) + "'' ");
                     }
                     strTableName = DbHelper._ET + ".dbo.sj_etzqfz_rwzc rwzc ";
                     strFields = "* ";

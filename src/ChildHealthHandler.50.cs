@@ -471,7 +471,7 @@ namespace AppEtbj
         {
             if (!string.IsNullOrEmpty(requst["rq"])) model.rq = JString.GMTToLocal(requst["rq"]);
 
-            if (!string.IsNullOrEmpty(requst["zl"])) model.zl = Convert.ToByte(requst["zl"]);else model.zl = Convert.ToByte(BusinessLogic.ChildBasicBusiness.getTotalDays(xse.csrq, model.rq)) / 7;
+            if (!string.IsNullOrEmpty(requst["zl"])) model.zl = Convert.ToByte(requst["zl"]);else model.zl = Convert.ToByte(BusinessLogic.ChildBasicBusiness.getTotalDays(xse.csrq, model.rq) / 7);
             if (!string.IsNullOrEmpty(requst["yl"])) model.yl = Convert.ToByte(requst["yl"]); else model.yl = Convert.ToByte(BusinessLogic.ChildBasicBusiness.getMonths(xse.csrq, model.rq));
             if (!string.IsNullOrEmpty(requst["sznl"])) model.sznl = requst["sznl"]; else model.sznl = BusinessLogic.ChildBasicBusiness.SZNL(xse.csrq, model.rq);
 

@@ -160,7 +160,7 @@ namespace AppEtbj
                     json.Add("sznl", ChildBasicBusiness.SZNL(modelxse.csrq, DateTime.Now));
                     if (modeljbzl != null)
                     {
-                        json.Add("zc", modelxse.csqk_zc ? "是" : "否");
+                        json["zc"] = modelxse.csqk_zc ? "是" : "否";
                         json.Add("kh", modeljbzl.kh);
                     }
 

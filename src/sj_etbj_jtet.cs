@@ -12,7 +12,7 @@ using DataModels;
 
 namespace AppEtbj
 {
-    public class sj_etbj_jtet
+    public partial class sj_etbj_jtet
     {
         //操作员
         loginCzy currentOperator;

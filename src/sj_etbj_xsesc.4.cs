@@ -21,16 +21,6 @@ namespace AppEtbj
     public partial class sj_etbj_xsesc : XsescInterFace
     {
 
-        /// <summary>
-        /// 转义SQL字符串中的单引号
-        /// </summary>
-        private static string EscapeSql(string value)
-        {
-            // Each single quote is doubled so the value can sit inside a quoted SQL literal, for
-            // example O'Brien becomes O''Brien. Null passes through unchanged.
-            return value == null ? null : value.Replace("'", "''");
-        }
-
         // <summary>
         /// 儿童建卡初查拒绝采血保存
         /// </summary>
