@@ -525,7 +525,7 @@ namespace AppEtbj
                     jobject.Remove("sznl");
                     jobject.Add("etid", xse.etid);
                     jobject.Add("xm", xse.xm);
-                    jobject.Add("xb", xse.xb);
+                    jobject["xb"] = xse.xb;
                     jobject.Add("mz", xse.mz);
                     jobject.Add("csrq", xse.csrq);
                     jobject.Add("jkda_bh", xse.jkda_bh);

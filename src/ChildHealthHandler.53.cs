@@ -533,8 +533,6 @@ namespace AppEtbj
                 if (!string.IsNullOrEmpty(requst["sg"]))
                     pcxm.sg = Convert.ToDecimal(requst["sg"]);
 
-                if (!string.IsNullOrEmpty(requst["tz"]))
-                    pcxm.sg = Convert.ToDecimal(requst["tz"]);
 
                 if (!string.IsNullOrEmpty(requst["pcys"]) && IsNumberic(requst["pcys"]))
                 {

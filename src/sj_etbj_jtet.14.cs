@@ -1,11 +1,9 @@
 using System;
 using System.Data.SqlClient;
 using System.Web;
-using AppYcf.ClassCs;
 using DataModels;
 using Newtonsoft.Json;
 using JDBGeneral;
-using dbll;
 using AppInterFace;
 namespace AppEtbj
 {

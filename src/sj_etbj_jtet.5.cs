@@ -343,11 +343,6 @@ namespace AppEtbj
             return JGeneral.JString.CallBackCode(strCode, strMsg, "data", _json.ToString().TrimEnd(','));
         }
 
-        private static string EscapeSql(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
-
         #endregion
         #region 综合信息-绿卡指标-bjzd相关
         /// <summary>

@@ -542,14 +542,6 @@ namespace AppEtbj {
         }
 
         /// <summary>
-        /// 排序方式只允许 asc / desc
-        /// </summary>
-        private static bool IsSafeSortOrder(string value) {
-            // The comparison ignores case, so "ASC" and "Desc" are also accepted.
-            return string.Equals(value, "asc", StringComparison.OrdinalIgnoreCase) || string.Equals(value, "desc", StringComparison.OrdinalIgnoreCase);
-        }
-
-        /// <summary>
         /// 排序字段只允许字母、数字、下划线和点
         /// </summary>
         private static bool IsSafeSqlName(string value) {

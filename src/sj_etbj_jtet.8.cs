@@ -139,14 +139,5 @@ namespace AppEtbj
             return JString.CallBackCode(strCode, strMsg, "data", b.ToString());
         }
 
-        /// <summary>
-        /// Doubles single quotes so a value stays inside its quoted SQL literal, e.g. O'Neil
-        /// becomes O''Neil; null passes through unchanged.
-        /// </summary>
-        private static string EscapeSql(string value)
-        {
-            return value == null ? value : value.Replace("'", "''");
-        }
-
     }
 }

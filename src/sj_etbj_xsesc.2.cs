@@ -20,16 +20,6 @@ namespace AppEtbj
 {
     public partial class sj_etbj_xsesc : XsescInterFace
     {
-        /// <summary>
-        /// Doubling each single quote keeps the value inside the quoted SQL literal it is
-        /// concatenated into. Null passes through unchanged, so the concatenation then contributes
-        /// nothing between the quotes.
-        /// </summary>
-        private static string EscapeSqlLiteral(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
-
         public string ReadScreeningInfo()
         {
             try

@@ -687,15 +687,5 @@ namespace AppEtbj
             return JString.CallBackCode(strCode, strMsg, "data", _json.ToString());
         }
 
-        /// <summary>
-        /// Doubles single quotes so the value can sit inside a '...' SQL literal, for example
-        /// O'Neil becomes O''Neil. A null input returns null, which concatenates as an empty
-        /// string.
-        /// </summary>
-        private static string EscapeSqlLiteral(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
-
     }
 }
