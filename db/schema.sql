@@ -157,7 +157,7 @@ create table sj_jtet_kb_ettj (
     wg_yan_ywg varchar, wg_yan_zuo varchar, wg_yanbtt varchar, wszq varchar, xb varchar, xing numeric, xing_pj varchar, xinqi varchar,
     xm varchar, xq varchar, xqcdz numeric, xqcdz_pj varchar, xss int, xss_pj varchar, yey_cun varchar, yey_dqid varchar, yey_xian varchar,
     yey_xiang varchar, yeyid varchar, yeymc varchar, ygbmkt varchar, ygbmkt_pj varchar, ygbmky varchar, ygbmky_pj varchar, yl smallint,
-    ysjl varchar, yyrq timestamp, zdlr varchar, zt smallint, zz varchar, zz_jgks varchar, zz_yy varchar);
+    ysjl varchar, yyrq timestamp, zdlr varchar, zt smallint, zz varchar, zz_jgks varchar, zz_yy varchar, hyjc_vd_jg varchar);
 
 -- 台账档案 (ledger of managed children). .4.cs:630, .7.cs:387, .30.cs:122, .33.cs:285-290/329/535-547/552-573/659-663,
 -- .35.cs:79/83. No key column is used in scope.
@@ -172,10 +172,10 @@ create table sj_et_tzda (
 
 -- 集体儿童 学籍 (kindergarten enrolment). .4.cs:626/630
 create table sj_jtet_xj (
-    xjid varchar(50) primary key, yhid varchar(50), dwid varchar(50), etid varchar(50),
-    bjxh varchar(20),          -- 班级学号
-    jhr_lxdh varchar(50),      -- 监护人联系电话
-    zt smallint default 0);
+    xjid varchar(50) primary key, yhid varchar(50), bbh timestamp, bjid varchar, bjxh varchar(20), cjczyxm varchar,
+    cjrq timestamp, dwid varchar(50), etid varchar(50), jhr varchar, jhr_gx varchar, jhr_lxdh varchar(50), jj varchar,
+    last_modified timestamp, nf varchar, nl smallint, rblx varchar, rbsj timestamp, rylx varchar, rysj timestamp, xb varchar,
+    xm varchar, xq varchar, zc smallint default 0, zcczyxm varchar, zcsj timestamp, zcyy varchar, zt smallint default 0);
 
 -- 卡信息 (joined on grid). .30.cs:528-529, .33.cs:56-58 (kxx.fkrq compared with dates at .33.cs:36/41)
 create table sj_ty_kxx (
@@ -183,10 +183,6 @@ create table sj_ty_kxx (
     kh varchar(50), fkdwmc varchar(100), fkrq timestamp, fkr varchar(50),
     zt smallint default 0);
 
--- 产科 新生儿登记 (in the _FN database; the stand-in drops the database name). .32.cs:646-657
-create table sj_ycf_ck_xsedj (
-    etid varchar(50), yhid varchar(50), dwid varchar(50),
-    zt smallint default 0);
 
 -- 幼儿园. Only its alias "yey" appears: .35.cs:187 "yey.gsdwid_zxxx" (the join is built by a caller outside the
 -- scope; yeyid as its key is a guess from sj_jtet_kb_ettj.yeyid).
@@ -491,8 +487,9 @@ create table sj_etbj_za_gwefz (
 
 -- 集体儿童 班级: .3.aspx.cs:95/106 "left join sj_jtet_bj bj on bj.bjid=ettj.bjid and bj.yeyid=yey.yeyid and bj.zt=0", bj.mc, bj.bh.
 create table sj_jtet_bj (
-    bjid varchar(50) primary key, yhid varchar(50), dwid varchar(50), yeyid varchar(50),
-    mc varchar(100), bh varchar(50), zt smallint default 0);
+    bjid varchar(50) primary key, yhid varchar(50), bh varchar(50), bm varchar, cjczyxm varchar, cjrq timestamp,
+    dwid varchar(50), jj varchar, kbsj timestamp, lb varchar, mc varchar(100), nf varchar, ty smallint default 0,
+    tysj timestamp, tyyy varchar, xq varchar, yeyid varchar(50), zt smallint default 0);
 
 -- =====================================================================================
 -- 3. 预约管理 (WeChat database _WX; the stand-in drops the database name)
@@ -1750,6 +1747,506 @@ create table sj_etzqfz_gjth (pcid varchar primary key, yhid varchar, bbh timesta
 -- yl1、yl2、zt：CHH.70 的查询条件（月龄 between yl1 and yl2, zt=0），模型中没有
 create table dm_etzqfz_gjthcm (cmid varchar primary key, yhid varchar, btg_ysf int, bzf int, cjfy_ysf int, qtgl_ysf int, xxnl_ysf int,
     yl1 numeric, yl2 numeric, zt smallint);
+
+-- 新生儿疾病筛查：血卡、送检、检验结果、不合格卡、随访、阳性儿、通知
+-- 新生儿疾病筛查 (sj_etbj_xsesc) [_FN]: models in src/BusinessLogic/NewbornScreeningTables.cs
+-- bool fields are smallint (the SQL compares kyyx=1, jjcx=1, yqcx=1, zh=1, zh_suc=0 ...).
+
+-- 丈夫（父亲）个人信息 (FatherInfo, bSjfybjgrxxar)
+create table sj_fybj_grxx_ar (
+    grid varchar primary key, yhid varchar, bz varchar, csrq timestamp, fn_grid varchar, fn_gx varchar, gj varchar,
+    hkdz_arrdqid varchar, hkdz_dqfhmc varchar, hkdz_dqid varchar, hkdz_mx varchar, jtzz_arrdqid varchar,
+    jtzz_dqfhmc varchar, jtzz_dqid varchar, jtzz_mx varchar, last_modified timestamp, mz varchar, sfz_hm varchar,
+    sfz_lx varchar, whcd varchar, xb varchar, xm varchar, zt smallint);
+
+-- 采血卡 (sj_xsesc_cxk, bSjxsesccxk)
+create table sj_xsesc_cxk (
+    xkid varchar primary key, yhid varchar, cah numeric, cah_jg varchar, ch numeric, ch_jg varchar, csrq timestamp,
+    cstz numeric, csyz varchar, csyz2 int, cxdwid varchar, cxdwmc varchar, cxsj timestamp, cxys varchar, cxysid varchar,
+    czn smallint, dwid varchar, etid varchar, fmfs varchar, fq_grid varchar, fq_lxdh varchar, fyje numeric, fylx varchar,
+    g6pd numeric, g6pd_jg varchar, jcjl varchar, jcjl_sj timestamp, jjcx smallint, jjcx_djr varchar, jjcx_djrid varchar,
+    jjcx_djrq timestamp, jjcx_sm varchar, jtzz_arrdqid varchar, jtzz_dqfhmc varchar, jtzz_dqid varchar, jtzz_mx varchar,
+    kyyx smallint, kyyx_qzsj timestamp, last_modified timestamp, lrrq timestamp, lrys varchar, lrysid varchar,
+    mq_grid varchar, mq_lxdh varchar, mqjk smallint, pku numeric, pku_jg varchar, qzyx smallint, qzyx_qzsj timestamp,
+    scbh varchar, sybh varchar, xb varchar, xbdx varchar, xbgs int, xkbh varchar, xklx varchar, xm varchar,
+    yqcx smallint, yqcx_djr varchar, yqcx_djrid varchar, yqcx_djrq timestamp, yqcx_sm varchar, yqcx_yydwid varchar,
+    yqcx_yydwmc varchar, yqcx_yyrq timestamp, zh smallint, zh_djsj timestamp, zh_dyb varchar, zh_dybid varchar,
+    zh_suc smallint, zt smallint);
+
+-- 随访登记 (sj_xsesc_sfdj, bSjxsescsfdj); xkid is the card's xkid, or the case's zaid for 阳性儿随访
+create table sj_xsesc_sfdj (
+    sfid varchar primary key, yhid varchar, bzsm varchar, dwid varchar, last_modified timestamp, sffs varchar,
+    sflx varchar, sfqk varchar, sfrq timestamp, sfsm varchar, sfys varchar, sfysid varchar, sfyy varchar,
+    sfyyid varchar, xkid varchar, yyrq timestamp, zt smallint);
+
+-- 实验血卡 (sj_xsesc_syxk, bSjxsescsyxk); no cxdwid/cxsj/xklx/shzt here: .10.cs joins it to cxk and names those unqualified
+create table sj_xsesc_syxk (
+    syid varchar primary key, yhid varchar, bh varchar, cah numeric, cah_jg varchar, ch numeric, ch_jg varchar,
+    dwid varchar, g6pd numeric, g6pd_jg varchar, jcjl varchar, last_modified timestamp, pch varchar, ph varchar,
+    pku numeric, pku_jg varchar, shsj timestamp, shys varchar, shysid varchar, syyx smallint, xkid varchar, zt smallint);
+
+-- 血卡递送单 (sj_xsesc_xkds, bSjxsescxkds)
+create table sj_xsesc_xkds (
+    dsid varchar primary key, yhid varchar, bzsm varchar, ds_dsdh varchar, ds_dwid varchar, ds_dwmc varchar,
+    ds_xkzs int, ds_ys varchar, ds_ys_lxdh varchar, ds_ysid varchar, dslx varchar, dsrq timestamp, dwid varchar,
+    js smallint, js_bzsm varchar, js_dwid varchar, js_dwmc varchar, js_sj timestamp, js_status varchar, js_ys varchar,
+    js_ysid varchar, last_modified timestamp, zt smallint);
+
+-- 血卡递送明细 (sj_xsesc_xkds_mx, bSjxsescxkdsmx): one row per card of a sending; no key column of its own
+create table sj_xsesc_xkds_mx (
+    dsid varchar, yhid varchar, dwid varchar, last_modified timestamp, xkid varchar, zt smallint);
+
+-- 不合格血卡登记 (UnqualifiedRecord, bSjxsescbhgxk)
+create table sj_xsesc_bhgxk (
+    djid varchar primary key, yhid varchar, bhgyy varchar, clfs varchar, csrq timestamp, cstz numeric, csyz varchar,
+    csyz2 int, cxdwid varchar, cxdwmc varchar, cxsj timestamp, cxys varchar, cxysid varchar, djdwid varchar,
+    djdwmc varchar, djrq timestamp, djys varchar, djysid varchar, etid varchar, last_modified timestamp, xb varchar,
+    xkid varchar, xklx varchar, xm varchar, zt smallint);
+
+-- 产科分娩登记: joined on ckid to the newborn register and on grid to sj_fybj_grxx (xsesc.cs:343, xsesc.11.cs:198);
+-- it has none of tz, jtzz_* (etJbzlInit names them unqualified)
+create table sj_ycf_ck_fmdj (
+    ckid varchar primary key, yhid varchar, dwid varchar, grid varchar, zt smallint default 0);
+
+
+-- 产科新生儿登记 (sj_ycf_ck_xsedj, bSjycfckxsedj): model fields plus ckid (join to fmdj), dwid and zt (CHH.32, xsesc.cs)
+create table sj_ycf_ck_xsedj (
+    etid varchar(50) primary key, yhid varchar(50), dwid varchar(50), ckid varchar(50), cssj timestamp, csyz varchar,
+    csyz2 int, tz numeric, xb varchar, xm varchar, zt smallint default 0);
+
+-- 实验血卡列表 (syxkSearch: select * ... sort sybh, key etid; where pch / shzt like '已审核%' / '未审核%';
+-- cxkListSearch: xkid where shzt like '%已审核%'). A card is 已审核 once shsj is stamped (AuditTestCards clears it on
+-- withdrawal). The grid rows are posted back as BloodCardRecord (syxkSave, AuditTestCards), whose JSON names are
+-- matched case-insensitively: the columns userid ... reviewstatus carry the same values under those names.
+create view vw_sj_xsesc_syxk as
+select syxk.syid, syxk.yhid, syxk.xkid, syxk.pch, syxk.ph, syxk.bh, cxk.sybh, cxk.xkbh, cxk.etid, cxk.xm, cxk.xb,
+       cxk.csrq, cxk.xklx, cxk.cxsj, cxk.cxdwid, cxk.cxdwmc, cxk.cxys,
+       syxk.pku, syxk.pku_jg, syxk.ch, syxk.ch_jg, syxk.g6pd, syxk.g6pd_jg, syxk.cah, syxk.cah_jg, syxk.jcjl, syxk.syyx,
+       syxk.shsj, syxk.shys, syxk.shysid, syxk.dwid, syxk.last_modified,
+       cast(case when syxk.shsj is null then '未审核' else '已审核' end as varchar) as shzt,
+       syxk.yhid as userid, syxk.syid as screeningid, syxk.xkid as enrollmentid, syxk.pch as batchno,
+       syxk.ph as lotnumber, syxk.bh as code, cxk.etid as childid,
+       syxk.pku as pkuresult, syxk.pku_jg as pkujudgement, syxk.ch as chresult, syxk.ch_jg as chjudgement,
+       syxk.g6pd as g6pdresult, syxk.g6pd_jg as g6pdjudgement, syxk.cah as cahresult, syxk.cah_jg as cahjudgement,
+       syxk.jcjl as detectionlevel,
+       cast(case when syxk.shsj is null then '未审核' else '已审核' end as varchar) as reviewstatus
+from sj_xsesc_syxk syxk
+inner join sj_xsesc_cxk cxk on cxk.xkid = syxk.xkid and cxk.zt = 0
+where syxk.zt = 0;
+
+-- 新生儿筛查事务中心的待办事项 of one unit, dates in [p_d1, p_d2) where given (null: no bound):
+--   dcxk 待采血  newborns registered at the unit (sj_ycf_ck_xsedj) with no open card (as cxkListSearch 'dcxet'), on cssj
+--   xkbh 血卡不合格 open unqualified cards collected or registered by the unit, not yet collected again, on djrq
+--   dfc  待复采  open suspect-positive cards (kyyx=1) collected by the unit with no later open card of the child, on kyyx_qzsj
+--   dsf  待随访  the child's latest positive case (sj_xsesc_yxeza) of the unit, open and with no follow-up (as yxeList 'dsf'), on jdrq
+-- plpgsql so that sj_xsesc_yxeza (another model's table) is looked up when it runs, not when this is made.
+create or replace function fun_xsesc_swzx_dbsx(p_dwid text, p_d1 timestamp, p_d2 timestamp)
+returns table (lx varchar, etid varchar, xkid varchar, xm varchar, xb varchar, csrq timestamp, rq timestamp, nr varchar)
+language plpgsql stable as $$
+#variable_conflict use_column
+begin
+    return query
+    select cast('dcxk' as varchar), cast(x.etid as varchar), cast(null as varchar), cast(x.xm as varchar), cast(x.xb as varchar),
+           x.cssj, x.cssj, cast('待采血' as varchar)
+    from sj_ycf_ck_xsedj x
+    where x.zt = 0 and x.dwid = p_dwid
+      and not exists (select 1 from sj_xsesc_cxk c where c.zt = 0 and c.etid = x.etid)
+      and (p_d1 is null or x.cssj >= p_d1) and (p_d2 is null or x.cssj < p_d2)
+    union all
+    select cast('xkbh' as varchar), cast(b.etid as varchar), cast(b.xkid as varchar), cast(b.xm as varchar), cast(b.xb as varchar),
+           b.csrq, b.djrq, cast('血卡不合格：' || coalesce(b.bhgyy, '') as varchar)
+    from sj_xsesc_bhgxk b
+    where b.zt = 0 and (b.cxdwid = p_dwid or b.djdwid = p_dwid)
+      and not exists (select 1 from sj_xsesc_cxk c where c.zt = 0 and c.etid = b.etid and c.cxsj > b.cxsj)
+      and (p_d1 is null or b.djrq >= p_d1) and (p_d2 is null or b.djrq < p_d2)
+    union all
+    select cast('dfc' as varchar), cast(k.etid as varchar), cast(k.xkid as varchar), cast(k.xm as varchar), cast(k.xb as varchar),
+           k.csrq, k.kyyx_qzsj, cast('可疑阳性待召回复采' as varchar)
+    from sj_xsesc_cxk k
+    where k.zt = 0 and k.kyyx = 1 and k.cxdwid = p_dwid
+      and not exists (select 1 from sj_xsesc_cxk c where c.zt = 0 and c.etid = k.etid and c.cxsj > k.cxsj)
+      and (p_d1 is null or k.kyyx_qzsj >= p_d1) and (p_d2 is null or k.kyyx_qzsj < p_d2)
+    union all
+    select cast('dsf' as varchar), cast(z.etid as varchar), cast(z.zaid as varchar), cast(z.xm as varchar), cast(z.xb as varchar),
+           z.csrq, z.jdrq, cast('阳性儿待随访' as varchar)
+    from (select row_number() over (partition by a.etid order by a.jdrq desc) as rowid, a.* from sj_xsesc_yxeza a) z
+    where z.rowid = 1 and z.zt = 0 and z.dwid = p_dwid
+      and not exists (select 1 from sj_xsesc_sfdj s where s.zt = 0 and s.xkid = z.zaid)
+      and (p_d1 is null or z.jdrq >= p_d1) and (p_d2 is null or z.jdrq < p_d2);
+end $$;
+
+-- exec proc_xsesc_swzx 'type','dwid','rq1','rq2 (exclusive, already +1 day)','ryid' (swzxDataLoad, xsesc.cs:67).
+-- One result set whose columns serve every type (the others are null):
+--   datatatol: one row, the counts dcxks, xkbhs, dfcs, dsfs of the to-do items above;
+--   linechart: one row per month yf (1-12) of the range, or of this year without one: cards collected (xkcjs, on cxsj),
+--              children found suspect (kyyxes, on kyyx_qzsj) and confirmed positive (yxes, on qzyx_qzsj) among the unit's
+--              cards, and follow-ups made by the unit (sfrc, sj_xsesc_sfdj.sfyyid, on sfrq); never null;
+--   tzxxdata:  the reminders, one row per kind of to-do item with items (lx, its count column, nr); the caller also reads a
+--              second result set (msgdata) that one function can not give;
+--   any other: the to-do items as a list, of that kind when type is dcxk, xkbh, dfc or dsf, else all, newest first.
+-- p_ryid (the operator) is not needed for these.
+create or replace function proc_xsesc_swzx(p_type text, p_dwid text, p_rq1 text, p_rq2 text, p_ryid text)
+returns table (lx varchar, yf int, xkcjs int, kyyxes int, yxes int, sfrc int, dcxks int, xkbhs int, dfcs int, dsfs int,
+               etid varchar, xkid varchar, xm varchar, xb varchar, csrq timestamp, rq timestamp, nr varchar)
+language plpgsql stable as $$
+#variable_conflict use_column
+declare
+    d1 timestamp := cast(nullif(trim(p_rq1), '') as timestamp);
+    d2 timestamp := cast(nullif(trim(p_rq2), '') as timestamp);
+    m1 timestamp := date_trunc('month', coalesce(d1, date_trunc('year', localtimestamp)));
+    m2 timestamp := coalesce(d2, date_trunc('year', localtimestamp) + interval '1 year');
+begin
+    if p_type = 'datatatol' then
+        return query
+        select cast('datatatol' as varchar), cast(null as int), cast(null as int), cast(null as int), cast(null as int),
+               cast(null as int),
+               cast(count(*) filter (where t.lx = 'dcxk') as int), cast(count(*) filter (where t.lx = 'xkbh') as int),
+               cast(count(*) filter (where t.lx = 'dfc') as int), cast(count(*) filter (where t.lx = 'dsf') as int),
+               cast(null as varchar), cast(null as varchar), cast(null as varchar), cast(null as varchar),
+               cast(null as timestamp), cast(null as timestamp), cast(null as varchar)
+        from fun_xsesc_swzx_dbsx(p_dwid, d1, d2) t;
+    elsif p_type = 'linechart' then
+        return query
+        select cast('linechart' as varchar), cast(extract(month from m.ms) as int),
+               (select cast(count(*) as int) from sj_xsesc_cxk c
+                 where c.zt = 0 and c.cxdwid = p_dwid and c.cxsj >= m.ms and c.cxsj < m.ms + interval '1 month'
+                   and (d1 is null or c.cxsj >= d1) and c.cxsj < m2),
+               (select cast(count(distinct c.etid) as int) from sj_xsesc_cxk c
+                 where c.zt = 0 and c.cxdwid = p_dwid and c.kyyx = 1 and c.kyyx_qzsj >= m.ms and c.kyyx_qzsj < m.ms + interval '1 month'
+                   and (d1 is null or c.kyyx_qzsj >= d1) and c.kyyx_qzsj < m2),
+               (select cast(count(distinct c.etid) as int) from sj_xsesc_cxk c
+                 where c.zt = 0 and c.cxdwid = p_dwid and c.qzyx = 1 and c.qzyx_qzsj >= m.ms and c.qzyx_qzsj < m.ms + interval '1 month'
+                   and (d1 is null or c.qzyx_qzsj >= d1) and c.qzyx_qzsj < m2),
+               (select cast(count(*) as int) from sj_xsesc_sfdj s
+                 where s.zt = 0 and s.sfyyid = p_dwid and s.sfrq >= m.ms and s.sfrq < m.ms + interval '1 month'
+                   and (d1 is null or s.sfrq >= d1) and s.sfrq < m2),
+               cast(null as int), cast(null as int), cast(null as int), cast(null as int),
+               cast(null as varchar), cast(null as varchar), cast(null as varchar), cast(null as varchar),
+               cast(null as timestamp), cast(null as timestamp), cast(null as varchar)
+        from generate_series(m1, m2 - interval '1 microsecond', interval '1 month') as m(ms)
+        order by m.ms;
+    elsif p_type = 'tzxxdata' then
+        return query
+        select cast(t.lx as varchar), cast(null as int), cast(null as int), cast(null as int), cast(null as int), cast(null as int),
+               cast(case when t.lx = 'dcxk' then t.n end as int), cast(case when t.lx = 'xkbh' then t.n end as int),
+               cast(case when t.lx = 'dfc' then t.n end as int), cast(case when t.lx = 'dsf' then t.n end as int),
+               cast(null as varchar), cast(null as varchar), cast(null as varchar), cast(null as varchar),
+               cast(null as timestamp), cast(null as timestamp),
+               cast(case t.lx when 'dcxk' then '待采血儿童 ' when 'xkbh' then '不合格血卡 ' when 'dfc' then '待复采儿童 '
+                    else '待随访阳性儿 ' end || t.n || case when t.lx = 'xkbh' then ' 张' else ' 人' end as varchar)
+        from (select d.lx, count(*) as n from fun_xsesc_swzx_dbsx(p_dwid, d1, d2) d group by d.lx) t
+        order by case t.lx when 'dcxk' then 1 when 'xkbh' then 2 when 'dfc' then 3 else 4 end;
+    else
+        return query
+        select d.lx, cast(null as int), cast(null as int), cast(null as int), cast(null as int), cast(null as int),
+               cast(null as int), cast(null as int), cast(null as int), cast(null as int),
+               d.etid, d.xkid, d.xm, d.xb, d.csrq, d.rq, d.nr
+        from fun_xsesc_swzx_dbsx(p_dwid, d1, d2) d
+        where coalesce(p_type, '') not in ('dcxk', 'xkbh', 'dfc', 'dsf') or d.lx = p_type
+        order by d.rq desc;
+    end if;
+end $$;
+
+-- 新生儿疾病筛查 part 2 (sj_etbj_xsesc .6-.11): positive cases, notices, signatures, query views, region name function.
+-- Models in src/BusinessLogic/NewbornScreeningTables2.cs. Loaded after compat.sql, db/schema.sql and /tmp/issue15.sql.
+-- bool fields are smallint (the SQL compares ja=0, fc=1, zl=1 ...). No column that .6-.11 reads is missing from the
+-- tables of schema.sql and issue15.sql, so there are no alter lines.
+
+-- 阳性儿专案 (sj_xsesc_yxeza, bSjxsescyxeza) [_FN]
+create table sj_xsesc_yxeza (
+    zaid varchar primary key, yhid varchar, cah numeric, cah_jg varchar, ch numeric, ch_jg varchar, csrq timestamp,
+    cstz numeric, csyz varchar, csyz2 int, cxdwid varchar, cxdwmc varchar, cxsj timestamp, cxys varchar, cxysid varchar,
+    dabh varchar, dwid varchar, etid varchar, fc smallint, fc_fcdwmc varchar, fc_fcsj timestamp, fq_grid varchar,
+    fq_lxdh varchar, g6pd numeric, g6pd_jg varchar, ja smallint, ja_dwid varchar, ja_dwmc varchar, ja_sj timestamp,
+    ja_ys varchar, ja_ysid varchar, ja_yy varchar, jcjl varchar, jcjl_sj timestamp, jdrq timestamp, jdys varchar,
+    jdysid varchar, jdyy varchar, jdyyid varchar, jtzz_arrdqid varchar, jtzz_dqfhmc varchar, jtzz_dqid varchar,
+    jtzz_mx varchar, last_modified timestamp, mq_grid varchar, mq_lxdh varchar, pku numeric, pku_jg varchar, xb varchar,
+    xm varchar, zl smallint, zl_dwmc varchar, zl_kssj timestamp, zt smallint);
+
+-- 服务签名图片 (sj_sign_img, bSjsignimg) [_PH]: xjtzPrint reads the latest row of a child (daid) and service code (fwdm)
+create table sj_sign_img (
+    sjid varchar primary key, yhid varchar, cjr varchar, daid varchar, fwdm varchar, fwrq timestamp, fwyymc varchar,
+    last_modified timestamp, txsm varchar, zt smallint);
+
+-- 通知信息 (sj_fybj_tzxx, bSjfybjtzxx.tzxxSave) [_FN]: one row per recipient (jsryid) of a notice about a record (dyb, dybid)
+create table sj_fybj_tzxx (
+    tzid varchar primary key, yhid varchar, bt varchar, dwid varchar, dyb varchar, dybid varchar, fsczyid varchar,
+    fsczyxm varchar, fsdwid varchar, fsdwmc varchar, fssj timestamp, jsryid varchar, jsryxm varchar,
+    last_modified timestamp, lx varchar, nr varchar, yd smallint, ydsj timestamp, zt smallint);
+
+-- fun_pub_getdqfhmc(地区id) -> 地区复合名称 (e.g. 浙江省杭州市). Called with a unit's region code or its first 4 (+'00'),
+-- 6 or 9 characters (xsesc.10.cs:216-224, xsesc.11.cs:126-128); the row whose dqid matches, else whose xzdqid matches.
+create or replace function fun_pub_getdqfhmc(p_dqid text) returns varchar
+language sql stable as $$
+    select xzdq.dqfhmc from dm_xtgl_xzdq xzdq
+    where xzdq.dqid = p_dqid or xzdq.xzdqid = p_dqid
+    order by case when xzdq.dqid = p_dqid then 0 else 1 end
+    limit 1 $$;
+
+-- 阳性儿筛查卡查询 (cxkSearch, xsesc.9.cs:436): key xkid, sort sybh; filters cxsj, sybh, xklx, cxdwid, xm, *_jg, dwid,
+-- jtzz_dqid. The open cards of children with a suspect (kyyx) or confirmed (qzyx) positive open card, so a recall
+-- card is listed beside the card that was positive; yxzt is the card's own state. cxdz_dqid: region of the collecting unit.
+create view vw_sj_xsesc_cxkcx as
+select cxk.*, dwdm.dqid as cxdz_dqid,
+       cast(case when cxk.qzyx = 1 then '确诊阳性' when cxk.kyyx = 1 then '可疑阳性' else '' end as varchar) as yxzt
+from sj_xsesc_cxk cxk
+left join dm_xtgl_dwdm dwdm on dwdm.dwid = cxk.cxdwid
+where cxk.zt = 0
+  and exists (select 1 from sj_xsesc_cxk k where k.zt = 0 and k.etid = cxk.etid and (k.kyyx = 1 or k.qzyx = 1));
+
+-- 阳性儿专案查询 (yxeSearch, xsesc.9.cs:606): key zaid, sort jdrq; filters jtzz_dqid, cxdz_dqid (region of the
+-- collecting unit), cxdwid, jddwid (the case's unit, jdyyid), cxsj, jdrq, fcqk, xm, *_jg. Open cases (zt=0);
+-- fcqk/zlqk/jazt/dqzt with the texts of yxeListSearch (xsesc.7.cs:539).
+create view vw_sj_xsesc_yxecx as
+select za.*, za.jdyyid as jddwid, dwdm.dqid as cxdz_dqid,
+       cast(case when za.fc = 1 then '已复查' else '待复查' end as varchar) as fcqk,
+       cast(case when za.zl = 1 then '已治疗' else '待治疗' end as varchar) as zlqk,
+       cast(case when za.ja = 1 then '是' else '否' end as varchar) as jazt,
+       cast(case when coalesce(za.fc, 0) = 0 then '待复查' when coalesce(za.zl, 0) = 0 then '待治疗' else '管理中' end as varchar) as dqzt
+from sj_xsesc_yxeza za
+left join dm_xtgl_dwdm dwdm on dwdm.dwid = za.cxdwid
+where za.zt = 0;
+
+-- 随访登记查询 (sfdjSearch lx=sfdj, xsesc.9.cs:758): follow-ups of blood cards (sfdj.xkid = card xkid); key sfid,
+-- sort sfrq; filters jtzz_dqid, cxdz_dqid, sfyyid, sfrq, jdrq, xm, *_jg. A card has no 建档日期: jdrq is its entry date lrrq.
+create view vw_sj_xsesc_sfdjcx as
+select sfdj.sfid, sfdj.yhid, sfdj.xkid, sfdj.sflx, sfdj.sffs, sfdj.sfqk, sfdj.sfsm, sfdj.sfrq, sfdj.yyrq, sfdj.sfys,
+       sfdj.sfysid, sfdj.sfyy, sfdj.sfyyid, sfdj.bzsm, sfdj.dwid, sfdj.last_modified,
+       cxk.etid, cxk.xm, cxk.xb, cxk.csrq, cxk.xkbh, cxk.sybh, cxk.scbh, cxk.xklx, cxk.cxsj, cxk.cxdwid, cxk.cxdwmc,
+       cxk.cxys, cxk.mq_lxdh, cxk.fq_lxdh, cxk.jtzz_arrdqid, cxk.jtzz_dqid, cxk.jtzz_dqfhmc, cxk.jtzz_mx,
+       cxk.pku, cxk.pku_jg, cxk.ch, cxk.ch_jg, cxk.g6pd, cxk.g6pd_jg, cxk.cah, cxk.cah_jg, cxk.jcjl, cxk.kyyx, cxk.qzyx,
+       cxk.zh, cxk.zh_suc, cxk.lrrq as jdrq, dwdm.dqid as cxdz_dqid
+from sj_xsesc_sfdj sfdj
+inner join sj_xsesc_cxk cxk on cxk.xkid = sfdj.xkid and cxk.zt = 0
+left join dm_xtgl_dwdm dwdm on dwdm.dwid = cxk.cxdwid
+where sfdj.zt = 0;
+
+-- 阳性儿随访查询 (sfdjSearch lx=yxesfdj): follow-ups of positive cases (sfdj.xkid = case zaid, as xsesc.11.cs:156);
+-- same filters, jdrq is the case's 建档日期.
+create view vw_sj_xsesc_yxesfdjcx as
+select sfdj.sfid, sfdj.yhid, sfdj.xkid, sfdj.sflx, sfdj.sffs, sfdj.sfqk, sfdj.sfsm, sfdj.sfrq, sfdj.yyrq, sfdj.sfys,
+       sfdj.sfysid, sfdj.sfyy, sfdj.sfyyid, sfdj.bzsm, sfdj.dwid, sfdj.last_modified,
+       za.zaid, za.etid, za.xm, za.xb, za.csrq, za.dabh, za.cxsj, za.cxdwid, za.cxdwmc, za.mq_lxdh, za.fq_lxdh,
+       za.jtzz_arrdqid, za.jtzz_dqid, za.jtzz_dqfhmc, za.jtzz_mx,
+       za.pku, za.pku_jg, za.ch, za.ch_jg, za.g6pd, za.g6pd_jg, za.cah, za.cah_jg, za.jcjl,
+       za.jdrq, za.jdyyid, za.jdyy, za.jdys, za.fc, za.fc_fcsj, za.fc_fcdwmc, za.zl, za.zl_kssj, za.zl_dwmc, za.ja,
+       dwdm.dqid as cxdz_dqid
+from sj_xsesc_sfdj sfdj
+inner join sj_xsesc_yxeza za on za.zaid = sfdj.xkid and za.zt = 0
+left join dm_xtgl_dwdm dwdm on dwdm.dwid = za.cxdwid
+where sfdj.zt = 0;
+
+-- 集体儿童：学校代码、班级、学籍、教职工体检、班级字典；年报与统计视图
+-- 集体儿童（幼儿园）：班级、学籍、中心学校、教职工体检、保健指导模板 [_ET]（sj_etbj_jtet.cs, .ashx, .2, .3, .4, .5, .15）
+
+-- replaces the hand-made "create table sj_jtet_bj" of db/schema.sql (集体儿童 班级); keeps its columns bjid, yhid, dwid,
+-- yeyid, mc, bh, zt (CHH.3.aspx:106, jtet.2:172, jtet.6:294, jtet.10:613 join on bjid/yeyid/zt and read mc, bh, bm, lb, nf,
+-- jj). Model sj_jtet_bj; the paged list (jtet:364) filters yeyid, nf, jj; jtet:731 filters yeyid, nf, jj, lb, bh.
+
+
+-- replaces the hand-made "create table sj_jtet_xj" of db/schema.sql (集体儿童 学籍); keeps its columns xjid, yhid, dwid,
+-- etid, bjxh, jhr_lxdh, zt (CHH.4:626/630). Model sj_jtet_xj; jtet.2:169 and jtet:687 read xj.* and filter nf, jj, rylx,
+-- zcyy, zcsj and sort on rysj; jtet:449 filters etid, bjid, nf, xq, jj.
+
+
+-- 中心学校代码（model dm_zxxx; jtet.15 CreateCenterSchool writes it; jtet.15:276/382 and jtet.2:204 read zxxxid, mc, dm,
+-- dqid, zt）
+create table dm_zxxx (
+    zxxxid varchar primary key, yhid varchar, bbh timestamp, dm varchar, dqid varchar, dwid varchar, last_modified timestamp,
+    mc varchar, pybm varchar, zt smallint default 0, zxxxid_f varchar);
+
+-- 托幼机构教职工健康体检（model sj_jtet_jstj; jtet.5 JstjSave/DiseaseAnalysis, jtet.4 jstjSearch, jtet.13 jstj_list）
+create table sj_jtet_jstj (
+    sjid varchar primary key, yhid varchar, bh varchar, csrq timestamp, czyid varchar, czyxm varchar, dwid varchar,
+    fzjc_qt varchar, fzjc_xdt varchar, fzjc_xp varchar, gw varchar, hyjc_bazym varchar, hyjc_dc varchar, hyjc_hiv varchar,
+    hyjc_lqj varchar, hyjc_md varchar, hyjc_nzj varchar, hyjc_qt varchar, hyjc_ybky varchar, hyzk varchar, jcjg varchar,
+    jws varchar, last_modified timestamp, lk_gp varchar, lk_qt varchar, lk_xf varchar, mz varchar, nf varchar, nl smallint,
+    sfz_hm varchar, tgjc_xy1 numeric, tgjc_xy2 numeric, tjbh varchar, tjrq timestamp, tjys varchar, tjyy varchar,
+    wk_ph varchar, wk_sz varchar, wk_wg varchar, xb varchar, xm varchar, yeybm varchar, yeyid varchar, yeymc varchar,
+    ysyj varchar, zt smallint default 0);
+
+-- 集体儿童保健指导（补交诊断）模板: jtet.15:702 inserts positionally "values (yhid, sjid, bh, lr, null, null, lrrq)", so the
+-- column order matters; the code never names the two null columns (lrr, bz are guesses). sjid is compared as a number
+-- (sjid>500; max(sjid) through Convert.ToInt32) and written quoted ('501'), so it is int. Readers: jtet.5:365/397,
+-- jtet.15:638/664 (select *), jtet.2:365 (lr of sjid '501').
+create table dm_jtet_bjzd (
+    yhid varchar, sjid int primary key, bh varchar, lr text, lrr varchar, bz varchar, lrrq timestamp);
+
+-- 集体儿童 part 2：体检报告、统计、年报 [_ET]（sj_etbj_jtet.6–.14）. Load after db/schema.sql.
+
+-- 集体儿童体检基本情况表（年报）（model sj_jtet_bb_jbqdnbb, bSjjtetbbjbqdnbb）. jtet.7 QueryReport "sc" builds the rows,
+-- SaveReport stores the posted rows as they are (InsertUpdateSqlForValue of the deserialised model), so the model and the
+-- table carry every column of the "cx" select (jtet.7:320-329) besides the ones the code sets; LockReport flips sd.
+-- jtet.8 GetBasicListJson: select * ... nf, tjlb, yey_gsd_dqid, yeyid (like), hklb, nld=6|7|0 (a number), sd=1.
+create table sj_jtet_bb_jbqdnbb (
+    sjid varchar(50) primary key, yhid varchar, bxxkz smallint, bz varchar, cxrs int, dwid varchar, fpl numeric,
+    gll numeric, hb_bc int, hb_bz varchar, hb_fp_qd int, hb_fp_zd int, hb_fp_zhd int, hb_glbhdq int, hb_glbhfq int,
+    hb_hxd_fy int, hb_hxd_sg int, hb_hxd_zy int, hb_jx int, hb_pfb int, hb_px_qd int, hb_px_zd int, hb_px_zhd int,
+    hb_qt int, hb_rs int, hb_wssqf int, hb_xhd_fx int, hb_xhd_qt int, hb_xs int, hb_xxg int, hb_yb_qt int, hb_yb_sy int,
+    hb_yybl int, hb_yybl_dtz int, hb_yybl_szch int, hb_yybl_xs int, hb_yybl_yzyybl int, hbet int, hbl numeric, hbls int,
+    hklb varchar, ja_dm smallint, ja_mc varchar, jket int, last_modified timestamp, nf varchar, nld int, pxl numeric,
+    qcl numeric, qd_bf int, qd_bj int, qd_bqty int, qd_dep int, qd_dts int, qd_dzz int, qd_fh int, qd_glbhyz int,
+    qd_gwwj int, qd_jmy int, qd_ls int, qd_qc int, qd_qt int, qd_rs int, qd_sq int, qsrq timestamp, sc_jzs int,
+    sc_pj1sd int, sc_pj2sd int, sc_pj3sd int, sc_pj_1sd int, sc_pj_2sd int, sc_pj_3sd int, sc_pj_jz int,
+    sd smallint default 0, sd_czyxm varchar, sgtz_jzs int, sgtz_pj1sd int, sgtz_pj2sd int, sgtz_pj3sd int, sgtz_pj_1sd int,
+    sgtz_pj_2sd int, sgtz_pj_3sd int, sgtz_pj_jz int, sjjb int, sjjbmc varchar, sjl numeric, sjrs int, ss varchar, sx int,
+    tjlb varchar, tz_jzs int, tz_pj1sd int, tz_pj2sd int, tz_pj3sd int, tz_pj_1sd int, tz_pj_2sd int, tz_pj_3sd int,
+    tz_pj_jz int, xian_sx int, yey_gsd_dqfhmc varchar, yey_gsd_dqid varchar, yey_mc varchar, yeyid varchar, yjrs int,
+    yybll numeric, zt smallint default 0, zzrq timestamp);
+
+-- 托幼机构卫生保健统一年报表（model sj_jtet_bb_tynbb, bSjjtetbbtynbb）: jtet.9 tyglnbb ("cx" reads the four column lists
+-- of jtet.9:47-58 joined with sj_jtet_yey on yeyid; "save"/"lock" per section with the locks jbqk_sd, b1_sd, b2_sd, b3_sd),
+-- jtet.13 GetNextSortIndex (max(xian_sx)) and updateSingle (a numeric value into any column, where sjid and zt=0).
+-- b2_bjys_gznx and b2_bjy_gznx are read by the gzrypxqk list (jtet.9:54) and are not model fields.
+create table sj_jtet_bb_tynbb (
+    sjid varchar(50) primary key, yhid varchar, b1_bjsmj_bhg int, b1_bjsmj_hg int, b1_bjsmj_w int, b1_bjssbqq smallint,
+    b1_bjys_jz int, b1_bjys_zz int, b1_frdb varchar, b1_jb varchar, b1_lxdh varchar, b1_sd smallint default 0,
+    b1_sd_czyxm varchar, b1_sqtb int, b1_wsbjhgdw smallint, b1_wsbjtzs int, b1_wsbjzdjq smallint, b1_xxdz varchar,
+    b1_xz_gl int, b1_xz_sl int, b2_bjy_pxsj varchar, b2_bjy_xb varchar, b2_bjy_xm varchar, b2_bjys_pxsj varchar,
+    b2_bjys_xb varchar, b2_bjys_xm varchar, b2_bjys_zc varchar, b2_byy_sgzs int, b2_csy_sgzs int, b2_dlss int,
+    b2_sd smallint default 0, b2_sd_czyxm varchar, b2_ssdc int, b3_clrs int, b3_dqtj_sjrs int, b3_dqtj_sjrs_all int,
+    b3_dqtj_tjl numeric, b3_dqtj_yjrs int, b3_fpe_hbl numeric, b3_fpe_rs int, b3_glb_hbl numeric, b3_glb_rs int,
+    b3_hbhfjzl numeric, b3_hbhfrs int, b3_hbl numeric, b3_hbzrs int, b3_jkl numeric, b3_jkrs int, b3_px_rs int,
+    b3_pxe_hbl numeric, b3_qc_hbl numeric, b3_qc_rs int, b3_rytjl numeric, b3_rytjs int, b3_sc_2sd int, b3_sc_js int,
+    b3_sc_jsl numeric, b3_sd smallint default 0, b3_sd_czyxm varchar, b3_sgtz2sd int, b3_sgtz_2sd int, b3_sgtz_js int,
+    b3_sgtz_jsl numeric, b3_tz_2sd int, b3_tz_js int, b3_tz_jsl numeric, b3_tzjc_bhg int, b3_tzjc_hg int, b3_tzjc_lh int,
+    b3_tzjc_rs int, b3_tzjc_yx int, b3_xrys int, b3_yybl_hbl numeric, b3_yybl_rs int, dwid varchar, jbqk_bjry_bjy int,
+    jbqk_bjry_bjys int, jbqk_bjry_byy int, jbqk_bjry_js int, jbqk_bk int, jbqk_bs int, jbqk_cz int, jbqk_dz int,
+    jbqk_ets_02 int, jbqk_ets_34 int, jbqk_ets_36 int, jbqk_ets_56 int, jbqk_ets_zs int, jbqk_gz int, jbqk_kqbjrs int,
+    jbqk_pjnl int, jbqk_qt int, jbqk_sd smallint default 0, jbqk_sd_czyxm varchar, jbqk_tlbjrs int, jbqk_ybjrs int,
+    jbqk_yz int, jbqk_zgzs int, nf varchar, sjjb int, sjjbmc varchar, xian_dqid varchar, xian_sx smallint,
+    xiang_dqfhmc varchar, xiang_dqid varchar, yey_gsd_dqfhmc varchar, yey_gsd_dqid varchar, yey_mc varchar, yeyid varchar,
+    zt smallint default 0, b2_bjy_gznx varchar, b2_bjys_gznx varchar);
+
+-- 体检报告查询 tjbgdSearch (jtet.6:226) filters "hyjc_vd_jg = '..'" (维生素D 检测结果) on the exam
+
+
+-- 集体儿童体检分析（GetExamStatistics, sj_etbj_jtet.13.cs:113-150）。The reader runs "select * from vw_... jkjc where 1=1"
+-- plus jkjc.tjlb, jkjc.nf, jkjc.jj, jkjc.yeyid, jkjc.bjlb, jkjc.bjmc (=) and jkjc.tjrq (>= day, < day after), so every view
+-- exposes those columns, and the summary views are grouped by them: one row per exam group
+-- (体检类别, 年份, 季节, 幼儿园, 班级类别, 班级, 体检日期); tjrq is the exam day (date). The caller adds up the rows of
+-- the groups it asked for. Its region filter "yey.gsd_dqid='..%'" names an alias that the reader's FROM lacks and fails
+-- with any view. Counts are children: count(distinct etid).
+-- 阳性 (positive) = a finding in 疾病 jbsj or 躯体缺点 qdsj (items separated by , ， ; ； 、; "无" is none), the fields
+-- that the other kindergarten statistics count diseases from (jtet.7, .10, .14); 结论 = the items of jcjg (检查结果).
+
+-- helper: one row per live exam of a live child in a live kindergarten, with its age band and positive flags
+create view vw_jtet_tjfx_base as
+select ettj.sjid, ettj.etid, ettj.xm, ettj.xb, ettj.csrq, ettj.nl, ettj.sznl,
+    case when ettj.nl is null then '未知' when ettj.nl < 3 then '0-2' when ettj.nl < 5 then '3-4' when ettj.nl < 7 then '5-6'
+        else '7岁及以上' end as nld,
+    case when ettj.nl is null then 5 when ettj.nl < 3 then 1 when ettj.nl < 5 then 2 when ettj.nl < 7 then 3 else 4 end as nld_xh,
+    ettj.tjlb, ettj.nf, ettj.jj, ettj.yeyid, coalesce(nullif(ettj.yeymc, ''), yey.mc) as yeymc, yey.jb as yey_jb,
+    yey.xz as yey_xz, ettj.bjid, ettj.bjlb, ettj.bjmc, cast(ettj.tjrq as date) as tjrq, ettj.tz, ettj.sc, ettj.tgfypj,
+    ettj.jbsj, ettj.qdsj, ettj.jcjg, ettj.ysjl, ettj.jcdwmc, ettj.jcys_zj, xse.lxdh,
+    case when exists (select 1 from regexp_split_to_table(coalesce(ettj.jbsj, ''), '[,，;；、]') s where btrim(s) not in ('', '无'))
+        then 1 else 0 end as jb_yx,
+    case when exists (select 1 from regexp_split_to_table(coalesce(ettj.qdsj, ''), '[,，;；、]') s where btrim(s) not in ('', '无'))
+        then 1 else 0 end as qd_yx
+from sj_jtet_kb_ettj ettj
+inner join sj_et_xse xse on xse.etid = ettj.etid and xse.zt = 0
+inner join sj_jtet_yey yey on yey.yeyid = ettj.yeyid and yey.zt = 0
+where ettj.zt = 0;
+
+-- helper: one row per exam and positive finding (lb 疾病 from jbsj, 缺点 from qdsj)
+create view vw_jtet_tjfx_base_xm as
+select distinct e.sjid, e.etid, e.xb, e.nld, e.tjlb, e.nf, e.jj, e.yeyid, e.yeymc, e.bjlb, e.bjmc, e.tjrq, x.lb, x.xmmc
+from vw_jtet_tjfx_base e
+cross join lateral (
+    select '疾病' as lb, btrim(s) as xmmc from regexp_split_to_table(coalesce(e.jbsj, ''), '[,，;；、]') s
+    union all
+    select '缺点', btrim(s) from regexp_split_to_table(coalesce(e.qdsj, ''), '[,，;；、]') s) x
+where x.xmmc not in ('', '无');
+
+-- 基本资料 (jbzl): who was examined, per group: kindergarten level and type, children by sex and age band
+create view vw_jtet_tjfx_jbzl as
+select e.tjlb, e.nf, e.jj, e.yeyid, e.yeymc, e.yey_jb, e.yey_xz, e.bjlb, e.bjmc, e.tjrq,
+    count(distinct e.etid) as tjrs,
+    count(distinct case when e.xb = '男' then e.etid end) as nrs,
+    count(distinct case when e.xb = '女' then e.etid end) as vrs,
+    count(distinct case when e.nld = '0-2' then e.etid end) as rs_02,
+    count(distinct case when e.nld = '3-4' then e.etid end) as rs_34,
+    count(distinct case when e.nld = '5-6' then e.etid end) as rs_56,
+    count(distinct case when e.nld = '7岁及以上' then e.etid end) as rs_7
+from vw_jtet_tjfx_base e
+group by e.tjlb, e.nf, e.jj, e.yeyid, e.yeymc, e.yey_jb, e.yey_xz, e.bjlb, e.bjmc, e.tjrq;
+
+-- 阳性检出人数总表 (yxjcrszb): examined, positive and normal children per group, positives by sex and by source
+create view vw_jtet_tjfx_yxtj_zb as
+select e.tjlb, e.nf, e.jj, e.yeyid, e.yeymc, e.bjlb, e.bjmc, e.tjrq,
+    count(distinct e.etid) as tjrs,
+    count(distinct case when e.jb_yx = 1 or e.qd_yx = 1 then e.etid end) as yxrs,
+    round(count(distinct case when e.jb_yx = 1 or e.qd_yx = 1 then e.etid end) * 100.0 / nullif(count(distinct e.etid), 0), 2) as yxl,
+    count(distinct case when e.jb_yx = 0 and e.qd_yx = 0 then e.etid end) as zcrs,
+    round(count(distinct case when e.jb_yx = 0 and e.qd_yx = 0 then e.etid end) * 100.0 / nullif(count(distinct e.etid), 0), 2) as zcl,
+    count(distinct case when (e.jb_yx = 1 or e.qd_yx = 1) and e.xb = '男' then e.etid end) as yxrs_n,
+    count(distinct case when (e.jb_yx = 1 or e.qd_yx = 1) and e.xb = '女' then e.etid end) as yxrs_v,
+    count(distinct case when e.jb_yx = 1 then e.etid end) as jb_yxrs,
+    count(distinct case when e.qd_yx = 1 then e.etid end) as qd_yxrs
+from vw_jtet_tjfx_base e
+group by e.tjlb, e.nf, e.jj, e.yeyid, e.yeymc, e.bjlb, e.bjmc, e.tjrq;
+
+-- 阳性检出 by 年龄段 (yxjcNld): examined and positive children per group and age band (nld_xh orders the bands)
+create view vw_jtet_tjfx_yxtj_nld as
+select e.tjlb, e.nf, e.jj, e.yeyid, e.yeymc, e.bjlb, e.bjmc, e.tjrq, e.nld, e.nld_xh,
+    count(distinct e.etid) as tjrs,
+    count(distinct case when e.jb_yx = 1 or e.qd_yx = 1 then e.etid end) as yxrs,
+    round(count(distinct case when e.jb_yx = 1 or e.qd_yx = 1 then e.etid end) * 100.0 / nullif(count(distinct e.etid), 0), 2) as yxl
+from vw_jtet_tjfx_base e
+group by e.tjlb, e.nf, e.jj, e.yeyid, e.yeymc, e.bjlb, e.bjmc, e.tjrq, e.nld, e.nld_xh;
+
+-- 阳性 Top10 (yxtjTop): the ten most frequent findings of each group, pm 1..10; yxl = share of the group's examined children
+create view vw_jtet_tjfx_yxtj_top10 as
+select t.tjlb, t.nf, t.jj, t.yeyid, t.yeymc, t.bjlb, t.bjmc, t.tjrq, t.pm, t.xmmc, t.lb, t.yxrs, z.tjrs,
+    round(t.yxrs * 100.0 / nullif(z.tjrs, 0), 2) as yxl
+from (
+    select m.tjlb, m.nf, m.jj, m.yeyid, m.yeymc, m.bjlb, m.bjmc, m.tjrq, m.xmmc,
+        string_agg(distinct m.lb, '/') as lb, count(distinct m.etid) as yxrs,
+        row_number() over (partition by m.tjlb, m.nf, m.jj, m.yeyid, m.yeymc, m.bjlb, m.bjmc, m.tjrq
+            order by count(distinct m.etid) desc, m.xmmc) as pm
+    from vw_jtet_tjfx_base_xm m
+    group by m.tjlb, m.nf, m.jj, m.yeyid, m.yeymc, m.bjlb, m.bjmc, m.tjrq, m.xmmc) t
+inner join vw_jtet_tjfx_yxtj_zb z on z.tjlb is not distinct from t.tjlb and z.nf is not distinct from t.nf
+    and z.jj is not distinct from t.jj and z.yeyid is not distinct from t.yeyid and z.yeymc is not distinct from t.yeymc
+    and z.bjlb is not distinct from t.bjlb and z.bjmc is not distinct from t.bjmc and z.tjrq is not distinct from t.tjrq
+where t.pm <= 10;
+
+-- 体检结论统计表 (tjjltjb): children per conclusion item of jcjg (blank: 未填写) per group, bl = share of the examined
+create view vw_jtet_tjfx_yxtj_jl as
+select j.tjlb, j.nf, j.jj, j.yeyid, j.yeymc, j.bjlb, j.bjmc, j.tjrq, j.jl, j.rs, z.tjrs, round(j.rs * 100.0 / nullif(z.tjrs, 0), 2) as bl
+from (
+    select e.tjlb, e.nf, e.jj, e.yeyid, e.yeymc, e.bjlb, e.bjmc, e.tjrq, x.jl, count(distinct e.etid) as rs
+    from vw_jtet_tjfx_base e
+    cross join lateral (
+        select distinct coalesce(nullif(btrim(s), ''), '未填写') as jl
+        from regexp_split_to_table(coalesce(e.jcjg, ''), '[,，;；、]') s
+        where btrim(s) <> '' or btrim(coalesce(e.jcjg, '')) = '') x
+    group by e.tjlb, e.nf, e.jj, e.yeyid, e.yeymc, e.bjlb, e.bjmc, e.tjrq, x.jl) j
+inner join vw_jtet_tjfx_yxtj_zb z on z.tjlb is not distinct from j.tjlb and z.nf is not distinct from j.nf
+    and z.jj is not distinct from j.jj and z.yeyid is not distinct from j.yeyid and z.yeymc is not distinct from j.yeymc
+    and z.bjlb is not distinct from j.bjlb and z.bjmc is not distinct from j.bjmc and z.tjrq is not distinct from j.tjrq;
+
+-- 重点人员结论明细 (zdjlrymx): one row per exam with a positive finding, with the child, the findings and the conclusion
+create view vw_jtet_tjfx_yxtj_jlmx as
+select e.sjid, e.etid, e.xm, e.xb, e.csrq, e.nl, e.sznl, e.nld, e.tjlb, e.nf, e.jj, e.yeyid, e.yeymc, e.bjlb, e.bjmc, e.tjrq,
+    e.tz, e.sc, e.tgfypj, e.jbsj, e.qdsj, e.jcjg, e.ysjl, e.lxdh, e.jcdwmc, e.jcys_zj
+from vw_jtet_tjfx_base e
+where e.jb_yx = 1 or e.qd_yx = 1;
+
+-- 其他人员概括 (qtryhz): the children without a positive finding per group, by sex and age band; bl = share of the examined
+create view vw_jtet_tjfx_yxtj_hz as
+select e.tjlb, e.nf, e.jj, e.yeyid, e.yeymc, e.bjlb, e.bjmc, e.tjrq,
+    count(distinct case when e.jb_yx = 0 and e.qd_yx = 0 then e.etid end) as rs,
+    count(distinct case when e.jb_yx = 0 and e.qd_yx = 0 and e.xb = '男' then e.etid end) as nrs,
+    count(distinct case when e.jb_yx = 0 and e.qd_yx = 0 and e.xb = '女' then e.etid end) as vrs,
+    count(distinct case when e.jb_yx = 0 and e.qd_yx = 0 and e.nld = '0-2' then e.etid end) as rs_02,
+    count(distinct case when e.jb_yx = 0 and e.qd_yx = 0 and e.nld = '3-4' then e.etid end) as rs_34,
+    count(distinct case when e.jb_yx = 0 and e.qd_yx = 0 and e.nld = '5-6' then e.etid end) as rs_56,
+    count(distinct case when e.jb_yx = 0 and e.qd_yx = 0 and e.nld = '7岁及以上' then e.etid end) as rs_7,
+    count(distinct e.etid) as tjrs,
+    round(count(distinct case when e.jb_yx = 0 and e.qd_yx = 0 then e.etid end) * 100.0 / nullif(count(distinct e.etid), 0), 2) as bl
+from vw_jtet_tjfx_base e
+group by e.tjlb, e.nf, e.jj, e.yeyid, e.yeymc, e.bjlb, e.bjmc, e.tjrq;
 
 -- vw_et_mzgzt_hs / vw_et_mzgzt_add: registrations of sj_mz_ghdj with the child's record status
 create view vw_et_mzgzt_hs as
