@@ -361,7 +361,7 @@ namespace AppEtbj
             {
                 dqid = dqid.PadRight(9, '0');
             }
-            object oExsitDm = DbHelper.GetSingle("select max(yeyid) from " + DbHelper._ET + ".dbo.sj_jtet_yey where  yeyid like '" + SqlLiteral(dqid) + "%' and zt=0");
+            object oExsitDm = DbHelper.GetSingle("select max(yeyid) from " + DbHelper._ET + ".dbo.sj_jtet_yey where  yeyid like '" + SqlLiteral(dqid) + "%'");
             if (oExsitDm == null)
             {
                 Yeyid = dqid + "01";

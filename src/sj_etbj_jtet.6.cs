@@ -245,7 +245,7 @@ namespace AppEtbj {
                         // The trailing % makes this a prefix match on gsd_dqid, so a shortened
                         // code takes in all codes below it. The code is escaped because it comes
                         // from RegionBusiness and is still spliced in as a literal.
-                        strWhere.Append($" and gsd_dqid like '{EscapeSqlLiteral(dqid)}%'");
+                        strWhere.Append($" and yey.gsd_dqid like '{EscapeSqlLiteral(dqid)}%'");
                     }
                     if (!string.IsNullOrEmpty(requst["px"])) {
                         if (requst["px"] == "有") strWhere.Append($" and jcjg like '%贫血%'");

@@ -883,7 +883,7 @@ namespace AppEtbj
                 }
 
 
-                if (!string.IsNullOrEmpty(strMsg))
+                if (string.IsNullOrEmpty(strMsg))
                 {
 
                     DbHelper.ExecuteSqlTran(arrySql);

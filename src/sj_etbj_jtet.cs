@@ -733,7 +733,7 @@ namespace AppEtbj
                         if(obj != null)
                         {
                             bjmodel = BusinessLogic.bSjjtetbj.GetModel(currentOperator.yhid, obj.ToString(), requst["zr_nf"], requst["zr_jj"]);
-                            xjmodel = model;
+                            xjmodel = BusinessLogic.bSjjtetxj.GetModel(currentOperator.yhid, xjid);
                             xjmodel.xjid = JImportData.GetTableid(currentOperator.dwid);
                             xjmodel.yhid = currentOperator.yhid;
                             xjmodel.etid = etid; ;

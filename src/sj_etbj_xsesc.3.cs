@@ -117,7 +117,7 @@ namespace AppEtbj
                                             string mouth = DateTime.Now.ToString("MM");
                                             string day = DateTime.Now.ToString("dd");
                                             string num = time.Substring(time.Length - 2, 2) + mouth + day + "1";
-                                            object o = JDBGeneral.DbHelper.GetSingle("select max(CAST(ds_dsdh as bigint)) as num from " + DbHelper._FN + ".dbo.sj_xsesc_xkds where ds_dsdh like '" + time + mouth + day + "%'");
+                                            object o = JDBGeneral.DbHelper.GetSingle("select max(CAST(ds_dsdh as bigint)) as num from " + DbHelper._FN + ".dbo.sj_xsesc_xkds where ds_dsdh like '" + time.Substring(time.Length - 2, 2) + mouth + day + "%'");
                                             if (Convert.ToInt64(o) > 0)
                                             {
                                                 long num1 = Convert.ToInt64(o);

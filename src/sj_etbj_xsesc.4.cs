@@ -535,19 +535,22 @@ namespace AppEtbj
                     // That is why czfs, computed above while doAdd is still false, always requests
                     // the non-add permission.
                     List<DataModels.UnqualifiedRecord> _modelList2 = bSjxsescbhgxk.GetModelFilter(currentOperator.yhid, " and zt=0 and xkid='" + EscapeSql(xkid) + "'");
-                    // When an active record exists, doAdd stays false and _modelSjxsescbhgxk is
-                    // still the blank instance created above. The UpdateSql further down is then
-                    // built from that blank instance.
                     if (_modelList2.Count == 0)
                     {
                         doAdd = true;
                     }
-                    if (doAdd)
+                    else
                     {
-                        _modelSjxsescbhgxk = new DataModels.UnqualifiedRecord();
-                        _modelSjxsescbhgxk.yhid = currentOperator.yhid;
-                        _modelSjxsescbhgxk.djid = JImportData.GetTableid(currentOperator.dwid);
-                        _modelSjxsescbhgxk.xkid = xkid;
+                        _modelSjxsescbhgxk = _modelList2[0];
+                    }
+                    {
+                        if (doAdd)
+                        {
+                            _modelSjxsescbhgxk = new DataModels.UnqualifiedRecord();
+                            _modelSjxsescbhgxk.yhid = currentOperator.yhid;
+                            _modelSjxsescbhgxk.djid = JImportData.GetTableid(currentOperator.dwid);
+                            _modelSjxsescbhgxk.xkid = xkid;
+                        }
                         _modelSjxsescbhgxk.etid = requst["etid"];
                         _modelSjxsescbhgxk.xm = requst["xm"];
                         _modelSjxsescbhgxk.xb = requst["xb"];
@@ -611,9 +614,6 @@ namespace AppEtbj
                         {
                             strMsg = "登记日期不能为空!";
                         }
-                    }
-                    else
-                    {
                     }
                     if (doAdd)
                     {

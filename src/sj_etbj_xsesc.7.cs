@@ -47,7 +47,7 @@ namespace AppEtbj
                         string date_m = DateTime.Now.ToString("MM");
                         string date_d = DateTime.Now.ToString("dd");
                         string a_num = date_y.Substring(date_y.Length - 2, 2) + date_m + date_d + 1;
-                        object mm = DbHelper.GetSingle("select max(CAST(ds_dsdh as bigint)) as num from " + DbHelper._FN + ".dbo.sj_xsesc_xkds where ds_dsdh like '" + date_y + date_m + date_d + "%'");
+                        object mm = DbHelper.GetSingle("select max(CAST(ds_dsdh as bigint)) as num from " + DbHelper._FN + ".dbo.sj_xsesc_xkds where ds_dsdh like '" + date_y.Substring(date_y.Length - 2, 2) + date_m + date_d + "%'");
                         if (Convert.ToInt64(mm) > 0)
                         {
                             long length = Convert.ToInt64(mm);

@@ -91,7 +91,7 @@ namespace AppEtbj
                     {
                         // When the looked-up person has no name, the operator's own name is stored
                         // instead.
-                        model.sfys = UnitPersonnelBll.GetModel(currentOperator.yhid, requst["sfysid"]).xm == null ? currentOperator.xm : UnitPersonnelBll.GetModel(currentOperator.yhid, requst["sfysid"]).xm;
+                        model.sfys = UnitPersonnelBll.GetModel(currentOperator.yhid, model.sfysid).xm == null ? currentOperator.xm : UnitPersonnelBll.GetModel(currentOperator.yhid, model.sfysid).xm;
                     }
                     else
                     {

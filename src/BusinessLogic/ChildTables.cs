@@ -467,6 +467,14 @@ namespace BusinessLogic
         public bSjphotoimg() : base(DbHelper._PH, "sj_photo_img", "dybid") { }
 
         /// <summary>
+        /// 照片按来源表与来源id（dyb, dybid）修改
+        /// </summary>
+        public new static bool Update(sj_photo_img model)
+        {
+            return DbHelper.ExecuteSql(UpdateSql(model) + " and dyb=" + ModelMap.Literal(typeof(sj_photo_img).GetField("dyb"), model)) > 0;
+        }
+
+        /// <summary>
         /// 按来源表与来源id取照片
         /// </summary>
         public static sj_photo_img GetModel(string yhid, string dyb, string dybid)

@@ -46,11 +46,12 @@ namespace JGeneral
         }
 
         /// <summary>
-        /// 前台传来的日期（GMT 格式、ISO 格式或普通日期）转为本地时间
+        /// 前台传来的日期（GMT 格式、ISO 格式或普通日期）转为本地时间，空为 DefaultValueForNullDate
         /// </summary>
         public static DateTime GMTToLocal(this string text)
         {
             string s = Regex.Replace(text ?? "", @"\s*\(.*\)\s*$", "").Trim();
+            if (s.Length == 0) return eroStandComm.DefaultValue.DefaultValueForNullDate;
             Match gmt = Regex.Match(s, @"^\w{3} (\w{3} \d{1,2} \d{4} \d{1,2}:\d{2}:\d{2}) GMT([+-]\d{2})(\d{2})$");
             if (gmt.Success)
             {

@@ -37,4 +37,6 @@ do $$ begin
 end $$;
 create or replace function isnull(integer, text) returns text language sql immutable as 'select coalesce($1::text, $2)';
 create or replace function year(timestamp) returns int language sql immutable as 'select extract(year from $1)::int';
+create or replace function month(timestamp) returns int language sql immutable as 'select extract(month from $1)::int';
+create or replace function day(timestamp) returns int language sql immutable as 'select extract(day from $1)::int';
 create or replace function round(double precision, integer) returns numeric language sql immutable as 'select round($1::numeric, $2)';
