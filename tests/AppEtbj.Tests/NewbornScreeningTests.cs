@@ -1,0 +1,85 @@
+using JDBGeneral;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using static AppEtbj.Tests.Pages;
+
+namespace AppEtbj.Tests
+{
+    public class NewbornScreeningTests
+    {
+        static NewbornScreeningTests()
+        {
+            // The birth register and mothers belong to the maternity part; the screening reads them.
+            DbHelper.ExecuteSql("insert into sj_fybj_grxx (grid,yhid,xm,xb,sfz_hm,csrq,zt) values ('n15m1','1','张母','女','330102199001011234','1990-01-01',0);"
+                + "insert into sj_ycf_ck_fmdj (ckid,yhid,dwid,grid,zt) values ('n15ck','1','3301001','n15m1',0);"
+                + "insert into sj_ycf_ck_xsedj (etid,yhid,dwid,ckid,cssj,csyz,csyz2,tz,xb,xm,zt) values ('n1501','1','3301001','n15ck',now()-interval '3 day','39周',273,3.2,'男','张宝',0),"
+                + "('n1502','1','3301001','n15ck',now()-interval '3 day','39周',273,3.3,'女','张妹',0),('n1503','1','3301001','n15ck',now()-interval '2 day','39周',273,3.1,'女','张三',0);"
+                + "insert into dm_xtgl_xtsz (csdm,yhid,dqz) values ('30101','1','True')");
+        }
+
+        private static JObject X(string query)
+        {
+            return Json("sj_etbj_xsesc", Operator + "&" + query);
+        }
+
+        private static string Code(string query)
+        {
+            JObject answer = X(query);
+            return (string)answer["code"] == "200" ? "200" : (string)answer["msg"];
+        }
+
+        private static string Card(string etid, string more)
+        {
+            return "action=xkdjSaveCallBack&etid=" + etid + "&xm=" + U("张宝") + "&xb=" + U("男") + "&csrq=2026-12-10 16:32:39&csyz=" + U("39周") + "&csyz2=273&cstz=3.2&jtzz_arrdqid=330100&jtzz_mx=" + U("文一路1号")
+                + "&mq_xm=" + U("张母") + "&mq_sfz_hm=330102199001011234&fq_xm=" + U("张父") + "&fq_sfz_hm=330102198801011235&xklx=" + U("初采") + "&fylx=" + U("免费")
+                + "&cxdwid=3301001&cxysid=1001&cxsj=" + U("Sun Dec 13 2026 10:00:00 GMT+0800 (中国标准时间)") + "&xbgs=3" + more;
+        }
+
+        [Fact]
+        public void BloodCardsAreTakenSentNumberedInTurnAndListed()
+        {
+            Assert.Equal("血斑大小不能为空", Code(Card("n1501", "&sybh=261213001")).TrimEnd('!', '！'));
+            Assert.Equal("200", Code(Card("n1501", "&sybh=261213001&xbdx=6-8mm")));
+            Assert.Equal("200", Code(Card("n1502", "&sybh=261213002&xbdx=6-8mm")));
+            Assert.Equal(0, System.Convert.ToInt32(Single("select count(*) - count(distinct ds_dsdh) from sj_xsesc_xkds")));
+            string xkid = (string)Single("select xkid from sj_xsesc_cxk where zt=0 and etid='n1501'");
+            Assert.Equal("200", Code("action=cxkListSearch&lx=dcxet&page=1&pageSize=10"));
+            Assert.Equal("200", Code("action=cxjlListSearch&etid=n1501"));
+            Assert.Equal("200", Code("action=ReadScreeningInfo&xkid=" + xkid));
+            Assert.Equal("200", Code("action=readsyjg&xkid=" + xkid));
+            Assert.Equal("200", Code("action=etJbzlInit&etid=n1501"));
+            Assert.Equal("200", Code("action=ReadScreeningInfo&lx=init&etid=zz&xm=" + U("张宝") + "&xb=" + U("男") + "&csrq=" + U("Thu Dec 10 2026 08:00:00 GMT+0800")));
+        }
+
+        [Fact]
+        public void AnUnqualifiedCardIsRegisteredOnceAndThenUpdated()
+        {
+            Assert.Equal("200", Code(Card("n1503", "&sybh=261213003&xbdx=6-8mm")));
+            string xkid = (string)Single("select xkid from sj_xsesc_cxk where zt=0 and etid='n1503'");
+            string bhg = "action=bhgxkSaveCallBack&xkid=" + xkid + "&etid=n1503&xm=" + U("张三") + "&xb=" + U("女") + "&csrq=2026-12-11T10:00:00&cxzt=" + U("初采") + "&cxrq=2026-12-13T10:05:00&djrq=2026-12-13 08:00:00&clfs=" + U("通知重采") + "&bhgyy=";
+            Assert.Equal("不合格原因不能为空!", Code(bhg));
+            Assert.Equal("200", Code(bhg + U("溶血")));
+            Assert.Equal("200", Code(bhg + U("血斑过小")));
+            Assert.Equal("血斑过小", (string)Single("select bhgyy from sj_xsesc_bhgxk where zt=0 and xkid='" + xkid + "'"));
+            Assert.Equal("200", Code("action=SearchUnqualifiedRecords&lx=ydj&page=1&pageSize=10"));
+        }
+
+        [Fact]
+        public void RefusedAndDelayedCollectionsNeedTheirDates()
+        {
+            Assert.Equal("拒绝采血日期不能为空", Code("action=jjcxSaveCallBack&etid=n1502&xm=" + U("张妹") + "&xb=" + U("女") + "&csrq=2026-12-10 09:00:00&cstz=3.3&jtzz_arrdqid=330100&jtzz_mx=x&jjcx_djrid=1001&jjcx_sm=" + U("家长拒绝")).TrimEnd('!', '！'));
+            Assert.Equal("延期采血日期不能为空", Code("action=yqcxSaveCallBack&etid=n1502&xm=" + U("张妹") + "&xb=" + U("女") + "&csrq=2026-12-10 09:00:00&cstz=3.3&jtzz_arrdqid=330100&jtzz_mx=x&yqcx_djrid=1001&yqcx_yydwid=3301001&yqcx_djrq=2026-12-12&yqcx_sm=" + U("早产观察")).TrimEnd('!', '！'));
+        }
+
+        [Fact]
+        public void PositiveCasesAreSavedWithoutParentsDatesAndFollowedUp()
+        {
+            Assert.Equal("200", Code("action=yxezaSaveCallBack&etid=n1502&xm=" + U("张妹") + "&xb=" + U("女") + "&csrq=2026-12-10&jdrq=2026-12-12&mq_sfz_hm=330102199001011234&fq_sfz_hm=330102198801011235&pku=12.5&jcjl=" + U("可疑阳性")));
+            string zaid = (string)Single("select zaid from sj_xsesc_yxeza where zt=0 and etid='n1502'");
+            Assert.Equal("200", Code("action=yxeSfjlSaveCallBack&zaid=" + zaid + "&sflx=" + U("阳性儿随访") + "&sffs=" + U("电话") + "&sfqk=" + U("已通知") + "&sfrq=2026-12-12"));
+            Assert.Equal("200", Code("action=yxesfListSearch&zaid=" + zaid + "&page=1&pageSize=10"));
+            Assert.Equal("200", Code("action=readyxegl&zaid=" + zaid));
+            Assert.Equal("200", Code("action=yxeListSearch&etid=n1502&page=1&pageSize=10"));
+        }
+    }
+}
