@@ -1,6 +1,7 @@
 using System;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static AppEtbj.Tests.KindergartenTests;
 using static AppEtbj.Tests.Pages;
 
 namespace AppEtbj.Tests
@@ -8,12 +9,12 @@ namespace AppEtbj.Tests
     [Collection("Kindergarten codes are handed out one at a time")]
     public class KindergartenTests
     {
-        private static JObject J(string query)
+        internal static JObject J(string query)
         {
             return Json("sj_etbj_jtet", Operator + "&" + query);
         }
 
-        private static string Code(string query)
+        internal static string Code(string query)
         {
             JObject answer = J(query);
             return (string)answer["code"] == "200" ? "200" : (string)answer["msg"];
@@ -113,24 +114,10 @@ namespace AppEtbj.Tests
                 Assert.Equal("200", Code("action=" + action));
         }
     }
-}
 
-namespace AppEtbj.Tests
-{
     [Collection("Kindergarten codes are handed out one at a time")]
     public class KindergartenReportTests
     {
-        private static string Code(string query)
-        {
-            JObject answer = J(query);
-            return (string)answer["code"] == "200" ? "200" : (string)answer["msg"];
-        }
-
-        private static JObject J(string query)
-        {
-            return Json("sj_etbj_jtet", Operator + "&" + query);
-        }
-
         private static string Kindergarten()
         {
             string mc = "园K14";
