@@ -4,4 +4,4 @@ set -e
 cd "$(dirname "$0")"
 scripts/db.sh appetbj_test --fresh
 export TZ=Asia/Shanghai
-dotnet test tests/AppEtbj.Tests -nologo
+dotnet test tests/AppEtbj.Tests -nologo -- RunConfiguration.DisableAppDomain=true

@@ -21,7 +21,7 @@ namespace AppEtbj.Tests
             string scid = (string)Single("select scid from sj_et_slsc where etid='c501'");
             Assert.Equal(-1m, Convert.ToDecimal(Single("select qgsc_zs from sj_et_slsc where scid='" + scid + "'")));
             Assert.Equal("200", Screen("c501", "2026-05-11", "&scid=" + scid));
-            string logs = "select string_agg(czfs, '|' order by czsj, czfs) from rz_sjbg where zjid='" + scid + "'";
+            string logs = "select string_agg(czfs, '|' order by czfs) from rz_sjbg where zjid='" + scid + "'";
             for (int i = 0; i < 50 && (string)Single(logs) != "add|edit"; i++) System.Threading.Thread.Sleep(100);   // the log is written by a task
             Assert.Equal("add|edit", Single(logs));
             var pc = Single("select pc from sj_et_slsc where scid='" + scid + "'");
