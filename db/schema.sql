@@ -1881,10 +1881,9 @@ end $$;
 --   linechart: one row per month yf (1-12) of the range, or of this year without one: cards collected (xkcjs, on cxsj),
 --              children found suspect (kyyxes, on kyyx_qzsj) and confirmed positive (yxes, on qzyx_qzsj) among the unit's
 --              cards, and follow-ups made by the unit (sfrc, sj_xsesc_sfdj.sfyyid, on sfrq); never null;
---   tzxxdata:  the reminders, one row per kind of to-do item with items (lx, its count column, nr); the caller also reads a
---              second result set (msgdata) that one function can not give;
+--   tzxxdata:  the reminders, one row per kind of to-do item with items (lx, its count column, nr);
 --   any other: the to-do items as a list, of that kind when type is dcxk, xkbh, dfc or dsf, else all, newest first.
--- p_ryid (the operator) is not needed for these.
+-- The second result set (msgdata, read for tzxxdata) comes from proc_xsesc_swzx_2 (after sj_fybj_tzxx), which the stand-in selects too.
 create or replace function proc_xsesc_swzx(p_type text, p_dwid text, p_rq1 text, p_rq2 text, p_ryid text)
 returns table (lx varchar, yf int, xkcjs int, kyyxes int, yxes int, sfrc int, dcxks int, xkbhs int, dfcs int, dsfs int,
                etid varchar, xkid varchar, xm varchar, xb varchar, csrq timestamp, rq timestamp, nr varchar)
@@ -1973,6 +1972,11 @@ create table sj_fybj_tzxx (
     tzid varchar primary key, yhid varchar, bt varchar, dwid varchar, dyb varchar, dybid varchar, fsczyid varchar,
     fsczyxm varchar, fsdwid varchar, fsdwmc varchar, fssj timestamp, jsryid varchar, jsryxm varchar,
     last_modified timestamp, lx varchar, nr varchar, yd smallint, ydsj timestamp, zt smallint);
+
+-- proc_xsesc_swzx's second result set: the operator's (p_ryid) unread notices (sj_fybj_tzxx), newest first.
+create or replace function proc_xsesc_swzx_2(p_type text, p_dwid text, p_rq1 text, p_rq2 text, p_ryid text)
+returns setof sj_fybj_tzxx language sql stable as $$
+    select * from sj_fybj_tzxx where zt = 0 and yd = 0 and jsryid = p_ryid order by fssj desc $$;
 
 -- fun_pub_getdqfhmc(地区id) -> 地区复合名称 (e.g. 浙江省杭州市). Called with a unit's region code or its first 4 (+'00'),
 -- 6 or 9 characters (xsesc.10.cs:216-224, xsesc.11.cs:126-128); the row whose dqid matches, else whose xzdqid matches.
@@ -2301,7 +2305,7 @@ where g.js = 0;
 
 -- Sample data: one region, one unit, one department, one operator with every right on every table.
 insert into dm_xtgl_xzdq (dqid, yhid, dqmc, dqfhmc) values ('330100', '1', '杭州市', '浙江省杭州市');
-insert into dm_xtgl_dwdm (dwid, yhid, mc, dqid, dqid_xq, gl_jb, gl_jbmc) values ('3301001', '1', '市妇幼保健院', '330100', '330100', 3, '市级');
+insert into dm_xtgl_dwdm (dwid, yhid, mc, dqid, dqid_xq, xzdqid, gl_jb, gl_jbmc) values ('3301001', '1', '市妇幼保健院', '330100', '330100', '330100', 3, '市级');
 insert into dm_xtgl_dwdm_bmks (ksid, yhid, dwid, mc) values ('01', '1', '3301001', '儿童保健科');
 insert into dm_xtgl_czy (czyid, yhid, dwid, xm, mc, ryid, lxdh) values ('1001', '1', '3301001', '管理员', 'admin', '1001', '');
 insert into dm_xtgl_dwdm_ry (ryid, yhid, xm, dwid) values ('1001', '1', '管理员', '3301001');

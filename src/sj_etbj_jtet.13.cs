@@ -97,9 +97,7 @@ namespace AppEtbj {
                     }
                     if(!string.IsNullOrEmpty(gsdqid)) {
                         gsdqid = BusinessLogic.RegionBusiness.GetDqid(requst["yey_gsdqid"]);
-                        // The % sits inside an = comparison, not LIKE, so it is compared as a
-                        // literal character.
-                        jwhere += "   and yey.gsd_dqid='" + EscapeSqlText(gsdqid) + "%' ";
+                        jwhere += "   and jkjc.yeyid in (select yeyid from " + DbHelper._ET + ".dbo.sj_jtet_yey where gsd_dqid like '" + EscapeSqlText(gsdqid) + "%') ";
                     }
                     #endregion
 

@@ -545,9 +545,9 @@ namespace AppEtbj
                                                 }
                                                 tjmodel.bjlx = requst["bjlx"];
                                                 tjmodel.bjmc = requst["bjmc"];
-                                                // The class is looked up by name, year and class
-                                                // level (nf, jj). When no class matches, the class
-                                                // fields and sequence number are not updated.
+                                                // The class is looked up by its id (posted in bjmc),
+                                                // year and season (nf, jj). When no class matches, the
+                                                // class fields and sequence number are not updated.
                                                 DataModels.sj_jtet_bj bjmodel = BusinessLogic.bSjjtetbj.GetModel(currentOperator.yhid, requst["bjmc"], tjmodel.nf, tjmodel.jj);
                                                 if (bjmodel != null)
                                                 {

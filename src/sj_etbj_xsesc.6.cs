@@ -30,7 +30,6 @@ namespace AppEtbj
                     var action = requst["lx"];
 
                     ArrayList sqlist = new ArrayList();
-                    ArrayList ListRz = new ArrayList();
 
                     // Each row carries two keys. ScreeningId locates the lab record (syxk) and
                     // EnrollmentId locates the collection card (cxk). Both are loaded fresh from
@@ -42,6 +41,7 @@ namespace AppEtbj
                     // replaces the message for the whole batch.
                     foreach (BloodCardRecord hjItem in sgList)
                     {
+                        ArrayList ListRz = new ArrayList();
                         bhItem = BusinessLogic.bSjxsescsyxk.GetModel(currentOperator.yhid, hjItem.ScreeningId);
                         xkItem = BusinessLogic.bSjxsesccxk.GetModel(currentOperator.yhid, hjItem.EnrollmentId);
                         // Any value other than "sjsh" is treated as withdrawal, including an empty

@@ -20,8 +20,7 @@ namespace BusinessLogic
         public bSjjtetbj() : base(DbHelper._ET, "sj_jtet_bj", "bjid") { }
 
         /// <summary>
-        /// 按班级（班级id，或班级名称）、年份和季节（nf、jj）取一个班级：先按班级id找，
-        /// 找不到时按名称在未删除的班级中找；都没有时为 null
+        /// 按班级id、年份和季节（nf、jj）取一个班级；找不到时为 null
         /// </summary>
         public static sj_jtet_bj GetModel(string yhid, string bj, string nf, string jj)
         {
@@ -29,14 +28,8 @@ namespace BusinessLogic
             {
                 return null;
             }
-            sj_jtet_bj model = Select(yhid, " and bjid=@bj and nf=@nf and jj=@jj",
+            return Select(yhid, " and bjid=@bj and nf=@nf and jj=@jj",
                 DbHelper.Parameter("@bj", bj), DbHelper.Parameter("@nf", nf), DbHelper.Parameter("@jj", jj)).FirstOrDefault();
-            if (model == null)
-            {
-                model = Select(yhid, " and mc=@bj and nf=@nf and jj=@jj and zt=0 order by bjid",
-                    DbHelper.Parameter("@bj", bj), DbHelper.Parameter("@nf", nf), DbHelper.Parameter("@jj", jj)).FirstOrDefault();
-            }
-            return model;
         }
     }
 

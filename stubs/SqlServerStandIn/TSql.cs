@@ -26,6 +26,8 @@ namespace SqlServerStandIn
         private static readonly Regex QuotedAlias = new Regex("\\bas\\s+\u0001(\\d+)\u0001", I);
         private static readonly Regex CountCall = new Regex(@"\bcount\s*\(", I);
         private static readonly Regex Exec = new Regex(@"^\s*exec(?:ute)?\s+(\w+)\s*(.*?)\s*;?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline | RegexOptions.Compiled);
+        // Procedures that give a second result set on SQL Server: the stand-in selects it from the function NAME_2, same arguments.
+        private static readonly HashSet<string> SecondResultSet = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { "proc_xsesc_swzx" };
         private static readonly Regex TypeName = new Regex(@"\bas\s+(datetime|smalldatetime|nvarchar|nchar|ntext|bit|tinyint|money|float)\b", I);
 
         /// <summary>T-SQL text in, PostgreSQL text out; exec proc 'a', 'b' becomes select * from proc('a', 'b').</summary>
@@ -36,7 +38,8 @@ namespace SqlServerStandIn
             string s = Literal.Replace(sql, m => { literals.Add(m.Value); return "\u0001" + (literals.Count - 1) + "\u0001"; });
             s = DboName.Replace(s, "");
             s = NumberWord.Replace(s, "$1 ");
-            s = Exec.Replace(s, "select * from $1($2)");
+            s = Exec.Replace(s, m => "select * from " + m.Groups[1].Value + "(" + m.Groups[2].Value + ")"
+                + (SecondResultSet.Contains(m.Groups[1].Value) ? "; select * from " + m.Groups[1].Value + "_2(" + m.Groups[2].Value + ")" : ""));
             s = Bracket.Replace(s, "\"$1\"");
             s = QuotedAlias.Replace(s, m => { string l = literals[int.Parse(m.Groups[1].Value)]; return "as \"" + l.Substring(l.IndexOf('\'') + 1).TrimEnd('\'') + "\""; });
             s = Counts(s);

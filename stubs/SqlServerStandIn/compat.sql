@@ -36,6 +36,9 @@ do $$ begin
     end if;
 end $$;
 create or replace function isnull(integer, text) returns text language sql immutable as 'select coalesce($1::text, $2)';
+create or replace function isnull(smallint, text) returns text language sql immutable as 'select coalesce($1::text, $2)';
+create or replace function isnull(bigint, text) returns text language sql immutable as 'select coalesce($1::text, $2)';
+create or replace function isnull(numeric, text) returns text language sql immutable as 'select coalesce($1::text, $2)';
 create or replace function year(timestamp) returns int language sql immutable as 'select extract(year from $1)::int';
 create or replace function month(timestamp) returns int language sql immutable as 'select extract(month from $1)::int';
 create or replace function day(timestamp) returns int language sql immutable as 'select extract(day from $1)::int';

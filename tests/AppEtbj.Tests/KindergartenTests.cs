@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using static AppEtbj.Tests.KindergartenTests;
@@ -129,7 +130,7 @@ namespace AppEtbj.Tests
                 string bjid = (string)Single("select bjid from sj_jtet_bj where yeyid='" + y + "' and lb='" + "小班" + "'");
                 SaveChild("k1401", "2021-03-15", "2021-04-01");
                 J("action=xjxxSave&etid=k1401&bjid=" + bjid + "&nf=2026&jj=" + U("秋季") + "&xm=" + U("幼儿K14") + "&xb=1&csrq=2021-03-15&rysj=2026-09-01&rylx=" + U("新生入园"));
-                Assert.Equal("200", Code("action=tjsjSave&etid=k1401&lb=" + U("在园体检") + "&tjrq=2026-10-10&nf=2026&jj=" + U("秋季") + "&yeyid=" + y + "&bjmc=" + U("小一班")
+                Assert.Equal("200", Code("action=tjsjSave&etid=k1401&lb=" + U("在园体检") + "&tjrq=2026-10-10&nf=2026&jj=" + U("秋季") + "&yeyid=" + y + "&bjmc=" + bjid
                     + "&tz=18.5&sc=110.2&jcjg=" + U("未见异常") + "&jcys_zj=" + U("医生K") + "&jcdwid=3301001&tgfypj=" + U("低体重")));
             }
             return (string)Single("select yeyid from sj_jtet_yey where mc='" + mc + "'");
@@ -144,7 +145,7 @@ namespace AppEtbj.Tests
         [InlineData("QueryVisionHealth&ly=在园体检&nf=2026")]
         [InlineData("GetHealthExamReport&ly=在园体检&nf=2026&tjfs=按班级")]
         [InlineData("yeytjfxbg&type=评价&nf=2026")]
-        [InlineData("GetExamStatistics&tjlb=在园体检&nf=2026&tjrq=2026-10-01,2026-10-31")]
+        [InlineData("GetExamStatistics&tjlb=在园体检&nf=2026&tjrq=2026-10-01,2026-10-31&yey_gsdqid=330100")]
         [InlineData("readJtet&etid=k1401&lb=在园体检")]
         [InlineData("jdetListSearch&lx=ytjet_list&lb=在园体检")]
         [InlineData("tjListSearch&tjlb=在园体检&gsd_dqid=330100&tjrq=2026-10-01,2026-10-31")]
@@ -159,7 +160,8 @@ namespace AppEtbj.Tests
         [Fact]
         public void ExamReportsArePrintedForEachExamAndBadDataIsRefused()
         {
-            string sjid = (string)Single("select sjid from sj_jtet_kb_ettj where etid='k1401' and yeyid='" + Kindergarten() + "'");
+            string y = Kindergarten(), sjid = (string)Single("select sjid from sj_jtet_kb_ettj where etid='k1401' and yeyid='" + y + "'");
+            Assert.Equal(Single("select bjid from sj_jtet_bj where yeyid='" + y + "' and lb='小班'"), Single("select bjid from sj_jtet_kb_ettj where sjid='" + sjid + "'"));
             Assert.Contains("\"200\"", Call("sj_etbj_jtet", Operator + "&action=tjbgdPrint&data=" + U("[{\"sjid\":\"" + sjid + "\",\"etid\":\"k1401\"},{\"sjid\":\"none\"}]")));
             Assert.Contains("\"400\"", Call("sj_etbj_jtet", Operator + "&action=tjbgdPrint&data=" + U("[{")));
         }
@@ -169,6 +171,8 @@ namespace AppEtbj.Tests
         {
             string y = Kindergarten();
             Assert.Equal("200", Code("action=tyglnbb&lx=save&bblb=tysqtmx&data=" + U("[{\"nf\":\"2026\",\"yeyid\":\"" + y + "\",\"yey_gsd_dqid\":\"330100\"}]")));
+            JObject made = (JObject)J("action=tyglnbb&lx=sc&bblb=tysqtmx&nf=2026&gsd_dqid=330100")["data"];
+            Assert.Equal(1, (int)made["b4"]["rows"].Single(r => (string)r["yeyid"] == y)["b3_dqtj_sjrs"]);
             string sjid = (string)Single("select sjid from sj_jtet_bb_tynbb where yeyid='" + y + "'");
             Assert.Equal("200", Code("action=tyglnbb&lx=cx&bblb=tysqtmx&pxff=" + U("幼儿园编码") + "&nf=2026&gsd_dqid=330100"));
             Assert.Equal("请选择排序方法！", (string)J("action=tyglnbb&lx=cx&bblb=tysqtmx&nf=2026")["msg"]);

@@ -1,3 +1,4 @@
+using System.Linq;
 using JDBGeneral;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -13,8 +14,9 @@ namespace AppEtbj.Tests
             DbHelper.ExecuteSql("insert into sj_fybj_grxx (grid,yhid,xm,xb,sfz_hm,csrq,zt) values ('n15m1','1','张母','女','330102199001011234','1990-01-01',0);"
                 + "insert into sj_ycf_ck_fmdj (ckid,yhid,dwid,grid,zt) values ('n15ck','1','3301001','n15m1',0);"
                 + "insert into sj_ycf_ck_xsedj (etid,yhid,dwid,ckid,cssj,csyz,csyz2,tz,xb,xm,zt) values ('n1501','1','3301001','n15ck',now()-interval '3 day','39周',273,3.2,'男','张宝',0),"
-                + "('n1502','1','3301001','n15ck',now()-interval '3 day','39周',273,3.3,'女','张妹',0),('n1503','1','3301001','n15ck',now()-interval '2 day','39周',273,3.1,'女','张三',0);"
-                + "insert into dm_xtgl_xtsz (csdm,yhid,dqz) values ('30101','1','True')");
+                + "('n1502','1','3301001','n15ck',now()-interval '3 day','39周',273,3.3,'女','张妹',0),('n1503','1','3301001','n15ck',now()-interval '2 day','39周',273,3.1,'女','张三',0),"
+                + "('n1504','1','3301001','n15ck',now()-interval '2 day','39周',273,3.0,'男','张四',0),('n1505','1','3301001','n15ck',now()-interval '2 day','39周',273,3.0,'男','张五',0);"
+                + "insert into dm_xtgl_xtsz (csdm,yhid,dqz) values ('30101','1','True'),('30102','1','True')");
         }
 
         private static JObject X(string query)
@@ -80,6 +82,33 @@ namespace AppEtbj.Tests
             Assert.Equal("200", Code("action=yxesfListSearch&zaid=" + zaid + "&page=1&pageSize=10"));
             Assert.Equal("200", Code("action=readyxegl&zaid=" + zaid));
             Assert.Equal("200", Code("action=yxeListSearch&etid=n1502&page=1&pageSize=10"));
+            Assert.True((int)X("action=GetScreeningStatistics&dqid=330100&jdyyid=3301001")["data"]["rows"][0]["yxezs"] >= 1);
+        }
+
+        [Fact]
+        public void AuditedSuspectCardsAreLoggedCardByCardAndNotifyTheOperator()
+        {
+            var xkids = new string[2];
+            var rows = new string[2];
+            for (int i = 0; i < 2; i++)
+            {
+                string etid = "n150" + (4 + i);
+                Assert.Equal("200", Code(Card(etid, "&sybh=26121300" + (4 + i) + "&xbdx=6-8mm")));
+                xkids[i] = (string)Single("select xkid from sj_xsesc_cxk where zt=0 and etid='" + etid + "'");
+                rows[i] = "{\"ScreeningId\":\"" + Single("select syid from sj_xsesc_syxk where xkid='" + xkids[i] + "'") + "\",\"EnrollmentId\":\"" + xkids[i]
+                    + "\",\"ChildId\":\"" + etid + "\",\"PkuResult\":\"12.5\",\"PkuJudgement\":\"可疑阳性\",\"DetectionLevel\":\"初筛阳性\"}";
+            }
+            string data = "&data=" + U("[" + string.Join(",", rows) + "]");
+            Assert.Equal("200", Code("action=syxkSave" + data));
+            Assert.Equal("200", Code("action=AuditTestCards&lx=sjsh" + data));
+            string logs = "select count(distinct zjid) from rz_sjbg where czsm='采血卡数据更新' and zjid in ('" + string.Join("','", xkids) + "')";
+            for (int i = 0; i < 50 && System.Convert.ToInt32(Single(logs)) < 2; i++) System.Threading.Thread.Sleep(100);   // the logs are written by a task per card
+            System.Threading.Thread.Sleep(300);
+            Assert.Equal(2, System.Convert.ToInt32(Single(logs)));
+            Assert.Null(Single("select ycxx from rz_excption where czmc='syxkShCallBack'"));   // no task wrote another card's rows again
+            JObject tips = (JObject)X("action=swzxDataLoad&type=tzxxdata")["data"];
+            Assert.Contains(tips["tipsdata"], t => (string)t["lx"] == "dfc" && (int)t["dfcs"] >= 2);
+            Assert.Equal(2, ((JArray)tips["msgdata"]).Count(m => ((string)m["nr"]).EndsWith("为可疑阳性儿,请通知召回复采") && xkids.Contains((string)m["dybid"])));
         }
     }
 }
