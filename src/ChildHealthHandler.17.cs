@@ -178,7 +178,7 @@ namespace AppEtbj
 
 
                     //故意这样写的 几个地址都设置的相同的值，后期不用动代码
-                    String dqid = BusinessLogic.RegionBusiness.GetDqid(requst["jtzz_dqid"] == null ? Etl.jtzz_dqid : Convert.ToString(requst["jtzz_dqid"]));
+                    String dqid = BusinessLogic.RegionBusiness.GetDqid(requst["jtzz_dqid"] == null ? Etl?.jtzz_dqid : Convert.ToString(requst["jtzz_dqid"]));
                     AdminRegion model = BusinessLogic.RegionBusiness.GetModel(currentOperator.yhid, dqid);
                     if (model != null)
                     {
@@ -186,9 +186,9 @@ namespace AppEtbj
                         yexx.jtzz_dqid = model.dqid;
                         yexx.jtzz_dqfhmc = model.dqfhmc;
                     }
-                    yexx.jtzz_mx = requst["jtzz_mx"] == null ? Etl.jtzz_mx : Convert.ToString(requst["jtzz_mx"]);
+                    yexx.jtzz_mx = requst["jtzz_mx"] == null ? Etl?.jtzz_mx : Convert.ToString(requst["jtzz_mx"]);
 
-                    String dqidHkdz = BusinessLogic.RegionBusiness.GetDqid(requst["hkdz_dqid"] == null ? Etl.hkdz_dqid : Convert.ToString(requst["hkdz_dqid"]));
+                    String dqidHkdz = BusinessLogic.RegionBusiness.GetDqid(requst["hkdz_dqid"] == null ? Etl?.hkdz_dqid : Convert.ToString(requst["hkdz_dqid"]));
                     model = BusinessLogic.RegionBusiness.GetModel(currentOperator.yhid, dqidHkdz);
                     if (model != null)
                     {

@@ -493,7 +493,7 @@ namespace AppEtbj
                             break;
 
                         case "mq_hkdz":
-                            builder.Append(" and jbqk.mq_hkdz_dqid '" + strdqid + "%'");
+                            builder.Append(" and xse.etid in (select etid from " + DbHelper._ET + ".dbo.sj_et_xse_jbqk where zt=0 and mq_hkdz_dqid like '" + strdqid + "%')");
                             break;
 
                         case "or":
@@ -526,7 +526,7 @@ namespace AppEtbj
                         }
                         builder.Append(")");
                     }
-                    from = " " + DbHelper._ET + ".dbo.sj_et_xse xse    left join " + DbHelper._ET + ".dbo.sj_et_xxb_yexx yexx  on xse.etid=yexx.etid and xse.zt=0 " + "left join " + DbHelper._ET + ".dbo.sj_et_xxb_scjl scjl on scjl.etid=xse.etid and scjl.zt=0 " + "left join " + DbHelper._ET + ".dbo.sj_et_xxb_zdjl zdjl on zdjl.etid=xse.etid and zdjl.zt=0";
+                    from = " " + DbHelper._ET + ".dbo.sj_et_xse xse    left join " + DbHelper._ET + ".dbo.sj_et_xxb_yexx yexx  on xse.etid=yexx.etid and yexx.zt=0 " + "left join " + DbHelper._ET + ".dbo.sj_et_xxb_scjl scjl on scjl.etid=xse.etid and scjl.zt=0 " + "left join " + DbHelper._ET + ".dbo.sj_et_xxb_zdjl zdjl on zdjl.etid=xse.etid and zdjl.zt=0";
                     fields = "xse.xm ,xse.xb,xse.fq_xm,xse.mq_xm,xse.jsyy,scjl.scjg,zdjl.zdjg, yexx.djsj,yexx.csrq,yexx.sznl,yexx.tsqk,yexx.djys,yexx.djdwmc,yexx.jtzz_dqfhmc,yexx.jtzz_mx,yexx.lxr1,yexx.lxr1_dh";
                     table = JImportData.JGetDataSet(pk, from, fields, this.rowStart, this.rowEnd, sidx, sord, builder.ToString());
                     table.Dispose();

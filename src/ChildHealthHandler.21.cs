@@ -218,7 +218,7 @@ namespace AppEtbj
                             strWhere.Append(" and xse.gsd_dqid like ''" + strdqbm + "%''");
                             break;
                         case "mq_hkdz":
-                            strWhere.Append(" and jbqk.mq_hkdz_dqid ''" + strdqbm + "%''");
+                            strWhere.Append(" and xse.etid in (select etid from " + DbHelper._ET + ".dbo.sj_et_xse_jbqk where zt=0 and mq_hkdz_dqid like ''" + strdqbm + "%'')");
                             break;
                         case "or":
                             strWhere.Append(" and (  xse.jtzz_dqid like ''" + strdqbm + "%'' or xse.hkdz_dqid like ''" + strdqbm + "%'')");
@@ -455,7 +455,7 @@ namespace AppEtbj
                             strWhere.Append(" and xse.gsd_dqid like ''" + strdqbm + "%''");
                             break;
                         case "mq_hkdz":
-                            strWhere.Append(" and jbqk.mq_hkdz_dqid ''" + strdqbm + "%''");
+                            strWhere.Append(" and xse.etid in (select etid from " + DbHelper._ET + ".dbo.sj_et_xse_jbqk where zt=0 and mq_hkdz_dqid like ''" + strdqbm + "%'')");
                             break;
                         case "or":
                             strWhere.Append(" and (  xse.jtzz_dqid like ''" + strdqbm + "%'' or xse.hkdz_dqid like ''" + strdqbm + "%'')");

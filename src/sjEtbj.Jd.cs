@@ -167,7 +167,7 @@ namespace AppEtbj
                             _SqlWhere.Append(" and xse.gsd_dqid like ''" + _dqguid + "%''");
                             break;
                         case "mq_hkdz":
-                            _SqlWhere.Append(" and jbqk.mq_hkdz_dqid ''" + _dqguid + "%''");
+                            _SqlWhere.Append(" and xse.etid in (select etid from " + JDBGeneral.DbHelper._ET + ".dbo.sj_et_xse_jbqk where zt=0 and mq_hkdz_dqid like ''" + _dqguid + "%'')");
                             break;
                         case "or":
                             _SqlWhere.Append(" and (  xse.jtzz_dqid like ''" + _dqguid + "%'' or xse.hkdz_dqid like ''" + _dqguid + "%'')");
@@ -398,7 +398,7 @@ namespace AppEtbj
                             _SqlWhere.Append(" and xse.gsd_dqid like ''" + _dqguid + "%''");
                             break;
                         case "mq_hkdz":
-                            _SqlWhere.Append(" and jbqk.mq_hkdz_dqid ''" + _dqguid + "%''");
+                            _SqlWhere.Append(" and xse.etid in (select etid from " + JDBGeneral.DbHelper._ET + ".dbo.sj_et_xse_jbqk where zt=0 and mq_hkdz_dqid like ''" + _dqguid + "%'')");
                             break;
                         case "or":
                             _SqlWhere.Append(" and (  xse.jtzz_dqid like ''" + _dqguid + "%'' or xse.hkdz_dqid like ''" + _dqguid + "%'')");

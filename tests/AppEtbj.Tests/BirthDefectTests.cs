@@ -22,6 +22,10 @@ namespace AppEtbj.Tests
         {
             SaveChild("c701", "2024-03-15", "2024-04-01");
             Assert.Equal("200", Code("action=chd_yexxSave&etid=c701&csrq=2024-03-15&djsj=2024-03-16&yz2=38&tz=3.25&zyh=Z1&djys=1001&djdwid=3301001&xm=" + U("儿童c701")));
+            Assert.Equal("200", Code("action=chd_yexxSave&csrq=2024-03-15&djsj=2024-03-16&djdwid=3301001&xm=" + U("婴儿")));
+            Assert.Equal("200", Code("action=jbzlSave&etid=c701&mq_hkdz_arrdqid=330100"));
+            string registered = "action=SearchBirthRegistrations&page=1&pageSize=10&dqlx=mq_hkdz&dqid=330100&djfw=" + U("已登记") + "&xm=" + U("儿童c701");
+            Assert.Equal(1, (int)Chh(registered)["data"]["total"]);
             Assert.Equal("200", Code("action=chd_zdSave&etid=c701&zdsj=2024-03-20&zz=1&zdys=1001&zddwid=3301001&zdjg=" + U("确诊")));
             Assert.Equal("200", Code("action=chd_scSave&etid=c701&scsj=2024-03-16&xybhd_ysz=97&xybhd_yxz=95.5&xybhd_fcrq=2024-03-17&scys=1001&scdwid=3301001&scjg=" + U("阳性")));
             Assert.Equal("200", Code("action=chd_scSave&etid=c701&scsj=2024-03-18&xybhd_ysz=98&xybhd_yxz=96&xybhd_fcrq=2024-03-19&scys=1001&scdwid=3301001&scjg=" + U("阴性")));
@@ -37,6 +41,7 @@ namespace AppEtbj.Tests
             Assert.Equal("200", Code("action=chd_zqtysDelete&etid=c701&sjid=" + Id("sj_et_xxb_zqs", "c701")));
             Assert.Equal("200", Code("action=chd_yexxDelete&etid=c701&yeid=" + Id("sj_et_xxb_yexx", "c701", "yeid")));
             Assert.Equal(0, Single("select count(*) from sj_et_xxb_yexx where etid='c701' and zt=0"));
+            Assert.Equal(0, (int)Chh(registered)["data"]["total"]);
             Assert.Equal("400", Code("action=chd_zdDelete&etid=c701"));
         }
 
@@ -67,6 +72,7 @@ namespace AppEtbj.Tests
         [InlineData("action=QueryZqsRecords&page=1&pageSize=10&dqlx=gsd&dqid=330100")]
         [InlineData("action=QueryScjlRecords&page=1&pageSize=10&scdwid=3301001")]
         [InlineData("action=QueryHgxdcList&page=1&pageSize=10&jddwid=3301001")]
+        [InlineData("action=QueryHgxdcList&page=1&pageSize=10&dqlx=mq_hkdz&dqid=330100")]
         [InlineData("action=QuerySfList&page=1&pageSize=10&sfdwid=3301001")]
         [InlineData("action=GetZdjlGrid&page=1&pageSize=10&zddwid=3301001")]
         [InlineData("action=GetJbzlGrid&page=1&pageSize=10&jddwid=3301001")]
