@@ -548,14 +548,14 @@ namespace AppEtbj
                             fit += " and only_cun=0";
                         }
 
-                        // Every value except "dw" selects the "cun" rows.
+                        // Every value except "dw" selects the "dq" rows.
                         if (tjfs == "dw")
                         {
                             fit += " and dl=''dw''";
                         }
                         else
                         {
-                            fit += " and dl=''cun''";
+                            fit += " and dl=''dq''";
                         }
                         if (!string.IsNullOrEmpty(ja))
                         {

@@ -341,11 +341,9 @@ namespace AppEtbj
                             strSql = new StringBuilder();
                             strSql.Append(" select a.nf,a.cjrq,a.sjid,a.yyid,a.yymc,a.xh,sum(a.ets06) as ets06 ,sum(a.dzjds) as dzjds ,sum(a.jcs06) as jcs06 ");
                             strSql.Append("  ,sum(a.ycs06) as ycs06   ,sum(a.zzs06) as zzs06   ,sum(a.ets6) as ets6  ,sum(a.jcs6) as jcs6 ,sum(a.bls6) as bls6     from ( ");
-                            // The inner query counts per unit, screening date and screening id.
-                            // The outer query then sums those counts per unit and xh. The xh value
-                            // comes from ROW_NUMBER over each scid ordered by date, so counts for
-                            // the same unit can be split across different xh values.
-                            strSql.Append(" select  '" + bbnf + "' as nf,  getdate() as cjrq,  '' as  sjid,dwdm.dwid as yyid,dwdm.mc as yymc,ROW_NUMBER() OVER (PARTITION BY slsc.scid ORDER BY slsc.rq DESC) as xh,");
+                            // The inner query counts each child once per unit, and xh numbers
+                            // the unit rows, so the outer query keeps one row per unit.
+                            strSql.Append(" select  '" + bbnf + "' as nf,  getdate() as cjrq,  '' as  sjid,dwdm.dwid as yyid,dwdm.mc as yymc,ROW_NUMBER() OVER (ORDER BY dwdm.dwid) as xh,");
                             strSql.Append(" count(distinct xse.etid) as ets06  ,");
                             strSql.Append(" count(distinct case when jbzl.jd=1 then jbzl.etid  end) as dzjds  ,");
                             strSql.Append(" count( distinct case when slsc.scid is not null then jbzl.etid end ) as jcs06  ,");
@@ -363,7 +361,7 @@ namespace AppEtbj
                             strSql.Append(" inner join  " + DbHelper._ET + ".dbo.sj_et_slsc slsc on slsc.etid=xse.etid and slsc.zt=0 ");
                             strSql.Append(" inner join  " + DbHelper._DM + ".dbo.dm_xtgl_xzdq xzdq on xzdq.dqid=xse.gsd_dqid and xzdq.zt=0 ");
                             strSql.Append(" inner join  " + DbHelper._DM + ".dbo.dm_xtgl_dwdm dwdm on dwdm.dwid=xse.gsdwid and dwdm.zt=0 ");
-                            strSql.Append(" where 1=1 " + Wbb.ToString() + " group  by dwdm.dwid,dwdm.mc,slsc.rq,slsc.scid");
+                            strSql.Append(" where 1=1 " + Wbb.ToString() + " group  by dwdm.dwid,dwdm.mc");
                             strSql.Append(" ) as a  group by a.nf,a.cjrq,a.sjid,a.yyid,a.yymc,a.xh ");
 
                             ds = DbHelper.Query(strSql.ToString());

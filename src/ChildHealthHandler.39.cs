@@ -363,9 +363,9 @@ namespace AppEtbj
                         {
                             strbuilder.Append(@" select a.nf,getdate() as cjrq,a.sjid,a.yyid,a.yymc,a.xh,sum(a.ets06) as ets06 ,sum(a.dzjds) as dzjds ,sum(a.jcs06) as jcs06 ");
                             strbuilder.Append(@"  ,sum(a.ycs06) as ycs06   ,sum(a.zzs06) as zzs06   ,sum(a.ets6) as ets6  ,sum(a.jcs6) as jcs6 ,sum(a.bls6) as bls6     from ( ");
-                            strbuilder.Append(@" select  '" + EscapeSqlText(bbnf) + "' as nf,   '' as  sjid,dwdm.dwid as yyid,dwdm.mc as yymc,ROW_NUMBER() OVER (PARTITION BY slsc.scid ORDER BY slsc.rq DESC) as xh,");
+                            strbuilder.Append(@" select  '" + EscapeSqlText(bbnf) + "' as nf,   '' as  sjid,dwdm.dwid as yyid,dwdm.mc as yymc,ROW_NUMBER() OVER (ORDER BY dwdm.dwid) as xh,");
                             strbuilder.Append(@" count(distinct xse.etid) as ets06  ,");
-                            strbuilder.Append(@" sum(case when jbzl.jd=1 then 1 else 0 end) as dzjds  ,");
+                            strbuilder.Append(@" count(distinct case when jbzl.jd=1 then jbzl.etid end) as dzjds  ,");
                             strbuilder.Append(@" count( distinct case when slsc.scid is not null then jbzl.etid end ) as jcs06  ,");
                             strbuilder.Append(@" count( distinct case when slsc.zdjg='异常' then jbzl.etid end ) as ycs06  ,");
                             strbuilder.Append(@" count(distinct case when slsc.zz='有' then jbzl.etid end ) as zzs06  ,");
@@ -380,7 +380,7 @@ namespace AppEtbj
                             strbuilder.Append(@" inner join  " + DbHelper._DM + ".dbo.dm_xtgl_xzdq xzdq on xzdq.dqid=xse.gsd_dqid and xzdq.zt=0 ");
                             strbuilder.Append(@" inner join  " + DbHelper._DM + ".dbo.dm_xtgl_dwdm dwdm on dwdm.dwid=xse.gsdwid and dwdm.zt=0 ");
 
-                            strbuilder.Append(@" where 1=1 and xzdq.yhid='" + currentOperator.yhid + "' " + _sb_where.ToString() + "" + xqdw_strwhere + " group  by dwdm.dwid,dwdm.mc,slsc.rq,slsc.scid");
+                            strbuilder.Append(@" where 1=1 and xzdq.yhid='" + currentOperator.yhid + "' " + _sb_where.ToString() + "" + xqdw_strwhere + " group  by dwdm.dwid,dwdm.mc");
                             strbuilder.Append(@" ) as a  group by a.nf,a.sjid,a.yyid,a.yymc,a.xh ");
                             _mydataset = DbHelper.Query(strbuilder.ToString());
                             _mydataset.Dispose();

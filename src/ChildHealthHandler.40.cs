@@ -255,7 +255,7 @@ namespace AppEtbj
                             // Generation counts distinct children per facility for each indicator.
                             // sjid is empty, so a later save goes through the lookup by facility
                             // and period. tzcp_rs is always 0 here.
-                            strSql.Append(" select distinct  '" + sqlText(bbnf) + "' as nf,  '" + sqlText(hklb) + "' as hklb,'" + sqlText(etlb) + "' as etlb,    '' as  sjid,dwdm.dwid as yyid,dwdm.mc as yymc,ROW_NUMBER() OVER (PARTITION BY xse.etid ORDER BY xse.csrq DESC) as xh,");
+                            strSql.Append(" select distinct  '" + sqlText(bbnf) + "' as nf,  '" + sqlText(hklb) + "' as hklb,'" + sqlText(etlb) + "' as etlb,    '' as  sjid,dwdm.dwid as yyid,dwdm.mc as yymc,ROW_NUMBER() OVER (ORDER BY dwdm.dwid) as xh,");
                             strSql.Append(" count(distinct case when jbzl.kh is not null and jbzl.kh!='未发卡' then jbzl.etid end ) as jk_rs  ,");
                             strSql.Append(" count(distinct case when jbzl.jd =1 then jbzl.etid end ) as jd_rs  ,");
                             strSql.Append(" count(distinct case when jkjc.tjid is not null then jkjc.etid end ) as jkjc_rs  ,");
@@ -278,9 +278,8 @@ namespace AppEtbj
                             strSql.Append(" left join  " + DbHelper._ET + ".dbo.sj_et_slsc slsc on slsc.etid=xse.etid and slsc.zt=0" + strwhere2_slsc.ToString() + " ");
                             strSql.Append(" inner join  " + DbHelper._DM + ".dbo.dm_xtgl_xzdq xzdq on xzdq.dqid=xse.gsd_dqid and xzdq.zt=0 ");
                             strSql.Append(" inner join  " + DbHelper._DM + ".dbo.dm_xtgl_dwdm dwdm on dwdm.dwid=xse.gsdwid and dwdm.zt=0 ");
-                            // Grouping includes etid and csrq, so a result row stands for one
-                            // child within a facility, not one facility total.
-                            strSql.Append(" where 1=1 " + strwhere2.ToString() + " group  by dwdm.dwid,dwdm.mc,xse.csrq,xse.etid ");
+                            // One result row per facility; xh numbers the facility rows.
+                            strSql.Append(" where 1=1 " + strwhere2.ToString() + " group  by dwdm.dwid,dwdm.mc ");
                             ds = DbHelper.Query(strSql.ToString());
                             ds.Dispose();
                             _json.Append(JString.DataTableToDataGrid(ds.Tables[0]));

@@ -401,6 +401,7 @@ namespace AppEtbj
                         }
                         else
                         {
+                            tzsf = BusinessLogic.bSjettzsf.GetModel(currentOperator.yhid, requst["tjid"]);
                             tzsf.gxrq = System.DateTime.Now;
                             tzsf.gxczyxm = currentOperator.xm;
                             tzsf.zt = 0;
@@ -424,13 +425,6 @@ namespace AppEtbj
                             tzsf.tz_lcpj1 = requst["tz_lcpj1"];
                             tzsf.tz_lcpj2 = requst["tz_lcpj2"];
                             tzsf.tz_lcpj6 = requst["tz_lcpj6"];
-                        }
-                        if (!string.IsNullOrEmpty(requst["sc"]))
-                        {
-                            tzsf.tz = Convert.ToDecimal(requst["sc"]);
-                            tzsf.tz_lcpj1 = requst["sc_lcpj1"];
-                            tzsf.tz_lcpj2 = requst["sc_lcpj2"];
-                            tzsf.tz_lcpj6 = requst["sc_lcpj6"];
                         }
                         tzsf.sgtz_lcpj1 = requst["sgtz_lcpj1"];
                         tzsf.sgtz_lcpj2 = requst["sgtz_lcpj2"];

@@ -440,6 +440,7 @@ namespace AppEtbj
                                         ReportRecord sj = bSjetbjbbets.GetModel(ob.ToString(), currentOperator.yhid);
                                         if (!sj.sd)
                                         {
+                                            tejl.sjid = sj.sjid;
                                             tejl.yhid = currentOperator.yhid;
                                             tejl.bblx = sj.bblx;
                                             tejl.dqid = sj.dqid;
@@ -472,7 +473,7 @@ namespace AppEtbj
                                         tejl.yhid = currentOperator.yhid;
                                         tejl.sjid = JImportData.GetTableid(currentOperator.dwid);
                                         tejl.bblx = bblx;
-                                        tejl.hklb = hklb;
+                                        tejl.hklb = hklb == "不限" ? "all" : hklb;
                                         tejl.dl = "dw";
                                         tejl.bblx = bblx;
                                         tejl.nf = bbnf;

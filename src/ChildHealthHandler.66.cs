@@ -394,17 +394,18 @@ namespace AppEtbj
                 else
                 {
                     List<CheckTemplate> listmb = bDmethyjcmb.GetModelFilter(currentOperator.yhid, " and zt=0 " + titleStr);
+                    JArray jsons = new JArray();
                     foreach (var item in listmb)
                     {
                         string sql = "select mb.mbmc,mb.mblb_mc,hyxm.* from  " + _ET + ".dbo.dm_et_hyjc_mb mb inner join  " + _ET + ".dbo.dm_et_hyjc_mbmx mbmx on mbmx.mbid=mb.mbid inner join " +
                       _DM + ".dbo.dm_hyjcxm hyxm on hyxm.xmid=mbmx.xmid " +
                       " where  hyxm.zt=0 and mbmx.zt=0 and mbmx.mbid='" + SqlText(Convert.ToString(item.mbid)) + "'  and mbmx.yhid='" + currentOperator.yhid + "' ";
-                        var jsons = DbHelper.QueryArr(sql);
-                        if (jsons.Count > 0)
-                            removeTempJson.Add("hyxmMxList", jsons);
-                        else
-                            removeTempJson.Add("hyxmMxList", "[]");
+                        jsons.Merge(DbHelper.QueryArr(sql));
                     }
+                    if (jsons.Count > 0)
+                        removeTempJson.Add("hyxmMxList", jsons);
+                    else
+                        removeTempJson.Add("hyxmMxList", "[]");
                 }
                 _json.Append(JsonHelper.SerializeObject(removeTempJson));
                 strCode = StatusCode._200;

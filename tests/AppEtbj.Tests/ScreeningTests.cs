@@ -49,12 +49,16 @@ namespace AppEtbj.Tests
             DbHelper.ExecuteSql("insert into dm_xtgl_xzdq (dqid,yhid,dqmc,dqfhmc) select '330102','1','上城区','浙江省杭州市上城区' where not exists (select 1 from dm_xtgl_xzdq where dqid='330102');"
                 + " update sj_et_xse set gsd_dqid='330102', hkdz_dqid='330102' where etid='c503'");
             Screen("c503", "2026-05-10");
+            Screen("c503", "2026-06-10");
+            Chh("action=ettzAciton&etid=c503&czlx=lrgl&tznf=2026&tz_hkdz_dqid=330102&bxian=1&rq=2026-05-01&hklb=" + U("县内") + "&ly=" + U("活产"));
             string report = "&bbnf=2026&bblx=nbb&gsd_arrdqid=330100,330102&tjfs=gsdw&sjly=jbda&tjlx=xian&hklb=bxian&ja=" + U("不限") + "&zc=" + U("不限")
                 + "&nlms=" + U("按儿童实际年龄") + "&fwly=" + U("不限") + "&type=" + U("数据生成") + "&ff=" + U("数据统计");
             var data = Chh("action=HandleReportRequest" + report);
             Assert.Equal("200", (string)data["code"]);
             Assert.Contains("3301001", data["data"].ToString());
-            Assert.Equal("200", (string)Chh("action=BuildReportResponse2" + report + "&rq1=2026-01-01&tzzt=" + U("不限") + "&xqdw=" + U("[{\"value\":\"3301001\"}]") + "&qxdw=" + U("[]"))["code"]);
+            Assert.Equal(1, (int)Assert.Single(data["data"]["rows"])["ets06"]);
+            data = Chh("action=BuildReportResponse2" + report + "&rq1=2026-01-01&tzzt=" + U("不限") + "&xqdw=" + U("[{\"value\":\"3301001\"}]") + "&qxdw=" + U("[]"));
+            Assert.Equal(1, (int)Assert.Single(data["data"]["rows"])["ets06"]);
         }
 
         [Theory]

@@ -12,7 +12,7 @@ namespace AppEtbj.Tests
         {
             DbHelper.ExecuteSql("delete from dm_xtgl_yzdm where yzid like 't6%'; insert into dm_xtgl_yzdm (yzid,yhid,dwid,mc,yzfl,xh,yyfl,sd1,sd2,sddw,zt) values"
                 + " ('t6yz1','1','3301001','血常规','化验',1,'儿童体检',24,36,'月',0),('t6yz2','1','3301001','尿常规','化验',2,'儿童体检',24,36,'月',0);"
-                + " delete from dm_et_hyjc_mb where mbid like 't6%'; insert into dm_et_hyjc_mb (mbid,yhid,dm,mbmc,mblb_mc,zt) values ('t6mb1','1','XCG','血常规模板','化验',0);"
+                + " delete from dm_et_hyjc_mb where mbid like 't6%'; insert into dm_et_hyjc_mb (mbid,yhid,dm,mbmc,mblb_mc,zt) values ('t6mb1','1','XCG','血常规模板','化验',0),('t6mb2','1','NCG','尿常规模板','化验',0);"
                 + " delete from dm_xtgl_xtsz where csdm in ('302002','302004'); insert into dm_xtgl_xtsz values ('302002','1','True'),('302004','1','false')");
         }
 
@@ -97,6 +97,7 @@ namespace AppEtbj.Tests
         [InlineData("action=GetAppointmentSettings&lx=skcx&kh=none")]
         [InlineData("action=GetCheckTemplates")]
         [InlineData("action=GetCheckItemTree&mbid=t6mb1")]
+        [InlineData("action=GetCheckItemTree")]
         [InlineData("action=LoadDashboardData")]
         [InlineData("action=enablePanel")]
         [InlineData("action=enablePanelYyxm")]
