@@ -602,10 +602,10 @@ namespace AppEtbj
                         task.Start();
                     }
                 }
-                else
-                {
-                    strMsg = "没有找到对应视力筛查数据";
-                }
+            }
+            else
+            {
+                strMsg = "没有找到对应视力筛查数据";
             }
 
 

@@ -461,11 +461,11 @@ namespace AppEtbj
                     }
                     if (!string.IsNullOrEmpty(requst["qzlx"]))
                     {
-                        sbWhere.Append(" and qzlx='" + EscapeSqlText(requst["qzlx"]) + "' ");
+                        sbWhere.Append(" and qzlx=''" + EscapeSqlText(EscapeSqlText(requst["qzlx"])) + "'' ");
                     }
                     if (!string.IsNullOrEmpty(requst["pgjg"]))
                     {
-                        sbWhere.Append(" and pgjg='" + EscapeSqlText(requst["pgjg"]) + "' ");
+                        sbWhere.Append(" and pgjg=''" + EscapeSqlText(EscapeSqlText(requst["pgjg"])) + "'' ");
                     }
                     if (!string.IsNullOrEmpty(requst["etid"]))
                     {

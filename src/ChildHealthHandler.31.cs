@@ -312,6 +312,7 @@ namespace AppEtbj
                     else
                     {
                         strMsg = "请选择检查类别";
+                        return JString.CallBackCode(strCode, strMsg, "data", _json.ToString().TrimEnd(','));
                     }
                     if (!string.IsNullOrEmpty(requst["xm"]))
                     {
@@ -453,6 +454,7 @@ namespace AppEtbj
                     else
                     {
                         strMsg = "请选择检查类别";
+                        return JString.CallBackCode(strCode, strMsg, "data", _json.ToString().TrimEnd(','));
                     }
 
                     dst = JDBGeneral.JImportData.JGetDataSet(orderId, dbStr, nameString, rowStart, rowEnd, orderName, order, whereStr.ToString()); 

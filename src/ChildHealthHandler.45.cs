@@ -503,7 +503,7 @@ namespace AppEtbj
                     }
                     else
                         join = @" (select row_number() over (PARTITION by etid order by rq desc) as rowid,* from "
-                               + DbHelper._ET + @".dbo.sj_etzqfz_pcxm where zt=0 ) as pcxm " +
+                               + DbHelper._ET + @".dbo.sj_etzqfz_pcxm where zt=0 and pcdm='etzqfz_sjxt_nbna' ) as pcxm " +
                         @" inner join " + DbHelper._ET + @".dbo.sj_et_xse xse on pcxm.etid=xse.etid and pcxm.rowid=1 " +
                         @" inner join " + DbHelper._ET + @".dbo.sj_etbj_jbzl jbzl on jbzl.etid=xse.etid and jbzl.zt=0 ";
                     fields = "xse.xm,xse.xb,xse.mq_xm,xse.fq_xm,xse.jtzz_dqfhmc,xse.jtzz_mx,jbzl.zc,pcxm.* ";

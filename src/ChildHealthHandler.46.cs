@@ -268,7 +268,7 @@ namespace AppEtbj
 
                     if (types == "查询")
                     {
-                        dataFiler = "(select row_number() over (PARTITION by etid order by rq desc) as rowid,* from " + DbHelper._ET + ".dbo.sj_etzqfz_pcxm where zt=0 ) as pcxm " +
+                        dataFiler = "(select row_number() over (PARTITION by etid order by rq desc) as rowid,* from " + DbHelper._ET + ".dbo.sj_etzqfz_pcxm where zt=0 and pcdm=''etzqfz_sjxt_20x'' ) as pcxm " +
                                       " inner join " + DbHelper._ET + ".dbo.sj_et_xse xse on pcxm.etid=xse.etid and pcxm.rowid=1 " +
                                   " inner join " + DbHelper._ET + ".dbo.sj_etbj_jbzl jbzl on jbzl.etid=xse.etid and jbzl.zt=0 ";
                     }

@@ -702,14 +702,14 @@ namespace AppEtbj
                                 modelzd.jays = currentOperator.xm;
                             }
                         }
+                        listSql.Add(bSjetxsejbqk.UpdateSql(modelxse_jbqk));
+                        listSql.Add(ChildBasicBusiness.UpdateSql(modelzd));
+                        listSql.Add(ChildInfoBusiness.UpdateSql(modelxse));
                     }
                     else
                     {
                         strMsg = "未找到儿童基本情况信息";
                     }
-                    listSql.Add(bSjetxsejbqk.UpdateSql(modelxse_jbqk));
-                    listSql.Add(ChildBasicBusiness.UpdateSql(modelzd));
-                    listSql.Add(ChildInfoBusiness.UpdateSql(modelxse));
 
                         if (string.IsNullOrEmpty(strMsg) && DbHelper.ExecuteSqlTranVal(listSql, ref strMsg))
                         {

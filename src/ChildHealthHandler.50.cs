@@ -376,33 +376,17 @@ namespace AppEtbj
 
                             listSQL.Add(BusinessLogic.bSjetzqfzgesellsd.AddSql(sdModel));
                         }
+                    }
 
-                        JArray jarrMx = (JArray)JsonConvert.DeserializeObject(dataMx);
-                        foreach (JToken jomx in jarrMx)
+                    JArray jarrMx = (JArray)JsonConvert.DeserializeObject(dataMx);
+                    foreach (JToken jomx in jarrMx)
+                    {
+                        if (!string.IsNullOrEmpty(jomx["sjid"].ToString()))
                         {
-                            if (!string.IsNullOrEmpty(jomx["sjid"].ToString()))
+                            mxModel = BusinessLogic.bSjetzqfzgesellmx.GetModel(currentOperator.yhid, jomx["sjid"].ToString());
+                            if (mxModel != null)
                             {
-                                mxModel = BusinessLogic.bSjetzqfzgesellmx.GetModel(currentOperator.yhid, jomx["sjid"].ToString());
-                                if (mxModel != null)
-                                {
-                                    mxModel.xmid = jomx["xmid"].ToString();
-                                    if (!string.IsNullOrEmpty(jomx["xh"].ToString())) mxModel.xh = Convert.ToByte(jomx["xh"].ToString());
-                                    mxModel.xmmc = jomx["xmmc"].ToString();
-                                    mxModel.jl = jomx["jl"].ToString();
-                                    mxModel.bz = jomx["bz"].ToString();
-
-                                    mxModel.zt = 0;
-
-                                    listSQL.Add(BusinessLogic.bSjetzqfzgesellmx.UpdateSql(mxModel));
-                                }
-                            }
-                            else
-                            {
-                                mxModel = new sj_etzqfz_gesell_mx();
-                                mxModel.sjid = JImportData.GetTableid(currentOperator.dwid);
-                                mxModel.sdid = sdModel.sdid;
-                                mxModel.yhid = currentOperator.yhid;
-                                mxModel.pcid = model.pcid;
+                                mxModel.xmid = jomx["xmid"].ToString();
                                 if (!string.IsNullOrEmpty(jomx["xh"].ToString())) mxModel.xh = Convert.ToByte(jomx["xh"].ToString());
                                 mxModel.xmmc = jomx["xmmc"].ToString();
                                 mxModel.jl = jomx["jl"].ToString();
@@ -410,12 +394,27 @@ namespace AppEtbj
 
                                 mxModel.zt = 0;
 
-                                listSQL.Add(BusinessLogic.bSjetzqfzgesellmx.AddSql(mxModel));
-
+                                listSQL.Add(BusinessLogic.bSjetzqfzgesellmx.UpdateSql(mxModel));
                             }
                         }
+                        else
+                        {
+                            mxModel = new sj_etzqfz_gesell_mx();
+                            mxModel.sjid = JImportData.GetTableid(currentOperator.dwid);
+                            mxModel.sdid = sdModel.sdid;
+                            mxModel.yhid = currentOperator.yhid;
+                            mxModel.pcid = model.pcid;
+                            mxModel.xmid = jomx["xmid"].ToString();
+                            if (!string.IsNullOrEmpty(jomx["xh"].ToString())) mxModel.xh = Convert.ToByte(jomx["xh"].ToString());
+                            mxModel.xmmc = jomx["xmmc"].ToString();
+                            mxModel.jl = jomx["jl"].ToString();
+                            mxModel.bz = jomx["bz"].ToString();
 
+                            mxModel.zt = 0;
 
+                            listSQL.Add(BusinessLogic.bSjetzqfzgesellmx.AddSql(mxModel));
+
+                        }
                     }
 
                     if (add)

@@ -540,7 +540,7 @@ namespace AppEtbj
                     }
                     if (type == "查询")
                     {
-                        strTable = "(select row_number() over (PARTITION by etid order by rq desc) as rowid,* from "+DbHelper._ET + ".dbo.sj_etzqfz_pcxm where zt=0 ) as pcxm  " +
+                        strTable = "(select row_number() over (PARTITION by etid order by rq desc) as rowid,* from "+DbHelper._ET + ".dbo.sj_etzqfz_pcxm where zt=0 " + (!string.IsNullOrEmpty(requst["pcdm"]) ? "and pcdm = '" + EscapeSqlText(requst["pcdm"]) + "' " : "and (pcdm='etzqfz_xwpd_ddz_cbcl' or pcdm='etzqfz_xwpd_ddz_asq' )") + ") as pcxm  " +
                              "inner join " + DbHelper._ET + ".dbo.sj_et_xse xse on pcxm.etid=xse.etid and pcxm.rowid=1 " +
                              "inner join " + DbHelper._ET + ".dbo.sj_etbj_jbzl jbzl on jbzl.etid=xse.etid and jbzl.zt=0 ";
                     }

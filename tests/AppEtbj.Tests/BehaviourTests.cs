@@ -27,7 +27,8 @@ namespace AppEtbj.Tests
             string pcid = Last("sj_etzqfz_rgcy_qzlb", "c1201");
             Assert.Equal("200", Code("action=qzcpRead&etid=c1201&pcid=" + pcid));
             Assert.Equal("200", Code("action=ScoreAssessment&pcid=" + pcid + "&lbid=t12"));
-            Assert.Equal("200", Code("action=GetScreeningGrid&page=1&etid=c1201"));
+            Assert.Equal(1, (int)Chh("action=GetScreeningGrid&page=1&etid=c1201&qzlx=" + U("平易型"))["data"]["total"]);
+            Assert.Equal(0, (int)Chh("action=GetScreeningGrid&page=1&etid=c1201&pgjg=" + U("异常"))["data"]["total"]);
             Assert.Equal("200", Code("action=qzcpDelete&pcid=" + pcid));
         }
 

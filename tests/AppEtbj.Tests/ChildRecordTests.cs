@@ -76,6 +76,7 @@ namespace AppEtbj.Tests
             Assert.Equal("1|肺炎", Pages.Single("select xsesw || '|' || xsesw_yy from sj_et_xse_jbqk where etid='c305'"));
             Assert.Equal("已结案数据不能操作!", (string)Chh("action=RegisterDeath&etid=c306" + death)["msg"]);
             Assert.Equal(0, Convert.ToInt32(Pages.Single("select xsesw from sj_et_xse_jbqk where etid='c306'")));
+            Assert.Equal("未找到儿童基本情况信息", (string)Chh("action=RegisterDeath&etid=none" + death)["msg"]);
         }
 
         [Fact]
@@ -151,6 +152,8 @@ namespace AppEtbj.Tests
         [InlineData("action=gsdErroret&page=1&pageSize=20&dqid=330100")]
         [InlineData("action=GetCheckupRecords&page=1&pageSize=20&rq1=2024-01-01&rq2=2024-12-31&jclb=%e5%81%a5%e5%ba%b7%e6%a3%80%e6%9f%a5")]
         [InlineData("action=GetIncompleteEvaluations&page=1&pageSize=20&jclb=%e5%81%a5%e5%ba%b7%e6%a3%80%e6%9f%a5")]
+        [InlineData("action=GetCheckupRecords&page=1&pageSize=20", "请选择检查类别")]
+        [InlineData("action=GetIncompleteEvaluations&page=1&pageSize=20", "请选择检查类别")]
         [InlineData("action=GetHouseholdSummary&page=1&pageSize=50&dqid=330100")]
         [InlineData("action=ryzyJdet&dqid=330100&dqlx=hkdz&jdrq1=2024-01-01&jdrq2=2024-12-31&hklb=%e6%9c%ac%e7%9c%81")]
         [InlineData("action=jdetYwjdet&dqid=330100&rq1=2024-01-01")]
@@ -163,9 +166,9 @@ namespace AppEtbj.Tests
         [InlineData("action=GetChildRegistryList&dqid=330100&nf=2025")]
         [InlineData("action=wjdet42&dqid=330100&dqlx=jtzz&day=1&kh=K1")]
         [InlineData("action=cfJdet&mq_xm_com=1")]
-        public void EachListOfChildrenAnswers(string query)
+        public void EachListOfChildrenAnswers(string query, string msg = null)
         {
-            Assert.Equal("200", (string)Chh(query)["code"]);
+            Assert.Equal(msg ?? "200", (string)Chh(query)[msg == null ? "code" : "msg"]);
         }
     }
 }

@@ -38,6 +38,11 @@ namespace AppEtbj.Tests
                 "action=xsesj20xRead", "action=xsesj20xGrid&etid=c1101", "action=xsesj20xDelete");
             SaveReadListDelete("c1101", "sj_etzqfz_sjxt_exlb", "action=xsesjExlbSave&etid=c1101&rq=2025-09-20&pcdw=3301001&sg=68.5&tz=8.2&dyd_zl=6&dyd_fys=98&zl=5.7&fys=93&pj_zl=" + U("正常"),
                 "action=xsesjExlbRead", "action=xsesjExlbGrid&rq=2025-01-01,2025-12-31", "action=xsesjExlbDelete");
+            Code("action=xsesjSave&etid=c1101&rq=2025-04-10&data=[]");
+            Code("action=xsesj20xSave&etid=c1101&rq=2025-09-20&data=[]");
+            Assert.Single(Chh("action=xsesjGrid&etid=c1101")["data"]);     // the latest NBNA, though a later record of another kind exists
+            Code("action=xsesjSave&etid=c1101&rq=2025-12-01&data=[]");
+            Assert.Equal(1, (int)Chh("action=xsesj20xGrid&type=" + U("查询") + "&etid=c1101")["data"]["total"]);
         }
 
         [Fact]
@@ -63,9 +68,19 @@ namespace AppEtbj.Tests
             SaveReadListDelete("c1103", "sj_etzqfz_zlcy_etznfz", "action=SaveYearlyList&etid=c1103&rq=2026-12-01&sg=100.5&tz=15.2&dyd=45&zl=45.2&zs=96&pgwb=1&pgjg=" + U("正常"),
                 "action=ReadZnfz", "action=GetZnfzGrid&rq=2026-01-01,2026-12-31", "action=znfzLbDelete");
             SaveReadListDelete("c1103", "sj_etzqfz_gesell", "action=gesellSave&etid=c1103&rq=2026-12-01&dyd_zl=26&dyd_fzs=100&wb=1&data="
-                + U("[{\"sdid\":\"\",\"dl\":\"1\",\"dldm\":\"dyd\",\"dlmc\":\"大运动\",\"yl\":\"6\",\"zl\":\"26\",\"hl\":\"\",\"qd\":\"1\"}]")
+                + U("[{\"sdid\":\"\",\"dl\":\"1\",\"dldm\":\"dyd\",\"dlmc\":\"大运动\",\"yl\":\"6\",\"zl\":\"26\",\"hl\":\"\",\"qd\":\"1\"},{\"sdid\":\"\",\"dl\":\"2\",\"dldm\":\"yy\",\"dlmc\":\"语言\",\"yl\":\"6\",\"zl\":\"24\",\"hl\":\"\",\"qd\":\"\"}]")
                 + "&dataMx=" + U("[{\"sjid\":\"\",\"xmid\":\"m1\",\"xh\":\"1\",\"xmmc\":\"独坐片刻\",\"jl\":\"+\",\"bz\":\"\"},{\"sjid\":\"\",\"xmid\":\"m2\",\"xh\":\"2\",\"xmmc\":\"爬\",\"jl\":\"+\",\"bz\":\"\"}]"),
                 "action=gesellRead", "action=gesellGrid&rq=2025-01-01,2026-12-31", "action=gesellDelete");
+            Assert.Equal("m1|m2", Single("select string_agg(xmid, '|' order by xh) from sj_etzqfz_gesell_mx where pcid=(select max(pcid) from sj_etzqfz_gesell where etid='c1103')"));
+        }
+
+        [Fact]
+        public void DdzGridListsTheLatestScreeningOfTheKindAsked()
+        {
+            SaveChild("c1104", "2016-05-10", "2016-06-01");
+            Assert.Equal("200", Code("action=ddzSave&etid=c1104&rq=2024-05-01&pcdm=etzqfz_xwpd_ddz_asq&data=[]"));
+            Assert.Equal("200", Code("action=ddzSave&etid=c1104&rq=2024-06-01&pcdm=etzqfz_xwpd_ddz_cbcl&data=[]"));
+            Assert.Equal(1, (int)Chh("action=ddzGrid&type=" + U("查询") + "&etid=c1104&pcdm=etzqfz_xwpd_ddz_asq")["data"]["total"]);
         }
 
         [Fact]

@@ -28,6 +28,7 @@ namespace AppEtbj.Tests
             Assert.Equal("200", (string)Chh("action=readSlsc&etid=c501&pc=" + pc + "&scid=" + scid)["code"]);
             DbHelper.ExecuteSql("delete from sj_et_slsc where scid='c501x'; insert into sj_et_slsc (scid,yhid,etid,dwid,rq,zt) values ('c501x','1','c501','other',now(),0)");
             Assert.Equal("非本单位数据不能删除", (string)Chh("action=slscDelete&scid=c501x")["msg"]);
+            Assert.Equal("没有找到对应视力筛查数据", (string)Chh("action=slscDelete&scid=none")["msg"]);
             Assert.Equal("200", (string)Chh("action=slscDelete&scid=" + scid)["code"]);
             Assert.Equal(1, Convert.ToInt32(Single("select zt from sj_et_slsc where scid='" + scid + "'")));
         }
