@@ -870,7 +870,8 @@ create table sj_etbj_bb_gweza (
 -- GetFollowUpGrid .57.cs:561-600 (select * where zt=0 and yhid=.. and etid=.. order by tjrq).
 create table sj_et_tzsf (
     tjid varchar primary key, yhid varchar, cjczyxm varchar, cjrq timestamp, dwid varchar, etid varchar, gwys varchar,
-    gxczyxm varchar, gxrq timestamp, nl smallint, sgtz_lcpj1 varchar, sgtz_lcpj2 varchar, sgtz_lcpj6 varchar, sznl varchar,
+    gxczyxm varchar, gxrq timestamp, nl smallint, sc numeric, sc_lcpj1 varchar, sc_lcpj2 varchar, sc_lcpj6 varchar,
+    sgtz_lcpj1 varchar, sgtz_lcpj2 varchar, sgtz_lcpj6 varchar, sznl varchar,
     tgfypj varchar, tjdwid varchar, tjdwmc varchar, tjrq timestamp, tjys varchar, tz numeric, tz_lcpj1 varchar,
     tz_lcpj2 varchar, tz_lcpj6 varchar, xss smallint, xss_pj varchar, yl int, zt smallint default 0);
 

@@ -426,6 +426,13 @@ namespace AppEtbj
                             tzsf.tz_lcpj2 = requst["tz_lcpj2"];
                             tzsf.tz_lcpj6 = requst["tz_lcpj6"];
                         }
+                        if (!string.IsNullOrEmpty(requst["sc"]))
+                        {
+                            tzsf.sc = Convert.ToDecimal(requst["sc"]);
+                            tzsf.sc_lcpj1 = requst["sc_lcpj1"];
+                            tzsf.sc_lcpj2 = requst["sc_lcpj2"];
+                            tzsf.sc_lcpj6 = requst["sc_lcpj6"];
+                        }
                         tzsf.sgtz_lcpj1 = requst["sgtz_lcpj1"];
                         tzsf.sgtz_lcpj2 = requst["sgtz_lcpj2"];
                         tzsf.sgtz_lcpj6 = requst["sgtz_lcpj6"];

@@ -22,6 +22,10 @@ namespace DataModels
         public string sgtz_lcpj1;
         public string sgtz_lcpj2;
         public string sgtz_lcpj6;
+        public decimal sc;
+        public string sc_lcpj1;
+        public string sc_lcpj2;
+        public string sc_lcpj6;
         public string sznl;
         public string tgfypj;
         public string tjdwid;

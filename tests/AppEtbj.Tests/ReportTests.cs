@@ -23,7 +23,7 @@ namespace AppEtbj.Tests
             Assert.Equal("2岁11个月15天", Single("select sznl from sj_et_tzsf where etid='c901'"));
             string tjid = (string)Single("select tjid from sj_et_tzsf where etid='c901'");
             Assert.Equal("200", Code("action=ettzAciton&etid=c901&czlx=tzsf&tjid=" + tjid + "&tjrq=2024-03-01&tz=13&sc=92&tjdwid=3301001"));
-            Assert.Equal(13m, Convert.ToDecimal(Single("select tz from sj_et_tzsf where tjid='" + tjid + "'")));
+            Assert.Equal("13|92", Single("select tz || '|' || sc from sj_et_tzsf where tjid='" + tjid + "'"));
             Assert.Equal(1, (int)Chh("action=GetFollowUpGrid&etid=c901&page=1&rows=10")["data"]["total"]);
             Assert.Equal("200", Code("action=GetManagementLogGrid&etid=c901&page=1&rows=10"));
             Assert.Equal("200", Code("action=BuildRecordGrid&cxlb=tzcx&page=1&pageSize=10&dqid=330100&dqlx=" + U("户口地")));
