@@ -13,7 +13,7 @@ namespace AppEtbj
         /// <summary>
         /// Saves one high-risk case for a child from request fields and returns a JSON status. The
         /// case is created or updated, one risk factor is added or edited unless lx is "gweza", and
-        /// a tracking registration is added when none exists for the current year. All rows are
+        /// a tracking registration is added when the child has none for the current year. All rows are
         /// written in one batch at the end, so nothing is stored unless every step before it
         /// completes.
         /// </summary>
@@ -493,7 +493,7 @@ namespace AppEtbj
                                     var gwztSj = JDBGeneral.DbHelper.GetSingle("select top 1 gwezaid from " +
                                                                                JDBGeneral.DbHelper._ET +
                                                                                ".dbo.sj_etbj_gwetz where nf='" +
-                                                                               DateTime.Now.Year.ToString() + "' and zt=0");
+                                                                               DateTime.Now.Year.ToString() + "' and etid='" + etid.Replace("'", "''") + "' and zt=0");
                                     if (gwztSj == null)
                                     {
                                         gwtzMode.yhid = currentOperator.yhid;

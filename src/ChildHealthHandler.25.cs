@@ -297,8 +297,8 @@ namespace AppEtbj
             }
             if (!string.IsNullOrEmpty((string)requst["gwys"]))
             {
-                sb.Append(" and  ( select  gwys from   " + DbHelper._ET + ".dbo.sj_etbj_gweza_gwys where gwezaid=gweza.gwezaid  and zt=0  )like " +
-                    "''%" + RequestSqlValue("gwys") + "%'' ");
+                sb.Append(" and exists ( select  gwys from   " + DbHelper._ET + ".dbo.sj_etbj_gweza_gwys where gwezaid=gweza.gwezaid  and zt=0  and gwys like " +
+                    "''%" + RequestSqlValue("gwys") + "%'' ) ");
             }
             if (!string.IsNullOrEmpty((string)requst["zcrq"]))
             {

@@ -496,9 +496,8 @@ namespace AppEtbj
                     if (!string.IsNullOrEmpty(requst["gwys"]))
                     {
 
-                        // The subquery must return at most one live row per case, otherwise SQL
-                        // Server raises an error.
-                        sbWhere.Append(" and  ( select  gwys from   " + DbHelper._ET + ".dbo.sj_etbj_gweza_gwys where gwezaid=gweza.gwezaid  and zt=0  )like ''%" + EscapeNestedSqlLiteral(requst["gwys"]) + "%'' ");
+                        // Matches when any live factor of the case contains the text.
+                        sbWhere.Append(" and exists ( select  gwys from   " + DbHelper._ET + ".dbo.sj_etbj_gweza_gwys where gwezaid=gweza.gwezaid  and zt=0  and gwys like ''%" + EscapeNestedSqlLiteral(requst["gwys"]) + "%'' ) ");
 
                     }
                     if (!string.IsNullOrEmpty(requst["daly_sm"])) sbWhere.Append(" and gweza.ly=''" + EscapeNestedSqlLiteral(requst["daly_sm"]) + "'' ");

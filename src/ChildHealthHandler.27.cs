@@ -157,28 +157,28 @@ namespace AppEtbj
                             // Region matching uses prefixes of the operator's own dqid: 6
                             // characters for the 县 cases, 4 for 市 and 2 for 省. The operator's dqid
                             // must have at least 6 characters, or Substring throws.
-                            strWhere.Append(" and xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 6) + "%'");
+                            strWhere.Append(" and xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 6) + "%''");
                             break;
                         case "县外":
-                            strWhere.Append(" and (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 6) + "%') ");
+                            strWhere.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 6) + "%'') ");
                             break;
                         case "市内":
-                            strWhere.Append(" and (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and xse.hkdz_dqid  like '" + currentOperator.dqid.Substring(0, 4) + "%') ");
+                            strWhere.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid  like ''" + currentOperator.dqid.Substring(0, 4) + "%'') ");
                             break;
                         case "市外":
-                            strWhere.Append(" and (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 4) + "%') ");
+                            strWhere.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 4) + "%'') ");
                             break;
                         case "省内县外":
-                            strWhere.Append(" and (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and  xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 6) + "%')");
+                            strWhere.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and  xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 6) + "%'')");
                             break;
                         case "省内市外":
-                            strWhere.Append(" and ((xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 6) + "%') or (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 4) + "%'))");
+                            strWhere.Append(" and ((xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 6) + "%'') or (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 4) + "%''))");
                             break;
                         case "市内县外":
-                            strWhere.Append(" and (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and xse.hkdz_dqid  like '" + currentOperator.dqid.Substring(0, 4) + "%' and xse.hkdz_dqid not  like '" + currentOperator.dqid.Substring(0, 6) + "%') ");
+                            strWhere.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid  like ''" + currentOperator.dqid.Substring(0, 4) + "%'' and xse.hkdz_dqid not  like ''" + currentOperator.dqid.Substring(0, 6) + "%'') ");
                             break;
                         case "省外":
-                            strWhere.Append(" and xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 2) + "%'");
+                            strWhere.Append(" and xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 2) + "%''");
                             break;
                        
                     }
@@ -332,9 +332,9 @@ namespace AppEtbj
                     //高危因素
                     if (!string.IsNullOrEmpty(requst["gwys"]))
                     {
-                        // Matches the risk-factor text of the open gwys row as a substring, so a
+                        // Matches the risk-factor text of any open gwys row as a substring, so a
                         // partial name also matches.
-                        strWhere.Append(" and  ( select  gwys from   " + DbHelper._ET + ".dbo.sj_etbj_gweza_gwys where gwezaid=gweza.gwezaid  and zt=0  )like '%" + SqlValue(requst["gwys"]) + "%' ");
+                        strWhere.Append(" and exists ( select  gwys from   " + DbHelper._ET + ".dbo.sj_etbj_gweza_gwys where gwezaid=gweza.gwezaid  and zt=0  and gwys like ''%" + SqlValue(requst["gwys"]) + "%'' ) ");
                     }
                     //处理措施
                     if (!string.IsNullOrEmpty(requst["clcs"]))
@@ -378,9 +378,8 @@ namespace AppEtbj
                     }
                     if (!string.IsNullOrEmpty(requst["sfdwid"]))
                     {
-                        // This opens a parenthesised OR group. The ")" is appended only inside the
-                        // jddwid block below, so the group is closed only when jddwid is also
-                        // supplied.
+                        // This opens a parenthesised OR group. The ")" is appended after the
+                        // jddwid block below, under the same condition.
                         strWhere.Append(" and ( sfjl.sfdwid = ''" + SqlValue(requst["sfdwid"]) + "''");
 
                     }
@@ -396,10 +395,10 @@ namespace AppEtbj
                         {
                             strWhere.Append(" or  gweza.dqgljgid = ''" + SqlValue(requst["dqgljgid"]) + "''");
                         }
-                        // Closes the group opened under sfdwid. gsdwid and dqgljgid are OR-ed into
-                        // that group only when they are present.
-                        strWhere.Append(")");
                     }
+                    // Closes the group opened under sfdwid. gsdwid and dqgljgid are OR-ed into
+                    // that group only when jddwid and they are present.
+                    if (!string.IsNullOrEmpty(requst["sfdwid"])) strWhere.Append(")");
                     if (!string.IsNullOrEmpty(requst["gsd_dqid"]))
                     {
                         string gsd_dqid = RegionBusiness.GetDqid(requst["gsd_dqid"]);

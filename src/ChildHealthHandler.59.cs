@@ -47,7 +47,7 @@ namespace AppEtbj
                     ChildRegister models = new ChildRegister();
                     var tzdatzlist = bSjettzda.GetModelFilter(currentOperator.yhid, " and gsdwid='" + (gttzdwid ?? string.Empty).Replace("'", "''") + "' and zt=0 and ja=0");
                     var tzdatzlist2 = bSjettzda.GetModelFilter(currentOperator.yhid, " and gsdwid='" + (tzdwid ?? string.Empty).Replace("'", "''") + "' and zt=0 and ja=0");
-                    if (tzdatzlist.Count == 0 || tzdatzlist2.Count == 0)
+                    if (string.IsNullOrEmpty(strMsg) && (tzdatzlist.Count == 0 || tzdatzlist2.Count == 0))
                     {
                         strMsg = "台账单位已被关停";
                     }

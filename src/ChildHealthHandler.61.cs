@@ -450,7 +450,7 @@ namespace AppEtbj
 
         /// <summary>
         /// Builds a high-risk case from one checkup (tjid) and collects all of its statements into
-        /// one list run as a transaction. When no registration exists yet for the current year, it
+        /// one list run as a transaction. When the child has no registration yet for the current year, it
         /// also adds a yearly management registration.
         /// </summary>
         public string SaveGweza()
@@ -494,9 +494,9 @@ namespace AppEtbj
                     // The checkup update goes into the same list, so it is committed or rolled
                     // back together with the new case rows.
                     list.Add(ChildCheckBusiness.UpdateSql(jc));
-                    // The check covers the current calendar year with zt=0 across the whole table,
-                    // not per child. Once any such row exists, no registration is added.
-                    var obj = DbHelper.GetSingle("select top 1 gwezaid from " + DbHelper._ET + ".dbo.sj_etbj_gwetz where nf='" + DateTime.Now.Year.ToString() + "' and zt=0");
+                    // The check covers the current calendar year with zt=0 for this child. Once
+                    // the child has such a row, no registration is added.
+                    var obj = DbHelper.GetSingle("select top 1 gwezaid from " + DbHelper._ET + ".dbo.sj_etbj_gwetz where nf='" + DateTime.Now.Year.ToString() + "' and etid='" + jc.etid.Replace("'", "''") + "' and zt=0");
                     if (obj == null)
                     {//创建管理日志
                         gwetz.yhid = currentOperator.yhid;

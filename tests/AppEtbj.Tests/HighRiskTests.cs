@@ -26,6 +26,7 @@ namespace AppEtbj.Tests
             string g = NewCase("c801", "早产");
             Assert.Equal("200", Code("action=SaveGwys&gwezaid=" + g + "&fxsj=2024-11-01&fxdwid=3301001&fxys=1001&bz=n&yslb=" + U("Ⅱ类") + "&gwys=" + U("黄疸") + "&zhg=" + U("存在")));
             Assert.Equal("Ⅱ类|etbj_gweza_gwys_ii", Single("select gweza.gwlb || '|' || gwys.zdlbdm from sj_etbj_gweza gweza join sj_etbj_gweza_gwys gwys on gwys.gwezaid=gweza.gwezaid and gwys.gwys like '%黄疸%' where gweza.gwezaid='" + g + "'"));
+            Assert.Equal(1, (int)Chh("action=QueryRecords&page=1&pageSize=10&xm=" + U("儿童c801") + "&gwys=" + U("黄疸"))["data"]["total"]);
             Assert.Equal(2, (int)Chh("action=readGygwysList&gwezaid=" + g)["data"]["total"]);
             Assert.Equal("200", Code("action=readGygwexx&etid=c801&gwezaid=" + g));
             string f = (string)Single("select max(sjid) from sj_etbj_gweza_gwys where gwezaid='" + g + "'");
@@ -45,6 +46,8 @@ namespace AppEtbj.Tests
             Assert.Equal("400", Code(sf));
             Assert.Equal("200", Code(sf.Replace("2024-11-20", "2024-12-01")));
             Assert.Equal(2, (int)Chh("action=sfList&gwezaid=" + g + "&page=1")["data"]["total"]);
+            Assert.Equal("200", Code("action=SaveGwys&gwezaid=" + g + "&fxsj=2024-11-01&fxdwid=3301001&fxys=1001&bz=n&yslb=" + U("Ⅱ类") + "&gwys=" + U("黄疸") + "&zhg=" + U("存在")));
+            Assert.Equal(2, (int)Chh("action=QueryExamFollowUps&page=1&pageSize=10&xm=" + U("儿童c802") + "&gwys=" + U("黄疸"))["data"]["total"]);
             string s = (string)Single("select max(sjid) from sj_etbj_gweza_sfjl where gwezaid='" + g + "'");
             Assert.Equal("200", Code("action=readSfjl&etid=c802&lx=gwesf&sjid=" + s));
             Assert.Equal("200", Code("action=gwsfDelete&etid=c802&sjid=" + s + "&lx=gwesf"));
@@ -65,7 +68,8 @@ namespace AppEtbj.Tests
             Assert.Equal("200", Code(a + "&czlx=zh&zh=1&zh_rq=2024-12-20&zh_zzys=1001&zzdja=" + U("是")));
             Assert.Equal(1, Convert.ToInt32(Single("select zh from sj_etbj_gweza_zzd where sjid='" + z + "'")));
             Assert.Equal("200", Code("action=readZzgl&etid=c803&gwezaid=" + g));
-            Assert.Equal("200", Code("action=gweZzjlList&page=1&pageSize=10"));
+            Assert.Equal("200", Code("action=SaveGwys&gwezaid=" + g + "&fxsj=2024-11-01&fxdwid=3301001&fxys=1001&bz=n&yslb=" + U("Ⅱ类") + "&gwys=" + U("黄疸") + "&zhg=" + U("存在")));
+            Assert.Equal(1, (int)Chh("action=gweZzjlList&page=1&pageSize=10&xm=" + U("儿童c803") + "&gwys=" + U("黄疸"))["data"]["total"]);
             Assert.Equal("200", Code("action=GetZzdw&zzlx=zz"));
         }
 
@@ -99,11 +103,21 @@ namespace AppEtbj.Tests
             string g = (string)Single("select gwezaid from sj_etbj_gweza where etid='c805' and zt=0 limit 1");
             Assert.NotNull(g);
             Assert.Equal("200", Code("action=gwetzAciton&czlx=lrgl&etid=c805&gwezaid=" + g + "&zabh=bh805&hklb=" + U("县内") + "&zhg=" + U("存在")));
+            NewCase("c806", "早产");
+            Assert.NotNull(Single("select sjid from sj_etbj_gwetz where etid='c806'"));
+        }
+
+        [Fact]
+        public void MergeLedgerUnitsAsksForTheUnitToClose()
+        {
+            Assert.Equal("请选择被关停台账单位", (string)Chh("action=MergeLedgerUnits&tzdwid=3301001")["msg"]);
         }
 
         [Theory]
         [InlineData("action=QueryRecords&page=1&pageSize=10")]
         [InlineData("action=QueryExamFollowUps&page=1&pageSize=10")]
+        [InlineData("action=QueryExamFollowUps&page=1&pageSize=10&sfdwid=3301001")]
+        [InlineData("action=QueryExamFollowUps&page=1&pageSize=10&hklb=%e5%8e%bf%e5%86%85&sffs=%e9%97%a8%e8%af%8a")]
         [InlineData("action=GetRecordList&gsd_arrdqid=330100&page=1&pageSize=10")]
         [InlineData("action=GetManagedList&page=1&pageSize=10&hklb=%e5%8e%bf%e5%86%85&gsdwid=3301001")]
         [InlineData("action=GetHighRiskList&page=1")]
