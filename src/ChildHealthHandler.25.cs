@@ -256,7 +256,7 @@ namespace AppEtbj
                     sb.Append(" and xse.gsd_dqid like ''" + dqid + "%''");
                     break;
                 case "mq_hkdz":
-                    sb.Append(" and jbqk.mq_hkdz_dqid ''" + dqid + "%''");
+                    sb.Append(" and xse.etid in (select etid from " + DbHelper._ET + ".dbo.sj_et_xse_jbqk where zt=0 and mq_hkdz_dqid like ''" + dqid + "%'')");
                     break;
                 case "or":
                     sb.Append(" and (dwdm.dqid like ''" + dqid + "%'' or xse.jtzz_dqid like ''" + dqid + "%'' or xse.hkdz_dqid like ''" + dqid + "%'')");

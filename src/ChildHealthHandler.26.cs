@@ -419,10 +419,10 @@ namespace AppEtbj
                             sbWhere.Append(" and xse.jtzz_dqid like ''" + strSort2 + "%''");
                             break;
                         case "gsd":
-                            sbWhere.Append(" and xse.dqid like ''" + strSort2 + "%''");
+                            sbWhere.Append(" and xse.gsd_dqid like ''" + strSort2 + "%''");
                             break;
                         case "mq_hkdz":
-                            sbWhere.Append(" and jbqk.mq_hkdz_dqid ''" + strSort2 + "%''");
+                            sbWhere.Append(" and xse.etid in (select etid from " + DbHelper._ET + ".dbo.sj_et_xse_jbqk where zt=0 and mq_hkdz_dqid like ''" + strSort2 + "%'')");
                             break;
                         case "or":
                             sbWhere.Append(" and (dwdm.dqid like ''" + strSort2 + "%'' or xse.jtzz_dqid like ''" + strSort2 + "%'' or xse.hkdz_dqid like ''" + strSort2 + "%'')");

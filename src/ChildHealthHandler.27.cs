@@ -244,10 +244,10 @@ namespace AppEtbj
                             strWhere.Append(" and xse.jtzz_dqid like ''" + dqid + "%''");
                             break;
                         case "gsd":
-                            strWhere.Append(" and xse.dqid like ''" + dqid + "%''");
+                            strWhere.Append(" and xse.gsd_dqid like ''" + dqid + "%''");
                             break;
                         case "mq_hkdz":
-                            strWhere.Append(" and jbqk.mq_hkdz_dqid ''" + dqid + "%''");
+                            strWhere.Append(" and xse.etid in (select etid from " + DbHelper._ET + ".dbo.sj_et_xse_jbqk where zt=0 and mq_hkdz_dqid like ''" + dqid + "%'')");
                             break;
                         case "or":
                             strWhere.Append(" and (dwdm.dqid like ''" + dqid + "%'' or xse.jtzz_dqid like ''" + dqid + "%'' or xse.hkdz_dqid like ''" + dqid + "%'')");

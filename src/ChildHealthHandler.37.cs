@@ -173,7 +173,7 @@ namespace AppEtbj
                             strSql.Append(" and  xse.gsd_dqid like '" + EscapeSql(dqid) + "%' ");
                             break;
                         case "mq_hkdz":
-                            strSql.Append(" and jbqk.mq_hkdz_dqid '" + EscapeSql(dqid) + "%'");
+                            strSql.Append(" and xse.etid in (select etid from " + DbHelper._ET + ".dbo.sj_et_xse_jbqk where zt=0 and mq_hkdz_dqid like '" + EscapeSql(dqid) + "%')");
                             break;
                         case "or":
                             strSql.Append(" and (xse.jtzz_dqid like '" + EscapeSql(dqid) + "%' or xse.hkdz_dqid like '" + EscapeSql(dqid) + "%' or xse.gsd_dqid like '" + EscapeSql(dqid) + "%')");

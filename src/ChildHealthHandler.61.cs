@@ -338,7 +338,7 @@ namespace AppEtbj
                                     _where.Append(" and (xse.gsd_dqid like ''" + address + "%'' and xse.jtzz_dqid like ''" + address + "%'' and xse.hkdz_dqid like ''" + address + "%'')");
                                     break;
                                 case "母亲户口地址":
-                                    _where.Append(" and jbqk.mq_hkdz_dqid ''" + address + "%''");
+                                    _where.Append(" and xse.etid in (select etid from " + DbHelper._ET + ".dbo.sj_et_xse_jbqk where zt=0 and mq_hkdz_dqid like ''" + address + "%'')");
                                     break;
                                 case "归属单位":
                                     _where.Append(" and xse.gsd_dqid like ''" + address + "%''");

@@ -114,14 +114,17 @@ namespace AppEtbj.Tests
         }
 
         [Theory]
-        [InlineData("action=QueryRecords&page=1&pageSize=10")]
-        [InlineData("action=QueryExamFollowUps&page=1&pageSize=10")]
-        [InlineData("action=QueryExamFollowUps&page=1&pageSize=10&sfdwid=3301001")]
+        [InlineData("action=QueryRecords&page=1&pageSize=10&dqlx=mq_hkdz&dqid=330100")]
+        [InlineData("action=QueryRecords&page=1&pageSize=10&dqlx=gsd&dqid=330100")]
+        [InlineData("action=QueryExamFollowUps&page=1&pageSize=10&dqlx=mq_hkdz&dqid=330100")]
+        [InlineData("action=QueryExamFollowUps&page=1&pageSize=10&sfdwid=3301001&dqlx=gsd&dqid=330100")]
         [InlineData("action=QueryExamFollowUps&page=1&pageSize=10&hklb=%e5%8e%bf%e5%86%85&sffs=%e9%97%a8%e8%af%8a")]
         [InlineData("action=GetRecordList&gsd_arrdqid=330100&page=1&pageSize=10")]
         [InlineData("action=GetManagedList&page=1&pageSize=10&hklb=%e5%8e%bf%e5%86%85&gsdwid=3301001")]
         [InlineData("action=GetHighRiskList&page=1")]
         [InlineData("action=GetHighRiskCaseList&page=1")]
+        [InlineData("action=gweZzjlList&page=1&pageSize=10&dqlx=mq_hkdz&dqid=330100")]
+        [InlineData("action=GetHighRiskFollowUpList&page=1&dqlx=%e6%af%8d%e4%ba%b2%e6%88%b7%e5%8f%a3%e5%9c%b0%e5%9d%80&dqid=330100")]
         [InlineData("action=GetHighRiskFollowUpList&page=1&dqlx=%e6%88%b7%e5%8f%a3%e5%9c%b0&dqid=330100&hklb=%e5%8e%bf%e5%86%85")]
         [InlineData("action=yeyList")]
         public void EachHighRiskListAnswers(string query)

@@ -66,7 +66,7 @@ namespace AppEtbj.Tests
         [InlineData("action=sljkGrid&page=1&pageSize=20&jcdwid=3301001")]
         [InlineData("action=jzetListSearch&lx=jzet_list&dqid=330100&dqlx=hkdz")]
         [InlineData("action=jzetListSearch&lx=dsfet_list&dqid=330100&dqlx=hkdz")]
-        [InlineData("action=QueryScreening&jsrq=2026-12-13&gsd_dqid=330100")]
+        [InlineData("action=QueryScreening&jsrq=2026-12-13&gsd_dqid=330100&dqlx=mq_hkdz&dqid=330100")]
         public void EachScreeningListAnswers(string query)
         {
             Assert.Equal("200", (string)Chh(query)["code"]);
