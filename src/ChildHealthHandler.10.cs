@@ -498,7 +498,7 @@ namespace AppEtbj
             ArrayList ListRz = new ArrayList();
             ChildBasicInfo model_jbzl = ChildBasicBusiness.GetModel(currentOperator.yhid, requst["etid"]);
             HealthCheckup jkjcModel = ChildCheckBusiness.GetModel(currentOperator.yhid, requst["tjid"]);
-            if (model_jbzl.ja || model_jbzl.zc)
+            if (model_jbzl != null && (model_jbzl.ja || model_jbzl.zc))
             {
                 strMsg = "数据保存失败，儿童已结案或转出，不可操作其他业务";
             }
