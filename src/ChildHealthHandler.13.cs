@@ -679,7 +679,7 @@ namespace AppEtbj
             else
             {
                 modelsj_et_slsc=HearingScreeningService.GetModel(currentOperator.yhid,scid);
-                if (bLoginCzy.AppCheckOperator(currentOperator, @"sj_et_slsc", @"edit", ref strCode, ref strMsg))
+                if (modelsj_et_slsc != null && bLoginCzy.AppCheckOperator(currentOperator, @"sj_et_slsc", @"edit", ref strCode, ref strMsg))
                 {
                     if (modelsj_et_slsc.zz_zrjgid != currentOperator.dwid)
                     {
