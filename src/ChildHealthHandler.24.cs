@@ -501,7 +501,7 @@ namespace AppEtbj
                 if (string.IsNullOrEmpty(sbstr.ToString()))
                 {
                     //相同日期重复随访登记检验
-                    List<FollowUpRecord> list = bSjetbjgwezasfjl.GetModelFilter(currentOperator.yhid, " and gwezaid='" + EscapeSql(model.gwezaid) + "'   and  convert(varchar(10),rq,120)=convert(varchar(10),'" + model.rq.ToString() + "',120) and zt=0");
+                    List<FollowUpRecord> list = bSjetbjgwezasfjl.GetModelFilter(currentOperator.yhid, " and gwezaid='" + EscapeSql(model.gwezaid) + "'   and  convert(varchar(10),rq,120)=convert(varchar(10),'" + model.rq.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture) + "',120) and zt=0");
                     if (list.Count > 0)
                     {
                         sbstr.Append("该儿童当日已有随访记录存在!");
@@ -712,7 +712,7 @@ namespace AppEtbj
             ChildBasicInfo jbmodel = ChildBasicBusiness.GetModel(currentOperator.yhid, requst["etid"]);
             FollowUpRecord model = bSjetbjgwezasfjl.GetModel(currentOperator.yhid, requst["sjid"]);
             string lx = requst["lx"];
-            if (jbmodel.ja || jbmodel.zc)
+            if (jbmodel != null && (jbmodel.ja || jbmodel.zc))
             {
                 strMsg = "儿童档案已转出活结案，不能删除";
             }
@@ -721,13 +721,17 @@ namespace AppEtbj
                 if (bLoginCzy.AppCheckOperator(currentOperator, "sj_etbj_gweza_sfjl", "delete", ref strCode, ref strMsg))
                 {
                     //删除
-                    if (model.dwid != currentOperator.dwid)
+                    if (model != null && model.dwid != currentOperator.dwid)
                     {
                         strMsg = "非本单位数据不能删除";
                     }
-                    if (model.sfys != currentOperator.xm)
+                    if (model != null && model.sfys != currentOperator.xm)
                     {
                         strMsg = "非当前操作员录入数据不能删除";
+                    }
+                    else if (lx == "gwesf" && model == null)
+                    {
+                        strMsg = "数据删除失败，未找到该数据";
                     }
                     else if(lx=="jkjc")
                     {
@@ -746,13 +750,20 @@ namespace AppEtbj
                     else
                     {
                         AppointmentNotice yymodel = bSjetbjyytz.GetModel(currentOperator.yhid, requst["sjid"]);
-                        yymodel.zt = 1;
-                        yymodel.scczyid = currentOperator.ryid;
-                        yymodel.scczyxm = currentOperator.xm;
-                        yymodel.scrq = DateTime.Now;
-                        yymodel.last_modified = DateTime.Now;
+                        if (yymodel == null)
+                        {
+                            strMsg = "数据删除失败，未找到该数据";
+                        }
+                        else
+                        {
+                            yymodel.zt = 1;
+                            yymodel.scczyid = currentOperator.ryid;
+                            yymodel.scczyxm = currentOperator.xm;
+                            yymodel.scrq = DateTime.Now;
+                            yymodel.last_modified = DateTime.Now;
 
-                        listsql.Add(bSjetbjyytz.UpdateSql(yymodel));
+                            listsql.Add(bSjetbjyytz.UpdateSql(yymodel));
+                        }
                     }
 
                     if (string.IsNullOrEmpty(strMsg))
