@@ -70,14 +70,14 @@ namespace AppEtbj
                     // added to each set that should honour it.
                     SQL_GWETZ.Append(" and gwetz.nf='" + bbnf + "' and xse.gsd_dqid like '" + gsd_arrdqid + "%' ");
                     SQL_BB_GWEZA.Append(" and nf='" + bbnf + "'  ");
-                    // The upper date bound rq2 is applied only when rq1 is empty.
+                    // Each date bound is applied whenever it is given.
                     if (!string.IsNullOrEmpty(rq1))
                     {
                         SQL_GWETZ.Append(" and gweza.jdrq>='" + rq1 + "'");
                         SQL_BB_GWEZA.Append(" and qsrq>='" + rq1 + "'");
                         SQL_GWEZA.Append(" and gweza.jdrq>='" + rq1 + "'");
                     }
-                    else if (!string.IsNullOrEmpty(rq2))
+                    if (!string.IsNullOrEmpty(rq2))
                     {
                         SQL_GWETZ.Append(" and gweza.jdrq<='" + rq2 + "'");
                         SQL_BB_GWEZA.Append(" and zzrq<='" + rq2 + "'");
@@ -285,7 +285,7 @@ namespace AppEtbj
                         // ls_qt counts factors matching none of the listed patterns. A NULL gwys
                         // makes every NOT LIKE unknown, so rows without factors are not counted
                         // here.
-                        sql.Append("sum(case when gwys not like '%早产%'  and gwys  not like '%低出生体重儿%'  and gwys  not like '%窒息%'  and gwys  not like '%羊水吸入%' and gwys  not like '%呼吸道感染%' and gwys  not like '%肺炎%' and gwys  not like '%腹泻%'  and gwys  not like '%先心病%'   and gwys  not like '%其他先天畸形%'  and gwys  not like '%活佝%'  and gwys  not like '%恢佝%'  and gwys  not like '%贫血%'  and gwys  not like '%低体重%'  and gwys  not like '%消瘦%'      and gwys  not like '%严重慢性影响不良%'      and gwys  not like '%生长迟缓%'   then 1 else 0 end) as ls_qt ");
+                        sql.Append("sum(case when gwys not like '%早产%'  and gwys  not like '%低出生体重儿%'  and gwys  not like '%窒息%'  and gwys  not like '%羊水吸入%' and gwys  not like '%呼吸道感染%' and gwys  not like '%肺炎%' and gwys  not like '%腹泻%'  and gwys  not like '%先心病%'   and gwys  not like '%其他先天畸形%'  and gwys  not like '%佝偻病活动期%'  and gwys  not like '%佝偻病恢复期%'  and gwys  not like '%贫血%'  and gwys  not like '%低体重%'  and gwys  not like '%消瘦%'      and gwys  not like '%严重慢性影响不良%'      and gwys  not like '%生长迟缓%'   then 1 else 0 end) as ls_qt ");
 
                         sql.Append(@" from " + DbHelper._ET + ".dbo.sj_et_xse xse inner join   "
                                            + DbHelper._ET + @".dbo.sj_etbj_gwetz  gwetz on xse.etid=gwetz.etid and xse.zt=0 left join "
@@ -471,9 +471,9 @@ namespace AppEtbj
                                     if (obj != null)
                                     {
                                         HealthReportRecord sj_Etbj_Bb_Gweza_update = bSjetbjbbgweza.GetModel(currentOperator.yhid, obj.ToString());
-                                        // This test and the one below are separate ifs. When the
-                                        // stored row is locked and "sd" is absent, neither branch
-                                        // runs and the client's record is saved as sent.
+                                        // This test and the one below form one chain. When the
+                                        // stored row is locked and "sd" is absent, the record is
+                                        // refused with a message.
                                         if (!sj_Etbj_Bb_Gweza_update.sd)
                                         {
                                             sj_Etbj_Bb_Gweza.yhid = currentOperator.yhid;
@@ -552,7 +552,7 @@ namespace AppEtbj
                                             sj_Etbj_Bb_Gweza.ly = requst["ly"];
                                             sj_Etbj_Bb_Gweza.fw = "不限";
                                         }
-                                        if (sj_Etbj_Bb_Gweza_update.sd && !String.IsNullOrEmpty(requst["sd"]))
+                                        else if (sj_Etbj_Bb_Gweza_update.sd && !String.IsNullOrEmpty(requst["sd"]))
                                         {
                                             sj_Etbj_Bb_Gweza.yhid = currentOperator.yhid;
                                             sj_Etbj_Bb_Gweza.sjid = sj_Etbj_Bb_Gweza_update.sjid;
@@ -614,6 +614,10 @@ namespace AppEtbj
                                             sj_Etbj_Bb_Gweza.last_modified = DateTime.Now;
                                             sj_Etbj_Bb_Gweza.ly = requst["ly"];
                                             sj_Etbj_Bb_Gweza.fw = "不限";
+                                        }
+                                        else
+                                        {
+                                            strMsg = "已锁定数据,为选择覆盖锁定时，不能更改";
                                         }
                                     }
                                     else
@@ -682,10 +686,11 @@ namespace AppEtbj
                                         sj_Etbj_Bb_Gweza.fw = "不限";
                                     }
                                 }
-                                // Saving runs only while strMsg is empty. SQLStringList is not
+                                // Saving runs only while strMsg is empty or holds the previous
+                                // record's success message. SQLStringList is not
                                 // cleared between records, so it holds statements from every
                                 // earlier record as well.
-                                if (String.IsNullOrEmpty(strMsg))
+                                if (String.IsNullOrEmpty(strMsg) || strMsg == "数据保存成功")
                                 {
                                     SQLStringList.Add(bSjetbjbbgweza.InsertUpdateSqlForValue(sj_Etbj_Bb_Gweza));
                                     if (DbHelper.ExecuteSqlTranVal(SQLStringList, ref strMsg))
@@ -782,7 +787,7 @@ namespace AppEtbj
                         sql.Append("sum(case when gwys like '%严重慢性影响不良%' then 1 else 0 end) as ls_yybl_yzyybl,");
                         sql.Append("sum(case when gwys like '%生长迟缓%' then 1 else 0 end) as ls_yybl_szch, ");
                         sql.Append("sum(case when gwys  is not null then 1 else 0 end) as ls_zls, ");
-                        sql.Append("sum(case when gwys not like '%早产%'  and gwys  not like '%低出生体重儿%'  and gwys  not like '%窒息%'  and gwys  not like '%羊水吸入%' and gwys  not like '%呼吸道感染%' and gwys  not like '%肺炎%' and gwys  not like '%腹泻%'  and gwys  not like '%先心病%'   and gwys  not like '%其他先天畸形%'  and gwys  not like '%活佝%'  and gwys  not like '%恢佝%'  and gwys  not like '%贫血%'  and gwys  not like '%低体重%'  and gwys  not like '%消瘦%'      and gwys  not like '%严重慢性影响不良%'      and gwys  not like '%生长迟缓%'   then 1 else 0 end) as ls_qt ");
+                        sql.Append("sum(case when gwys not like '%早产%'  and gwys  not like '%低出生体重儿%'  and gwys  not like '%窒息%'  and gwys  not like '%羊水吸入%' and gwys  not like '%呼吸道感染%' and gwys  not like '%肺炎%' and gwys  not like '%腹泻%'  and gwys  not like '%先心病%'   and gwys  not like '%其他先天畸形%'  and gwys  not like '%佝偻病活动期%'  and gwys  not like '%佝偻病恢复期%'  and gwys  not like '%贫血%'  and gwys  not like '%低体重%'  and gwys  not like '%消瘦%'      and gwys  not like '%严重慢性影响不良%'      and gwys  not like '%生长迟缓%'   then 1 else 0 end) as ls_qt ");
 
                         sql.Append(@" from " + DbHelper._ET + ".dbo.sj_et_xse xse inner join   "
                                            + DbHelper._ET + @".dbo.sj_etbj_gwetz  gwetz on xse.etid=gwetz.etid and xse.zt=0 left join "
