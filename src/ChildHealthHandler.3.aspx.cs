@@ -155,10 +155,16 @@ as rowid,* from "+DbHelper._ET+".dbo.sj_etbj_gweza_sfjl where zt=0) as sfjl  on 
                         dataSet = JImportData.JGetDataSet(strXxCloumn, strSystable, strSColumn, rowStart, rowEnd, sortname, sortorder, strWhere);
                         dataSet.Dispose();
 
-                        dataSet2 = JImportData.JGetDataSet(strXxCloumn, strXxtable, strXxColumn, rowStart, rowEnd, sortname, sortorder, strWhere);
-                        dataSet2.Dispose();
+                        DataTable dtS = dataSet.Tables[0];
+                        dtS.PrimaryKey = new DataColumn[] { dtS.Columns["zaid"] };
+                        if (dtS.Rows.Count > 0)
+                        {
+                            string strIds = string.Join(",", dtS.Rows.Cast<DataRow>().Select(r => "'" + EscapeSqlText(Convert.ToString(r["zaid"])) + "'").ToArray());
+                            dataSet2 = JImportData.JGetDataSet(strXxCloumn, strXxtable, strXxColumn, 1, dtS.Rows.Count, sortname, sortorder, strWhere + " and gweza.gwezaid in (" + strIds + ")");
+                            dataSet2.Dispose();
 
-                        dataSet.Merge(dataSet2);
+                            dataSet.Tables[0].Merge(dataSet2.Tables[0]);
+                        }
                     }
                    else
                     {
@@ -327,11 +333,11 @@ as rowid,* from "+DbHelper._ET+".dbo.sj_etbj_gweza_sfjl where zt=0) as sfjl  on 
                 //是否为户籍
                 if (strKydq == "是")
                 {
-                    strwhere.Append(" and (bxhj='是')");
+                    strwhere.Append(" and (bxhj=1)");
                 }
                 else if (strKydq == "否")
                 {
-                    strwhere.Append(" and (bxhj='否' or bxhj is null)");
+                    strwhere.Append(" and (bxhj<>1 or bxhj is null)");
                 }
                 
 
@@ -362,7 +368,7 @@ as rowid,* from "+DbHelper._ET+".dbo.sj_etbj_gweza_sfjl where zt=0) as sfjl  on 
             //高危因素
             if (!string.IsNullOrEmpty(requst["gwys"]))
             {
-                strwhere.Append(" and gwys.gwys_mx like '%" + EscapeSqlText(requst["gwys"]) + "%' ");
+                strwhere.Append(" and exists (select 1 from " + DbHelper._ET + ".dbo.sj_etbj_gweza_gwys gwys where gwys.gwezaid=gweza.gwezaid and gwys.zt=0 and gwys.gwys_mx like '%" + EscapeSqlText(requst["gwys"]) + "%') ");
                 
             }
             
