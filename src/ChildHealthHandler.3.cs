@@ -44,8 +44,8 @@ namespace AppEtbj
                 {
                     //获取儿童基础信息
                     ChildRecord modeljczl = BusinessLogic.ChildInfoBusiness.GetModel(currentOperator.yhid, etid);
-                    // With no ChildRecord, the else branch reads modeljczl.grid. That dereferences
-                    // null, and the exception ends up in strMsg.
+                    // With no ChildRecord (the row belongs to another yhid), the else branch has no
+                    // grid to look up, so it answers an empty csrq and the photo url only.
                     if (modeljczl != null)
                     {
                         //获取基本情况
@@ -495,13 +495,13 @@ where xse.etid='" + etidSql + "' and xse.zt=0 ").Tables[0];
                     else
                     {
                         //获取个人信息
-                        MaternalPersonInfo modelgrxx = BusinessLogic.bSjfybjgrxx.GetModel(currentOperator.yhid, modeljczl.grid);
+                        MaternalPersonInfo modelgrxx = modeljczl == null ? null : BusinessLogic.bSjfybjgrxx.GetModel(currentOperator.yhid, modeljczl.grid);
                         if (modelgrxx != null)
                         {
                             result.Merge(JObject.Parse(JsonHelper.SerializeObject(modelgrxx)));
                         }
                         result.Remove("csrq");
-                        if (modeljczl.csrq == DefaultValue.DefaultValueForNullDate)
+                        if (modeljczl == null || modeljczl.csrq == DefaultValue.DefaultValueForNullDate)
                         {
                             result.Add("csrq", "");
                         }
