@@ -139,7 +139,7 @@ namespace AppEtbj
                     {
                         if (requst["ry"] == "在园")
                             gwewhere.Append(" and gweza.ly like '在园%'");
-                        if (requst["ja"] == "排除在园")
+                        if (requst["ry"] == "排除在园")
                             gwewhere.Append(" and gweza.ly not like '在园%'");
                     }
 
@@ -160,7 +160,7 @@ namespace AppEtbj
                     lsit.Append(" inner join " + DbHelper._ET + ".dbo.sj_etbj_jbzl jbzl on jbzl.etid=xse.etid inner join " + DbHelper._ET + ".dbo.sj_etbj_gweza gweza on xse.etid=gweza.etid and gweza.zt=0 ");
                     lsit.Append(" left join " + DbHelper._ET + ".dbo.sj_et_xse_jbqk jbqk on jbqk.etid = xse.etid and jbqk.zt=0 ");
                     lsit.Append(" left join " + DbHelper._ET + ".dbo.sj_etbj_gwetz djtz on djtz.gwezaid = gweza.gwezaid and djtz.zt=0  ");
-                    lsit.Append(" where 1=1  " + xsewhere.ToString() + " " + layerxm.ToString() + gwewhere3.ToString() + " ");
+                    lsit.Append(" where 1=1  " + xsewhere.ToString() + " " + layerxm.ToString() + gwewhere3.ToString() + gwewhere.ToString() + " ");
 
                     ylist.Append("select djtz.sjid, xse.etid, xse.tz,xse.sc,xse.fq_xm,xse.gsd_dqfhmc,xse.gsdwmc, gweza.gwlb,gweza.jddwmc,gweza.jdys,gweza.ja,gweza.zabh,gweza.gwezaid,gweza.zhg,jbzl.zc, xse.xm,xse.xb,xse.csrq,xse.hkdz_dqid,xse.hkdz_dqfhmc,xse.jtzz_dqid,xse.jtzz_dqfhmc,jbzl.jdrq,gweza.ja,( select replace(gwys,'<gwys>','')+';'  from   " + DbHelper._ET + ".dbo.sj_etbj_gweza_gwys where gwezaid=gweza.gwezaid  and zt=0 FOR XML PATH('')) as gwys,");
                     ylist.Append(" djtz.nf,dwdm.mc as gxdwmc,xse.hkdz_dqfhmc,gweza.jddwmc as gwjddwmc,    ");
@@ -172,7 +172,7 @@ namespace AppEtbj
                     ylist.Append(" left join " + DbHelper._ET + ".dbo.sj_et_xse_jbqk jbqk on jbqk.etid = xse.etid and jbqk.zt=0 ");
                     ylist.Append(" inner join " + DbHelper._ET + ".dbo.sj_etbj_gwetz djtz on djtz.gwezaid = gweza.gwezaid and djtz.zt=0   ");
                     ylist.Append(" inner join " + DbHelper._DM + ".dbo.dm_xtgl_dwdm dwdm on dwdm.dwid = djtz.gsdwid and dwdm.zt=0 ");
-                    ylist.Append(" where 1=1 " + xsewhere.ToString() + "   " + gwewhere2.ToString() + " ");
+                    ylist.Append(" where 1=1 " + xsewhere.ToString() + "   " + gwewhere2.ToString() + gwewhere.ToString() + " ");
                     var lists = DbHelper.QueryArr(lsit.ToString());
                     var ylists = DbHelper.QueryArr(ylist.ToString());
                     json.Add("dglsit", lists);
