@@ -108,7 +108,7 @@ namespace AppEtbj
                     string ksrq = requst["tjrq"].Split(',').Length > 0 ? requst["tjrq"].Split(',')[0] : "";
                     string jsrq = requst["tjrq"].Split(',').Length > 1 ? requst["tjrq"].Split(',')[1] : "";
                     if (!string.IsNullOrEmpty(ksrq))
-                        sjetSql += " and jkjc.rq>=''" + EscapeNestedSql(ksrq) + "''";
+                        sjetSql += " and jkjc.rq>=''" + JString.GMTToLocal(ksrq).ToString("yyyy-MM-dd") + "''";
                     if (!string.IsNullOrEmpty(jsrq))
                         sjetSql += " and jkjc.rq<''" + JString.GMTToLocal(jsrq).AddDays(1).ToString("yyyy-MM-dd") + "''";
                 }
@@ -178,9 +178,9 @@ namespace AppEtbj
                     }
                 }
                 if (!string.IsNullOrEmpty(requst["jcdwid"])) jtetSql += " and jkjc.jcdwid= ''" + EscapeNestedSql(requst["jcdwid"]) + "''";
-                if (!string.IsNullOrEmpty(requst["yey_dqid"])) pubSql += " and jkjc.yey_dqid like ''" + EscapeNestedSql(dqid) + "%''";
+                if (!string.IsNullOrEmpty(requst["yey_dqid"])) jtetSql += " and jkjc.yey_dqid like ''" + EscapeNestedSql(JString.ShorDqid(BusinessLogic.RegionBusiness.GetDqid(requst["yey_dqid"]))) + "%''";
                 if (!string.IsNullOrEmpty(requst["jbqk"])) pubSql += " and jbsj like ''%" + EscapeNestedSql(requst["jbqk"]) + "%''";
-                if (!string.IsNullOrEmpty(requst["qdqk"])) pubSql += " and qdsj like ''%" + EscapeNestedSql(requst["qdqk"]) + " % ''";
+                if (!string.IsNullOrEmpty(requst["qdqk"])) pubSql += " and qdsj like ''%" + EscapeNestedSql(requst["qdqk"]) + "%''";
                 if (!string.IsNullOrEmpty(requst["xq"])) jtetSql += " and jkjc.nf=''" + EscapeNestedSql(requst["xq"]) + "''";
                 if (!string.IsNullOrEmpty(requst["xj"])) jtetSql += " and jkjc.jj=''" + EscapeNestedSql(requst["xj"]) + "''";
                 if (!string.IsNullOrEmpty(requst["yeyid"])) jtetSql += " and jkjc.yeyid=''" + EscapeNestedSql(requst["yeyid"]) + "''";
