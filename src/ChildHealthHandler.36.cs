@@ -122,11 +122,11 @@ namespace AppEtbj
 
                     if (sjly == "jkjc_zytj")
                     {
-                        // For this source the date and age filter goes only into zytjwhereStr,
-                        // which is used only by the union branch on the tjrq column. whereStr
-                        // stays empty, so the first branch then has no date or age filter of its
-                        // own.
+                        // For this source the union branch is filtered through zytjwhereStr on
+                        // the tjrq column, and the first branch through whereStr on the rq
+                        // column.
                         zytjwhereStr += " and jkjc.nl<7 and (tjrq>='" + ksrq + "')and(tjrq<'" + jsrq + "')";
+                        whereStr += " and jkjc.nl<7 and (rq>='" + ksrq + "')and(rq<'" + jsrq + "')";
                     }
                     else
                     {
@@ -251,10 +251,10 @@ namespace AppEtbj
                         sql.Append("sum(a.qd_bf) as qd_bf ,sum(a.qd_bqty) as qd_bqty ,sum(a.qd_sq) as qd_sq ,sum(a.qd_dts) as qd_dts ,sum(a.qd_jmy) as qd_jmy ,sum(a.qd_dzz) as qd_dzz ,sum(a.qd_dep) as qd_dep ,sum(a.qd_fh) as qd_fh ,sum(a.qd_gwwj) as qd_gwwj ,sum(a.qd_bj) as qd_bj ,sum(a.qd_qt) as qd_qt, ");
                         // The rates divide the summed counts across all inner rows of a group and
                         // multiply by 100, rounded to 2 places.
-                        sql.Append("round((sum(a.hbrs) /sum(a.sjrs)) * 100, 2) as hbl,round((sum(a.pxrs) /sum(a.sjrs)) * 100, 2) as pxl,  ");
-                        sql.Append("round((sum(a.glbrs) /sum(a.sjrs)) * 100, 2) as gll,round((sum(a.qcrs) /sum(a.sjrs)) * 100, 2) as qcl,");
-                        sql.Append("round((sum(a.fprs) /sum(a.sjrs)) * 100, 2) as fpl, round((sum(a.yyblrs) /sum(a.sjrs)) * 100, 2) as yybll,");
-                        sql.Append("round((sum(a.sjrs) /sum(a.yjrs)) * 100, 2) as sjl ");
+                        sql.Append("round((sum(a.hbrs) * 1.0 /sum(a.sjrs)) * 100, 2) as hbl,round((sum(a.pxrs) * 1.0 /sum(a.sjrs)) * 100, 2) as pxl,  ");
+                        sql.Append("round((sum(a.glbrs) * 1.0 /sum(a.sjrs)) * 100, 2) as gll,round((sum(a.qcrs) * 1.0 /sum(a.sjrs)) * 100, 2) as qcl,");
+                        sql.Append("round((sum(a.fprs) * 1.0 /sum(a.sjrs)) * 100, 2) as fpl, round((sum(a.yyblrs) * 1.0 /sum(a.sjrs)) * 100, 2) as yybll,");
+                        sql.Append("round((sum(a.sjrs) * 1.0 /sum(a.yjrs)) * 100, 2) as sjl ");
                         sql.Append(" from ( select ");
                         sql.Append(" " + dq_cols + "");
                         sql.Append("'" + mc + "' as bblx,");
@@ -337,8 +337,8 @@ namespace AppEtbj
                         // hb_yybl counts a child once even when several of the four malnutrition
                         // terms appear, because of the distinct etid count.
                         sql.Append("count(distinct case when CHARINDEX('营养不良', jbsj) > 0 or CHARINDEX('低体重', jbsj) > 0 or CHARINDEX('生长迟缓', jbsj) > 0 or CHARINDEX('消瘦', jbsj) > 0  then xse.etid  end) as hb_yybl,");
-                        // The defect counts match against qdsj. The qcrs rate column below instead
-                        // looks for the term in jbsj.
+                        // The defect counts match against qdsj, and so does the qcrs rate column
+                        // below.
                         sql.Append("count(distinct case when CHARINDEX('佝偻病后遗症', qdsj) > 0 then xse.etid  end) as qd_glbhyz,");
                         sql.Append("count(distinct case when CHARINDEX('龋齿', qdsj) > 0 then xse.etid  end) as qd_qc,");
                         sql.Append("count(distinct case when CHARINDEX('扁肥', qdsj) > 0 then xse.etid  end) as qd_bf,");
@@ -355,7 +355,7 @@ namespace AppEtbj
                         sql.Append("count(distinct case when hb_w = '1' then xse.etid  end) as hbrs, ");
                         sql.Append("count(distinct case when CHARINDEX('贫血', jbsj) > 0 then xse.etid  end) as pxrs, ");
                         sql.Append("count(distinct case when CHARINDEX('佝偻', jbsj) > 0 then xse.etid  end) as glbrs, ");
-                        sql.Append("count(distinct case when CHARINDEX('龋齿', jbsj) > 0 then xse.etid  end) as qcrs, ");
+                        sql.Append("count(distinct case when CHARINDEX('龋齿', qdsj) > 0 then xse.etid  end) as qcrs, ");
                         sql.Append("count(distinct case when CHARINDEX('肥胖', jbsj) > 0 then xse.etid  end) as fprs, ");
                         sql.Append("count(distinct case when CHARINDEX('营养不良', jbsj) > 0 then xse.etid  end) as yyblrs  ");
                         // The database names come from DbHelper._ET and _DM. The space after
@@ -456,7 +456,7 @@ namespace AppEtbj
                             sql.Append("count(distinct case when hb_w = '1' then xse.etid  end) as hbrs, ");
                             sql.Append("count(distinct case when CHARINDEX('贫血', jbsj) > 0 then xse.etid  end) as pxrs, ");
                             sql.Append("count(distinct case when CHARINDEX('佝偻', jbsj) > 0 then xse.etid  end) as glbrs, ");
-                            sql.Append("count(distinct case when CHARINDEX('龋齿', jbsj) > 0 then xse.etid  end) as qcrs, ");
+                            sql.Append("count(distinct case when CHARINDEX('龋齿', qdsj) > 0 then xse.etid  end) as qcrs, ");
                             sql.Append("count(distinct case when CHARINDEX('肥胖', jbsj) > 0 then xse.etid  end) as fprs, ");
                             sql.Append("count(distinct case when CHARINDEX('营养不良', jbsj) > 0 then xse.etid  end) as yyblrs  ");
                             sql.Append(" from " + JDBGeneral.DbHelper._ET + ".dbo. sj_jtet_kb_ettj jkjc inner join   " + JDBGeneral.DbHelper._ET + ".dbo.sj_et_xse xse on xse.etid = jkjc.etid");
@@ -561,9 +561,9 @@ namespace AppEtbj
                         {
                             fit += " and ja_mc=''" + StripQuotes(ja) + "''";
                         }
-                        // The column list and table name are set only for these two sources. For
-                        // any other sjly they stay empty.
-                        if (sjly == "jkjc" || sjly == "jkjc_zytj")
+                        // The column list and table name are set for these two sources and when no
+                        // source is chosen. For any other sjly they stay empty.
+                        if (sjly == "jkjc" || sjly == "jkjc_zytj" || sjly == "不限" || string.IsNullOrEmpty(sjly))
                         {
                             field = " sjid,case bblx when 'nbb' then '年报表' when 'bnbb' then '半年报表' when 'jbb' then '季报表' when 'ybb' then '月报表' end as bblx,nf,yf,xzdqid,dqid,dqmc,dqfhjc,dqfhmc as mc,ss,yjrs,sjrs,sjl,tz_jzs,tz_pj_3sd,tz_pj_2sd,tz_pj_1sd,tz_pj_jz,tz_pj1sd,tz_pj2sd,tz_pj3sd,sc_jzs,sc_pj_3sd,sc_pj_2sd,sc_pj_1sd,sc_pj_jz,sc_pj1sd,sc_pj2sd,sc_pj3sd,sgtz_jzs,sgtz_pj_3sd,sgtz_pj_2sd,sgtz_pj_1sd,sgtz_pj_jz,sgtz_pj1sd,sgtz_pj2sd,sgtz_pj3sd,";
                             field += "jket,hbet,hbls,hb_glbhdq,hb_glbhfq,hb_px_qd,hb_px_zd,hb_px_zhd,hb_hxd_fy,hb_hxd_zy,hb_hxd_sg,hb_xhd_fx,hb_xhd_qt,hb_pfb,hb_wssqf,hb_yb_sy,hb_yb_qt,hb_fp_qd,hb_fp_zd,hb_fp_zhd,hb_xxg,hb_bc,hb_jx,hb_xs,hb_rs,hb_qt,hb_yybl,hb_yybl_dtz,hb_yybl_szch,hb_yybl_xs,hb_yybl_yzyybl,hb_bz,";
