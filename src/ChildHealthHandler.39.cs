@@ -81,7 +81,7 @@ namespace AppEtbj
                         _sb_where2.Append(@" and tjsj1>='" + rq1 + "'");
 
                     }
-                    else if (!string.IsNullOrEmpty(rq2))
+                    if (!string.IsNullOrEmpty(rq2))
                     {
                         _sb_where.Append(@" and slsc.rq<='" + rq2 + "'");
                         _sb_where1.Append(@" and tjsj2<='" + rq2 + "'");
@@ -287,7 +287,7 @@ namespace AppEtbj
                     JArray xqdwOption = JArray.Parse(xqdw);
                     string xqdw_strwhere = string.Empty;
                     string qxdw_strwhere = string.Empty;
-                    if (xqdwOption.Count > 0)
+                    if (xqdwOption.Count > 0 || (!string.IsNullOrEmpty(qxdw) && JArray.Parse(qxdw).Count > 0))
                     {
                         xqdw_strwhere += " and xse.gsdwid in (";
                         qxdw_strwhere += " and yyid in (";
