@@ -542,13 +542,13 @@ namespace AppEtbj
                                         strbWherejd.Append(" and xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 2) + "%''");
                                         break;
                                     case "市内县外":
-                                        strbWherejd.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid  like ''" + currentOperator.dqid.Substring(0, 4) + "%'') and xse.hkdz_dqid not  like ''" + currentOperator.dqid.Substring(0, 6) + "%'') ");
+                                        strbWherejd.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid  like ''" + currentOperator.dqid.Substring(0, 4) + "%'' and xse.hkdz_dqid not  like ''" + currentOperator.dqid.Substring(0, 6) + "%'') ");
                                         break;
                                     case "省内县外":
                                         strbWherejd.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and  xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 6) + "%'')");
                                         break;
                                     case "省内市外":
-                                        strbWherejd.Append(" and ((xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 6) + "%'') or (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 4) + "%''))");
+                                        strbWherejd.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 4) + "%'')");
                                         break;
                                     default:
                                         break;
@@ -612,12 +612,12 @@ namespace AppEtbj
                                 strbWherejd.Append(" and ( xse.gsd_dqid = ''" + EscapeSqlValue(BusinessLogic.RegionBusiness.GetDqid(requst["gsd_arrdqid"])) + "''");
                                 if (!string.IsNullOrEmpty(requst["hkdz_dqid"]))
                                 {
-                                    strbWherejd.Append(" or  xse.hkdz_dqid = ''" + EscapeSqlValue(BusinessLogic.RegionBusiness.GetDqid(requst["hkdz_arrdqid"])) + "''");
+                                    strbWherejd.Append(" or  xse.hkdz_dqid = ''" + EscapeSqlValue(BusinessLogic.RegionBusiness.GetDqid(requst["hkdz_dqid"])) + "''");
 
                                 }
                                 if (!string.IsNullOrEmpty(requst["jtzz_dqid"]))
                                 {
-                                    strbWherejd.Append(" or  jbzl.jtzz_dqid = ''" + EscapeSqlValue(BusinessLogic.RegionBusiness.GetDqid(requst["jdd_arrdqid"])) + "''");
+                                    strbWherejd.Append(" or  jbzl.jtzz_dqid = ''" + EscapeSqlValue(BusinessLogic.RegionBusiness.GetDqid(requst["jtzz_dqid"])) + "''");
 
                                 }
                                 strbWherejd.Append(")");
@@ -770,6 +770,10 @@ namespace AppEtbj
                                 jbzl.kh = kxx.kh;
                                 list.Add(BusinessLogic.ChildBasicBusiness.InsertUpdateSqlForValue(jbzl));
                             }
+                        }
+                        else
+                        {
+                            strMsg = "补卡失败，未找到儿童信息";
                         }
                     }
                     if (string.IsNullOrEmpty(strMsg))
