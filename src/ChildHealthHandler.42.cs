@@ -40,6 +40,10 @@ namespace AppEtbj
                         model = bSjyyfxsw.GetModel(currentOperator.yhid, jcswid);
                         if (model != null)
                         {
+                            if (model.dwid != currentOperator.dwid)
+                            {
+                                strMsg = "非本单位数据不能修改！";
+                            }
                             model.bbh = DateTime.Now;
                             model.gxrq = DateTime.Now;
                         }
