@@ -54,7 +54,7 @@ namespace AppEtbj
 			if (!string.IsNullOrEmpty(requst["szy"]))
 				ssdj.szy = Convert.ToInt16(requst["szy"]);
 
-			if (!string.IsNullOrEmpty(requst["yl"]))
+			if (!string.IsNullOrEmpty(requst["yl"]) && xse != null)
 				ssdj.yl = Convert.ToInt16(ChildBasicBusiness.getMonths(xse.csrq, ssdj.rq));
 
 			if (xse != null)
