@@ -465,7 +465,7 @@ namespace AppEtbj
                     {
                         JDBGeneral.DbHelper.ExecuteSqlTran(list);
                         strCode = JGeneral.StatusCode._200;
-                        _json.Append(JGeneral.JsonHelper.SerializeObject(mSjetzqfzddst));
+                        _json.Append(JGeneral.JsonHelper.SerializeObject(mSjetzqfzddstmx));
                         strMsg = "数据保存成功";
                         Task t1 = new Task(() =>
                         {
