@@ -94,7 +94,7 @@ namespace AppEtbj
                         "inner join " + DbHelper._ET + ".dbo.sj_et_xse xse on gesell.etid=xse.etid " +
                         " inner join " + DbHelper._ET + ".dbo.sj_etbj_jbzl jbzl on jbzl.etid=xse.etid and jbzl.zt=0 ";
                     strColumn = "xse.xm,xse.xb,xse.mq_xm,xse.fq_xm,jbzl.zc,gesell.* ";
-                    ds = JImportData.JGetDataSet("pcxm.pcid", strTable, strColumn, rowStart, rowEnd, "rq", "desc", sbFilter.ToString());
+                    ds = JImportData.JGetDataSet("gesell.pcid", strTable, strColumn, rowStart, rowEnd, "rq", "desc", sbFilter.ToString());
                     ds.Dispose();
                     _json.Append(JString.DataTableToDataGrid(ds.Tables[0], 0, ds.Tables[0].Rows.Count));
                     this.strCode = StatusCode._200;
@@ -375,7 +375,7 @@ namespace AppEtbj
                 pcxm.pcdwid = requst["pcdwid"];
                 pcxm.pcdw = bDmxtgldwdm.GetModel(currentOperator.yhid, requst["pcdwid"]).mc;
             }
-            else
+            else if (!string.IsNullOrEmpty(requst["pcdwid"]))
             {
                 pcxm.pcdw = requst["pcdwid"];
             }
