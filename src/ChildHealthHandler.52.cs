@@ -206,7 +206,7 @@ namespace AppEtbj
                 pcxm.pcdwid = requst["pcdwid"];
                 pcxm.pcdw = BusinessLogic.bDmxtgldwdm.GetModel(currentOperator.yhid, requst["pcdwid"]).mc;
             }
-            else
+            else if (!string.IsNullOrEmpty(requst["pcdwid"]))
             {
                 pcxm.pcdw = requst["pcdwid"];
             }
