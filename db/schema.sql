@@ -1701,28 +1701,28 @@ create table dm_etzqfz_xxza (xmid int primary key, yhid varchar, xmid_f int defa
     df int default 0, ty smallint default 0);
 
 -- 气质测评评分（CHH.54 ScoreAssessment: exec proc_qzcppf 'pcid'，读一行 v1..v9）：每个维度 v1..v9（明细 dm）的得分 =
--- 该维度有评分的题的评分之和 / 其中非"不适用"(bsy) 的题数，保留两位小数 —— 与同一动作中按前端 data 现算的算法一致；
+-- 该维度有评分且非"不适用"(bsy) 的题的评分之和 / 这些题的题数，保留两位小数 —— 与同一动作中按前端 data 现算的算法一致；
 -- 没有可计分的题时为 0（调用方对每列都 Convert.ToDecimal，空值会使整次评分失败）
 create or replace function proc_qzcppf(p_pcid text)
 returns table (v1 numeric, v2 numeric, v3 numeric, v4 numeric, v5 numeric, v6 numeric, v7 numeric, v8 numeric, v9 numeric)
 language sql stable as $$
-    select coalesce(round(cast(sum(mx.pf) filter (where mx.dm = 'v1') as numeric)
+    select coalesce(round(cast(sum(mx.pf) filter (where mx.dm = 'v1' and coalesce(mx.bsy, 0) <> 1) as numeric)
                 / nullif(count(*) filter (where mx.dm = 'v1' and coalesce(mx.bsy, 0) <> 1), 0), 2), 0),
-           coalesce(round(cast(sum(mx.pf) filter (where mx.dm = 'v2') as numeric)
+           coalesce(round(cast(sum(mx.pf) filter (where mx.dm = 'v2' and coalesce(mx.bsy, 0) <> 1) as numeric)
                 / nullif(count(*) filter (where mx.dm = 'v2' and coalesce(mx.bsy, 0) <> 1), 0), 2), 0),
-           coalesce(round(cast(sum(mx.pf) filter (where mx.dm = 'v3') as numeric)
+           coalesce(round(cast(sum(mx.pf) filter (where mx.dm = 'v3' and coalesce(mx.bsy, 0) <> 1) as numeric)
                 / nullif(count(*) filter (where mx.dm = 'v3' and coalesce(mx.bsy, 0) <> 1), 0), 2), 0),
-           coalesce(round(cast(sum(mx.pf) filter (where mx.dm = 'v4') as numeric)
+           coalesce(round(cast(sum(mx.pf) filter (where mx.dm = 'v4' and coalesce(mx.bsy, 0) <> 1) as numeric)
                 / nullif(count(*) filter (where mx.dm = 'v4' and coalesce(mx.bsy, 0) <> 1), 0), 2), 0),
-           coalesce(round(cast(sum(mx.pf) filter (where mx.dm = 'v5') as numeric)
+           coalesce(round(cast(sum(mx.pf) filter (where mx.dm = 'v5' and coalesce(mx.bsy, 0) <> 1) as numeric)
                 / nullif(count(*) filter (where mx.dm = 'v5' and coalesce(mx.bsy, 0) <> 1), 0), 2), 0),
-           coalesce(round(cast(sum(mx.pf) filter (where mx.dm = 'v6') as numeric)
+           coalesce(round(cast(sum(mx.pf) filter (where mx.dm = 'v6' and coalesce(mx.bsy, 0) <> 1) as numeric)
                 / nullif(count(*) filter (where mx.dm = 'v6' and coalesce(mx.bsy, 0) <> 1), 0), 2), 0),
-           coalesce(round(cast(sum(mx.pf) filter (where mx.dm = 'v7') as numeric)
+           coalesce(round(cast(sum(mx.pf) filter (where mx.dm = 'v7' and coalesce(mx.bsy, 0) <> 1) as numeric)
                 / nullif(count(*) filter (where mx.dm = 'v7' and coalesce(mx.bsy, 0) <> 1), 0), 2), 0),
-           coalesce(round(cast(sum(mx.pf) filter (where mx.dm = 'v8') as numeric)
+           coalesce(round(cast(sum(mx.pf) filter (where mx.dm = 'v8' and coalesce(mx.bsy, 0) <> 1) as numeric)
                 / nullif(count(*) filter (where mx.dm = 'v8' and coalesce(mx.bsy, 0) <> 1), 0), 2), 0),
-           coalesce(round(cast(sum(mx.pf) filter (where mx.dm = 'v9') as numeric)
+           coalesce(round(cast(sum(mx.pf) filter (where mx.dm = 'v9' and coalesce(mx.bsy, 0) <> 1) as numeric)
                 / nullif(count(*) filter (where mx.dm = 'v9' and coalesce(mx.bsy, 0) <> 1), 0), 2), 0)
     from sj_etzqfz_rgcy_qzlbmx mx
     where mx.pcid = p_pcid and mx.zt = 0 and mx.pf is not null

@@ -206,8 +206,8 @@ namespace AppEtbj
                                     if (item["bsy"].ToString() != "true")
                                     {
                                         ++v1fz;
+                                        v1fz_n += Convert.ToInt32(item["pf"].ToString());
                                     }
-                                    v1fz_n += Convert.ToInt32(item["pf"].ToString());
                                 }
                             }
                             if (item["dm"].ToString() == "v2")
@@ -217,8 +217,8 @@ namespace AppEtbj
                                     if (item["bsy"].ToString() != "true")
                                     {
                                         ++v2fz;
+                                        v2fz_n += Convert.ToInt32(item["pf"].ToString());
                                     }
-                                    v2fz_n += Convert.ToInt32(item["pf"].ToString());
                                 }
                             }
                             if (item["dm"].ToString() == "v3")
@@ -228,8 +228,8 @@ namespace AppEtbj
                                     if (item["bsy"].ToString() != "true")
                                     {
                                         ++v3fz;
+                                        v3fz_n += Convert.ToInt32(item["pf"].ToString());
                                     }
-                                    v3fz_n += Convert.ToInt32(item["pf"].ToString());
                                 }
                             }
                             if (item["dm"].ToString() == "v4")
@@ -239,8 +239,8 @@ namespace AppEtbj
                                     if (item["bsy"].ToString() != "true")
                                     {
                                         ++v4fz;
+                                        v4fz_n += Convert.ToInt32(item["pf"].ToString());
                                     }
-                                    v4fz_n += Convert.ToInt32(item["pf"].ToString());
                                 }
                             }
                             if (item["dm"].ToString() == "v5")
@@ -250,8 +250,8 @@ namespace AppEtbj
                                     if (item["bsy"].ToString() != "true")
                                     {
                                         ++v5fz;
+                                        v5fz_n += Convert.ToInt32(item["pf"].ToString());
                                     }
-                                    v5fz_n += Convert.ToInt32(item["pf"].ToString());
                                 }
                             }
                             if (item["dm"].ToString() == "v6")
@@ -261,8 +261,8 @@ namespace AppEtbj
                                     if (item["bsy"].ToString() != "true")
                                     {
                                         ++v6fz;
+                                        v6fz_n += Convert.ToInt32(item["pf"].ToString());
                                     }
-                                    v6fz_n += Convert.ToInt32(item["pf"].ToString());
                                 }
                             }
                             if (item["dm"].ToString() == "v7")
@@ -272,8 +272,8 @@ namespace AppEtbj
                                     if (item["bsy"].ToString() != "true")
                                     {
                                         ++v7fz;
+                                        v7fz_n += Convert.ToInt32(item["pf"].ToString());
                                     }
-                                    v7fz_n += Convert.ToInt32(item["pf"].ToString());
                                 }
                             }
                             if (item["dm"].ToString() == "v8")
@@ -283,8 +283,8 @@ namespace AppEtbj
                                     if (item["bsy"].ToString() != "true")
                                     {
                                         ++v8fz;
+                                        v8fz_n += Convert.ToInt32(item["pf"].ToString());
                                     }
-                                    v8fz_n += Convert.ToInt32(item["pf"].ToString());
                                 }
                             }
                             if (item["dm"].ToString() == "v9")
@@ -294,8 +294,8 @@ namespace AppEtbj
                                     if (item["bsy"].ToString() != "true")
                                     {
                                         ++v9fz;
+                                        v9fz_n += Convert.ToInt32(item["pf"].ToString());
                                     }
-                                    v9fz_n += Convert.ToInt32(item["pf"].ToString());
                                 }
                             }
                         }
