@@ -205,6 +205,7 @@ namespace AppEtbj
             }
             catch (Exception Exc)
             {
+                strCode = StatusCode._400;
                 strMsg = JString.ReplaceAll(Exc.Message);
             }
             var ds = JString.CallBackCode(strCode, strMsg, "data", _json.ToString().TrimEnd(','));
@@ -321,11 +322,11 @@ namespace AppEtbj
                         qkModel.tlsc = jtModel.tlsc;
                         qkModel.fq_zy = requst["fq_zy"] == null ? qkModel.fq_zy : requst["fq_zy"].ToString();
                         qkModel.mq_zy = requst["mq_zy"] == null ? qkModel.mq_zy : requst["mq_zy"].ToString();
-                        qkModel.jbsc_wjx = requst["jbsc"].Contains("未进行");
-                        qkModel.jbsc_jd = requst["jbsc"].Contains("甲低");
-                        qkModel.jbsc_qtdxb = requst["jbsc"].Contains("其他");
-                        qkModel.jbsc_yx = requst["jbsc"].Contains("检查均阴性");
-                        qkModel.jbsc_bbtnz = requst["jbsc"].Contains("苯丙酮尿症");
+                        qkModel.jbsc_wjx = (requst["jbsc"] ?? "").Contains("未进行");
+                        qkModel.jbsc_jd = (requst["jbsc"] ?? "").Contains("甲低");
+                        qkModel.jbsc_qtdxb = (requst["jbsc"] ?? "").Contains("其他");
+                        qkModel.jbsc_yx = (requst["jbsc"] ?? "").Contains("检查均阴性");
+                        qkModel.jbsc_bbtnz = (requst["jbsc"] ?? "").Contains("苯丙酮尿症");
                         qkModel.yq_hb = requst["yqhb"] == null ? "" : Convert.ToString(requst["yqhb"]);
                         qkModel.sycmr = jtModel.wyfs;
                         if (qkModel.jbsc_qtdxb)
