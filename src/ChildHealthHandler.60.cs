@@ -186,7 +186,7 @@ namespace AppEtbj
         {
             try
             {
-                if (BusinessLogic.bLoginCzy.AppCheckOperator(currentOperator, "sj_etbj_za_gwefz", "browse", ref strCode, ref strMsg))
+                if (BusinessLogic.bLoginCzy.AppCheckOperator(currentOperator, "sj_etbj_za_gwefz", string.IsNullOrEmpty(requst["fzid"]) ? "add" : "edit", ref strCode, ref strMsg))
                 {
                     strMsg = string.Empty;
                     ArrayList strSQLList = new ArrayList();
@@ -244,27 +244,27 @@ namespace AppEtbj
                                     model.gwys_cs = modelraid.gwys_cs;
                                     model.gwys_ch = modelraid.gwys_ch;
                                     model.lybsc_stjc_sfy = requst["lybsc_stjc_sfy"] ;
-                                    if (string.IsNullOrEmpty(requst["lybsc_stjc_sfy_yc"])) model.lybsc_stjc_sfy_yc = true;
+                                    model.lybsc_stjc_sfy_yc = requst["lybsc_stjc_sfy_yc"] == "是";
                                     model.lybsc_stjc_tfy = requst["lybsc_stjc_tfy"];
-                                    if (string.IsNullOrEmpty(requst["lybsc_stjc_tfy_yc"])) model.lybsc_stjc_tfy_yc = true;
+                                    model.lybsc_stjc_tfy_yc = requst["lybsc_stjc_tfy_yc"] == "是";
                                     model.lybsc_stjc_rlfy = requst["lybsc_stjc_rlfy"];
-                                    if (string.IsNullOrEmpty(requst["lybsc_stjc_rlfy_yc"])) model.lybsc_stjc_rlfy_yc = true;
+                                    model.lybsc_stjc_rlfy_yc = requst["lybsc_stjc_rlfy_yc"] == "是";
                                     model.lybsc_yww_lqtt = requst["lybsc_yww_lqtt"];
-                                    if (string.IsNullOrEmpty(requst["lybsc_yww_lqtt_yc"])) model.lybsc_yww_lqtt_yc = true;
+                                    model.lybsc_yww_lqtt_yc = requst["lybsc_yww_lqtt_yc"] == "是";
                                     model.lybsc_fww_tt = requst["lybsc_fww_tt"];
-                                    if (string.IsNullOrEmpty(requst["lybsc_fww_tt_yc"])) model.lybsc_fww_tt_yc = true;
+                                    model.lybsc_fww_tt_yc = requst["lybsc_fww_tt_yc"] == "是";
                                     model.lybsc_fww_szzc = requst["lybsc_fww_szzc"];
-                                    if (string.IsNullOrEmpty(requst["lybsc_fww_szzc_yc"])) model.lybsc_fww_szzc_yc = true;
+                                    model.lybsc_fww_szzc_yc = requst["lybsc_fww_szzc_yc"] == "是";
                                     model.lybsc_jzl_zsz = requst["lybsc_jzl_zsz"];
-                                    if (string.IsNullOrEmpty(requst["lybsc_jzl_zsz_yc"])) model.lybsc_jzl_zsz_yc = true;
+                                    model.lybsc_jzl_zsz_yc = requst["lybsc_jzl_zsz_yc"] == "是";
                                     model.lybsc_jzl_ysz = requst["lybsc_jzl_ysz"];
-                                    if (string.IsNullOrEmpty(requst["lybsc_jzl_ysz_yc"])) model.lybsc_jzl_ysz_yc = true;
+                                    model.lybsc_jzl_ysz_yc = requst["lybsc_jzl_ysz_yc"] == "是";
                                     model.lybsc_jzl_zxz = requst["lybsc_jzl_zxz"];
-                                    if (string.IsNullOrEmpty(requst["lybsc_jzl_zxz_yc"])) model.lybsc_jzl_zxz_yc = true;
+                                    model.lybsc_jzl_zxz_yc = requst["lybsc_jzl_zxz_yc"] == "是";
                                     model.lybsc_jzl_yxz = requst["lybsc_jzl_yxz"];
-                                    if (string.IsNullOrEmpty(requst["lybsc_jzl_yxz_yc"])) model.lybsc_jzl_yxz_yc = true;
+                                    model.lybsc_jzl_yxz_yc = requst["lybsc_jzl_yxz_yc"] == "是";
                                     model.lybsc_yczs = requst["lybsc_yczs"];
-                                    if (string.IsNullOrEmpty(requst["lybsc_yczs_yc"])) model.lybsc_yczs_yc = true;
+                                    model.lybsc_yczs_yc = requst["lybsc_yczs_yc"] == "是";
                                     model.lybsc_qt = requst["lybsc_qt"];
                                     model.lybsc_cl = requst["lybsc_cl"];
                                     model.lybsc_clcs = requst["lybsc_clcs"];
