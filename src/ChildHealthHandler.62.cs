@@ -327,6 +327,10 @@ namespace AppEtbj
             if (_jkjc.jbsj.Contains("先天畸形"))
             {
                 zays = "先天畸形";
+                if (_jkjc.jbsj.Contains("心血管疾病"))
+                {
+                    zays += "；心血管疾病";
+                }
                 model = WriteModel("jxe", zays, _jkjc);
                 if (model != null)
                 {
@@ -335,7 +339,7 @@ namespace AppEtbj
             }
 
             // 心血管疾病
-            if (_jkjc.jbsj.Contains("心血管疾病"))
+            if (_jkjc.jbsj.Contains("心血管疾病") && !_jkjc.jbsj.Contains("先天畸形"))
             {
                 zays = "心血管疾病";
                 // Heart disease is filed under the same category code jxe as malformation, so both
