@@ -314,10 +314,10 @@ namespace AppEtbj
                     foreach (JObject item in arrs)
                     {
                         sql = " delete from " + DbHelper._ET + ".dbo.sj_etbj_fwxm where zt=0 and etid='" + EscapeSql(etid) + "' and sjbid='" + EscapeSql(sjbid) + "'";
-                        DbHelper.ExecuteSql(sql);
+                        AddList.Insert(0, sql);
                         if (!string.IsNullOrEmpty(item["sjid"].ToString()))
                         {
-                            isadd = false;
+                            isadd = true;
                             yy = bSjetbjfwxm.GetModel(currentOperator.yhid, item["sjid"].ToString());
                             if (yy != null)
                             {
