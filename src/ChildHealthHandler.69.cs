@@ -581,9 +581,9 @@ namespace AppEtbj
         /// </summary>
         private static string SafeSortNameOrNull(string value, string fallback)
         {
-            if (value == null)
+            if (string.IsNullOrEmpty(value))
             {
-                return null;
+                return fallback;
             }
             foreach (char c in value)
             {
