@@ -72,9 +72,9 @@ namespace AppEtbj
                         if (modxse.sc != eroStandComm.DefaultValue.DefaultValueForDecimal) obj.Add("cssc", modxse.sc);
                         if (modxse.tz != eroStandComm.DefaultValue.DefaultValueForDecimal) obj.Add("cstz", modxse.tz);
                         obj.Add("jx", modxse.qxe ? "有" : "无");
-                        // This gives "顺产" only when csqk is empty. Otherwise it gives an empty
-                        // string, not the stored text.
-                        obj.Add("csqk", string.IsNullOrEmpty(modxse.csqk) ? "顺产" : "");
+                        // This gives "顺产" only when csqk is empty. Otherwise it gives the stored
+                        // text.
+                        obj.Add("csqk", string.IsNullOrEmpty(modxse.csqk) ? "顺产" : modxse.csqk);
 
 
                         //出生后的基本情况
@@ -300,7 +300,7 @@ namespace AppEtbj
                             string sortName = requst["sortName"];
                             // The sort column is limited to letters, digits, underscores and dots
                             // because it is inserted into the query as is.
-                            if (string.IsNullOrEmpty(sortName) || Regex.IsMatch(sortName, @"^[A-Za-z0-9_.]+$"))
+                            if (!string.IsNullOrEmpty(sortName) && Regex.IsMatch(sortName, @"^[A-Za-z0-9_.]+$"))
                             {
                                 sort = sortName;
                             }
