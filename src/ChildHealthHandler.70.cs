@@ -309,12 +309,12 @@ namespace AppEtbj
             pcxm.pcmc = "孤独症量表(M-CHAT)";
             pcxm.pcdm = "m-chat";
 
-            pcxm.jf_gj = requst["jf_gj"] == null ? 0 : Convert.ToInt32(requst["jf_gj"]);
-            pcxm.jf_jw = requst["jf_jw"] == null ? 0 : Convert.ToInt32(requst["jf_jw"]);
-            pcxm.jf_yd = requst["jf_yd"] == null ? 0 : Convert.ToInt32(requst["jf_yd"]);
-            pcxm.jf_yy = requst["jf_yy"] == null ? 0 : Convert.ToInt32(requst["jf_yy"]);
-            pcxm.jf_zg = requst["jf_zg"] == null ? 0 : Convert.ToInt32(requst["jf_zg"]);
-            pcxm.zjf = requst["zjf"] == null ? 0 : Convert.ToInt32(requst["zjf"]);
+            pcxm.jf_gj = string.IsNullOrEmpty(requst["jf_gj"]) ? 0 : Convert.ToInt32(requst["jf_gj"]);
+            pcxm.jf_jw = string.IsNullOrEmpty(requst["jf_jw"]) ? 0 : Convert.ToInt32(requst["jf_jw"]);
+            pcxm.jf_yd = string.IsNullOrEmpty(requst["jf_yd"]) ? 0 : Convert.ToInt32(requst["jf_yd"]);
+            pcxm.jf_yy = string.IsNullOrEmpty(requst["jf_yy"]) ? 0 : Convert.ToInt32(requst["jf_yy"]);
+            pcxm.jf_zg = string.IsNullOrEmpty(requst["jf_zg"]) ? 0 : Convert.ToInt32(requst["jf_zg"]);
+            pcxm.zjf = string.IsNullOrEmpty(requst["zjf"]) ? 0 : Convert.ToInt32(requst["zjf"]);
 
             if (!string.IsNullOrEmpty(requst["pcys"]) && IsNumberic(requst["pcys"]))
             {
@@ -340,7 +340,7 @@ namespace AppEtbj
                 pcxm.pcdwid = requst["pcdwid"];
                 pcxm.pcdw = bDmxtgldwdm.GetModel(currentOperator.yhid, requst["pcdwid"]).mc;
             }
-            else
+            else if (!string.IsNullOrEmpty(requst["pcdwid"]))
             {
                 pcxm.pcdw = requst["pcdwid"];
             }            
