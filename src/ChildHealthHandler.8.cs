@@ -313,7 +313,7 @@ namespace AppEtbj
 
             DataModels.HomeVisitRecord model = BusinessLogic.FamilyFeedingService.GetModel(currentOperator.yhid, requst["sjid"]);
             DataModels.ChildBasicInfo jbzlModel = BusinessLogic.ChildBasicBusiness.GetModel(currentOperator.yhid, requst["etid"]);
-            if (jbzlModel.ja || jbzlModel.zc)
+            if (jbzlModel != null && (jbzlModel.ja || jbzlModel.zc))
             {
                 strMsg = "数据保存失败，儿童已结案或转出，不可操作其他业务";
             }
@@ -404,7 +404,7 @@ namespace AppEtbj
             }
             if (b && string.IsNullOrEmpty(sb.ToString()))
             {
-                List<DataModels.HomeVisitRecord> jtfsList = BusinessLogic.FamilyFeedingService.GetModelFilter(currentOperator.yhid, " and etid='" + (model.etid ?? string.Empty).Replace("'", "''") + "' and Convert(varchar(10),fsrq,120) =Convert(varchar(10),'" + model.fsrq.ToString() + "',120)");
+                List<DataModels.HomeVisitRecord> jtfsList = BusinessLogic.FamilyFeedingService.GetModelFilter(currentOperator.yhid, " and etid='" + (model.etid ?? string.Empty).Replace("'", "''") + "' and Convert(varchar(10),fsrq,120) =Convert(varchar(10),'" + model.fsrq.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture) + "',120)");
                 if (jtfsList.Count > 0)
                 {
                     sb.Append("该日已有随访信息存在!");
