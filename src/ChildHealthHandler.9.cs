@@ -221,13 +221,19 @@ namespace AppEtbj
 
 								if (jkjcWyzt!=null)
 								{
-                                    arraySql.Add(bSjetbjtjwyzt.UpdateSql(jkjcWyzt));
+                                    if (bSjetbjtjwyzt.GetModel(currentOperator.yhid, _jkjc.tjid) == null)
+                                        arraySql.Add(bSjetbjtjwyzt.AddSql(jkjcWyzt));
+                                    else
+                                        arraySql.Add(bSjetbjtjwyzt.UpdateSql(jkjcWyzt));
 								}
 
                                 if (modelSljk != null)
                                 {
 
-                                    arraySql.Add(BusinessLogic.HearingScreeningService.UpdateSql(modelSljk));
+                                    if (string.IsNullOrEmpty(scid))
+                                        arraySql.Add(BusinessLogic.HearingScreeningService.AddSql(modelSljk));
+                                    else
+                                        arraySql.Add(BusinessLogic.HearingScreeningService.UpdateSql(modelSljk));
                                 }
 							}
 						}
@@ -498,7 +504,7 @@ namespace AppEtbj
 			_jkjc.sgtz_lcpj2 =  requst["sgtz_lcpj2"];
 			_jkjc.sgtz_lcpj6 = requst["sgtz_lcpj6"];
 
-			_jkjc.tgfypj = requst["tgfypj"];
+			_jkjc.tgfypj = requst["tgfypj"] ?? string.Empty;
 
 			//诊断处理
 			_jkjc.yszd = requst["yszdcl"];
@@ -534,8 +540,8 @@ namespace AppEtbj
 			_jkjc.tl_z = requst["tl_z"];
 			_jkjc.tl_y = requst["tl_y"];
 
-			_jkjc.wg_sl_zuo = requst["wg_sl_zuo"] == null ? eroStandComm.DefaultValue.DefaultValueForDecimal :Convert.ToDecimal(requst["wg_sl_zuo"]);
-			_jkjc.wg_sl_you = requst["wg_sl_you"] == null ? eroStandComm.DefaultValue.DefaultValueForDecimal :Convert.ToDecimal(requst["wg_sl_you"]);
+			_jkjc.wg_sl_zuo = string.IsNullOrEmpty(requst["wg_sl_zuo"]) ? eroStandComm.DefaultValue.DefaultValueForDecimal :Convert.ToDecimal(requst["wg_sl_zuo"]);
+			_jkjc.wg_sl_you = string.IsNullOrEmpty(requst["wg_sl_you"]) ? eroStandComm.DefaultValue.DefaultValueForDecimal :Convert.ToDecimal(requst["wg_sl_you"]);
 			_jkjc.bi = requst["bi"];
 			_jkjc.yan_btt = requst["yan_btt"];
 			if (!string.IsNullOrEmpty(requst["ys"])) _jkjc.ys = Convert.ToByte(requst["ys"]);
