@@ -150,7 +150,7 @@ namespace AppEtbj
                                     yfv = requst["bbyf"];
                                 }
 
-                                Object ssExist = DbHelper.GetSingle(@"select top 1 sjid from " + DbHelper._ET + @".dbo.sj_etbj_bb_jbqd where xzdqid='" + EscapeSqlText(dbq.xzdqid) + @"' and bblx='" + EscapeSqlText(bblx) + @"' and nf='" + EscapeSqlText(bbnf) + @"' and yf='" + EscapeSqlText(yfv) + @"' and dl='" + EscapeSqlText(tjfs) + @"' and ss='" + EscapeSqlText(dbq.ss) + @"' and zt=0");
+                                Object ssExist = DbHelper.GetSingle(@"select top 1 sjid from " + DbHelper._ET + @".dbo.sj_etbj_bb_jbqd where xzdqid='" + EscapeSqlText(dbq.xzdqid) + @"' and bblx='" + EscapeSqlText(dbq.bblx) + @"' and nf='" + EscapeSqlText(bbnf) + @"' and yf='" + EscapeSqlText(yfv) + @"' and dl='" + EscapeSqlText(tjfs) + @"' and ss='" + EscapeSqlText(dbq.ss) + @"' and zt=0");
                                 if (ssExist != null)
                                 {
                                     ReportRecord2 jbl = BusinessLogic.bSjetbjbbjbqd.GetModel(currentOperator.yhid, ssExist.ToString());
@@ -245,7 +245,7 @@ namespace AppEtbj
                                     string qssj = string.Empty;
                                     string zzsj = string.Empty;
                                     dbq.nf = bbnf;
-                                    if (bblx == "nbb")
+                                    if (bblx == "nbb" || bblx == "khnbb")
                                     {
                                         qssj = Convert.ToInt32(bbnf).ToString() + "-01-01";
                                         zzsj = (Convert.ToInt32(bbnf) + 1).ToString() + "-01-01";
@@ -336,6 +336,7 @@ namespace AppEtbj
                             if (SQLStringList.Count > 0)
                             {
                                 DbHelper.ExecuteSqlTran(SQLStringList);
+                                SQLStringList.Clear();
                                 this.strMsg = "数据保存成功";
                                 this.strCode = StatusCode._200;
                             }
@@ -390,6 +391,7 @@ namespace AppEtbj
                                         if (DbHelper.ExecuteSqlTranVal(sqlList,ref strMsg))
                                         {
                                             DbHelper.ExecuteSqlTran(sqlList);
+                                            sqlList.Clear();
                                             this.strMsg = "数据解锁成功";
                                             this.strCode = StatusCode._200;
                                             Task tk = new Task(delegate ()
@@ -418,6 +420,7 @@ namespace AppEtbj
                                         if (DbHelper.ExecuteSqlTranVal(sqlList, ref strMsg))
                                         {
                                             DbHelper.ExecuteSqlTran(sqlList);
+                                            sqlList.Clear();
                                             this.strMsg = "数据锁定成功";
                                             this.strCode = StatusCode._200;
                                             Task tk = new Task(delegate ()
@@ -564,7 +567,7 @@ namespace AppEtbj
                         xqData = JArray.Parse(xqdw);
 
                         string strdwsql = string.Empty;
-                        if (xqData.Count > 0)
+                        if (xqData.Count > 0 || (!string.IsNullOrEmpty(qxdw) && JArray.Parse(qxdw).Count > 0))
                         {
                             strdwsql += " and jbqd.dqid in (";
                             for (int i = 0; i < xqData.Count; i++)
