@@ -596,7 +596,7 @@ namespace AppEtbj
                                      + "count(distinct case when CHARINDEX('佝偻', jbsj) > 0 "
                                      + "then xse.etid "
                                      + " end) as glbrs,"
-                                     + "count(distinct case when CHARINDEX('龋齿', jbsj) > 0 "
+                                     + "count(distinct case when CHARINDEX('龋齿', qdsj) > 0 "
                                      + "then xse.etid "
                                      + " end) as qcrs,"
                                      + "count(distinct case when CHARINDEX('肥胖', jbsj) > 0 "
