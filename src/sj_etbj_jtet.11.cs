@@ -115,6 +115,7 @@ namespace AppEtbj
                     else
                     {
                         sbField.Append("select yey.bm,yey.mc,jkjc.bjmc, ");
+                        br1 = " group by yey.bm,yey.mc,jkjc.bjmc ";
                     }
 
 
