@@ -237,20 +237,20 @@ namespace AppEtbj
                             sbCaption.Append(" count(distinct case when xse.xb='男' then xse.etid end  ) as nrs,  count(distinct case when xse.xb='女' then xse.etid end  ) as vrs,");
                             sbCaption.Append(" count(distinct case when jkjc.tz_lcpj2='均上' then jkjc.etid end  ) as tzpjs_s, ");
                             sbCaption.Append(" count(distinct case when jkjc.sc_lcpj2='均上' then jkjc.etid end  ) as sgpjs_s, ");
-                            // In this summary, unlike the disease table, the patterns have no
-                            // leading %. So a condition is counted only when jcjg starts with that
-                            // word. For example, '贫血,龋齿' counts for anaemia but not for decay.
-                            sbCaption.Append(" count(distinct case when jkjc.jcjg like '营养不良%' then jkjc.etid end  ) as yyblrs, ");
+                            // In this summary, as in the disease table, the patterns have a
+                            // leading %. So a condition is counted wherever it appears in jcjg.
+                            // For example, '贫血,龋齿' counts for both anaemia and decay.
+                            sbCaption.Append(" count(distinct case when jkjc.jcjg like '%营养不良%' then jkjc.etid end  ) as yyblrs, ");
                             // Counts children under six whose weight rating tz_lcpj1 is exactly
                             // '-2sd'. The string is compared as stored, so its case must match the
                             // data.
                             sbCaption.Append(" count(distinct case when jkjc.nl<6 and  jkjc.tz_lcpj1='-2sd' then jkjc.etid end  ) as tzzws_2, ");
-                            sbCaption.Append(" count(distinct case when jkjc.jcjg like '肥胖%' then jkjc.etid end  ) as fprs, ");
-                            sbCaption.Append(" count(distinct case when jkjc.jcjg like '贫血%' then jkjc.etid end  ) as pxrs, ");
+                            sbCaption.Append(" count(distinct case when jkjc.jcjg like '%肥胖%' then jkjc.etid end  ) as fprs, ");
+                            sbCaption.Append(" count(distinct case when jkjc.jcjg like '%贫血%' then jkjc.etid end  ) as pxrs, ");
                             // Poor vision uses the same per-chart thresholds as the vision table,
                             // but with no age limit here.
                             sbCaption.Append(" count(distinct case when ((slsc.sl_ff='国际标准对数表' and (sl_z<1  or sl_y<1) ) or (slsc.sl_ff='标准对数视力表' and (sl_z<5  or sl_y<5) ) ) then jkjc.etid end  ) as slblrs, ");
-                            sbCaption.Append(" count(distinct case when jkjc.jcjg like '龋齿%' then jkjc.etid end  ) as qcrs  ");
+                            sbCaption.Append(" count(distinct case when jkjc.jcjg like '%龋齿%' then jkjc.etid end  ) as qcrs  ");
                             sbCaption.Append(" from    " + DbHelper._ET + ".dbo.sj_jtet_kb_ettj jkjc  inner join " + DbHelper._ET + ".dbo.sj_et_xse xse on xse.etid = jkjc.etid    ");
                             sbCaption.Append("  inner join " + DbHelper._ET + ".dbo.sj_jtet_yey yey on yey.yeyid=jkjc.yeyid  left join " + DbHelper._ET + ".dbo.sj_et_slsc slsc on slsc.dybid=jkjc.sjid and slsc.zt=0 ");
                             sbCaption.Append(" where 1=1 " + where + "   ");
@@ -300,12 +300,12 @@ namespace AppEtbj
                         case "0～6岁儿童健康检查血色素统计表":
                             sbCaption.Append(" select  '男' as xb,1 as xh, ");
                             sbCaption.Append(" count(distinct case when xse.xb='男' and jkjc.xss is not null then jkjc.etid end  ) as xss_jcrs, ");
-                            // Haemoglobin bands for boys: 120 to 165 counts as normal. The edges
-                            // are strict, so a value of exactly 90 or exactly 60 falls in no band,
-                            // and neither does a value above 165.
+                            // Haemoglobin bands for boys: 120 to 165 counts as normal. Each lower
+                            // band includes its lower edge, so 90 and 60 fall in the mild and
+                            // moderate bands, while a value above 165 falls in no band.
                             sbCaption.Append(" count(distinct case when xse.xb='男' and jkjc.xss<=165 and jkjc.xss>=120 then jkjc.etid end  ) as xss_zcrs, ");
-                            sbCaption.Append(" count(distinct case when xse.xb='男' and jkjc.xss<120 and jkjc.xss>90 then jkjc.etid end  ) as xss_qdpxrs, ");
-                            sbCaption.Append(" count(distinct case when xse.xb='男' and jkjc.xss<90 and jkjc.xss>60 then jkjc.etid end  ) as xss_zdpxrs, ");
+                            sbCaption.Append(" count(distinct case when xse.xb='男' and jkjc.xss<120 and jkjc.xss>=90 then jkjc.etid end  ) as xss_qdpxrs, ");
+                            sbCaption.Append(" count(distinct case when xse.xb='男' and jkjc.xss<90 and jkjc.xss>=60 then jkjc.etid end  ) as xss_zdpxrs, ");
                             sbCaption.Append(" count(distinct case when xse.xb='男' and jkjc.xss<60 then jkjc.etid end  ) as xss_zhdpxrs ");
                             sbCaption.Append(" from    " + DbHelper._ET + ".dbo.sj_jtet_kb_ettj jkjc  inner join " + DbHelper._ET + ".dbo.sj_et_xse xse on xse.etid = jkjc.etid    ");
                             sbCaption.Append("  inner join " + DbHelper._ET + ".dbo.sj_jtet_yey yey on yey.yeyid=jkjc.yeyid  left join " + DbHelper._ET + ".dbo.sj_et_slsc slsc on slsc.dybid=jkjc.sjid and slsc.zt=0 ");
@@ -313,12 +313,12 @@ namespace AppEtbj
                             sbCaption.Append(" union  ");
                             sbCaption.Append(" select  '女' as xb,2 as xh, ");
                             sbCaption.Append(" count(distinct case when xse.xb='女' and jkjc.xss is not null then jkjc.etid end  ) as xss_jcrs, ");
-                            // The normal band for girls is 110 to 150, but the total row below
-                            // uses the boys' bands. So the girls' row plus the boys' row need not
-                            // equal the total in any band.
+                            // The normal band for girls is 110 to 150, and the total row below
+                            // applies the girls' bands to girls and the boys' bands to everyone
+                            // else.
                             sbCaption.Append(" count(distinct case when xse.xb='女' and jkjc.xss<=150 and jkjc.xss>=110 then jkjc.etid end  ) as xss_zcrs, ");
-                            sbCaption.Append(" count(distinct case when xse.xb='女' and jkjc.xss<110 and jkjc.xss>90 then jkjc.etid end  ) as xss_qdpxrs, ");
-                            sbCaption.Append(" count(distinct case when xse.xb='女' and jkjc.xss<90 and jkjc.xss>60 then jkjc.etid end  ) as xss_zdpxrs, ");
+                            sbCaption.Append(" count(distinct case when xse.xb='女' and jkjc.xss<110 and jkjc.xss>=90 then jkjc.etid end  ) as xss_qdpxrs, ");
+                            sbCaption.Append(" count(distinct case when xse.xb='女' and jkjc.xss<90 and jkjc.xss>=60 then jkjc.etid end  ) as xss_zdpxrs, ");
                             sbCaption.Append(" count(distinct case when xse.xb='女' and jkjc.xss<60 then jkjc.etid end  ) as xss_zhdpxrs ");
                             sbCaption.Append(" from    " + DbHelper._ET + ".dbo.sj_jtet_kb_ettj jkjc  inner join " + DbHelper._ET + ".dbo.sj_et_xse xse on xse.etid = jkjc.etid    ");
                             sbCaption.Append("  inner join " + DbHelper._ET + ".dbo.sj_jtet_yey yey on yey.yeyid=jkjc.yeyid  left join " + DbHelper._ET + ".dbo.sj_et_slsc slsc on slsc.dybid=jkjc.sjid and slsc.zt=0 ");
@@ -326,12 +326,12 @@ namespace AppEtbj
                             sbCaption.Append(" union  ");
                             sbCaption.Append(" select  '合计' as xb,3 as xh, ");
                             sbCaption.Append(" count(distinct case when jkjc.xss is not null then jkjc.etid end  ) as xss_jcrs, ");
-                            // The total row uses the 120–165 normal band for everyone. For
-                            // example, a girl with 115 counts as normal in her own row but as
-                            // mildly anaemic (qdpxrs) in the total.
-                            sbCaption.Append(" count(distinct case when jkjc.xss<=165 and jkjc.xss>=120 then jkjc.etid end  ) as xss_zcrs, ");
-                            sbCaption.Append(" count(distinct case when jkjc.xss<120 and jkjc.xss>90 then jkjc.etid end  ) as xss_qdpxrs, ");
-                            sbCaption.Append(" count(distinct case when jkjc.xss<90 and jkjc.xss>60 then jkjc.etid end  ) as xss_zdpxrs, ");
+                            // The total row uses the 110–150 normal band for girls and the 120–165
+                            // band for everyone else. For example, a girl with 115 counts as
+                            // normal both in her own row and in the total.
+                            sbCaption.Append(" count(distinct case when (xse.xb='女' and jkjc.xss<=150 and jkjc.xss>=110) or (isnull(xse.xb,'')<>'女' and jkjc.xss<=165 and jkjc.xss>=120) then jkjc.etid end  ) as xss_zcrs, ");
+                            sbCaption.Append(" count(distinct case when (xse.xb='女' and jkjc.xss<110 and jkjc.xss>=90) or (isnull(xse.xb,'')<>'女' and jkjc.xss<120 and jkjc.xss>=90) then jkjc.etid end  ) as xss_qdpxrs, ");
+                            sbCaption.Append(" count(distinct case when jkjc.xss<90 and jkjc.xss>=60 then jkjc.etid end  ) as xss_zdpxrs, ");
                             sbCaption.Append(" count(distinct case when jkjc.xss<60 then jkjc.etid end  ) as xss_zhdpxrs ");
                             sbCaption.Append(" from    " + DbHelper._ET + ".dbo.sj_jtet_kb_ettj jkjc  inner join " + DbHelper._ET + ".dbo.sj_et_xse xse on xse.etid = jkjc.etid    ");
                             sbCaption.Append("  inner join " + DbHelper._ET + ".dbo.sj_jtet_yey yey on yey.yeyid=jkjc.yeyid  left join " + DbHelper._ET + ".dbo.sj_et_slsc slsc on slsc.dybid=jkjc.sjid and slsc.zt=0 ");
