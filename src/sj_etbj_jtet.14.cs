@@ -51,11 +51,11 @@ namespace AppEtbj
                     sql += " else (select  sum(yjrs)  from " + DbHelper._ET + ".dbo.sj_etbj_bb_jbqd where  zt=0 and nf='" + nf + "' and ss='0-2' and hklb='all' and ywlb='在园体检'  ) end  as jbqk_ets_02";
 
 
-                    sql += ", case when  isnull((select isnull(yjrs,0) from " + DbHelper._ET+ ".dbo.sj_etbj_bb_jbqd where zt=0 and nf='" + nf + "' and ss='3-4' and hklb='all' and ywlb='在园体检'  ),'')='' then 0 ";
-                    sql += " else (select isnull(yjrs,0) from " + DbHelper._ET + ".dbo.sj_etbj_bb_jbqd where zt=0 and nf='" + nf + "' and ss='3-4' and hklb='all' and ywlb='在园体检'  ) end  as jbqk_ets_34";
+                    sql += ", case when  isnull((select sum(yjrs) from " + DbHelper._ET+ ".dbo.sj_etbj_bb_jbqd where zt=0 and nf='" + nf + "' and ss='3-4' and hklb='all' and ywlb='在园体检'  ),'')='' then 0 ";
+                    sql += " else (select sum(yjrs) from " + DbHelper._ET + ".dbo.sj_etbj_bb_jbqd where zt=0 and nf='" + nf + "' and ss='3-4' and hklb='all' and ywlb='在园体检'  ) end  as jbqk_ets_34";
 
-                    sql += ", case when  isnull((select isnull(yjrs,0) from " + DbHelper._ET + ".dbo.sj_etbj_bb_jbqd where  zt=0 and nf='" + nf + "' and ss='5-6' and hklb='all' and ywlb='在园体检'  ),'')='' then 0 ";
-                    sql += " else (select isnull(yjrs,0) from " + DbHelper._ET + ".dbo.sj_etbj_bb_jbqd where  zt=0 and nf='" + nf + "' and ss='5-6' and hklb='all' and ywlb='在园体检'  ) end  as jbqk_ets_56";
+                    sql += ", case when  isnull((select sum(yjrs) from " + DbHelper._ET + ".dbo.sj_etbj_bb_jbqd where  zt=0 and nf='" + nf + "' and ss='5-6' and hklb='all' and ywlb='在园体检'  ),'')='' then 0 ";
+                    sql += " else (select sum(yjrs) from " + DbHelper._ET + ".dbo.sj_etbj_bb_jbqd where  zt=0 and nf='" + nf + "' and ss='5-6' and hklb='all' and ywlb='在园体检'  ) end  as jbqk_ets_56";
 
                     // The 3 to 6 total is the 3-4 band plus the 5-6 band, taken from the same
                     // filtered rows.
@@ -137,10 +137,10 @@ namespace AppEtbj
                     sql += ",(select isnull(sum(yjrs),0) from " + DbHelper._ET + ".dbo.sj_etbj_bb_jbqd where  zt=0 and nf='" + nf + "' and hklb='all' and ywlb='在园体检') as jbqk_ets_zs ";
                     sql += ", case when  isnull((select sum(yjrs) from " + DbHelper._ET + ".dbo.sj_etbj_bb_jbqd where  zt=0 and nf='" + nf + "' and ss='0-2' and hklb='all' and ywlb='在园体检'  ),'')='' then 0 ";
                     sql += " else (select  sum(yjrs)  from " + DbHelper._ET + ".dbo.sj_etbj_bb_jbqd where  zt=0 and nf='" + nf + "' and ss='0-2' and hklb='all' and ywlb='在园体检'  ) end  as jbqk_ets_02";
-                    sql += ", case when  isnull((select isnull(yjrs,0) from " + DbHelper._ET + ".dbo.sj_etbj_bb_jbqd where zt=0 and nf='" + nf + "' and ss='3-4' and hklb='all' and ywlb='在园体检'  ),'')='' then 0 ";
-                    sql += " else (select isnull(yjrs,0) from " + DbHelper._ET + ".dbo.sj_etbj_bb_jbqd where  zt=0 and nf='" + nf + "' and ss='3-4' and hklb='all' and ywlb='在园体检'  ) end  as jbqk_ets_34";
-                    sql += ", case when  isnull((select isnull(yjrs,0) from " + DbHelper._ET + ".dbo.sj_etbj_bb_jbqd where  zt=0 and nf='" + nf + "' and ss='5-6' and hklb='all' and ywlb='在园体检'  ),'')='' then 0 ";
-                    sql += " else (select isnull(yjrs,0) from " + DbHelper._ET + ".dbo.sj_etbj_bb_jbqd where  zt=0 and nf='" + nf + "' and ss='5-6' and hklb='all' and ywlb='在园体检'  ) end  as jbqk_ets_56";
+                    sql += ", case when  isnull((select sum(yjrs) from " + DbHelper._ET + ".dbo.sj_etbj_bb_jbqd where zt=0 and nf='" + nf + "' and ss='3-4' and hklb='all' and ywlb='在园体检'  ),'')='' then 0 ";
+                    sql += " else (select sum(yjrs) from " + DbHelper._ET + ".dbo.sj_etbj_bb_jbqd where  zt=0 and nf='" + nf + "' and ss='3-4' and hklb='all' and ywlb='在园体检'  ) end  as jbqk_ets_34";
+                    sql += ", case when  isnull((select sum(yjrs) from " + DbHelper._ET + ".dbo.sj_etbj_bb_jbqd where  zt=0 and nf='" + nf + "' and ss='5-6' and hklb='all' and ywlb='在园体检'  ),'')='' then 0 ";
+                    sql += " else (select sum(yjrs) from " + DbHelper._ET + ".dbo.sj_etbj_bb_jbqd where  zt=0 and nf='" + nf + "' and ss='5-6' and hklb='all' and ywlb='在园体检'  ) end  as jbqk_ets_56";
                     // This is the exact opposite of jket below. A record whose jbsj is null, "无",
                     // "无；" or just "超重；" is counted as healthy, and any other value is counted
                     // here. Per kindergarten, hbet plus jket equals the number of exams counted.
