@@ -44,7 +44,17 @@ namespace AppEtbj
                     }
                     else
                     {
-                        model = bSjjtetyey.GetModel(currentOperator.yhid, pkid);
+                        model = null;
+                        if (bLoginCzy.AppCheckOperator(currentOperator, "sj_jtet_yey", "edit", ref strCode, ref strMsg))
+                        {
+                            strMsg = String.Empty;
+                            model = bSjjtetyey.GetModel(currentOperator.yhid, pkid);
+                        }
+                        if (model != null && model.dwid != currentOperator.dwid)
+                        {
+                            strMsg = "非本单位数据不能修改！";
+                            model = null;
+                        }
                         if (model != null)
                         {
                             model.gxczyxm = currentOperator.xm;
