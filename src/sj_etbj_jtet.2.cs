@@ -415,7 +415,7 @@ namespace AppEtbj
         {
             try
             {
-                if (bLoginCzy.AppCheckOperator(currentOperator, "sj_etbj_jtet_rytj", "browse", ref strCode, ref strMsg))
+                if (bLoginCzy.AppCheckOperator(currentOperator, "sj_etbj_jtet_rytj", "delete", ref strCode, ref strMsg))
                 {
                     strMsg = string.Empty;
                     string etid = requst["etid"];
