@@ -79,7 +79,7 @@ namespace AppEtbj
 
                                         // Case and factor rows are queued only when the case has
                                         // an id. The exam update below is always queued.
-                                        if (!string.IsNullOrEmpty(thgweza.gwezaid))
+                                        if (thgweza != null && !string.IsNullOrEmpty(thgweza.gwezaid))
                                         {
                                             sqlList.Add(BusinessLogic.bSjetbjgweza.InsertUpdateSqlForValue(thgweza));
                                             for (int i = 0; i < thgwezagwys.Count; i++)
@@ -559,15 +559,15 @@ namespace AppEtbj
                                                     // (zt=0) in the same class. Single quotes in bjid
                                                     // are doubled so the id cannot end the SQL string
                                                     // early.
-                                                    object objMax = JDBGeneral.DbHelper.GetSingle("select max(bjxh) from " + JDBGeneral.DbHelper._ET + ".dbo.sj_jtet_kb_ettj where zt=0 and bjid='" + (tjmodel.bjid ?? string.Empty).Replace("'", "''") + "'");
+                                                    object objMax = JDBGeneral.DbHelper.GetSingle("select max(cast(bjxh as int)) from " + JDBGeneral.DbHelper._ET + ".dbo.sj_jtet_kb_ettj where zt=0 and bjid='" + (tjmodel.bjid ?? string.Empty).Replace("'", "''") + "'");
 
 
                                                     if (objMax != null)
                                                     {
-                                                        // Takes the maximum plus one with no zero padding. A
-                                                        // maximum of 7 gives "8", while the very first entry
-                                                        // gets "01".
-                                                        tjmodel.bjxh = (Convert.ToInt32(objMax) + 1).ToString();
+                                                        // Takes the numeric maximum plus one, padded to two
+                                                        // digits. A maximum of 7 gives "08", and the very
+                                                        // first entry gets "01".
+                                                        tjmodel.bjxh = (Convert.ToInt32(objMax) + 1).ToString("00");
                                                     }
                                                     else
                                                     {
