@@ -37,7 +37,15 @@ namespace AppEtbj
                     {
                         model = bSjjtetjstj.GetModel(currentOperator.yhid, Convert.ToString(obj));
                         isnew = false;
+                        if (model != null && model.dwid != currentOperator.dwid)
+                        {
+                            strMsg = "非本单位数据不能修改！";
+                        }
                     }
+                }
+                if (!bLoginCzy.AppCheckOperator(currentOperator, "sj_etbj_jtet_jstj", JString.boolToCzfs(isnew), ref strCode, ref strMsg))
+                {
+                    return JGeneral.JString.CallBackCode(strCode, strMsg, "data", "[" + _json.ToString() + "]");
                 }
                 if (isnew)
                 {
@@ -524,10 +532,10 @@ namespace AppEtbj
 
 
                     }
+                    strCode = JGeneral.StatusCode._200;
+                    strMsg = "数据获取完成";
+                    _json.Append(JGeneral.JsonHelper.SerializeObject(myJson));
                 }
-                strCode = JGeneral.StatusCode._200;
-                strMsg = "数据获取完成";
-                _json.Append(JGeneral.JsonHelper.SerializeObject(myJson));
             }
             catch (Exception e)
             {
