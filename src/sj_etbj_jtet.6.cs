@@ -507,16 +507,15 @@ namespace AppEtbj {
 
                     if (!string.IsNullOrEmpty(requst["pxfs"])) {
                         if (requst["pxfs"] == "按年龄") {
-                            // The group-by text is added after the filters in the condition
-                            // string, so JGetDataSet must place it after its WHERE. Any unlisted
-                            // pxfs value leaves the query ungrouped.
-                            strGroupByWhere = "group by nl ";
+                            // The chosen arrangement sets the sort fields for the rows. Any
+                            // unlisted pxfs value keeps the sort fields already set.
+                            orderfield = "jtet.nl";
                         }
                         if (requst["pxfs"] == "按幼儿园+班级") {
-                            strGroupByWhere = "group by yeymc,bjmc ";
+                            orderfield = "jtet.yeymc,jtet.bjmc";
                         }
                         if (requst["pxfs"] == "按幼儿园+班级+年龄") {
-                            strGroupByWhere = "group by yeymc,bjmc,nl ";
+                            orderfield = "jtet.yeymc,jtet.bjmc,jtet.nl";
                         }
                     }
                     dt = JImportData.JGetDataSet(keyfield, tables, pk, rowStart, rowEnd, orderfield, ordertype, strWhere + strGroupByWhere);
