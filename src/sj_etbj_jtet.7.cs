@@ -293,7 +293,7 @@ namespace AppEtbj
                                           + "count(distinct case when qd_qt = '1' then xse.etid  end) as qd_qt, "
                         //中间环节
                         + "count(distinct case when hb_w = '1' then xse.etid  end) as hbrs, count(distinct case when CHARINDEX('贫血', jbsj) > 0 then xse.etid  end) as pxrs, "
-                        + " count(distinct case when CHARINDEX('佝偻', jbsj) > 0 then xse.etid  end) as glbrs, count(distinct case when CHARINDEX('龋齿', jbsj) > 0 then xse.etid  end) as qcrs, "
+                        + " count(distinct case when CHARINDEX('佝偻', jbsj) > 0 then xse.etid  end) as glbrs, count(distinct case when CHARINDEX('龋齿', qdsj) > 0 then xse.etid  end) as qcrs, "
                         + " count(distinct case when CHARINDEX('肥胖', jbsj) > 0 then xse.etid  end) as fprs, count(distinct case when CHARINDEX('营养不良', jbsj) > 0 then xse.etid  end) as yyblrs "
                         + "  from " + DbHelper._ET + ".dbo. sj_jtet_kb_ettj jkjc "
                         + " inner join  " + DbHelper._ET + ".dbo.sj_et_xse xse on xse.etid = jkjc.etid "
