@@ -43,7 +43,8 @@ namespace AppEtbj
                     StringBuilder strwh = new StringBuilder();
                     StringBuilder strzd = new StringBuilder();
                     string strdqid = SqlLiteral(RegionBusiness.GetDqid(requst["dqid"]));
-                    strSql.Append(" and cxdwid = '" + SqlLiteral(requst["cxdwid"]) + "' ");
+                    if (!string.IsNullOrEmpty(requst["cxdwid"]))
+                        strSql.Append(" and cxdwid = '" + SqlLiteral(requst["cxdwid"]) + "' ");
                     // rqlb selects which date column the cxsj range filters. Any other value
                     // applies no date filter.
                     switch (requst["rqlb"])
@@ -118,7 +119,8 @@ namespace AppEtbj
                                 if (!string.IsNullOrEmpty(strdqid))
                                 {
                                     strSql.Append(" and (select top 1 dqid from " + DbHelper._DM + ".dbo.dm_xtgl_dwdm where zt=0 and dwid=cxdwid) like '" + strdqid + "%' ");
-                                    strSql.Append(" and cxdwid = '" + SqlLiteral(requst["cxdwid"]) + "' ");
+                                    if (!string.IsNullOrEmpty(requst["cxdwid"]))
+                                        strSql.Append(" and cxdwid = '" + SqlLiteral(requst["cxdwid"]) + "' ");
                                     strzd.Append(DbHelper._DM + ".dbo.fun_pub_getdqfhmc('" + strdqid + "') as dqmc,");
                                 }
                                 break;
@@ -341,7 +343,8 @@ namespace AppEtbj
                                 if (!string.IsNullOrEmpty(strdqid))
                                 {
                                     strSql.Append(" and (select top 1 dqid from " + DbHelper._DM + ".dbo.dm_xtgl_dwdm where zt=0 and dwid=cxdwid) like '" + strdqid + "%' ");
-                                    strSql.Append(" and cxdwid = '" + SqlLiteral(requst["cxdwid"]) + "' ");
+                                    if (!string.IsNullOrEmpty(requst["cxdwid"]))
+                                        strSql.Append(" and cxdwid = '" + SqlLiteral(requst["cxdwid"]) + "' ");
                                     strzd.Append(DbHelper._DM + ".dbo.fun_pub_getdqfhmc('" + strdqid + "') as dqmc,");
                                 }
                                 break;
