@@ -103,7 +103,10 @@ namespace AppEtbj
                     StringBuilder sSql = new StringBuilder();
                     string dqid = BusinessLogic.RegionBusiness.GetDqid(requst["dqid"]);
                     swhere.Append(" and (select top 1 xzdqid from " + DbHelper._DM + ".dbo.dm_xtgl_dwdm where zt=0 and dwid=jdyyid) like '" + EscapeSqlLiteral(dqid) + "%' ");
-                    swhere.Append(" and jdyyid = '" + EscapeSqlLiteral(requst["jdyyid"]) + "' ");
+                    if (!string.IsNullOrEmpty(requst["jdyyid"]))
+                    {
+                        swhere.Append(" and jdyyid = '" + EscapeSqlLiteral(requst["jdyyid"]) + "' ");
+                    }
                     if (!string.IsNullOrEmpty(requst["jdrq"]))
                     {
                         // 表示时间段作为查询条件
@@ -147,15 +150,15 @@ namespace AppEtbj
                     sSql.Append("SUM(case when cah_jg = '阳性' then 1 else 0 end) as cah, ");
                     sSql.Append(" SUM(case when fc = 1  then 1 else 0 end) as fczs, ");
                     sSql.Append("convert(decimal(18, 2), convert(decimal(18, 2), sum(case when fc = 1 then 1 else 0 end)) / convert(decimal(18, 2), COUNT(distinct zaid)) * 100) as fczszb, ");
-                    sSql.Append(" (select COUNT(distinct zaid) from  " + DbHelper._FN + ".dbo.sj_xsesc_yxeza where zt = 0 and fc = 1 and fc_fcsj>= dateadd(month, -1, getdate()) ) as fczs1, ");
-                    sSql.Append("convert(decimal(18, 2), convert(decimal(18, 2), (select COUNT(distinct zaid) from  " + DbHelper._FN + ".dbo.sj_xsesc_yxeza where zt = 0 and fc = 1 and fc_fcsj >= dateadd(month, -1, getdate()))) / convert(decimal(18, 2), COUNT(distinct zaid)) * 100) as fczs1zb, ");
+                    sSql.Append(" COUNT(distinct case when fc = 1 and fc_fcsj >= dateadd(month, -1, getdate()) then zaid end) as fczs1, ");
+                    sSql.Append("convert(decimal(18, 2), convert(decimal(18, 2), COUNT(distinct case when fc = 1 and fc_fcsj >= dateadd(month, -1, getdate()) then zaid end)) / convert(decimal(18, 2), COUNT(distinct zaid)) * 100) as fczs1zb, ");
                     sSql.Append(" SUM(case when zl = 1  then 1 else 0 end) as zlzs, ");
                     sSql.Append(" convert(decimal(18, 2), convert(decimal(18, 2), sum(case when zl = 1 then 1 else 0 end)) / convert(decimal(18, 2), COUNT(distinct zaid)) * 100) as zlzszb, ");
-                    sSql.Append(" (select COUNT(distinct zaid) from  " + DbHelper._FN + ".dbo.sj_xsesc_yxeza where zt = 0 and zl = 1 and fc_fcsj>= dateadd(month, -2, getdate()) ) as zlzs2, ");
-                    sSql.Append("convert(decimal(18, 2), convert(decimal(18, 2), (select COUNT(distinct zaid) from  " + DbHelper._FN + ".dbo.sj_xsesc_yxeza where zt = 0 and zl = 1 and fc_fcsj >= dateadd(month, -2, getdate()))) / convert(decimal(18, 2), COUNT(distinct zaid)) * 100) as zlzs2zb, ");
-                    sSql.Append(" (select COUNT (*) from  " + DbHelper._FN + ".dbo.sj_xsesc_sfdj sfdj inner join  " + DbHelper._FN + ".dbo.sj_xsesc_yxeza yxeza on yxeza.zaid=sfdj.xkid   where yxeza.zt=0  and sfdj.zt=0 and sflx='阳性儿随访'  ) as sfrc, ");
-                    sSql.Append(" convert(decimal(18, 2), convert(decimal(18, 2), (select COUNT (*) from  " + DbHelper._FN + ".dbo.sj_xsesc_sfdj sfdj inner join  " + DbHelper._FN + ".dbo.sj_xsesc_yxeza yxeza on yxeza.zaid=sfdj.xkid   where yxeza.zt=0  and sfdj.zt=0 and sflx='阳性儿随访'  )  / convert(decimal(18, 2), COUNT(distinct zaid)) * 100)) as sfrczb ");
-                    sSql.Append("  from  " + DbHelper._FN + ".dbo.sj_xsesc_yxeza where zt=0  and jdyyid is not null " + swhere.ToString() + sgroup.ToString());
+                    sSql.Append(" COUNT(distinct case when zl = 1 and fc_fcsj >= dateadd(month, -2, getdate()) then zaid end) as zlzs2, ");
+                    sSql.Append("convert(decimal(18, 2), convert(decimal(18, 2), COUNT(distinct case when zl = 1 and fc_fcsj >= dateadd(month, -2, getdate()) then zaid end)) / convert(decimal(18, 2), COUNT(distinct zaid)) * 100) as zlzs2zb, ");
+                    sSql.Append(" SUM(isnull(sf.sfcs, 0)) as sfrc, ");
+                    sSql.Append(" convert(decimal(18, 2), convert(decimal(18, 2), SUM(isnull(sf.sfcs, 0))  / convert(decimal(18, 2), COUNT(distinct zaid)) * 100)) as sfrczb ");
+                    sSql.Append("  from  " + DbHelper._FN + ".dbo.sj_xsesc_yxeza left join (select sfdj.xkid, COUNT (*) as sfcs from  " + DbHelper._FN + ".dbo.sj_xsesc_sfdj sfdj where sfdj.zt=0 and sflx='阳性儿随访' group by sfdj.xkid) sf on sf.xkid=zaid where zt=0  and jdyyid is not null " + swhere.ToString() + sgroup.ToString());
 
                     DataTable DtAll = DbHelper.Query(sSql.ToString()).Tables[0];
 
