@@ -557,7 +557,7 @@ namespace AppEtbj
                         }
                         if (model.qzyx == true)
                         {
-                            json.Add("shjg", "确诊阳性儿");
+                            json["shjg"] = "确诊阳性儿";
                         }
                         if (model.qzyx == false && model.kyyx == false)
                         {
