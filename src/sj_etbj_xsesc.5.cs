@@ -299,6 +299,8 @@ namespace AppEtbj
                 ArrayList ListRz = new ArrayList();
                 sj_xsesc_sfdj _model = new sj_xsesc_sfdj();
                 sj_xsesc_cxk _model_xk = new sj_xsesc_cxk();
+                string _ydwid = null;
+                string _ysfysid = null;
 
                 string _czfs = JString.boolToCzfs(isAdd);
                 if (bLoginCzy.AppCheckOperator(currentOperator, "sj_xsesc_cxk", _czfs, ref strCode, ref strMsg))
@@ -313,6 +315,8 @@ namespace AppEtbj
                     else
                     {
                         _model = bSjxsescsfdj.GetModel(currentOperator.yhid, _sfid);
+                        _ydwid = _model.dwid;
+                        _ysfysid = _model.sfysid;
                     }
 
                     _model.sflx = requst["sflx"];
@@ -395,17 +399,17 @@ namespace AppEtbj
                     if (!isAdd)
                     {
                         //检查单位权限-不允许修改非本单位数据
-                        if (currentOperator.dwid != _model.dwid)
+                        if (currentOperator.dwid != _ydwid)
                         {
                             strMsg = "非本单位数据不能修改！";
                         }
-                        if (currentOperator.ryid != _model.sfysid)
+                        if (currentOperator.ryid != _ysfysid)
                         {
                             strMsg = "非当前操作员录入数据不能更改！";
                         }
                     }else
                     {
-                        List<sj_xsesc_sfdj> _modelList = bSjxsescsfdj.GetModelFilter(currentOperator.yhid, "  and convert(varchar(10),sfrq,120)= convert(varchar(10),'" + _model.sfrq.ToString() + "',120) and xkid='" + (_model.xkid ?? string.Empty).Replace("'", "''") + "' and sflx='" + (_model.sflx ?? string.Empty).Replace("'", "''") + "'");
+                        List<sj_xsesc_sfdj> _modelList = bSjxsescsfdj.GetModelFilter(currentOperator.yhid, "  and convert(varchar(10),sfrq,120)= convert(varchar(10),'" + _model.sfrq.ToString("yyyy-MM-dd") + "',120) and xkid='" + (_model.xkid ?? string.Empty).Replace("'", "''") + "' and sflx='" + (_model.sflx ?? string.Empty).Replace("'", "''") + "'");
                         if (_modelList.Count>0)
                         {
                             strMsg = "该日已有相同随访记录的类型存在 !";
@@ -617,6 +621,10 @@ namespace AppEtbj
         {
             try
             {
+                if (!bLoginCzy.AppCheckOperator(currentOperator, "sj_xsesc_syxk", JString.boolToCzfs(false), ref strCode, ref strMsg))
+                {
+                    return JString.CallBackCode(strCode, strMsg, "data", _json.ToString());
+                }
                 sj_xsesc_syxk _model_sy = new sj_xsesc_syxk();
                 string _data = requst["data"];
                 string _lx = requst["lx"];
