@@ -206,6 +206,7 @@ namespace AppEtbj
                 {
                     sj_xsesc_yxeza _yxeza = new sj_xsesc_yxeza();
                     sj_xsesc_yxeza oldyxeza = null;
+                    string _oldjdysid = null;
                     MaternalPersonInfo _mqgrxx = new MaternalPersonInfo();
                     FatherInfo _fqgrxx_ar = new FatherInfo();
                     MaternalPersonInfo _oldmqgrxx = grxxFybjExsitGrid(requst["mq_sfz_hm"]);
@@ -260,6 +261,7 @@ namespace AppEtbj
                         oldyxeza = bSjxsescyxeza.GetModel(currentOperator.yhid, _zaid);
                         if (oldyxeza != null)
                         {
+                            _oldjdysid = oldyxeza.jdysid;
                             _yxeza = yxezaWriteModel(oldyxeza, _mqgrxx, _fqgrxx_ar);
                             _yxeza.zaid = oldyxeza.zaid;
                             _yxeza.yhid = currentOperator.yhid;
@@ -296,7 +298,7 @@ namespace AppEtbj
                             strMsg = "已结案数据不能修改！";
                         }
 
-                        if (currentOperator.ryid != _yxeza.jdysid)
+                        if (currentOperator.ryid != _oldjdysid)
                         {
                             strMsg = "非当前操作员录入数据不能更改！";
                         }
