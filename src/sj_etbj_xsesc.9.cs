@@ -28,6 +28,7 @@ namespace AppEtbj
             try
             {
                 bool isAdd = false;
+                string oldSfysid = null;
 
                 string sfid = requst["sfid"];
                 string zaid = requst["zaid"];
@@ -66,6 +67,7 @@ namespace AppEtbj
                     else
                     {
                         model = bSjxsescsfdj.GetModel(currentOperator.yhid, sfid);
+                        oldSfysid = model.sfysid;
                     }
                     model.sflx = requst["sflx"];   //随访类别
                     model.sffs = requst["sffs"];   //随访方式
@@ -102,7 +104,10 @@ namespace AppEtbj
                     model.sfrq = requst["sfrq"] == null ? model.sfrq : JString.GMTToLocal(requst["sfrq"]);
                     model.yyrq = requst["yyrq"] == null ? model.yyrq : JString.GMTToLocal(requst["yyrq"]);
 
-                    model.dwid = currentOperator.dwid;
+                    if (isAdd)
+                    {
+                        model.dwid = currentOperator.dwid;
+                    }
                     model.last_modified = System.DateTime.Now;
                     // A status of 0 marks the record as active; deletion sets it to 1.
                     model.zt = 0;//记录表的状态
@@ -176,15 +181,15 @@ namespace AppEtbj
                     }
 
                     // An edit is accepted only from the same unit and the same person recorded as
-                    // visitor. Because sfysid is taken from the request before this comparison,
-                    // sending another person's id makes the edit fail.
+                    // visitor. The visitor stored on the record before this request is used for
+                    // the comparison.
                     if (!isAdd)//修改状态
                     {
                         if (currentOperator.dwid != model.dwid)
                         {
                             strMsg = "非本单位数据不能修改！";
                         }
-                        if (currentOperator.ryid != model.sfysid)
+                        if (currentOperator.ryid != oldSfysid)
                         {
                             strMsg = "非当前操作员录入数据不能更改！";
                         }
@@ -194,7 +199,7 @@ namespace AppEtbj
                         // A new visit is refused when the same child (xkid) already has a visit of
                         // the same type on the same calendar day. Dates are compared by their
                         // first ten characters in style 120 (yyyy-mm-dd).
-                        List<sj_xsesc_sfdj> sfdjList = bSjxsescsfdj.GetModelFilter(currentOperator.yhid, "  and convert(varchar(10),sfrq,120)= convert(varchar(10),'" + model.sfrq.ToString() + "',120)" + " and xkid='" + SqlText(model.xkid) + "' and sflx='" + SqlText(model.sflx) + "'");
+                        List<sj_xsesc_sfdj> sfdjList = bSjxsescsfdj.GetModelFilter(currentOperator.yhid, "  and convert(varchar(10),sfrq,120)= convert(varchar(10),'" + model.sfrq.ToString("yyyy-MM-dd") + "',120)" + " and xkid='" + SqlText(model.xkid) + "' and sflx='" + SqlText(model.sflx) + "'");
                         if (sfdjList.Count > 0)
                         {
                             strMsg = "该日已有相同随访记录的类型存在 !";
@@ -509,12 +514,11 @@ namespace AppEtbj
                         {
                             if (currentOperator.dqid.Contains("1509"))
                             {
-                                // The upper bound is the day after the end date with 999 appended,
+                                // The upper bound is the day after the end date with 000 appended,
                                 // compared with "<". It therefore covers every sample number of
-                                // the end date itself, and the rest of the next day's range as
-                                // well.
+                                // the end date itself, and nothing of the next day's range.
                                 string xx = JGeneral.JString.GMTToLocal(cxj2).AddDays(1).ToString("yyyy-MM-dd").Replace("-", "");
-                                sqlWhere.Append(" and sybh < ''" + xx.Substring(2) + "999''");
+                                sqlWhere.Append(" and sybh < ''" + xx.Substring(2) + "000''");
                             }
                             else
                             {
