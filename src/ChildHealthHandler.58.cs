@@ -215,7 +215,7 @@ namespace AppEtbj
                 if (!string.IsNullOrEmpty(xqdw))
                 {
                     JArray jsonArray = JArray.Parse(xqdw);
-                    if (jsonArray.Count > 0)
+                    if (jsonArray.Count > 0 || (!string.IsNullOrEmpty(qxdw) && JArray.Parse(qxdw).Count > 0))
                     {
                         strdwid += " and xse.gsdwid in ("; //与地区ID关联的查询条件
                         strdwid2 += " and ets.dqid in (";//与填报单位关联的查询条件
