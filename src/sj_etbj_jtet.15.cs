@@ -313,7 +313,7 @@ namespace AppEtbj
         {
             try
             {
-                if (bLoginCzy.AppCheckOperator(currentOperator, "sj_jtet_yey", "browse", ref strCode, ref strMsg))
+                if (bLoginCzy.AppCheckOperator(currentOperator, "sj_jtet_yey", "delete", ref strCode, ref strMsg))
                 {
                     strMsg = String.Empty;
                     string yeyid = requst["yeyid"];
