@@ -163,9 +163,9 @@ namespace AppEtbj
                     sql += " ,case when CHARINDEX('贫血',jbsj)>0 then 1 else 0 end as hb_px";//贫血人数
                     sql += " ,case when CHARINDEX('龋齿',qdsj)>0 then 1 else 0 end as qd_qc,case when nl>6 then 1 else 0 end as clrs";//龋齿人数,6岁以上人数
                     sql += ",case when ISNULL(xss,0)>0 then 1 else 0 end as px_cxrs ";
-                    // The bounds are strict: only xss values above 9 and below 11 are counted. A
-                    // value of exactly 9 falls into neither this column nor px_9g.
-                    sql += ",case when (ISNULL(xss,0)<11)and(ISNULL(xss,0)>9) then 1 else 0 end as px_11g";//11g人数
+                    // xss values from 9 up to below 11 are counted, so a value of exactly 9 falls
+                    // here and not in px_9g.
+                    sql += ",case when (ISNULL(xss,0)<11)and(ISNULL(xss,0)>=9) then 1 else 0 end as px_11g";//11g人数
                     // Values above 0 and below 9 are counted, so a missing xss, read as 0, is
                     // never counted.
                     sql += ",case when (ISNULL(xss,0)<9)and(ISNULL(xss,0)>0) then 1 else 0 end as px_9g";//9g人数
