@@ -22,6 +22,7 @@ namespace AppEtbj
             try
             {
                 bool boolCzType = false;
+                string oldLrysid = null;
                 string xid = requst["xkid"];
                 //判断新增还是修改
                 string etid = requst["etid"];   //儿童ETID
@@ -166,6 +167,7 @@ namespace AppEtbj
                         xkxx = bSjxsesccxk.GetModel(currentOperator.yhid, xid);
                         if (xkxx != null)
                         {
+                            oldLrysid = xkxx.lrysid;
                             xkxx = cxkWriteModel(xkxx, moxx, faxx);
                             xkxx.xkid = xkxx.xkid;
                             xkxx.yhid = currentOperator.yhid;
@@ -222,7 +224,7 @@ namespace AppEtbj
                     //防录入人修改教擦录入
                     if (boolCzType == false)
                     {
-                        if (currentOperator.ryid != xkxx.lrysid)
+                        if (currentOperator.ryid != oldLrysid)
                         {
                             strMsg = "非当前操作员录入数据不能更改！";
                         }
