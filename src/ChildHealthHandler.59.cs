@@ -251,58 +251,47 @@ namespace AppEtbj
                             models.gwys_qt = requst["gwys_qt"];
                             //体格检查-身长
                             models.lybsc_stjc_sfy = requst["lybsc_stjc_sfy"];
-                            if (string.IsNullOrEmpty(requst["lybsc_stjc_sfy_yc"]))
-                                models.lybsc_stjc_sfy_yc = true;
+                            models.lybsc_stjc_sfy_yc = requst["lybsc_stjc_sfy_yc"] == "是";
 
                             //体格检查-体重
                             models.lybsc_stjc_tfy = requst["lybsc_stjc_tfy"];
-                            if (string.IsNullOrEmpty(requst["lybsc_stjc_tfy_yc"]))
-                                models.lybsc_stjc_tfy_yc = true;
+                            models.lybsc_stjc_tfy_yc = requst["lybsc_stjc_tfy_yc"] == "是";
 
                             models.lybsc_stjc_rlfy = requst["lybsc_stjc_rlfy"];
-                            if (string.IsNullOrEmpty(requst["lybsc_stjc_rlfy_yc"]))
-                                models.lybsc_stjc_rlfy_yc = true;
+                            models.lybsc_stjc_rlfy_yc = requst["lybsc_stjc_rlfy_yc"] == "是";
 
 
                             //运动能力-抬头
                             models.lybsc_yww_lqtt = requst["lybsc_yww_lqtt"];
-                            if (string.IsNullOrEmpty(requst["lybsc_yww_lqtt_yc"]))
-                                models.lybsc_yww_lqtt_yc = true;
+                            models.lybsc_yww_lqtt_yc = requst["lybsc_yww_lqtt_yc"] == "是";
 
                             //伏卧位抬头
                             models.lybsc_fww_tt = requst["lybsc_fww_tt"];
-                            if (string.IsNullOrEmpty(requst["lybsc_fww_tt_yc"]))
-                                models.lybsc_fww_tt_yc = true;
+                            models.lybsc_fww_tt_yc = requst["lybsc_fww_tt_yc"] == "是";
 
                             //伏卧位四肢支撑
                             models.lybsc_fww_szzc = requst["lybsc_fww_szzc"];
-                            if (string.IsNullOrEmpty(requst["lybsc_fww_szzc_yc"]))
-                                models.lybsc_fww_szzc_yc = true;
+                            models.lybsc_fww_szzc_yc = requst["lybsc_fww_szzc_yc"] == "是";
 
                             //运动能力-坐
                             models.lybsc_jzl_zsz = requst["lybsc_jzl_zsz"];
-                            if (string.IsNullOrEmpty(requst["lybsc_jzl_zsz_yc"]))
-                                models.lybsc_jzl_zsz_yc = true;
+                            models.lybsc_jzl_zsz_yc = requst["lybsc_jzl_zsz_yc"] == "是";
 
                             //运动能力-独站
                             models.lybsc_jzl_ysz = requst["lybsc_jzl_ysz"];
-                            if (string.IsNullOrEmpty(requst["lybsc_jzl_ysz_yc"]))
-                                models.lybsc_jzl_ysz_yc = true;
+                            models.lybsc_jzl_ysz_yc = requst["lybsc_jzl_ysz_yc"] == "是";
 
                             //运动能力-坐站
                             models.lybsc_jzl_zxz = requst["lybsc_jzl_zxz"];
-                            if (string.IsNullOrEmpty(requst["lybsc_jzl_zxz_yc"]))
-                                models.lybsc_jzl_zxz_yc = true;
+                            models.lybsc_jzl_zxz_yc = requst["lybsc_jzl_zxz_yc"] == "是";
 
                             //运动能力-翻身
                             models.lybsc_jzl_yxz = requst["lybsc_jzl_yxz"];
-                            if (string.IsNullOrEmpty(requst["lybsc_jzl_yxz_yc"]))
-                                models.lybsc_jzl_yxz_yc = true;
+                            models.lybsc_jzl_yxz_yc = requst["lybsc_jzl_yxz_yc"] == "是";
 
                             //异常姿势
                             models.lybsc_yczs = requst["lybsc_yczs"];
-                            if (string.IsNullOrEmpty(requst["lybsc_yczs_yc"]))
-                                models.lybsc_yczs_yc = true;
+                            models.lybsc_yczs_yc = requst["lybsc_yczs_yc"] == "是";
 
 
 
