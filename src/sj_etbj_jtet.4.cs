@@ -384,10 +384,14 @@ namespace AppEtbj
             if (ettj.jbsj.Contains("先天畸形"))
             {
                 zays = "先天畸形";
+                if (ettj.jbsj.Contains("心血管疾病"))
+                {
+                    zays += "；心血管疾病";
+                }
                 zaes = WriteModel("jxe", zays, ettj);
                 if (zaes != null) list.Add(zaes);
             }
-            if (ettj.jbsj.Contains("心血管疾病"))
+            if (ettj.jbsj.Contains("心血管疾病") && !ettj.jbsj.Contains("先天畸形"))
             {
                 zays = "心血管疾病";
                 zaes = WriteModel("jxe", zays, ettj);
