@@ -89,15 +89,14 @@ namespace AppEtbj
                     Wbb.Append(" and year(slsc.rq)='" + bbnf + "' ");
                     Wtj.Append(" and nf='" + bbnf + "'  ");
                     strSql_glzt.Append(" and slsc.nf='" + bbnf + "'  ");
-                    // Only one date bound is ever applied. rq2 is used only when rq1 is empty, so
-                    // if both are given, only the lower bound filters.
+                    // Each date bound is applied whenever it is given.
                     if (!string.IsNullOrEmpty(rq1))  
                     {
                         Wbb.Append(" and slsc.rq>='" + rq1 + "'");
                         Wtj.Append(" and tjsj1>='" + rq1 + "'");
                         strSql_glzt.Append(" and tjsj1>='" + rq1 + "'");
                     }
-                    else if(!string.IsNullOrEmpty(rq2))
+                    if(!string.IsNullOrEmpty(rq2))
                     {
                         Wbb.Append(" and slsc.rq<='" + rq2 + "'");
                         Wtj.Append(" and tjsj2<='" + rq2 + "'");
