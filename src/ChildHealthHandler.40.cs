@@ -102,7 +102,7 @@ namespace AppEtbj
                         strwhere2_ettj.Append(" and ettj.tjrq>='" + strrq1 + "'");
                         strwhere2_slsc.Append(" and slsc.rq>='" + strrq1 + "'");
                     }
-                    else if (!string.IsNullOrEmpty(strrq2))
+                    if (!string.IsNullOrEmpty(strrq2))
                     {
                         strwhere2.Append(" and jbzl.jdrq<='" + strrq2 + "'");
                         strwhere2_jtfs.Append(" and jtfs.fsrq<='" + strrq2 + "'");
@@ -490,11 +490,11 @@ namespace AppEtbj
                                             x.etlb = etlb;
                                         }
                                     }
-                                    // A non-empty strMsg means the locked-row branch refused this
-                                    // item. Its SQL is then never added, and the message also
-                                    // blocks every later item in the same request, because nothing
-                                    // clears strMsg inside the loop.
-                                    if (string.IsNullOrEmpty(strMsg))
+                                    // A strMsg other than the previous item's success message
+                                    // means the locked-row branch refused this item. Its SQL is
+                                    // then never added, and the refusal also blocks every later
+                                    // item in the same request.
+                                    if (string.IsNullOrEmpty(strMsg) || strMsg == "数据保存成功")
                                     {
                                         // strarr is not cleared between items. Each pass adds one
                                         // statement and then hands the whole growing list to the
