@@ -488,7 +488,7 @@ namespace AppEtbj
                                     }
                                 }
 
-                                if (string.IsNullOrEmpty(strMsg))
+                                if (string.IsNullOrEmpty(strMsg) || strMsg == "数据保存成功")
                                 {
                                     al.Add(bSjetbjbbets.InsertUpdateSqlForValue(tejl));
                                     if (DbHelper.ExecuteSqlTranVal(al, ref strMsg))
