@@ -285,11 +285,11 @@ namespace AppEtbj
                         stbWhere.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%''"
                                            + " and  xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 6) + "%'')");
                         break;
-                    // This case matches the operator's own 6-character prefix or the wider prefix
-                    // outside the 4-character one, joined by OR.
+                    // This case matches the operator's 2-character prefix outside its
+                    // 4-character one.
                     case "省内市外":
-                        stbWhere.Append(" and ((xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 6) + "%'') or"
-                                           + " (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 4) + "%''))");
+                        stbWhere.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%''"
+                                           + " and xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 4) + "%'')");
                         break;
                     default:
                         break;

@@ -439,7 +439,7 @@ namespace AppEtbj
                             break;
 
                         case "省内市外":
-                            builder.Append(" and ((xse.hkdz_dqid like '" + this.currentOperator.dqid.Substring(0, 6) + "%') or (xse.hkdz_dqid like '" + this.currentOperator.dqid.Substring(0, 2) + "%' and xse.hkdz_dqid not like '" + this.currentOperator.dqid.Substring(0, 4) + "%'))");
+                            builder.Append(" and (xse.hkdz_dqid like '" + this.currentOperator.dqid.Substring(0, 2) + "%' and xse.hkdz_dqid not like '" + this.currentOperator.dqid.Substring(0, 4) + "%')");
                             break;
                     }
                     if (!string.IsNullOrEmpty(this.requst["djfw"]))

@@ -159,10 +159,9 @@ namespace AppEtbj
                             strWhere.Append(" and (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and  xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 6) + "%')");
                             break;
                         case "省内市外":
-                            // This class accepts the operator's own 6-character area, or any code
-                            // in the same 2-character area outside the operator's 4-character
-                            // area.
-                            strWhere.Append(" and ((xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 6) + "%') or (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 4) + "%'))");
+                            // This class accepts any code in the same 2-character area outside the
+                            // operator's 4-character area.
+                            strWhere.Append(" and (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 4) + "%')");
                             break;
                     }
 
@@ -354,7 +353,7 @@ namespace AppEtbj
                             strWhere.Append(" and (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and  xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 6) + "%')");
                             break;
                         case "省内市外":
-                            strWhere.Append(" and ((xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 6) + "%') or (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 4) + "%'))");
+                            strWhere.Append(" and (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 4) + "%')");
                             break;
                     }
 

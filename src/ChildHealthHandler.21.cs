@@ -191,7 +191,7 @@ namespace AppEtbj
                             strWhere.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and  xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 6) + "%'')");
                             break;
                         case "省内市外":
-                            strWhere.Append(" and ((xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 6) + "%'') or (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 4) + "%''))");
+                            strWhere.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 4) + "%'')");
                             break;
                     }
                     if (!string.IsNullOrEmpty(requst["jdys"]))
@@ -435,7 +435,7 @@ namespace AppEtbj
                             strWhere.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and  xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 6) + "%'')");
                             break;
                         case "省内市外":
-                            strWhere.Append(" and ((xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 6) + "%'') or (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 4) + "%''))");
+                            strWhere.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 4) + "%'')");
                             break;
                     }
                     strField = "xse.xm ,xse.xb,xse.fq_xm,xse.mq_xm,xse.jsyy,sfb.*";

@@ -207,7 +207,7 @@ namespace AppEtbj
                     sb.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and  xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 6) + "%'')");
                     break;
                 case "省内市外":
-                    sb.Append(" and ((xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 6) + "%'') or (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 4) + "%''))");
+                    sb.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 4) + "%'')");
                     break;
             }
             if (!string.IsNullOrEmpty((string)requst["jdys"]))

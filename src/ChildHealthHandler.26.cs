@@ -334,9 +334,9 @@ namespace AppEtbj
                             sbWhere.Append(" and xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 2) + "%''");
                             break;
                         case "省内市外":
-                            // This case matches the operator's own 6-character prefix, or the same
-                            // 2-character prefix with a different 4-character prefix.
-                            sbWhere.Append(" and ((xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 6) + "%'') or (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 4) + "%''))");
+                            // This case matches the same 2-character prefix with a different
+                            // 4-character prefix.
+                            sbWhere.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 4) + "%'')");
                             break;
                         case "省内县外":
                             sbWhere.Append(" and (xse.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and  xse.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 6) + "%'')");

@@ -175,10 +175,10 @@ namespace AppEtbj
                             break;
                         case "bsws":
                             SQL_BB_GWEZA.Append(" and hklb='bsws'");
-                            // "bsws" takes records that share the first 6 characters, plus those
-                            // that share the first 2 but not the first 4.
-                            SQL_GWETZ.Append(" and ((gwetz.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 6) + "%') or (gwetz.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and gwetz.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 4) + "%'))");
-                            SQL_GWEZA.Append(" and ((gwetz.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 6) + "%') or (gwetz.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and gwetz.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 4) + "%'))");
+                            // "bsws" takes records that share the first 2 characters but not the
+                            // first 4.
+                            SQL_GWETZ.Append(" and (gwetz.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and gwetz.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 4) + "%')");
+                            SQL_GWEZA.Append(" and (gwetz.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and gwetz.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 4) + "%')");
                             break;
                         case "wseng":
                             SQL_BB_GWEZA.Append(" and hklb='wseng'");

@@ -223,7 +223,7 @@ namespace AppEtbj
                             case "市内县外": where1.Append(" and (djtz.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and djtz.hkdz_dqid  like ''" + currentOperator.dqid.Substring(0, 4) + "%'' and djtz.hkdz_dqid not  like ''" + currentOperator.dqid.Substring(0, 6) + "%'') "); break;
                             case "市外": where1.Append(" and (djtz.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and djtz.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 4) + "%'') "); break;
                             case "省内县外": where1.Append(" and (djtz.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and  djtz.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 6) + "%'')"); break;
-                            case "省内市外": where1.Append(" and ((djtz.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 6) + "%'') or (djtz.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and djtz.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 4) + "%''))"); break;
+                            case "省内市外": where1.Append(" and (djtz.hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and djtz.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 4) + "%'')"); break;
                             case "省外": where1.Append(" and djtz.hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 2) + "%''"); break;
                         }
                     }

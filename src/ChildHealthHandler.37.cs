@@ -121,7 +121,7 @@ namespace AppEtbj
                             strSql.Append(" and (xse.hkdz_dqid like '" + EscapeSql(dqid.Substring(0, 2)) + "%' and  xse.hkdz_dqid not like '" + EscapeSql(dqid.Substring(0, 6)) + "%')");
                             break;
                         case "省内市外":
-                            strSql.Append(" and ((xse.hkdz_dqid like '" + EscapeSql(dqid.Substring(0, 6)) + "%') or (xse.hkdz_dqid like '" + EscapeSql(dqid.Substring(0, 2)) + "%' and xse.hkdz_dqid not like '" + EscapeSql(dqid.Substring(0, 4)) + "%'))");
+                            strSql.Append(" and (xse.hkdz_dqid like '" + EscapeSql(dqid.Substring(0, 2)) + "%' and xse.hkdz_dqid not like '" + EscapeSql(dqid.Substring(0, 4)) + "%')");
                             break;
                         case "省外":
                             strSql.Append(" and xse.hkdz_dqid not like '" + EscapeSql(dqid.Substring(0, 2)) + "%'");

@@ -201,7 +201,7 @@ namespace AppEtbj
                         case "bsws": //本市外市
                             Wtj.Append(" and hklb='bsws'");
                             strSql_glzt.Append(" and hklb='bsws'");
-                            Wbb.Append(" and ((xse.hkdz_dqid like '" + ssdq.Substring(0, 6) + "%') or (xse.hkdz_dqid like '" + ssdq.Substring(0, 2) + "%' and xse.hkdz_dqid not like '" + ssdq.Substring(0, 4) + "%'))");
+                            Wbb.Append(" and (xse.hkdz_dqid like '" + ssdq.Substring(0, 2) + "%' and xse.hkdz_dqid not like '" + ssdq.Substring(0, 4) + "%')");
 
                             break;
                         case "不限": //不限                       

@@ -194,7 +194,7 @@ namespace AppEtbj
                             {
                                 _sb_where1.Append(@" and hklb='bsws'");
                                 _sb_where2.Append(@" and hklb='bsws'");
-                                _sb_where.Append(" and ((xse.hkdz_dqid like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 6)) + "%') or (xse.hkdz_dqid like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 2)) + "%' and xse.hkdz_dqid not like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 4)) + "%'))");
+                                _sb_where.Append(" and (xse.hkdz_dqid like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 2)) + "%' and xse.hkdz_dqid not like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 4)) + "%')");
                                 break;
                             }
                         case "不限":

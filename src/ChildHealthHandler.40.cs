@@ -198,12 +198,12 @@ namespace AppEtbj
                         case "bswx"://本市外县学生
                             strwhere1.Append(" and hklb='bswx'");
                             strwhere.Append(" and hklb='bswx'");
-                            strwhere2.Append(" and (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and xse.hkdz_dqid  like '" + currentOperator.dqid.Substring(0, 4) + "%') and xse.hkdz_dqid not  like '" + currentOperator.dqid.Substring(0, 6) + "%') ");
+                            strwhere2.Append(" and (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and xse.hkdz_dqid  like '" + currentOperator.dqid.Substring(0, 4) + "%' and xse.hkdz_dqid not  like '" + currentOperator.dqid.Substring(0, 6) + "%') ");
                             break;
                         case "bsws"://本市外市学生
                             strwhere1.Append(" and hklb='bsws'");
                             strwhere.Append(" and hklb='bsws'");
-                            strwhere2.Append(" and ((xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 6) + "%') or (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 4) + "%'))");
+                            strwhere2.Append(" and (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 4) + "%')");
                             break;
                     }
 

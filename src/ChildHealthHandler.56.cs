@@ -270,7 +270,7 @@ namespace AppEtbj
                         {
                             case "县内": swhere.Append(" and hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 6) + "%''"); break;
                             case "市内县外": swhere.Append(" and (hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and hkdz_dqid  like ''" + currentOperator.dqid.Substring(0, 4) + "%'' and hkdz_dqid not  like ''" + currentOperator.dqid.Substring(0, 6) + "%'') "); break;
-                            case "省内市外": swhere.Append(" and ((hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 6) + "%'') or (hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 4) + "%''))"); break;
+                            case "省内市外": swhere.Append(" and (hkdz_dqid like ''" + currentOperator.dqid.Substring(0, 2) + "%'' and hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 4) + "%'')"); break;
                             case "省外": swhere.Append(" and hkdz_dqid not like ''" + currentOperator.dqid.Substring(0, 2) + "%''"); break;
                         }
                     }

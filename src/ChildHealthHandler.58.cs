@@ -169,7 +169,7 @@ namespace AppEtbj
                     case "bsws":
                         _tjtj1.Append(" and hklb='bsws'");
                         _tjtj2.Append(" and hklb='bsws'");
-                        _tjtj.Append(" and ((xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 6) + "%') or (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 4) + "%'))");
+                        _tjtj.Append(" and (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 2) + "%' and xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 4) + "%')");
                         break;
                     case "不限":
                         _tjtj1.Append(" and hklb='all'");

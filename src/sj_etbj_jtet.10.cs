@@ -260,11 +260,10 @@ namespace AppEtbj
                             break;
 
                         case "省内市外":
-                            // This matches the operator's own county, or the operator's province
-                            // outside the operator's city.
-                            sjxx7 += " and ((xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0, 6) + "%') or (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0,
+                            // This matches the operator's province outside the operator's city.
+                            sjxx7 += " and (xse.hkdz_dqid like '" + currentOperator.dqid.Substring(0,
                                       2) +
-                                        "%' and xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 4) + "%'))";
+                                        "%' and xse.hkdz_dqid not like '" + currentOperator.dqid.Substring(0, 4) + "%')";
                             break;
 
                         #endregion
