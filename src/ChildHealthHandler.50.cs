@@ -215,7 +215,7 @@ namespace AppEtbj
                      ".dbo.sj_etzqfz_zlcy_etznfz etznfz inner join " + DbHelper._ET + ".dbo.sj_et_xse xse on etznfz.etid=xse.etid " +
                      " inner join " + DbHelper._ET + ".dbo.sj_etbj_jbzl jbzl on jbzl.etid=xse.etid and jbzl.zt=0 ";
                     fldName = "xse.xm,xse.xb,xse.mq_xm,xse.fq_xm,jbzl.zc,etznfz.* ";
-                    ds = JImportData.JGetDataSet("pcxm.pcid", tblName, fldName, rowStart, rowEnd, "rq", "desc", strWhere.ToString());
+                    ds = JImportData.JGetDataSet("etznfz.pcid", tblName, fldName, rowStart, rowEnd, "rq", "desc", strWhere.ToString());
                     ds.Dispose();
 
                     _json.Append(JString.DataTableToDataGrid(ds.Tables[0], 0, ds.Tables[0].Rows.Count));
