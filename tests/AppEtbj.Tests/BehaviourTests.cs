@@ -33,6 +33,19 @@ namespace AppEtbj.Tests
         }
 
         [Fact]
+        public void ScoreAssessmentLeavesNotApplicableItemsOutOfTheAverage()
+        {
+            SaveChild("c1204", "2022-03-15", "2022-04-01");
+            DbHelper.ExecuteSql("delete from dm_etzqfz_qzcm where lbid='t12b'; insert into dm_etzqfz_qzcm (lbid,yhid,v1_pjz,v2_pjz,v3_pjz,v4_pjz,v5_pjz,v6_pjz,v7_pjz,v8_pjz,v9_pjz,zt) values ('t12b','1',3,3,3,3,3,3,3,3,3,0)");
+            string items = U("[{\"xh\":1,\"lb\":\"L1\",\"dm\":\"v1\",\"mc\":\"q1\",\"bsy\":\"false\",\"jg\":\"\",\"pf\":3},{\"xh\":2,\"lb\":\"L2\",\"dm\":\"v1\",\"mc\":\"q2\",\"bsy\":\"true\",\"jg\":\"\",\"pf\":4}]");
+            Assert.Equal("200", Code("action=qzcpSave&etid=c1204&rq=2024-05-01&lbdm=qzlby1_3&pcys=1001&pcdwid=3301001&wb=true&data=" + items));
+            string pcid = Last("sj_etzqfz_rgcy_qzlb", "c1204");
+            Assert.Equal("200", Code("action=ScoreAssessment&pcid=" + pcid + "&lbid=t12b"));
+            Assert.Equal(3.00m, Convert.ToDecimal(Single("select v1_jg from sj_etzqfz_rgcy_qzlb where pcid='" + pcid + "'")));
+            Assert.Equal(3.00m, (decimal)Chh("action=ScoreAssessment&lbid=t12b&data=" + items)["data"]["v1_jg"]);
+        }
+
+        [Fact]
         public void SocialAbilityKeepsTheHeightAndLearningDifficultiesAreSaved()
         {
             SaveChild("c1202", "2016-05-10", "2016-06-01");
@@ -63,6 +76,14 @@ namespace AppEtbj.Tests
             Assert.Equal("200", Code("action=SaveAssessment&etid=c1203&rq=2024-05-01&jf_gj=1&jf_jw=2&jf_yd=0&jf_yy=1&jf_zg=0&zjf=4&pcys=1001&pcdwid=3301001&data="
                 + U("[{\"mxid\":\"\",\"smxgwtid\":\"w1\",\"xh\":1,\"qz_z\":1,\"df\":1,\"lbdm\":\"mchat\"},{\"mxid\":\"\",\"smxgwtid\":\"w3\",\"xh\":2,\"qz_z\":0,\"df\":0,\"lbdm\":\"mchat\"}]")));
             Assert.Equal("200", Code("action=gdzxdRead&pcid=" + (string)Single("select max(pcid) from sj_etzqfz_xwpd_gdz where etid='c1203'")));
+        }
+
+        [Fact]
+        public void McHatTakesAnEmptyPartScoreAndTheUnitGivenAsPcdw()
+        {
+            SaveChild("c1205", "2022-03-15", "2022-04-01");
+            Assert.Equal("200", Code("action=SaveAssessment&etid=c1205&rq=2024-05-01&jf_gj=&jf_jw=2&zjf=4&pcdw=3301001"));
+            Assert.Equal("0|市妇幼保健院", Single("select jf_gj || '|' || pcdw from sj_etzqfz_xwpd_gdz where etid='c1205'"));
         }
 
         [Theory]

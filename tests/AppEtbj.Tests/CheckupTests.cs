@@ -32,6 +32,19 @@ namespace AppEtbj.Tests
         }
 
         [Fact]
+        public void JkjcSaveTakesEmptyFieldsAndAddsTheMissingDietAndScreeningRowsOnEdit()
+        {
+            Pages.SaveChild("c405", "2024-03-15", "2024-04-01");
+            string save = "action=jkjcSave&etid=c405&rq=2025-01-20&tz=8.5&sc=72&jcdwid=3301001&jcysid=1001";
+            Assert.Equal("200", (string)Chh(save + "&wg_sl_zuo=&wg_sl_you=")["code"]);
+            string tjid = (string)Pages.Single("select tjid from sj_etbj_jkjc where etid='c405'");
+            DbHelper.ExecuteSql("delete from sj_etbj_tj_wyzt where tjid='" + tjid + "'");
+            Assert.Equal("200", (string)Chh(save + "&tjid=" + tjid + "&tgfypj=" + U("正常") + "&mr=" + U("母乳") + "&pc_mc=" + U("第一次"))["code"]);
+            Assert.Equal(1, Pages.Single("select count(*) from sj_etbj_tj_wyzt where tjid='" + tjid + "'"));
+            Assert.Equal(1, Pages.Single("select count(*) from sj_et_slsc where dybid='" + tjid + "' and zt=0"));
+        }
+
+        [Fact]
         public void TheReportsOfACheckupShowItsValuesAndStandards()
         {
             Pages.SaveChild("c402", "2024-03-15", "2024-04-01");
@@ -68,6 +81,21 @@ namespace AppEtbj.Tests
             DbHelper.ExecuteSql("delete from sj_user_zxyy where yyid='t4y'; insert into sj_user_zxyy (yyid,yhid,dwid,ksid,yy_xmlx,rq,xm,zt) values ('t4y','1','3301001','01','个人','2025-05-01','王','0')");
             Assert.Equal("200", (string)Chh("action=QueryAppointments&yy_xmlx=" + U("个人"))["code"]);
             Assert.Equal("400", (string)Chh("action=QueryAppointments&yy_xmlx=" + U("个人") + "&yy_xmmc=none")["code"]);
+        }
+
+        [Fact]
+        public void BrowseExamRecordsListsAGroupCareRecordOnceAndFiltersItByHouseholdAndFactor()
+        {
+            Pages.SaveChild("c406", "2024-03-15", "2024-04-01");
+            DbHelper.ExecuteSql("insert into sj_jtet_kb_ettj (sjid,yhid,etid,bxhj,zt) values ('t4tj','1','c406',1,0);"
+                + " insert into sj_etbj_gweza (gwezaid,yhid,dwid,etid,dyb,dybid,jdrq,ja,zt) values ('t4za','1','3301001','c406','sj_jtet_kb_ettj','t4tj','2025-01-20',0,0);"
+                + " insert into sj_etbj_gweza_gwys (sjid,yhid,gwezaid,gwys,gwys_mx,zt) values ('t4ys','1','t4za','早产','早产儿',0); update sj_et_xse set hjfl='户籍' where etid='c406'");
+            string browse = "action=BrowseExamRecords&page=1&rows=10&xm=" + U("儿童c406");
+            var all = Chh(browse);
+            Assert.Equal(1, (int)all["data"]["total"]);
+            Assert.Single((JArray)all["data"]["rows"]);
+            Assert.Equal(1, (int)Chh(browse + "&ly=" + U("集体儿童") + "&bxhj=" + U("是"))["data"]["total"]);
+            Assert.Equal(1, (int)Chh(browse + "&gwys=" + U("早产"))["data"]["total"]);
         }
 
         [Theory]

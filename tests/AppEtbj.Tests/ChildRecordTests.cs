@@ -53,6 +53,21 @@ namespace AppEtbj.Tests
         }
 
         [Fact]
+        public void ReissueCardRefusesAnUnknownChild()
+        {
+            Assert.Equal("400", (string)Chh("action=ReissueCard&etid=none&kh=K318")["code"]);
+            Assert.Equal(0, Pages.Single("select count(*) from sj_fybj_kxx where kh='K318'"));
+        }
+
+        [Fact]
+        public void SearchChildrenFindsARegisteredChildOfTheCityOutsideTheCounty()
+        {
+            Pages.SaveChild("c318", "2024-03-15", "2024-04-01");
+            DbHelper.ExecuteSql("update sj_et_xse set hkdz_dqid='330102' where etid='c318'");
+            Assert.Equal(1, (int)Chh("action=SearchChildren&lx=wjdetcx&hklb=" + U("市内县外") + "&xm=" + U("儿童c318"))["data"]["total"]);
+        }
+
+        [Fact]
         public void ATransferRecordIsSavedListedReadAndAccepted()
         {
             Pages.SaveChild("c304", "2024-03-15", "2024-04-01");
@@ -90,6 +105,14 @@ namespace AppEtbj.Tests
         }
 
         [Fact]
+        public void ZcSaveToAnUnknownUnitFailsAndSavesNothing()
+        {
+            Pages.SaveChild("c319", "2024-03-15", "2024-04-01");
+            Assert.Equal("400", (string)Chh("action=zcSave&etid=c319&lx=zc&zc_arrdqid=330100&zcrq=2024-05-01&zcdwid=none&zcysid=1001&zcyy=" + U("搬家"))["code"]);
+            Assert.Equal(0, Pages.Single("select count(*) from sj_etbj_zcjl where etid='c319'"));
+        }
+
+        [Fact]
         public void AHomeVisitIsSavedOnceADayReadListedAndDeleted()
         {
             string born = DateTime.Today.AddDays(-10).ToString("yyyy-MM-dd"), visit = DateTime.Today.AddDays(-2).ToString("yyyy-MM-dd");
@@ -102,6 +125,14 @@ namespace AppEtbj.Tests
             Assert.Equal(1, (int)Chh("action=JtfsGrid&page=1&rows=10&xm=" + U("儿童c308"))["data"]["total"]);
             Assert.Equal("200", (string)Chh("action=jtfsDelete&etid=c308&sjid=" + sjid)["code"]);
             Assert.Equal(1, Convert.ToInt32(Pages.Single("select zt from sj_et_jtfs where sjid='" + sjid + "'")));
+        }
+
+        [Fact]
+        public void AHomeVisitIsSavedWithoutANewbornScreeningAnswer()
+        {
+            Pages.SaveChild("c320", DateTime.Today.AddDays(-10).ToString("yyyy-MM-dd"), DateTime.Today.AddDays(-5).ToString("yyyy-MM-dd"));
+            Assert.Equal("200", (string)Chh("action=JtfsSave&etid=c320&fsrq=" + DateTime.Today.AddDays(-2).ToString("yyyy-MM-dd") + "&tz=3.5&fsys=1001&fsdwid=3301001&fsfs_mc=" + U("入户"))["code"]);
+            Assert.Equal(1, Pages.Single("select count(*) from sj_et_jtfs where etid='c320'"));
         }
 
         [Fact]

@@ -66,6 +66,14 @@ namespace AppEtbj.Tests
             Assert.Contains("346", report["data"].ToString());
         }
 
+        [Fact]
+        public void SwdjSaveDoesNotOverwriteTheFoodOfAnotherUnit()
+        {
+            DbHelper.ExecuteSql("delete from sj_yyfx_sw where jcswid='t10ow'; insert into sj_yyfx_sw (jcswid,yhid,dwid,jcdjid,swid,swmc,sz,zt) values ('t10ow','1','3301099','t10d','f9','x',10,0)");
+            Assert.Equal("400", Code("action=swdjSave&jcswid=t10ow&swid=f1&sz=99&cb=" + U("午餐") + "&swmc=" + U("大米")));
+            Assert.Equal(10m, Convert.ToDecimal(Single("select sz from sj_yyfx_sw where jcswid='t10ow'")));
+        }
+
         [Theory]
         [InlineData("action=GetSurveyGrid&page=1&pageSize=20&gsdwid=3301001&jcdwid=3301001")]
         [InlineData("action=ChildSurveyGrid&page=1")]

@@ -73,6 +73,18 @@ namespace AppEtbj.Tests
         }
 
         [Fact]
+        public void ServiceItemsSavedAgainKeepTheExistingItemAndAddTheNewOne()
+        {
+            SaveChild("c606", "2024-03-15", "2024-04-01");
+            string save = "action=fwxmSave&etid=c606&sjbid=t606&sjb=sj_etbj_tj&fwlb=" + U("体检") + "&data=";
+            string item = "{\"sjid\":\"SJID\",\"nl\":\"6\",\"nldw\":\"月\",\"xmid\":\"f1\",\"sd\":\"6\",\"xh\":\"1\",\"mc\":\"体格检查\",\"jf\":\"12.5\",\"bfxm\":\"0\",\"zfxm\":\"1\"}";
+            Assert.Equal("200", (string)Chh(save + U("[" + item.Replace("SJID", "") + "]"))["code"]);
+            string sjid = (string)Single("select sjid from sj_etbj_fwxm where etid='c606'");
+            Assert.Equal("200", (string)Chh(save + U("[" + item.Replace("SJID", sjid) + "," + item.Replace("SJID", "").Replace("f1", "f2").Replace("12.5", "8") + "]"))["code"]);
+            Assert.Equal(20.5m, Convert.ToDecimal(Single("select sum(jf) from sj_etbj_fwxm where etid='c606'")));
+        }
+
+        [Fact]
         public void ASleepQuestionnaireIsSaved()
         {
             SaveChild("c605", "2024-03-15", "2024-04-01");
