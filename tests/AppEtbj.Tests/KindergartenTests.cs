@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using JDBGeneral;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using static AppEtbj.Tests.KindergartenTests;
@@ -54,6 +55,30 @@ namespace AppEtbj.Tests
         }
 
         [Fact]
+        public void AnOperatorWhoMayOnlyBrowseCannotDeleteExamsOrKindergartensNorAddStaffExams()
+        {
+            DbHelper.ExecuteSql("insert into dm_xtgl_czy (czyid,yhid,dwid,xm,mc,ryid,lxdh) values ('1002','1','3301001','只读','ro','1002','') on conflict do nothing;"
+                + " insert into dm_xtgl_czyqx (yhid,czyid,bm,czfs) values ('1','1002','sj_etbj_jtet_rytj','browse'),('1','1002','sj_jtet_yey','browse');"
+                + " insert into sj_jtet_kb_ettj (sjid,yhid,dwid,etid,zt) values ('k13e1','1','3301001','k1310',0); insert into sj_jtet_yey (yeyid,yhid,dwid,mc,zt) values ('k13y1','1','3301001','园K13y1',0)");
+            string browser = "czyid=1002&czy_ksid=01&action=";
+            Assert.Equal("没有sj_etbj_jtet_rytj的delete权限", (string)Json("sj_etbj_jtet", browser + "DeleteTjzl&etid=k1310&sjid=k13e1")["msg"]);
+            Assert.Equal("没有sj_jtet_yey的delete权限", (string)Json("sj_etbj_jtet", browser + "tyyglDelete&yeyid=k13y1")["msg"]);
+            Assert.Equal("没有sj_etbj_jtet_jstj的add权限", (string)Json("sj_etbj_jtet", browser + "JstjSave&nf=2026&yeyid=k13y1&xm=" + U("教师K戊"))["msg"]);
+            Assert.Equal(0, Convert.ToInt32(Single("select zt from sj_jtet_kb_ettj where sjid='k13e1'")));
+            Assert.Equal(0, Convert.ToInt32(Single("select zt from sj_jtet_yey where yeyid='k13y1'")));
+        }
+
+        [Fact]
+        public void KindergartensAndStaffExamsOfAnotherUnitAreNotOverwritten()
+        {
+            DbHelper.ExecuteSql("insert into sj_jtet_yey (yeyid,yhid,dwid,mc,zt) values ('k13y2','1','other','园K13y2',0); insert into sj_jtet_jstj (sjid,yhid,dwid,yeyid,xm,zt) values ('k13j2','1','other','k13y2','教师K丙',0)");
+            Assert.Equal("非本单位数据不能修改！", Code("action=TyyglSave&lb=tyjggl&yeyid=k13y2&gsd_arrdqid=330100&mc=" + U("园K13z")));
+            Assert.Equal("非本单位数据不能修改！", Code("action=JstjSave&sjid=k13j2&nf=2026&yeyid=k13y2&tjrq=2026-11-01&xm=" + U("教师K丁") + "&jcjg=" + U("合格")));
+            Assert.Equal("园K13y2", Single("select mc from sj_jtet_yey where yeyid='k13y2'"));
+            Assert.Equal("教师K丙", Single("select xm from sj_jtet_jstj where sjid='k13j2'"));
+        }
+
+        [Fact]
         public void ClassesArePlannedOnceAYearAndPupilsAreEnrolledListedAndMovedToAnotherKindergarten()
         {
             string y1 = NewKindergarten("园K13c"), y2 = NewKindergarten("园K13d");
@@ -91,6 +116,19 @@ namespace AppEtbj.Tests
             Assert.Equal("200", Code("action=tjzlPrint&etid=k1303&lb=" + U("入园体检") + "&sjid=" + sjid));
             Assert.Equal("200", Code("action=DeleteTjzl&etid=k1303&lb=" + U("入园体检") + "&sjid=" + sjid));
             Assert.Equal(1, Convert.ToInt32(Single("select zt from sj_jtet_kb_ettj where sjid='" + sjid + "'")));
+        }
+
+        [Fact]
+        public void ExamsOfAClassAreNumberedInTurnPastNine()
+        {
+            string y = NewKindergarten("园K13g");
+            Assert.Equal("200", Code("action=yeyBjbuild&yeyid=" + y));
+            string bjid = ClassOf(y, "小班");
+            Enrol("k1304", bjid);
+            DbHelper.ExecuteSql("insert into sj_jtet_kb_ettj (sjid,yhid,bjid,bjxh,zt) values " + string.Join(",", Enumerable.Range(1, 8).Select(n => "('k13n" + n + "','1','" + bjid + "','0" + n + "',0)")));
+            foreach (string day in new[] { "10", "11", "12" })
+                Assert.Equal("200", Code("action=tjsjSave&etid=k1304&lb=" + U("在园体检") + "&tjrq=2026-10-" + day + "&nf=2026&jj=" + U("秋季") + "&yeyid=" + y + "&bjmc=" + bjid + "&tz=18.5&jcjg=" + U("未见异常") + "&jcys_zj=" + U("医生K") + "&jcdwid=3301001"));
+            Assert.Equal(new[] { "09", "10", "11" }, DbHelper.Query("select bjxh from sj_jtet_kb_ettj where etid='k1304' order by tjrq").Tables[0].Rows.Cast<System.Data.DataRow>().Select(r => (string)r[0]));
         }
 
         [Fact]
@@ -139,11 +177,13 @@ namespace AppEtbj.Tests
         [Theory]
         [InlineData("tjbgdSearch&dqid=330100&tjrq=2026-10-01,2026-10-31")]
         [InlineData("tjtjbSearch&tjlb=在园体检&bh=1班&kh=1")]
+        [InlineData("tjtjbSearch&tjlb=在园体检&pxfs=按幼儿园+班级+年龄")]
         [InlineData("QueryReport&ff=sc&nf=2026&sjly=在园体检&nl=7岁以下儿童&dqid=330100&hklb=bxian")]
         [InlineData("GetBasicListJson&bbnf=2026&sjly=在园体检&bblx=按幼儿园统计&hklb=bxian&nl=7岁以下儿童")]
         [InlineData("BuildSummaryGrid&ff=生成&bblx=nbb&nf=2026&sjly=在园体检")]
         [InlineData("QueryVisionHealth&ly=在园体检&nf=2026")]
         [InlineData("GetHealthExamReport&ly=在园体检&nf=2026&tjfs=按班级")]
+        [InlineData("GetHealthExamReport&ly=在园体检&nf=2026")]
         [InlineData("yeytjfxbg&type=评价&nf=2026")]
         [InlineData("GetExamStatistics&tjlb=在园体检&nf=2026&tjrq=2026-10-01,2026-10-31&yey_gsdqid=330100")]
         [InlineData("readJtet&etid=k1401&lb=在园体检")]
@@ -179,6 +219,15 @@ namespace AppEtbj.Tests
             Assert.Equal("200", Code("action=updateSingle&sjid=" + sjid + "&bblb=tysqtmx&column=jbqk_bs&value=4"));
             Assert.Equal("200", Code("action=tyglnbb&lx=lock&bblb=tyyjbqk&data=" + U("[{\"sjid\":\"" + sjid + "\"}]")));
             Assert.Contains("已锁定", (string)J("action=updateSingle&sjid=" + sjid + "&bblb=tyyjbqk&column=jbqk_bs&value=5")["msg"]);
+        }
+
+        [Fact]
+        public void YearlyKindergartenReportsSumTheHeadcountRowsOfAnAgeBand()
+        {
+            string y = Kindergarten();
+            DbHelper.ExecuteSql("insert into sj_etbj_bb_jbqd (sjid,yhid,nf,ss,hklb,ywlb,yjrs,zt) values ('k14q1','1','2030','3-4','all','在园体检',3,0),('k14q2','1','2030','3-4','all','在园体检',4,0)");
+            JObject made = (JObject)J("action=tyglnbb&lx=sc&bblb=tysqtmx&nf=2030&gsd_dqid=330100")["data"];
+            Assert.Equal(7, (int)made["b1"]["rows"].Single(r => (string)r["yeyid"] == y)["jbqk_ets_34"]);
         }
     }
 }

@@ -54,6 +54,13 @@ namespace AppEtbj.Tests
         }
 
         [Fact]
+        public void ACardBothSuspectedAndConfirmedReadsAsConfirmed()
+        {
+            DbHelper.ExecuteSql("insert into sj_xsesc_cxk (xkid,yhid,dwid,etid,xm,jcjl,kyyx,qzyx,zt) values ('n15k7','1','3301001','n1507','王宝','确诊阳性',1,1,0)");
+            Assert.Equal("确诊阳性儿", (string)X("action=readsyjg&xkid=n15k7")["data"]["shjg"]);
+        }
+
+        [Fact]
         public void AnUnqualifiedCardIsRegisteredOnceAndThenUpdated()
         {
             Assert.Equal("200", Code(Card("n1503", "&sybh=261213003&xbdx=6-8mm")));
@@ -86,6 +93,40 @@ namespace AppEtbj.Tests
         }
 
         [Fact]
+        public void StatisticsOfARegionCoverEveryUnitWhenNoneIsChosen()
+        {
+            DbHelper.ExecuteSql("insert into sj_xsesc_cxk (xkid,yhid,dwid,etid,cxdwid,xklx,zt) values ('n15k6','1','3301001','n1506','3301001','初采',0);"
+                + "insert into sj_xsesc_yxeza (zaid,yhid,dwid,etid,jdyyid,zt) values ('n15z6','1','3301001','n1506','3301001',0)");
+            Assert.NotEmpty(X("action=QueryCardStatistics&tjlx=dz&dqid=330100")["data"]["rows"]);
+            Assert.NotEmpty(X("action=GetScreeningStatistics&dqid=330100")["data"]["rows"]);
+        }
+
+        [Fact]
+        public void VisitsOfAnotherUnitOrAnotherVisitorAreNotEdited()
+        {
+            DbHelper.ExecuteSql("insert into sj_xsesc_sfdj (sfid,yhid,dwid,xkid,sflx,sffs,sfqk,sfysid,sfrq,zt) values ('n15s1','1','other','n15x1','阳性儿随访','电话','已通知','1001','2026-12-01',0),"
+                + "('n15s2','1','3301001','n15x1','阳性儿随访','电话','已通知','1099','2026-12-01',0)");
+            string visit = "&sflx=" + U("阳性儿随访") + "&sffs=" + U("上门") + "&sfqk=" + U("已复查") + "&sfrq=2026-12-02&sfysid=1001&sfid=";
+            foreach (string action in new[] { "yxeSfjlSaveCallBack&zaid=n15x1", "sfjlSaveCallBack&xkid=n15x1" })
+            {
+                Assert.Equal("非本单位数据不能修改！", Code("action=" + action + visit + "n15s1"));
+                Assert.Equal("非当前操作员录入数据不能更改！", Code("action=" + action + visit + "n15s2"));
+            }
+            Assert.Equal(2, System.Convert.ToInt32(Single("select count(*) from sj_xsesc_sfdj where sfid in ('n15s1','n15s2') and sffs='电话'")));
+        }
+
+        [Fact]
+        public void CasesAndCardsEnteredByAnotherPersonAreNotEdited()
+        {
+            DbHelper.ExecuteSql("insert into sj_xsesc_yxeza (zaid,yhid,dwid,etid,xm,jdyyid,jdrq,jdysid,ja,zt) values ('n15z9','1','3301001','n1509','李宝','3301001','2026-12-12','1099',0,0);"
+                + "insert into sj_xsesc_cxk (xkid,yhid,dwid,etid,xm,lrysid,zt) values ('n15k9','1','3301001','n1509','李宝','1099',0)");
+            Assert.Equal("非当前操作员录入数据不能更改！", Code("action=yxezaSaveCallBack&zaid=n15z9&etid=n1509&xm=" + U("张宝") + "&xb=" + U("女") + "&csrq=2026-12-10&jdrq=2026-12-12&mq_sfz_hm=330102199001011234&fq_sfz_hm=330102198801011235&pku=12.5&jcjl=" + U("可疑阳性")));
+            Assert.Equal("非当前操作员录入数据不能更改！", Code(Card("n1509", "&xkid=n15k9&sybh=261213009&xbdx=6-8mm")));
+            Assert.Equal("李宝", Single("select xm from sj_xsesc_yxeza where zaid='n15z9'"));
+            Assert.Equal("李宝", Single("select xm from sj_xsesc_cxk where xkid='n15k9'"));
+        }
+
+        [Fact]
         public void AuditedSuspectCardsAreLoggedCardByCardAndNotifyTheOperator()
         {
             var xkids = new string[2];
@@ -109,6 +150,15 @@ namespace AppEtbj.Tests
             JObject tips = (JObject)X("action=swzxDataLoad&type=tzxxdata")["data"];
             Assert.Contains(tips["tipsdata"], t => (string)t["lx"] == "dfc" && (int)t["dfcs"] >= 2);
             Assert.Equal(2, ((JArray)tips["msgdata"]).Count(m => ((string)m["nr"]).EndsWith("为可疑阳性儿,请通知召回复采") && xkids.Contains((string)m["dybid"])));
+        }
+
+        [Fact]
+        public void LabBatchesAreClearedOnlyWithTheEditRight()
+        {
+            DbHelper.ExecuteSql("insert into dm_xtgl_czy (czyid,yhid,dwid,xm,mc,ryid,lxdh) values ('1002','1','3301001','只读','ro','1002','') on conflict do nothing;"
+                + "insert into sj_xsesc_syxk (syid,yhid,xkid,pch,zt) values ('n15y1','1','n15k8','P1508',0)");
+            Assert.Equal("没有sj_xsesc_syxk的edit权限", (string)Json("sj_etbj_xsesc", "czyid=1002&czy_ksid=01&action=syxkSave&lx=pcsc&pch=P1508")["msg"]);
+            Assert.Equal("P1508", Single("select pch from sj_xsesc_syxk where syid='n15y1'"));
         }
     }
 }
