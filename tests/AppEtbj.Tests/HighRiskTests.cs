@@ -56,6 +56,16 @@ namespace AppEtbj.Tests
         }
 
         [Fact]
+        public void AnAppointmentNoticeIsDeletedAndDeletingAMissingFollowUpIsRefused()
+        {
+            SaveChild("c809", "2024-03-15", "2024-04-01");
+            DbHelper.ExecuteSql("insert into sj_etbj_yytz (sjid,yhid,etid,dwid,zt) values ('t809','1','c809','3301001',0)");
+            Assert.Equal("200", Code("action=gwsfDelete&etid=c809&sjid=t809&lx=yytz"));
+            Assert.Equal(1, Convert.ToInt32(Single("select zt from sj_etbj_yytz where sjid='t809'")));
+            Assert.Equal("数据删除失败，未找到该数据", (string)Chh("action=gwsfDelete&etid=c809&sjid=t809x&lx=gwesf")["msg"]);
+        }
+
+        [Fact]
         public void AReferralIsReviewedReceivedAndReturnedOnce()
         {
             string g = NewCase("c803", "发育迟缓");
@@ -91,6 +101,28 @@ namespace AppEtbj.Tests
             Assert.Equal("200", Code("action=DeleteXyGwedaFz&zaid=" + za + "&fzid=" + f));
             Assert.Equal("200", Code("action=DeleteXyGwedaZa&zaid=" + za));
             Assert.Equal(1, Convert.ToInt32(Single("select zt from sj_etbj_za_gwe where zaid='" + za + "'")));
+        }
+
+        [Fact]
+        public void ASpecialCaseAndItsFollowUpMarkAFindingAbnormalOnlyWhenTheFormSaysSo()
+        {
+            SaveChild("c807", "2024-03-15", "2024-04-01");
+            Assert.Equal("200", Code("action=SaveXyGweda&etid=c807&jdrq=2026-12-05&jddwid=3301001&jdys=1001&scsj=2026-12-04&scdwid=3301001&scys=1001&hd_shts=3&gwfj_jb=2"
+                + "&gwejd=" + U("高危儿立案") + "&zhg=" + U("存在") + "&gwys=" + U("肌张力异常") + "&lybsc_stjc_sfy_yc=" + U("是")));
+            string za = (string)Single("select zaid from sj_etbj_za_gwe where etid='c807'");
+            Assert.Equal("1|0", Single("select lybsc_stjc_sfy_yc || '|' || lybsc_stjc_tfy_yc from sj_etbj_za_gwe where zaid='" + za + "'"));
+            Assert.Equal("200", Code("action=SaveXyGwedaFz&etid=c807&zaid=" + za + "&fzrq=2026-12-06&fzdwid=3301001&fzys=1001&tz=9.5&sc=80.2&tgfypj=" + U("正常") + "&lybsc_stjc_tfy_yc=" + U("是")));
+            Assert.Equal("0|1", Single("select lybsc_stjc_sfy_yc || '|' || lybsc_stjc_tfy_yc from sj_etbj_za_gwefz where zaid='" + za + "'"));
+        }
+
+        [Fact]
+        public void ACheckupWithMalformationAndHeartDiseaseOpensOneMalformationCase()
+        {
+            SaveChild("c808", "2024-03-15", "2024-04-01");
+            Assert.Equal("200", Code("action=jkjcSave&etid=c808&rq=2025-01-20&tz=8.5&sc=72&jcdwid=3301001&jcysid=1001&tgfypj=" + U("正常") + "&jb_qt_mx=" + U("先天畸形,心血管疾病")));
+            string tjid = (string)Single("select tjid from sj_etbj_jkjc where etid='c808'");
+            Assert.Equal("200", Code("action=SaveGweza&tjid=" + tjid));
+            Assert.Equal(1, Convert.ToInt32(Single("select count(*) from sj_etbj_zae where etid='c808' and lb='jxe'")));
         }
 
         [Fact]

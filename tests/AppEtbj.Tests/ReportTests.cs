@@ -44,12 +44,44 @@ namespace AppEtbj.Tests
         }
 
         [Fact]
+        public void AnAssessmentYearReportIsSavedAndListedForUnitsChosenInEitherUnitList()
+        {
+            DbHelper.ExecuteSql("insert into dm_xtgl_xzdq (dqid,yhid,dqmc,dqfhmc,xzdqid) select '330103','1','下城区','浙江省杭州市下城区','330103' where not exists (select 1 from dm_xtgl_xzdq where dqid='330103')");
+            Assert.Equal("200", Code("action=SaveReportRecords&bblx=khnbb&bbnf=2018&tjfs=dw&sjly=jkjc&hklb=bxian&ja=" + U("不限") + "&data="
+                + U("[{\"xzdqid\":\"330103\",\"dqid\":\"u906a\",\"ss\":\"5-6\",\"yjrs\":2},{\"xzdqid\":\"330103\",\"dqid\":\"u906b\",\"ss\":\"6-7\",\"yjrs\":3}]")));
+            var list = Chh("action=QueryReportList&bblx=nbb&bbnf=2018&sjly=jkjc&hklb=bxian&dqid=330103&tjfs=dw&ja=" + U("不限") + "&xqdw=" + U("[]") + "&qxdw=" + U("[{\"value\":\"u906b\"}]"))["data"]["jbqdList"];
+            Assert.Equal("u906b", (string)Assert.Single(list)["dqid"]);
+        }
+
+        [Fact]
+        public void TheScreeningReportRatesCariesFromDefectsInFractionsAndListsRowsOfAnySource()
+        {
+            foreach (string etid in new[] { "c907", "c908" })
+            {
+                SaveChild(etid, "2021-03-15", "2021-04-01");
+                Chh("action=jkjcSave&etid=" + etid + "&rq=2022-06-01&tz=10&sc=78&jcdwid=3301001&jcysid=1001&tgfypj=" + U("正常"));
+            }
+            DbHelper.ExecuteSql("update sj_et_xse set gsdwid='3301907' where etid in ('c907','c908'); update sj_etbj_jkjc set qdsj='龋齿' where etid='c907'");
+            var rows = Chh("action=BuildReportJson&ff=sc&bblx=nbb&bbnf=2022&dqid=330100&tjfs=dw&sjly=jkjc")["data"]["rows"];
+            Assert.Equal(50m, (decimal)Assert.Single(rows, r => (string)r["dqid"] == "3301907")["qcl"]);
+            Assert.Equal("200", Code("action=BuildReportJson&ff=cx&bblx=nbb&bbnf=2022&dqid=330100&tjfs=dw&hklb=bxian"));
+        }
+
+        [Fact]
         public void AUnitCountIsSavedOnceUnderTheHouseholdCategoryItsReportsAskFor()
         {
             string save = "action=ProcessReportRequest&bblx=nbb&bbnf=2023&hklb=" + U("不限") + "&type=" + U("数据生成") + "&ff=" + U("数据保存") + "&data=" + U("[{\"sjid\":\"\",\"dqid\":\"3301001\",\"hj\":1}]");
             Assert.Equal("200", Code(save));
             Assert.Equal("200", Code(save));
             Assert.Equal("all", Single("select string_agg(hklb, ',') from sj_etbj_bb_ets where nf='2023'"));
+        }
+
+        [Fact]
+        public void AUnitCountBatchSavesEveryUnit()
+        {
+            string data = "[{\"sjid\":\"\",\"dqid\":\"3301908\",\"hj\":1},{\"sjid\":\"\",\"dqid\":\"3301909\",\"hj\":2}]";
+            Assert.Equal("200", Code("action=ProcessReportRequest&bblx=nbb&bbnf=2017&hklb=" + U("不限") + "&type=" + U("数据生成") + "&ff=" + U("数据保存") + "&data=" + U(data)));
+            Assert.Equal("3301908,3301909", Single("select string_agg(dqid, ',' order by dqid) from sj_etbj_bb_ets where nf='2017'"));
         }
 
         [Fact]
@@ -60,6 +92,29 @@ namespace AppEtbj.Tests
             Chh("action=jkjcSave&etid=c902&rq=2024-06-01&tz=12&sc=88&jcdwid=3301001&jcysid=1001&tgfypj=" + U("正常"));
             var rows = Chh("action=ProcessReportRequest2&bbnf=2024&rq2=2024-12-31&tjfs=cun&gsd_arrdqid=330100&hklb=bxian&etlb=all&type=" + U("数据生成") + "&ff=" + U("数据生成"))["data"]["rows"];
             Assert.Single(rows, r => (string)r["yyid"] == "3301001");
+        }
+
+        [Fact]
+        public void TheHighRiskReportKeepsToBothDatesAndCountsRicketsApartFromOtherFactors()
+        {
+            SaveChild("c904", "2020-11-15", "2020-12-01");
+            Assert.Equal("200", Code("action=SaveGweda&etid=c904&jdrq=2021-03-10&jdys=1001&jddwid=3301001&glys=1001&dqgljgid=3301001&fxsj=2021-03-10&fxdwid=3301001&fxys=1001"
+                + "&yslb=" + U("Ⅱ类") + "&gwys=" + U("佝偻病活动期") + "&dqgljb=" + U("市地州级") + "&zhg=" + U("存在")));
+            string build = "action=BuildReportResponse&bbnf=" + DateTime.Now.Year + "&gsd_arrdqid=330100&tjfs=dw&ff=" + U("数据生成") + "&rq1=2021-03-01&rq2=";
+            var row = Chh(build + "2021-03-31")["data"]["rows"][0];
+            Assert.Equal("1|0", (string)row["ls_hdqglb"] + "|" + (string)row["ls_qt"]);
+            Assert.Equal(0, (int)Chh(build + "2021-03-05")["data"]["total"]);
+        }
+
+        [Fact]
+        public void TheHighRiskReportSavesEveryRecordOfABatchAndLeavesALockedRowAlone()
+        {
+            DbHelper.ExecuteSql("insert into sj_etbj_bb_gweza (sjid,yhid,bblx,nf,dl,dqid,gls,sd,zt) values ('t905a','1','nbb','2019','dw','3301905',1,0,0),('t905b','1','nbb','2019','dw','3301906',1,0,0),('t905c','1','nbb','2019','dw','3301001',1,1,0)");
+            string save = "action=BuildReportResponse&bblx=nbb&bbnf=2019&tjfs=dw&ff=" + U("数据保存") + "&data=";
+            Assert.Equal("200", Code(save + U("[{\"sjid\":\"t905a\",\"gls\":5},{\"sjid\":\"t905b\",\"gls\":6}]")));
+            Assert.Equal("5,6", Single("select string_agg(gls::text, ',' order by sjid) from sj_etbj_bb_gweza where sjid in ('t905a','t905b')"));
+            Assert.Equal("已锁定数据,为选择覆盖锁定时，不能更改", (string)Chh(save + U("[{\"gls\":9}]"))["msg"]);
+            Assert.Equal(1, Convert.ToInt32(Single("select gls from sj_etbj_bb_gweza where sjid='t905c'")));
         }
 
         [Theory]
