@@ -159,8 +159,8 @@ create table sj_jtet_kb_ettj (
     yey_xiang varchar, yeyid varchar, yeymc varchar, ygbmkt varchar, ygbmkt_pj varchar, ygbmky varchar, ygbmky_pj varchar, yl smallint,
     ysjl varchar, yyrq timestamp, zdlr varchar, zt smallint, zz varchar, zz_jgks varchar, zz_yy varchar, hyjc_vd_jg varchar);
 
--- 台账档案 (ledger of managed children). .4.cs:630, .7.cs:387, .30.cs:122, .33.cs:285-290/329/535-547/552-573/659-663,
--- .35.cs:79/83. No key column is used in scope.
+-- 台账档案 (ledger of managed children). ChildHealthHandler.ChildSearch:630, ChildHealthHandler.HomeVisits:387, ChildHealthHandler.LedgerSupervision:122, ChildHealthHandler.DuplicateChecks:285-290/329/535-547/552-573/659-663,
+-- ChildHealthHandler.ExamSearchFilters:79/83. No key column is used in scope.
 create table sj_et_tzda (
     etid varchar not null, yhid varchar, bh int, bxian smallint, csqx smallint, dwid varchar, gsdwid varchar,
     hc smallint, hkdz_dqfhmc varchar, hkdz_dqid varchar, hkdz_mx varchar, hklb varchar, ja smallint default 0,
@@ -170,21 +170,21 @@ create table sj_et_tzda (
     xsepsf smallint, zc smallint default 0, zg_etsw smallint, zg_xsesw smallint, zg_xsesw_7t smallint, zrys varchar,
     zt smallint default 0);
 
--- 集体儿童 学籍 (kindergarten enrolment). .4.cs:626/630
+-- 集体儿童 学籍 (kindergarten enrolment). ChildHealthHandler.ChildSearch:626/630
 create table sj_jtet_xj (
     xjid varchar(50) primary key, yhid varchar(50), bbh timestamp, bjid varchar, bjxh varchar(20), cjczyxm varchar,
     cjrq timestamp, dwid varchar(50), etid varchar(50), jhr varchar, jhr_gx varchar, jhr_lxdh varchar(50), jj varchar,
     last_modified timestamp, nf varchar, nl smallint, rblx varchar, rbsj timestamp, rylx varchar, rysj timestamp, xb varchar,
     xm varchar, xq varchar, zc smallint default 0, zcczyxm varchar, zcsj timestamp, zcyy varchar, zt smallint default 0);
 
--- 卡信息 (joined on grid). .30.cs:528-529, .33.cs:56-58 (kxx.fkrq compared with dates at .33.cs:36/41)
+-- 卡信息 (joined on grid). ChildHealthHandler.LedgerSupervision:528-529, ChildHealthHandler.DuplicateChecks:56-58 (kxx.fkrq compared with dates at ChildHealthHandler.DuplicateChecks:36/41)
 create table sj_ty_kxx (
     kxxid varchar(50) primary key, yhid varchar(50), dwid varchar(50), grid varchar(50),
     kh varchar(50), fkdwmc varchar(100), fkrq timestamp, fkr varchar(50),
     zt smallint default 0);
 
 
--- 幼儿园. Only its alias "yey" appears: .35.cs:187 "yey.gsdwid_zxxx" (the join is built by a caller outside the
+-- 幼儿园. Only its alias "yey" appears: ChildHealthHandler.ExamSearchFilters:187 "yey.gsdwid_zxxx" (the join is built by a caller outside the
 -- scope; yeyid as its key is a guess from sj_jtet_kb_ettj.yeyid).
 create table sj_jtet_yey (
     yeyid varchar primary key, yhid varchar, bans smallint, bjsmj numeric, bjssbqq smallint, bjys_jz smallint,
@@ -204,7 +204,7 @@ create table sj_jtet_yey (
     jbqk_bjry_bjys_pxzwgq int, jbqk_bjry_bjys_pxzgq int, jbqk_bjry_bjys_wpx int,
     jbqk_bjry_bjy_pxzwgq int, jbqk_bjry_bjy_pxzgq int, jbqk_bjry_bjy_wpx int);
 
--- fun_sznl(出生日期, 日期, 类型) -> 实足年龄 text. Called once: .4.cs:626 "fun_sznl(xse.csrq,getdate(),'2') as sznl".
+-- fun_sznl(出生日期, 日期, 类型) -> 实足年龄 text. Called once: ChildHealthHandler.ChildSearch:626 "fun_sznl(xse.csrq,getdate(),'2') as sznl".
 -- Same rule as BusinessLogic.ChildBasicBusiness.SZNL: whole months (one less when the day of month is not reached),
 -- then the days after adding them; "X岁" only when X>0, "Y个月" only when Y>0, "Z天" when Z>0 or no whole month.
 -- The third argument's meaning is unknown (only '2' is passed); it is accepted and ignored.
@@ -226,24 +226,24 @@ begin
         || case when d > 0 or m = 0 then d::text || '天' else '' end;
 end $$;
 
--- The three search views of SearchChildren (.4.cs:17-667). All three are read as "select * from VIEW where 1=1
+-- The three search views of SearchChildren (ChildHealthHandler.ChildSearch:17-667). All three are read as "select * from VIEW where 1=1
 -- <strbWhere> order by <sortName|csrq> <dir>" (key etid), and strbWhere carries the SAME shared filters
--- (.4.cs:80-314, 637-640) whichever of lx=skcx/fhcx/zhskcx (vw_et_jbzl), xsecx (vw_et_xse) or zdcx (vw_et_zdcx)
+-- (ChildHealthHandler.ChildSearch:80-314, 637-640) whichever of lx=skcx/fhcx/zhskcx (vw_et_jbzl), xsecx (vw_et_xse) or zdcx (vw_et_zdcx)
 -- is chosen, so each view exposes the shared filter columns:
 --   etid cszm_bh kh sfz_hm xm xb jdrq csrq gsd_dqid gl_jb gljb tzgl fmfs hkdz_dqid jtzz_dqid mq_hkdz_dqid hklb
 --   mq_xm fq_xm jdysid ja zc nl jddwid gsdwid jsyyid jdd_dqid
 -- Types follow the comparisons: like/= text, jdrq/csrq timestamps (>= '...' and datediff), nl number,
 -- gl_jb/gljb int (gl_jb>=6, gljb<=9).
--- ja and zc are compared with request text ("ja = '<value>'", .4.cs:253/260); the labels used elsewhere for the
--- same fields are 已结案/未结案 and 已转出/未转出 (.4.cs:577-584), so they are exposed as those labels (a smallint
+-- ja and zc are compared with request text ("ja = '<value>'", ChildHealthHandler.ChildSearch:253/260); the labels used elsewhere for the
+-- same fields are 已结案/未结案 and 已转出/未转出 (ChildHealthHandler.ChildSearch:577-584), so they are exposed as those labels (a smallint
 -- would make PostgreSQL reject any non-numeric value). gljb is the same value as gl_jb (the code uses both names,
--- .4.cs:159 and .4.cs:162). jddwid = 建档单位 = jbzl.jdyyid (the wjdetcx twin maps the same request field to
--- jbzl.jdyyid, .4.cs:596); jdd_dqid = jbzl.jtzz_dqid for the same reason (.4.cs:620). hklb = xse.hjfl (户籍分类;
--- a guess). tzgl = 已管理/未管理 by whether an active sj_et_tzda row exists (.4.cs:175-178, twin .4.cs:479-480).
+-- ChildHealthHandler.ChildSearch:159 and ChildHealthHandler.ChildSearch:162). jddwid = 建档单位 = jbzl.jdyyid (the wjdetcx twin maps the same request field to
+-- jbzl.jdyyid, ChildHealthHandler.ChildSearch:596); jdd_dqid = jbzl.jtzz_dqid for the same reason (ChildHealthHandler.ChildSearch:620). hklb = xse.hjfl (户籍分类;
+-- a guess). tzgl = 已管理/未管理 by whether an active sj_et_tzda row exists (ChildHealthHandler.ChildSearch:175-178, twin ChildHealthHandler.ChildSearch:479-480).
 
--- vw_et_jbzl: children with a filed record (建档), as in the wjdetcx twin join (.4.cs:630: zt=0 both, jd=1).
+-- vw_et_jbzl: children with a filed record (建档), as in the wjdetcx twin join (ChildHealthHandler.ChildSearch:630: zt=0 both, jd=1).
 -- jdnl, sznl, jdys, jdyy are not filtered on; they are the display columns that the wjdetcx twin adds
--- (.4.cs:626) and can be dropped if only the filter columns are wanted.
+-- (ChildHealthHandler.ChildSearch:626) and can be dropped if only the filter columns are wanted.
 create view vw_et_jbzl as
 select xse.etid, xse.cszm_bh, jbzl.kh, xse.sfz_hm, xse.xm, xse.xb, jbzl.jdrq, xse.csrq,
        xse.gsd_dqid, gsdw.gl_jb, gsdw.gl_jb as gljb,
@@ -260,8 +260,8 @@ left join dm_xtgl_dwdm gsdw on gsdw.dwid = xse.gsdwid
 where xse.zt = 0;
 
 -- vw_et_xse (lx=xsecx, 新生儿): every active child, filed or not (left join), plus
---   day : 日龄, "day >= 42" (.4.cs:370); days from csrq to today, as datediff(day, csrq, getdate()) at .30.cs:389
---   jsyyid : also "jsyyid like" (.4.cs:364)
+--   day : 日龄, "day >= 42" (ChildHealthHandler.ChildSearch:370); days from csrq to today, as datediff(day, csrq, getdate()) at ChildHealthHandler.LedgerSupervision:389
+--   jsyyid : also "jsyyid like" (ChildHealthHandler.ChildSearch:364)
 create view vw_et_xse as
 select xse.etid, xse.cszm_bh, jbzl.kh, xse.sfz_hm, xse.xm, xse.xb, jbzl.jdrq, xse.csrq,
        xse.gsd_dqid, gsdw.gl_jb, gsdw.gl_jb as gljb,
@@ -278,8 +278,8 @@ left join dm_xtgl_dwdm gsdw on gsdw.dwid = xse.gsdwid
 where xse.zt = 0;
 
 -- vw_et_zdcx (lx=zdcx): "zd" is 转档 (file transfer), not 诊断: its own filters are the sj_etbj_dagljl columns
--- zdyy zcrq zq_gsd_dqid zq_gsdwid zh_gsd_dqid zh_gsdwid (.4.cs:376-408). One row per active transfer record.
--- sjid is not filtered on; it is the key zdjlInit (.5.cs:26/69) reads a transfer record by.
+-- zdyy zcrq zq_gsd_dqid zq_gsdwid zh_gsd_dqid zh_gsdwid (ChildHealthHandler.ChildSearch:376-408). One row per active transfer record.
+-- sjid is not filtered on; it is the key zdjlInit (ChildHealthHandler.ClosureAndTransfers:26/69) reads a transfer record by.
 create view vw_et_zdcx as
 select xse.etid, xse.cszm_bh, jbzl.kh, xse.sfz_hm, xse.xm, xse.xb, jbzl.jdrq, xse.csrq,
        xse.gsd_dqid, gsdw.gl_jb, gsdw.gl_jb as gljb,
@@ -329,7 +329,7 @@ create table sj_fybj_jzjl (
 create table sj_fybj_yzjl (
     yzjlid varchar primary key, yhid varchar, jzid varchar, yzid varchar, xh int, last_modified timestamp, process varchar, zt smallint);
 
--- 生长标准 (WHO2006 curves). Columns: .11.cs:337-415, .12.cs:76-89/352-354, .64.cs:158/185/209/239-241.
+-- 生长标准 (WHO2006 curves). Columns: ChildHealthHandler.CheckupList:337-415, ChildHealthHandler.CheckupPrints:76-89/352-354, ChildHealthHandler.ComprehensiveQuery:158/185/209/239-241.
 -- The joins with sj_etbj_jkjc use et_3..et3, pjz unqualified, and tz/sc/tw/etid unqualified too, so these
 -- tables must NOT get columns named tz, sc, tw, etid, rq or zt (zt would make ".. where jkjc.zt=0" fine but
 -- an unqualified zt ambiguous; none is used).
@@ -343,29 +343,29 @@ create table bz_et_nltz (   -- 年龄-体重
     et_3 numeric(10,3), et_2 numeric(10,3), et_1 numeric(10,3), pjz numeric(10,3),
     et1 numeric(10,3), et2 numeric(10,3), et3 numeric(10,3),
     primary key (dl, xb, yl));
-create table bz_et_sgtz (   -- 身高-体重; matched on exact height: sgtz.sg = jkjc.sc (.11.cs:398), sg='..' (.12.cs:354)
+create table bz_et_sgtz (   -- 身高-体重; matched on exact height: sgtz.sg = jkjc.sc (ChildHealthHandler.CheckupList:398), sg='..' (ChildHealthHandler.CheckupPrints:354)
     dl varchar(20), xb varchar(10), sg numeric(6,1),
     et_3 numeric(10,3), et_2 numeric(10,3), et_1 numeric(10,3), pjz numeric(10,3),
     et1 numeric(10,3), et2 numeric(10,3), et3 numeric(10,3),
     primary key (dl, xb, sg));
-create table bz_et_nltw (   -- 年龄-头围; .64.cs:240 max(yl) where yl<=n
+create table bz_et_nltw (   -- 年龄-头围; ChildHealthHandler.ComprehensiveQuery:240 max(yl) where yl<=n
     dl varchar(20), xb varchar(10), yl int,
     et_3 numeric(10,3), et_2 numeric(10,3), et_1 numeric(10,3), pjz numeric(10,3),
     et1 numeric(10,3), et2 numeric(10,3), et3 numeric(10,3),
     primary key (dl, xb, yl));
 
--- 保健指导 by age in months: .12.cs:482 "select szfy,zltlpy,hlwy,zltlfy,ylyd from bz_et_bjzs where qsyl<=N and zzyl>=N".
+-- 保健指导 by age in months: ChildHealthHandler.CheckupPrints:482 "select szfy,zltlpy,hlwy,zltlfy,ylyd from bz_et_bjzs where qsyl<=N and zzyl>=N".
 create table bz_et_bjzs (
     bjzsid varchar(50) primary key,
     qsyl int,                  -- 起始月龄
     zzyl int,                  -- 终止月龄
     szfy text,                 -- 生长发育
-    zltlpy text,               -- 智力/体格 (the code reads zltlpy and zltlfy crosswise, .12.cs:488/490)
+    zltlpy text,               -- 智力/体格 (the code reads zltlpy and zltlfy crosswise, ChildHealthHandler.CheckupPrints:488/490)
     hlwy text,                 -- 护理喂养
     zltlfy text,
     ylyd text);                -- 营养/运动
 
--- 视力筛查 批次定义: .10.cs:74 "select pc from bz_et_slsc_pcdy where pcmc='..' and zt=0 and ty=0";
+-- 视力筛查 批次定义: ChildHealthHandler.CheckupReadDelete:74 "select pc from bz_et_slsc_pcdy where pcmc='..' and zt=0 and ty=0";
 -- pc is read with Convert.ToByte.
 create table bz_et_slsc_pcdy (
     pcid varchar(50) primary key,
@@ -374,7 +374,7 @@ create table bz_et_slsc_pcdy (
     ty smallint default 0,     -- 停用
     zt smallint default 0);
 
--- 保健指导 topics (动作/语言/环境/膳食/护理): .63.cs:91-103
+-- 保健指导 topics (动作/语言/环境/膳食/护理): ChildHealthHandler.GrowthEvaluation:91-103
 -- "select bzzdid,bzzdmxid+'_dz' as id,xh,zd,sm,'动作方面' as lb from bz_et_bzzd_dz where 1=1 and sm ='..' or sm='..'
 --  union all ... order by lb,xh asc". bzzdmxid must be text (bzzdmxid+'_dz' is text +).
 create table bz_et_bzzd_dz (bzzdmxid varchar(50) primary key, bzzdid varchar(50), xh int, zd varchar(500), sm varchar(100));
@@ -383,7 +383,7 @@ create table bz_et_bzzd_hj (bzzdmxid varchar(50) primary key, bzzdid varchar(50)
 create table bz_et_bzzd_ss (bzzdmxid varchar(50) primary key, bzzdid varchar(50), xh int, zd varchar(500), sm varchar(100));
 create table bz_et_bzzd_hl (bzzdmxid varchar(50) primary key, bzzdid varchar(50), xh int, zd varchar(500), sm varchar(100));
 
--- 疾病字典 大类/项目: .64.cs:336-337 "dm_jbzd_jbdl dl inner join dm_jbzd_jbxm xm on dl.lbid=xm.lbid and dl.zt=0 and xm.zt=0",
+-- 疾病字典 大类/项目: ChildHealthHandler.ComprehensiveQuery:336-337 "dm_jbzd_jbdl dl inner join dm_jbzd_jbxm xm on dl.lbid=xm.lbid and dl.zt=0 and xm.zt=0",
 -- fields "dl.dm, dl.mc, dl.lbid, xm.*", where dl.dm / dl.lbid, default sort dl.last_modified.
 -- xm's other columns are not named anywhere in src/ (xm.* only); xmid/dm/mc/xh are guesses.
 create table dm_jbzd_jbdl (
@@ -393,14 +393,14 @@ create table dm_jbzd_jbxm (
     last_modified timestamp, zt smallint default 0);
 
 -- 本单位系统设置: BusinessLogic.bDmxtglxtszlocal.getDqz "select dqz from dm_xtgl_xtsz_local where yhid=@yhid and dwid=@dwid
--- and csdm=@csdm" (.63.cs:355 asks csdm '302001' and compares dqz with "True").
+-- and csdm=@csdm" (ChildHealthHandler.GrowthEvaluation:355 asks csdm '302001' and compares dqz with "True").
 create table dm_xtgl_xtsz_local (
     yhid varchar(50), dwid varchar(50), csdm varchar(50), dqz varchar(200), zt smallint default 0,
     primary key (yhid, dwid, csdm));
 
--- 高危儿专案 随访记录: .64.cs:448/495/528 (derived sfjl: gwezaid yyrq sfrq sfdwmc sfys sznl sffs sjmc zhg jbzd, zt=0),
--- .65.cs:161-182 (sfjl.sfrq sffs zhg), .3.aspx.cs:83/101 (sfjl.rq jbzd zdjy sfdwmc sfys), :239/244 (sfjl.rq), :258 (sfjl.sjid).
--- rq and sfrq are both kept: .3.aspx.cs reads sfjl.rq where .64/.65 read sfjl.sfrq (see report).
+-- 高危儿专案 随访记录: ChildHealthHandler.ComprehensiveQuery:448/495/528 (derived sfjl: gwezaid yyrq sfrq sfdwmc sfys sznl sffs sjmc zhg jbzd, zt=0),
+-- ChildHealthHandler.ComprehensiveQueryFilters:161-182 (sfjl.sfrq sffs zhg), ChildHealthHandler.HighRiskCaseAnalysis:83/101 (sfjl.rq jbzd zdjy sfdwmc sfys), :239/244 (sfjl.rq), :258 (sfjl.sjid).
+-- rq and sfrq are both kept: ChildHealthHandler.HighRiskCaseAnalysis reads sfjl.rq where ChildHealthHandler.ComprehensiveQuery, ChildHealthHandler.ComprehensiveQueryFilters read sfjl.sfrq (see report).
 create table sj_etbj_gweza_sfjl (
     sjid varchar primary key, yhid varchar, cjrq timestamp, dwid varchar, gwezaid varchar, gxczyxm varchar,
     gxrq timestamp, jbzd varchar, last_modified timestamp, lrr varchar, nl smallint, rq timestamp, sc numeric,
@@ -413,14 +413,14 @@ create table sj_etbj_gweza_sfjl (
     sfrq timestamp generated always as (rq) stored,
     fwdx varchar);
 
--- 儿童保健 预约通知: .34.cs:394-437/513-514 (yytz.etid zt yyrq lbmc gb, yytz.*). Key sjid (.24.cs:680 GetModel by sjid).
--- The AppointmentNotice model (.62.cs:640-700, outside the scope) will also write: cjczyid cjczyxm cjrq dxtz_bjzs dxtz_yy
+-- 儿童保健 预约通知: ChildHealthHandler.PendingWorkLists:394-437/513-514 (yytz.etid zt yyrq lbmc gb, yytz.*). Key sjid (ChildHealthHandler.HighRiskFollowUps:680 GetModel by sjid).
+-- The AppointmentNotice model (ChildHealthHandler.CheckupCaseRegistration:640-700, outside the scope) will also write: cjczyid cjczyxm cjrq dxtz_bjzs dxtz_yy
 -- dyb dybid gbr gbrq gbyy jcdwid jcdwmc jcrq jcys lb lxdh sctx sy_xz tzlr xm yd yd_ddsj yd_dwid yd_dwmc yd_dyb yd_dybid
 -- yd_yydw yd_yyqn yydwid yydwmc yyfz yyrq_xqi yyys; replace this table by the model-based one when that model lands.
 create table sj_etbj_yytz (
     sjid varchar(50) primary key, yhid varchar(50), cjczyid varchar(50), cjczyxm varchar(50), cjrq timestamp, dwid varchar(50),
     dxtz_bjzs smallint, dxtz_yy smallint, dyb varchar(100), dybid varchar(50), etid varchar(50),
-    gb smallint default 0,     -- 关闭 (.34.cs yytz.gb=1)
+    gb smallint default 0,     -- 关闭 (ChildHealthHandler.PendingWorkLists yytz.gb=1)
     gbr varchar(50), gbrq timestamp, gbyy varchar(200),
     jcdwid varchar(50), jcdwmc varchar(100), jcrq timestamp, jcys varchar(50), last_modified timestamp, lb varchar(50),
     lbmc varchar(100), lxdh varchar(50), scczyid varchar(50), scczyxm varchar(50), scrq timestamp, sctx varchar(200),
@@ -428,9 +428,9 @@ create table sj_etbj_yytz (
     yd_dyb varchar(100), yd_dybid varchar(50), yd_yydw smallint, yd_yyqn smallint, yydwid varchar(50), yydwmc varchar(100),
     yyfz varchar(50), yyrq timestamp, yyrq_xqi varchar(20), yyys varchar(50), zt smallint default 0);
 
--- 妇幼 预约通知 (vaccination appointments): .64.cs:451/474 "inner join sj_fybj_yytz yytz on xse.grid = yytz.daid and yytz.zt=0
--- inner join dm_xtgl_dwdm dwdm on yytz.dwid = dwdm.dwid", fields yytz.yyrq, yytz.yyrq_xqi, yytz.yyfl; .65.cs:457/461 yytz.yyrq.
--- Key yyid (.62.cs:531 dc[0].yyid).
+-- 妇幼 预约通知 (vaccination appointments): ChildHealthHandler.ComprehensiveQuery:451/474 "inner join sj_fybj_yytz yytz on xse.grid = yytz.daid and yytz.zt=0
+-- inner join dm_xtgl_dwdm dwdm on yytz.dwid = dwdm.dwid", fields yytz.yyrq, yytz.yyrq_xqi, yytz.yyfl; ChildHealthHandler.ComprehensiveQueryFilters:457/461 yytz.yyrq.
+-- Key yyid (ChildHealthHandler.CheckupCaseRegistration:531 dc[0].yyid).
 create table sj_fybj_yytz (
     yyid varchar(50) primary key, yhid varchar(50),
     daid varchar(50),          -- 档案id = sj_et_xse.grid
@@ -438,8 +438,8 @@ create table sj_fybj_yytz (
     xxtx smallint, yyfl varchar(50), yyrq timestamp, yyrq_jgts varchar(20), yyrq_sd_value varchar(20), yyrq_sj varchar(10),
     yyrq_xqi varchar(20), zt smallint default 0);
 
--- 专案儿 (zeacx): .64.cs:477-478 "sj_etbj_zae zae inner join sj_et_xse xse on zae.etid=xse.etid", fields zae.zaid etid zabh ly bxhj
--- jdrq jdyymc lbmc zays sg tz lyfs, fq_tz, mq_tz (unqualified; xse has neither); .65.cs:494/498 zae.jdrq.
+-- 专案儿 (zeacx): ChildHealthHandler.ComprehensiveQuery:477-478 "sj_etbj_zae zae inner join sj_et_xse xse on zae.etid=xse.etid", fields zae.zaid etid zabh ly bxhj
+-- jdrq jdyymc lbmc zays sg tz lyfs, fq_tz, mq_tz (unqualified; xse has neither); ChildHealthHandler.ComprehensiveQueryFilters:494/498 zae.jdrq.
 create table sj_etbj_zae (
     zaid varchar(50) primary key, yhid varchar(50), bxhj varchar(10), cjczyid varchar(50), cjczyxm varchar(50), cjrq timestamp,
     dwid varchar(50), etid varchar(50), gxczyxm varchar(50), gxrq timestamp, jdrq timestamp, jdys varchar(50), jdyyid varchar(50),
@@ -450,9 +450,9 @@ create table sj_etbj_zae (
     zg smallint default 0,     -- 转归
     lyfs varchar(100), fq_tz numeric(6,2), mq_tz numeric(6,2));
 
--- 专案 高危儿 / 复诊 (zaefz): .64.cs:481-484 "sj_etbj_za_gwe zae ... inner join sj_etbj_za_gwefz zaefz on zaefz.zaid=zae.zaid and
+-- 专案 高危儿 / 复诊 (zaefz): ChildHealthHandler.ComprehensiveQuery:481-484 "sj_etbj_za_gwe zae ... inner join sj_etbj_za_gwefz zaefz on zaefz.zaid=zae.zaid and
 -- zaefz.zt=0", fields zae.zaid etid zabh, zaefz.fzrq sznl yyrq tz tz_lcpj1 sc sc_lcpj1 sgtz_lcpj1, fzdwmc fzys (unqualified);
--- .65.cs:531/535 fzrq (unqualified), :540 zae.ja. sj_etbj_za_gwe must not get fzrq/fzdwmc/fzys.
+-- ChildHealthHandler.ComprehensiveQueryFilters:531/535 fzrq (unqualified), :540 zae.ja. sj_etbj_za_gwe must not get fzrq/fzdwmc/fzys.
 create table sj_etbj_za_gwe (
     zaid varchar(50) primary key, yhid varchar(50), blxhd smallint, bscsr varchar(500), cjczyxm varchar(50), cjrq timestamp,
     dwid varchar(50), etid varchar(50), fzjc varchar(500), gwejd smallint, gwfj_jb smallint, gwfj_mc varchar(50),
@@ -485,7 +485,7 @@ create table sj_etbj_za_gwefz (
     xlfypg varchar(500), yl smallint, yyrq timestamp, yyrq_xiqi varchar(50), zaid varchar(50), zg varchar(50), zhpg varchar(500),
     zt smallint default 0, gsdwid varchar(50));
 
--- 集体儿童 班级: .3.aspx.cs:95/106 "left join sj_jtet_bj bj on bj.bjid=ettj.bjid and bj.yeyid=yey.yeyid and bj.zt=0", bj.mc, bj.bh.
+-- 集体儿童 班级: ChildHealthHandler.HighRiskCaseAnalysis:95/106 "left join sj_jtet_bj bj on bj.bjid=ettj.bjid and bj.yeyid=yey.yeyid and bj.zt=0", bj.mc, bj.bh.
 create table sj_jtet_bj (
     bjid varchar(50) primary key, yhid varchar(50), bh varchar(50), bm varchar, cjczyxm varchar, cjrq timestamp,
     dwid varchar(50), jj varchar, kbsj timestamp, lb varchar, mc varchar(100), nf varchar, ty smallint default 0,
@@ -494,10 +494,10 @@ create table sj_jtet_bj (
 -- =====================================================================================
 -- 3. 预约管理 (WeChat database _WX; the stand-in drops the database name)
 -- =====================================================================================
--- Readers: .3.aspx.cs:444-536 QueryAppointments ("select * from vw_yygl_yyxx[_tt] zxyy where 1=1 and zxyy.yhid=..
+-- Readers: ChildHealthHandler.HighRiskCaseAnalysis:444-536 QueryAppointments ("select * from vw_yygl_yyxx[_tt] zxyy where 1=1 and zxyy.yhid=..
 --   [yy_xmlx ksid yy_xmmc yyrq lxr xm lxr_dh yyzt ysmc yy_zje] order by yyrq|sortName", paging key yyid / yeyid);
---   .3.aspx.cs:581/601 ListAppointmentDetails (sj_user_zxyy_ttxx / sj_user_zxyy_xmmx by yhid, yyid, [fylx], zt=0).
--- Hints from .71.cs (outside the scope): sj_user_zxyy has yyid dybid dyb groupmc groupid(=幼儿园 yeyid) rq (the
+--   ChildHealthHandler.HighRiskCaseAnalysis:581/601 ListAppointmentDetails (sj_user_zxyy_ttxx / sj_user_zxyy_xmmx by yhid, yyid, [fylx], zt=0).
+-- Hints from ChildHealthHandler.OnlineAppointments (outside the scope): sj_user_zxyy has yyid dybid dyb groupmc groupid(=幼儿园 yeyid) rq (the
 -- appointment day, compared as convert(varchar,rq,23)); sj_user_zxyy_ttxx is read by key yyid (rs_nan rs_nv ttmc lxr
 -- lxr_dh); the items carry xmid xmmc fylx je unit bcxm gxxm bz (sj_user_zxyy_xmmx_person).
 
@@ -513,7 +513,7 @@ create table sj_user_zxyy (
     ysmc varchar(50),          -- 医生名称
     dyb varchar(100), dybid varchar(50),
     groupid varchar(50), groupmc varchar(100),   -- group appointments: 幼儿园 id (yeyid) and name
-    qx smallint default 0,     -- 取消 (.66.cs:320 qx=0)
+    qx smallint default 0,     -- 取消 (ChildHealthHandler.AppointmentReports:320 qx=0)
     last_modified timestamp, zt smallint default 0);
 
 -- 团体信息 (key yyid, one per group appointment)
@@ -570,8 +570,8 @@ create table dm_xtgl_xtsz (csdm varchar primary key, yhid varchar, dqz varchar);
 create or replace function fun_pub_getdqmc(p_dqid text) returns varchar
 language sql stable as $$ select xzdq.dqmc from dm_xtgl_xzdq xzdq where xzdq.dqid = p_dqid $$;
 
--- fun_pub_getdwmc(单位id) -> 单位名称. Calls: .38.cs:644 fun_pub_getdwmc(dwdm.dwid), .39.cs:616
--- fun_pub_getdwmc(slsc.yyid) (sj_etbj_bb_slsc.yyid = dm_xtgl_dwdm.dwid, .38.cs:666 "dwdm.dwid=slsc.yyid").
+-- fun_pub_getdwmc(单位id) -> 单位名称. Calls: ChildHealthHandler.VisionScreeningReport:644 fun_pub_getdwmc(dwdm.dwid), ChildHealthHandler.VisionReportByUnit:616
+-- fun_pub_getdwmc(slsc.yyid) (sj_etbj_bb_slsc.yyid = dm_xtgl_dwdm.dwid, ChildHealthHandler.VisionScreeningReport:666 "dwdm.dwid=slsc.yyid").
 create or replace function fun_pub_getdwmc(p_dwid text) returns varchar
 language sql stable as $$ select dwdm.mc from dm_xtgl_dwdm dwdm where dwdm.dwid = p_dwid $$;
 
@@ -618,16 +618,16 @@ create table sj_fybj_yzjl_hyjg (
     jgts varchar(20),          -- 结果提示 (↑ ↓)
     last_modified timestamp, zt smallint default 0);
 
--- 影像检查结果 (ImagingExamRecord) [_ET]: "yzid = .. and jzid = .. and yxlr is not null order by img desc" (.16.cs:451)
+-- 影像检查结果 (ImagingExamRecord) [_ET]: "yzid = .. and jzid = .. and yxlr is not null order by img desc" (ChildHealthHandler.ClinicVisits:451)
 create table sj_fybj_yzjl_yxjc (
     yxid varchar(50) primary key, yhid varchar(50), img smallint, jglx varchar(50), jzid varchar(50), shsj timestamp,
     shys varchar(50), yxjg varchar, yxjl varchar, yxlr varchar, yzid varchar(50), zxsj timestamp, zxys varchar(50));
 
--- 影像检查图像 (ImagingImageRecord) [_ET]: "yxid = .." (.16.cs:464); img is the image's address
+-- 影像检查图像 (ImagingImageRecord) [_ET]: "yxid = .." (ChildHealthHandler.ClinicVisits:464); img is the image's address
 create table sj_fybj_yzjl_yxjc_yx (
     sjid varchar(50) primary key, yhid varchar(50), img varchar, yxid varchar(50));
 
--- 医嘱记录 with the code's class and name; "select distinct yzfl .. where jzid = .." (.16.cs:298)
+-- 医嘱记录 with the code's class and name; "select distinct yzfl .. where jzid = .." (ChildHealthHandler.ClinicVisits:298)
 create view vw_fybj_yzjl as
 select yzjl.yzid, yzjl.yhid, yzjl.jzid, yzjl.xh, yzjl.process, yzjl.last_modified,
        yzdm.yzfl, yzdm.mc as yzmc
@@ -635,7 +635,7 @@ from sj_fybj_yzjl yzjl
 left join dm_xtgl_yzdm yzdm on yzdm.yzid = yzjl.yzid
 where yzjl.zt = 0;
 
--- 申请单: "where jzid = .. and yzfl = '化验'|'影像' order by xh asc", reads mc, jcdd, bzsm (.16.cs:325-346)
+-- 申请单: "where jzid = .. and yzfl = '化验'|'影像' order by xh asc", reads mc, jcdd, bzsm (ChildHealthHandler.ClinicVisits:325-346)
 create view vw_fybj_yzjl_sqd as
 select yzjl.yzid, yzjl.yhid, yzjl.jzid, yzjl.xh, yzjl.process,
        yzdm.yzfl, yzdm.mc, yzdm.jcdd, yzdm.zysx as bzsm
@@ -643,13 +643,13 @@ from sj_fybj_yzjl yzjl
 inner join dm_xtgl_yzdm yzdm on yzdm.yzid = yzjl.yzid
 where yzjl.zt = 0;
 
--- 报告单 (OrderReportView, bVwfybjyzjlbgd): "yhid = .. and jzid = .." (.16.cs:411); only 化验 and 影像 are reported
+-- 报告单 (OrderReportView, bVwfybjyzjlbgd): "yhid = .. and jzid = .." (ChildHealthHandler.ClinicVisits:411); only 化验 and 影像 are reported
 create view vw_fybj_yzjl_bgd as
 select yzid, yhid, jzid, xh, process, yzfl, yzmc
 from vw_fybj_yzjl
 where yzfl in ('化验', '影像');
 
--- 化验结果 (LabResultView, bVwfybjyzjlhyjg): "yhid = .. and yzid = .." (.16.cs:429); item name, unit, range from the code's items
+-- 化验结果 (LabResultView, bVwfybjyzjlhyjg): "yhid = .. and yzid = .." (ChildHealthHandler.ClinicVisits:429); item name, unit, range from the code's items
 create view vw_fybj_yzjl_hyjg as
 select hyjg.jgid, hyjg.yhid, hyjg.yzid, hyjg.jzid, hyjg.mxid, mx.xh, mx.mc, mx.dw, mx.ckz, hyjg.jg, hyjg.jgts
 from sj_fybj_yzjl_hyjg hyjg
@@ -662,7 +662,7 @@ create table sj_fybj_yytz_yyqd (
 
 create table sj_user_zxyy_xmmx_person (
     sjid varchar(50) primary key, yhid varchar(50), bcxm smallint default 0, bz varchar(200),
-    fwxmid varchar(50),        -- 服务项目 = dm_xtgl_zxyyxm.sjid (.66.cs GetHealthReport fwxmid)
+    fwxmid varchar(50),        -- 服务项目 = dm_xtgl_zxyyxm.sjid (ChildHealthHandler.AppointmentReports GetHealthReport fwxmid)
     fylx varchar(50), gxxm smallint default 0, je numeric(12,2), last_modified timestamp, unit varchar(20),
     xmid varchar(50), xmmc varchar(200), yyid varchar(50), zt smallint default 0);
 
@@ -866,8 +866,8 @@ create table sj_etbj_bb_gweza (
     ja smallint generated always as (ja_dm) stored);
 
 -- 台账随访、异动；儿童统计报表
--- 台账体检随访 (ledger checkups): ChildFollowUpRecord / bSjettzsf, key tjid. .57.cs:388-470 (tzsf, tzsfdelete),
--- GetFollowUpGrid .57.cs:561-600 (select * where zt=0 and yhid=.. and etid=.. order by tjrq).
+-- 台账体检随访 (ledger checkups): ChildFollowUpRecord / bSjettzsf, key tjid. ChildHealthHandler.LedgerMovements:388-470 (tzsf, tzsfdelete),
+-- GetFollowUpGrid ChildHealthHandler.LedgerMovements:561-600 (select * where zt=0 and yhid=.. and etid=.. order by tjrq).
 create table sj_et_tzsf (
     tjid varchar primary key, yhid varchar, cjczyxm varchar, cjrq timestamp, dwid varchar, etid varchar, gwys varchar,
     gxczyxm varchar, gxrq timestamp, nl smallint, sc numeric, sc_lcpj1 varchar, sc_lcpj2 varchar, sc_lcpj6 varchar,
@@ -876,20 +876,20 @@ create table sj_et_tzsf (
     tz_lcpj2 varchar, tz_lcpj6 varchar, xss smallint, xss_pj varchar, yl int, zt smallint default 0);
 
 -- 台账动态 (the child's latest ledger status: 本县/外流/失访/幼儿园): ChildTrackingDetail / bSjettzdt, key etid.
--- .57.cs:141-185 (lrgl) and 231-272 (dtbg) build a new row without any id and write it with
+-- ChildHealthHandler.LedgerMovements:141-185 (lrgl) and 231-272 (dtbg) build a new row without any id and write it with
 -- InsertUpdateSqlForValue, so the only key that works is etid: one row per child, overwritten on each change.
 create table sj_et_tzdt (
     etid varchar primary key, yhid varchar, dtdm varchar, dtmc varchar, dwid varchar, dz_mx varchar,
     last_gxczyxm varchar, last_modified timestamp, rq timestamp, tzdt varchar, zt smallint default 0);
 
--- vw_et_tzda (cxlb=tzcx) and vw_et_tzda_jbzl (cxlb=xxcx): BuildRecordGrid .56.cs:17-300, select * paged on etid,
+-- vw_et_tzda (cxlb=tzcx) and vw_et_tzda_jbzl (cxlb=xxcx): BuildRecordGrid ChildHealthHandler.StatisticsLedger:17-300, select * paged on etid,
 -- default order csrq. Filter columns: csrq kh xm xb mq_xm fq_xm gsdwid ja(1/0) hkdz_dqid jtzz_dqid gsd_dqid
 -- fq_hkdz_dqid mq_hkdz_dqid dqid nl zt glzt(已管理/未管理) lrgldwmc ly nf hklb zrys. The rest are display columns.
 --   nl: full years at today (台账年龄 0..6, 7+).
 --   dqid: region of the owning unit (dm_xtgl_dwdm.dqid); a guess, the code only ORs/ANDs it with the other regions.
 --   fq_hkdz_dqid: no table holds the father's household region (sj_et_xse and sj_et_xse_jbqk have none): null, so
 --     dqlx=以上都是 (all regions alike) finds nothing.
--- vw_et_tzda: one row per ledger row of a live child; zt is the ledger's (qxgl sets it to 1, .57.cs:195), so
+-- vw_et_tzda: one row per ledger row of a live child; zt is the ledger's (qxgl sets it to 1, ChildHealthHandler.LedgerMovements:195), so
 -- delete=已删除 lists the children taken off the ledger; glzt follows zt. ja, hklb, ly, nf, zrys are the ledger's.
 create view vw_et_tzda as
 select tzda.etid, xse.yhid, tzda.bh, jbzl.kh, xse.xm, xse.xb, xse.csrq, xse.mq_xm, xse.fq_xm, xse.lxdh, xse.lxdh_mq,
@@ -927,7 +927,7 @@ left join sj_et_xse_jbqk jbqk on jbqk.etid = xse.etid and jbqk.zt = 0
 left join sj_et_tzdt dt on dt.etid = xse.etid and dt.zt = 0
 left join dm_xtgl_dwdm gsdw on gsdw.dwid = xse.gsdwid;
 
--- issue 9 (b): report tables of ChildHealthHandler.36/.40/.58/.aspx (models ReportRecord, ReportRecord2, ReportRecord3)
+-- report tables of ChildHealthHandler.CheckupSummaryReport, ChildHealthHandler.PerformanceReport, ChildHealthHandler.ChildCountReport, ChildHealthHandler.CheckupReportRecords (models ReportRecord, ReportRecord2, ReportRecord3)
 
 -- 儿童数统计报表（二测四查数据统计） (ReportRecord)
 create table sj_etbj_bb_ets (
@@ -969,70 +969,70 @@ create table sj_etbj_bb_jxgl (
     zt smallint default 0, zyjc_rs int);
 
 -- Columns that these four handlers read on tables already in db/schema.sql but that schema.sql lacks
--- ChildHealthHandler.36.cs:332 "case when jb_qt = '1'" in the branch over sj_etbj_jkjc (the sj_jtet_kb_ettj branch has it)
--- ChildHealthHandler.aspx.cs BuildVisitStatisticsGrid, .aspx.cs:691 "xzdq.ty=0" and :656 "dwdm.dm as '代码'"
+-- ChildHealthHandler.CheckupSummaryReport:332 "case when jb_qt = '1'" in the branch over sj_etbj_jkjc (the sj_jtet_kb_ettj branch has it)
+-- ChildHealthHandler.CheckupReportRecords BuildVisitStatisticsGrid, ChildHealthHandler.CheckupReportRecords:691 "xzdq.ty=0" and :656 "dwdm.dm as '代码'"
 
--- 儿童当前未结案高危专案的高危因素（CHH.62、集体儿童）
+-- 儿童当前未结案高危专案的高危因素（ChildHealthHandler.CheckupCaseRegistration、集体儿童）
 create or replace function etbj_getgwys_exists(p_etid text) returns varchar language sql stable as $$
     select string_agg(g.gwys, '，' order by g.xh) from sj_etbj_gweza_gwys g
     join sj_etbj_gweza z on z.gwezaid = g.gwezaid
     where z.etid = p_etid and z.zt = 0 and z.ja = 0 and g.zt = 0 $$;
 
 -- 营养分析：膳食调查、进餐与食物登记、食物编码、分析报告
--- issue 10 (c): nutrition analysis report (营养分析报告) of ChildHealthHandler.44 (GenerateNutritionReport) and its
--- readers in .45 (GetAnalysisReportList/-View) and .42 (.42.cs:406/417/450 read sj_yyfx_fxbg_zb).
+-- nutrition analysis report (营养分析报告) of ChildHealthHandler.NutritionReport (GenerateNutritionReport) and its
+-- readers in ChildHealthHandler.NbnaAssessment (GetAnalysisReportList/-View) and ChildHealthHandler.MealRegisters (ChildHealthHandler.MealRegisters:406/417/450 read sj_yyfx_fxbg_zb).
 -- Models and b* classes: src/BusinessLogic/NutritionTables3.cs.
--- Reads tables of issue 10 (a) (sj_yyfx_ssdc, sj_yyfx_jcdj, sj_yyfx_sw) and (b) (dm_yyfx_swbm); the two functions at the
+-- Reads the tables sj_yyfx_ssdc, sj_yyfx_jcdj, sj_yyfx_sw and dm_yyfx_swbm; the two functions at the
 -- end are plpgsql, so they may be created before those tables, but they run only once those exist.
 -- Nutrient codes (bm of dm_yyfx_yypj; columns of dm_yyfx_swbm per 100 g, of dm_yyfx_yyxq, sj_yyfx_yyxq, sj_yyfx_swxhmx and of
 -- vw_yyfx_view): nl sf dbz zf ssxw tshhw hf hlbs va vb1 vb2 nks vb6 vb12 ys vc vd ve jia na gai mei tie meng xin tong lin xi zfs dgc ajs_zl ajs_yl ajs_liang ajs_lai ajs_guang ajs_bb ajs_luo ajs_su ajs_se ajs_jie ajs_jing ajs_zu ajs_bin ajs_td ajs_gu ajs_gan ajs_pu ajs_si.
 
--- ---------------------------------------------------------------- report tables, written on 保存 (.44.cs:875-1133)
--- 报告主表 NutritionReportIndicator / bSjyyfxfxbgzb, key yyfxid (.44.cs:877-898; GetModel .45.cs:133; filters zt, ssdcid
--- .42.cs:450/.44.cs:895; list .45.cs:96 reads yyfx.* and filters qsrq zzrq fxrq ts). ts/zrrs Convert.ToInt32, dates DateTime.
+-- ---------------------------------------------------------------- report tables, written on 保存 (ChildHealthHandler.NutritionReport:875-1133)
+-- 报告主表 NutritionReportIndicator / bSjyyfxfxbgzb, key yyfxid (ChildHealthHandler.NutritionReport:877-898; GetModel ChildHealthHandler.NbnaAssessment:133; filters zt, ssdcid
+-- ChildHealthHandler.MealRegisters:450/ChildHealthHandler.NutritionReport:895; list ChildHealthHandler.NbnaAssessment:96 reads yyfx.* and filters qsrq zzrq fxrq ts). ts/zrrs Convert.ToInt32, dates DateTime.
 create table sj_yyfx_fxbg_zb (
     yyfxid varchar primary key, yhid varchar, bbh timestamp, cjczyid varchar, cjczyxm varchar, cjrq timestamp,
     dwid varchar, fxrq timestamp, last_modified timestamp, qsrq timestamp, sctx varchar, ssdcid varchar, ts int,
     zp varchar, zrrs int, zt smallint default 0, zzrq timestamp);
 
--- 营养素评价 NutritionEvaluation / bSjyyfxfxbgyypj, key yypjid (.44.cs:903-923): sjsrl/tjsrl/bfb Convert.ToDouble -> double,
+-- 营养素评价 NutritionEvaluation / bSjyyfxfxbgyypj, key yypjid (ChildHealthHandler.NutritionReport:903-923): sjsrl/tjsrl/bfb Convert.ToDouble -> double,
 -- ypj = true -> bool.
 create table sj_yyfx_fxbg_yypj (
     yypjid varchar primary key, yhid varchar, bbh timestamp, bfb double precision, bm varchar, cjczyid varchar,
     cjczyxm varchar, cjrq timestamp, dw varchar, dwid varchar, last_modified timestamp, mc varchar, pj varchar,
     sctx varchar, sjsrl double precision, tjsrl double precision, ypj smallint, yyfxid varchar, zt smallint default 0);
 
--- 能量来源 EnergySourceReport / bSjyyfxfxbgnlly, key nllyid (.44.cs:932-950); values from the posted nllyList.
+-- 能量来源 EnergySourceReport / bSjyyfxfxbgnlly, key nllyid (ChildHealthHandler.NutritionReport:932-950); values from the posted nllyList.
 create table sj_yyfx_fxbg_nlly (
     nllyid varchar primary key, yhid varchar, bbh timestamp, bfb numeric, bm varchar, cjczyid varchar, cjczyxm varchar,
     cjrq timestamp, dwid varchar, last_modified timestamp, mc varchar, pj varchar, sctx varchar, srl numeric,
     tjz1 numeric, tjz2 numeric, yyfxid varchar, zt smallint default 0);
 
--- 蛋白质来源 ProteinSourceReport / bSjyyfxfxbgdbzly, key dbzlyid (.44.cs:1084-1102); sy_xz = false -> bool.
+-- 蛋白质来源 ProteinSourceReport / bSjyyfxfxbgdbzly, key dbzlyid (ChildHealthHandler.NutritionReport:1084-1102); sy_xz = false -> bool.
 create table sj_yyfx_fxbg_dbzly (
     dbzlyid varchar primary key, yhid varchar, bbh timestamp, bfb numeric, cjczyid varchar, cjczyxm varchar,
     cjrq timestamp, dwid varchar, last_modified timestamp, mc varchar, pj varchar, sctx varchar, srl numeric,
     sy_xz smallint, tjz1 numeric, tjz2 numeric, yyfxid varchar, zt smallint default 0);
 
--- 三餐供能比 EnergyDistribution / bSjyyfxfxbgnlfb, key nlfbid (.44.cs:1113-1131, not for 询问法).
+-- 三餐供能比 EnergyDistribution / bSjyyfxfxbgnlfb, key nlfbid (ChildHealthHandler.NutritionReport:1113-1131, not for 询问法).
 create table sj_yyfx_fxbg_nlfb (
     nlfbid varchar primary key, yhid varchar, bbh timestamp, bfb numeric, cb varchar, cjczyid varchar, cjczyxm varchar,
     cjrq timestamp, dwid varchar, last_modified timestamp, pj varchar, sctx varchar, srl numeric, sy_xz smallint,
     tjz1 numeric, tjz2 numeric, yyfxid varchar, zt smallint default 0);
 
--- 食物份量 FoodConsumptionSummary / bSjyyfxfxbgswxhfn, key swxhfnid (.44.cs:960-977).
+-- 食物份量 FoodConsumptionSummary / bSjyyfxfxbgswxhfn, key swxhfnid (ChildHealthHandler.NutritionReport:960-977).
 create table sj_yyfx_fxbg_swxhfn (
     swxhfnid varchar primary key, yhid varchar, bbh timestamp, bfb numeric, cjczyid varchar, cjczyxm varchar,
     cjrq timestamp, dwid varchar, last_modified timestamp, lb varchar, nl numeric, rj numeric, sctx varchar,
     yyfxid varchar, zl numeric, zt smallint default 0);
 
--- 食物消耗份量 FoodConsumption / bSjyyfxswxhfn, key swxhfnid: the same rows again, same ids (.44.cs:979-994).
+-- 食物消耗份量 FoodConsumption / bSjyyfxswxhfn, key swxhfnid: the same rows again, same ids (ChildHealthHandler.NutritionReport:979-994).
 create table sj_yyfx_swxhfn (
     swxhfnid varchar primary key, yhid varchar, bbh timestamp, bfb numeric, cjczyid varchar, cjczyxm varchar,
     cjrq timestamp, dwid varchar, lb varchar, nl numeric, rj numeric, yyfxid varchar, zl numeric,
     zt smallint default 0);
 
--- 食物消耗明细 FoodConsumptionDetail / bSjyyfxswxhmx, key swxhmxid (.44.cs:1002-1075): the posted swfhmxList, i.e. the rows of
+-- 食物消耗明细 FoodConsumptionDetail / bSjyyfxswxhmx, key swxhmxid (ChildHealthHandler.NutritionReport:1002-1075): the posted swfhmxList, i.e. the rows of
 -- vw_yyfx_view(..,'sj_yyfx_swxhmx',..) sent back. sc 登记生重, yssc 折算生食重, dw/zw 动物/植物蛋白 (guesses, see the function).
 create table sj_yyfx_swxhmx (
     swxhmxid varchar primary key, yhid varchar, ajs_bb numeric, ajs_bin numeric, ajs_gan numeric, ajs_gu numeric,
@@ -1045,9 +1045,9 @@ create table sj_yyfx_swxhmx (
     vb2 numeric, vb6 numeric, vc numeric, vd numeric, ve numeric, xi numeric, xin numeric, xl varchar, ys numeric,
     yssc numeric, yyfxid varchar, zf numeric, zfs numeric, zl numeric, zt smallint default 0, zw numeric);
 
--- ---------------------------------------------------------------- working tables of 生成 (fxlx = 'qt', .44.cs:316-497)
+-- ---------------------------------------------------------------- working tables of 生成 (fxlx = 'qt', ChildHealthHandler.NutritionReport:316-497)
 -- 指标临时表 IndicatorTemp / bSjyyfxzbtemp, key ssdcid: one row per survey, deleted and written again on each 生成
--- (.44.cs:316-422): diners per meal (zc 早 zhc 午 wc 晚 dx 点心) and age band, rrs 折合人日数, zrrs their sum. All Convert.ToInt32.
+-- (ChildHealthHandler.NutritionReport:316-422): diners per meal (zc 早 zhc 午 wc 晚 dx 点心) and age band, rrs 折合人日数, zrrs their sum. All Convert.ToInt32.
 -- Zc1213 etc. are written with capitals; PostgreSQL folds them to lower case.
 create table sj_yyfx_zbtemp (
     ssdcid varchar primary key, yhid varchar, dx0 int, dx1011 int, dx1112 int, dx12 int, dx1213 int, dx13 int,
@@ -1062,11 +1062,11 @@ create table sj_yyfx_zbtemp (
     zhc34 int, zhc45 int, zhc450 int, zhc5 int, zhc56 int, zhc60 int, zhc67 int, zhc78 int, zhc89 int, zhc910 int,
     zrrs int);
 
--- 营养需求 NutrientDetail / bSjyyfxyyxq (.44.cs:426-497): per age band with 人日数 > 0, the row of dm_yyfx_yyxq with each
+-- 营养需求 NutrientDetail / bSjyyfxyyxq (ChildHealthHandler.NutritionReport:426-497): per age band with 人日数 > 0, the row of dm_yyfx_yyxq with each
 -- double column multiplied by the band's 人日数, read back through JSON into NutrientDetail (so yyxqid, yhid, lb, ry, qsnl,
 -- zznl, zt are the code row's), with ssdcid and bbh set. The code row's key yyxqid comes along, so the same yyxqid appears
 -- once per survey: the primary key is (yyxqid, ssdcid); 生成 deletes the survey's rows (ssdcid and yhid) first.
--- Read as "select sum(<bm>) from sj_yyfx_yyxq where ssdcid=" (.44.cs:539). Double columns as in dm_yyfx_yyxq.
+-- Read as "select sum(<bm>) from sj_yyfx_yyxq where ssdcid=" (ChildHealthHandler.NutritionReport:539). Double columns as in dm_yyfx_yyxq.
 create table sj_yyfx_yyxq (
     yyxqid varchar, yhid varchar, ajs_bb double precision, ajs_bin double precision, ajs_gan double precision,
     ajs_gu double precision, ajs_guang double precision, ajs_jie double precision, ajs_jing double precision,
@@ -1084,34 +1084,34 @@ create table sj_yyfx_yyxq (
 
 -- ---------------------------------------------------------------- code tables
 -- 评价标准值 NutrientStandard / bDmyyfxbzz, key bzzid: GetModelFilter "zt=0 and lb= and xm='yys_'|'nlly_'|'dbzly_'|'nlfb_'+code"
--- (.44.cs:604/690/742/834); bzz1..3 compared with double values -> double. lb 儿童 / 成年.
+-- (ChildHealthHandler.NutritionReport:604/690/742/834); bzz1..3 compared with double values -> double. lb 儿童 / 成年.
 create table dm_yyfx_bzz (
     bzzid varchar primary key, yhid varchar, bzz1 double precision, bzz2 double precision, bzz3 double precision,
     lb varchar, xm varchar, zt smallint default 0);
 
--- 推荐食物 DietAdvice / bDmyyfxtjsw, key tjswid: "zt=0 and ry='<lb>' and nl='<szn>' and bm= and bz='<pj>'" (.44.cs:799); reads yys bz tjsw.
+-- 推荐食物 DietAdvice / bDmyyfxtjsw, key tjswid: "zt=0 and ry='<lb>' and nl='<szn>' and bm= and bz='<pj>'" (ChildHealthHandler.NutritionReport:799); reads yys bz tjsw.
 -- nl compared with ChildSurvey.szn (short).
 create table dm_yyfx_tjsw (
     tjswid varchar primary key, yhid varchar, bm varchar, bz varchar, nl smallint, ry varchar, tjsw varchar,
     yys varchar, zt smallint default 0);
 
--- 推荐食谱 NutritionRecommendation / bDmyyfxyhdy, key yhdyid: "zt=0 and Cxmc= and Qsnl='<szn>'" (.44.cs:815, .45.cs:183),
+-- 推荐食谱 NutritionRecommendation / bDmyyfxyhdy, key yhdyid: "zt=0 and Cxmc= and Qsnl='<szn>'" (ChildHealthHandler.NutritionReport:815, ChildHealthHandler.NbnaAssessment:183),
 -- serialized whole as tjspList; members besides cxmc, qsnl, zt are a guess (cb 餐别, mc 名称, nr 内容, xh, zznl).
 create table dm_yyfx_yhdy (
     yhdyid varchar primary key, yhid varchar, cb varchar, cxmc varchar, mc varchar, nr varchar, qsnl smallint, xh int,
     zt smallint default 0, zznl smallint);
 
--- 营养素评价项目 (no model; .44.cs:501 "select*from dm_yyfx_yypj where ypj=1 and zt=0 and lb='儿童'|'成年'" as JSON,
+-- 营养素评价项目 (no model; ChildHealthHandler.NutritionReport:501 "select*from dm_yyfx_yypj where ypj=1 and zt=0 and lb='儿童'|'成年'" as JSON,
 -- reads bm mc dw). bm is a nutrient code (list at the top): it names a column of vw_yyfx_view's 'sj_yyfx_fxbg_zb' row, of
 -- sj_yyfx_yyxq, and with _n / _v of dm_yyfx_yyxq.
 create table dm_yyfx_yypj (
     yypjid varchar primary key, yhid varchar, bm varchar, dw varchar, lb varchar, mc varchar, xh int, ypj smallint default 1,
     zt smallint default 0);
 
--- 营养需求标准 (no model; .44.cs:432-456 and .44.cs:502): per lb (儿童/成年), ry and age qsnl..zznl, the daily need of each
+-- 营养需求标准 (no model; ChildHealthHandler.NutritionReport:432-456 and ChildHealthHandler.NutritionReport:502): per lb (儿童/成年), ry and age qsnl..zznl, the daily need of each
 -- nutrient: <code> for a group (multiplied by 人日数 when 生成 for 'qt': only columns whose type reads as System.Double are
 -- multiplied, so they are double precision), <code>_n for a boy/man and <code>_v for a girl/woman (read for 'gt' by the
--- survey's xb). Every column here other than the double ones goes through JSON into NutrientDetail (.44.cs:489), so no
+-- survey's xb). Every column here other than the double ones goes through JSON into NutrientDetail (ChildHealthHandler.NutritionReport:489), so no
 -- other nullable non-text column: qsnl/zznl are not null; sc (删除标记) is set to 0 and bbh/cjrq/gxrq to now there.
 create table dm_yyfx_yyxq (
     yyxqid varchar primary key, yhid varchar, lb varchar, ry varchar, qsnl double precision not null default 0,
@@ -1237,7 +1237,7 @@ create or replace function yyfx_cbdm(p_cb text) returns varchar language sql imm
 $$;
 
 -- vw_yyfx_view (a procedure in the original despite its name): "exec vw_yyfx_view '<ssdcid>','<table>','<fxlx>','<fxff>'"
--- (.44.cs:503/642/659/678/731/821), which the stand-in sends as select * from vw_yyfx_view(...). One function has one
+-- (ChildHealthHandler.NutritionReport:503/642/659/678/731/821), which the stand-in sends as select * from vw_yyfx_view(...). One function has one
 -- row type, and the six callers read different columns, so it returns ONE WIDE ROW TYPE, the union of what they read, and
 -- each table name fills the columns its caller reads (the rest null):
 --   'sj_yyfx_fxbg_zb'    one row (always, also with no food): jcts, zrs (both parsed with Convert.ToInt32 on 保存, so int)
@@ -1247,7 +1247,7 @@ $$;
 --                        the columns carry that model's names (swid dl xl mc cb zl rj sc yssc dw zw and the nutrients);
 --                        the extra ones (jcts zrs bm cbdm srl bfb) come along and are ignored when posted back
 --   'sj_yyfx_fxbg_nlly'  蛋白质/脂肪/糖: bm (dbz/zf/tshhw, standard xm nlly_<bm>), mc, srl kcal (4/9/4 per g), bfb percent of their sum
---   'sj_yyfx_fxbg_dbzly' 动物蛋白 dw / 豆类蛋白 dd / 优质蛋白 yz (= dw + dd; .44.cs:750 tests mc = '优质蛋白') / 其他蛋白 qt:
+--   'sj_yyfx_fxbg_dbzly' 动物蛋白 dw / 豆类蛋白 dd / 优质蛋白 yz (= dw + dd; ChildHealthHandler.NutritionReport:750 tests mc = '优质蛋白') / 其他蛋白 qt:
 --                        bm (standard xm dbzly_<bm>), mc, srl g, bfb percent of all protein
 --   'sj_yyfx_fxbg_nlfb'  per meal: cb, cbdm (standard xm nlfb_<cbdm>), srl kcal, bfb percent of energy
 -- (json would have served all in one column, but the callers read named columns of the DataTable, so it can't.)
@@ -1255,7 +1255,7 @@ $$;
 -- rj and each nutrient are on the basis the caller compares them with:
 --   fxlx 'gt' (one child): per day = total / days; zrs = 1. The caller compares with the daily need dm_yyfx_yyxq <code>_n/_v.
 --   otherwise (group, 'qt'): total * days / 总人日数 (sj_yyfx_zbtemp.zrrs, written by the same 生成 just before); zrs =
---   that 总人日数. The caller's need is sum(sj_yyfx_yyxq.<code>) * days / 人日数 (.44.cs:544), i.e. the weighted daily need
+--   that 总人日数. The caller's need is sum(sj_yyfx_yyxq.<code>) * days / 人日数 (ChildHealthHandler.NutritionReport:544), i.e. the weighted daily need
 --   times the days, so intake on the same basis is per average diner over the survey's days.
 -- jcts = the survey's live days (sj_yyfx_jcdj). fxff (分析方法) is taken and not needed: the amount counted (zl of
 -- yyfx_swsr) is the weighed raw amount when there is one, else the registered raw weight. Values rounded to 2 places,
@@ -1462,7 +1462,7 @@ begin
 end
 $$;
 
--- issue 10 (b): code table of ChildHealthHandler.43 (食物编码; model FoodCode, class bDmyyfxswbm)
+-- code table of ChildHealthHandler.FoodCodes (食物编码; model FoodCode, class bDmyyfxswbm)
 
 -- 营养分析食物编码（食物成分表） (FoodCode)
 create table dm_yyfx_swbm (
@@ -1477,28 +1477,28 @@ create table dm_yyfx_swbm (
     vb2 numeric(12,4), vb6 numeric(12,4), vc numeric(12,4), vd numeric(12,4), ve numeric(12,4), xi numeric(12,4),
     xin numeric(12,4), xl varchar(50), ys numeric(12,4), zf numeric(12,4), zfs numeric(12,4), zt smallint default 0);
 
--- issue 10 (a): nutrition analysis (营养分析) survey tables of ChildHealthHandler.41/.42
+-- nutrition analysis (营养分析) survey tables of ChildHealthHandler.DietarySurveys, ChildHealthHandler.MealRegisters
 -- (models ChildSurvey, MealRecord, MealSurvey, MealDiner in src/BusinessLogic/NutritionTables.cs)
--- and the view vw_ssdc_gtetcx (.42.cs:396).
+-- and the view vw_ssdc_gtetcx (ChildHealthHandler.MealRegisters:396).
 
--- 膳食调查 (ChildSurvey / bSjyyfxssdc, key ssdcid). Written by xwffxSave .41.cs:293-445 (fields from ssdjWriteModel
--- .43.cs:30-72), deleted (zt=1) by xwffxDelete .42.cs:122; listed by ChildSurveyGrid .42.cs:278-432 (filters mc xb ry
--- szn szy etid lb fxff cxmc rq dwid), .45.cs:96 (mc fbt fxff cxmc dwid). szn/szy/nl/yl: Convert.ToInt16 (.43.cs:49-65).
+-- 膳食调查 (ChildSurvey / bSjyyfxssdc, key ssdcid). Written by xwffxSave ChildHealthHandler.DietarySurveys:293-445 (fields from ssdjWriteModel
+-- ChildHealthHandler.FoodCodes:30-72), deleted (zt=1) by xwffxDelete ChildHealthHandler.MealRegisters:122; listed by ChildSurveyGrid ChildHealthHandler.MealRegisters:278-432 (filters mc xb ry
+-- szn szy etid lb fxff cxmc rq dwid), ChildHealthHandler.NbnaAssessment:96 (mc fbt fxff cxmc dwid). szn/szy/nl/yl: Convert.ToInt16 (ChildHealthHandler.FoodCodes:49-65).
 create table sj_yyfx_ssdc (
     ssdcid varchar primary key, yhid varchar, bbh timestamp, cjczyid varchar, cjczyxm varchar, cjrq timestamp, csrq timestamp,
     cxmc varchar, dwid varchar, etid varchar, fbt varchar, fxff varchar, gxczyxm varchar, gxrq timestamp, lb varchar, mc varchar,
     nl smallint, rq timestamp, ry varchar, sc numeric, scczyid varchar, scczyxm varchar, scrq timestamp, sctx varchar,
     sgtz_pj varchar, szn smallint, szy smallint, tz numeric, xb varchar, yl smallint, zt smallint default 0);
 
--- 就餐登记, one row per survey day (MealRecord / bSjyyfxjcdj, key jcdjid): .41.cs:353-376 and jcdjSave .41.cs:483-731;
--- "该日已有就餐记录存在" checks ssdcid + CONVERT(varchar, rq, 23) (.41.cs:677).
+-- 就餐登记, one row per survey day (MealRecord / bSjyyfxjcdj, key jcdjid): ChildHealthHandler.DietarySurveys:353-376 and jcdjSave ChildHealthHandler.DietarySurveys:483-731;
+-- "该日已有就餐记录存在" checks ssdcid + CONVERT(varchar, rq, 23) (ChildHealthHandler.DietarySurveys:677).
 create table sj_yyfx_jcdj (
     jcdjid varchar primary key, yhid varchar, bbh timestamp, cjczyid varchar, cjczyxm varchar, cjrq timestamp, dwid varchar,
     dx varchar, gxczyxm varchar, gxrq timestamp, rq timestamp, sctx varchar, ssdcid varchar, wc varchar, xqi varchar, zc varchar,
     zhc varchar, zt smallint default 0);
 
--- 就餐食物 (MealSurvey / bSjyyfxsw, key jcswid): swdjSave .42.cs:19-120, jcdjSave .41.cs:606-672, swfhAction .43.cs:114-150.
--- sz 生重, shz 熟重, syz 剩余量, scsz 折算生食重 = (shz - syz) * sz / shz (.43.cs:134): C# double, kept as numeric.
+-- 就餐食物 (MealSurvey / bSjyyfxsw, key jcswid): swdjSave ChildHealthHandler.MealRegisters:19-120, jcdjSave ChildHealthHandler.DietarySurveys:606-672, swfhAction ChildHealthHandler.FoodCodes:114-150.
+-- sz 生重, shz 熟重, syz 剩余量, scsz 折算生食重 = (shz - syz) * sz / shz (ChildHealthHandler.FoodCodes:134): C# double, kept as numeric.
 -- fh 复核 is a bool (smallint 0/1).
 create table sj_yyfx_sw (
     jcswid varchar primary key, yhid varchar, bbh timestamp, cb varchar, cjczyid varchar, cjczyxm varchar, cjrq timestamp,
@@ -1506,23 +1506,23 @@ create table sj_yyfx_sw (
     swmc varchar, syz numeric, sz numeric, zt smallint default 0);
 
 -- 就餐人数 (MealDiner / bSjyyfxjcrs, key jcdjrsid): per meal (cb 早餐/午餐/晚餐/点心), age nl (C# double: (double)szn,
--- .41.cs:562; compared with 1..60 at .42.cs:597) and person group ry, rs diners. Rewritten by jcdjSave
--- ("delete ... where jcdjid=", .41.cs:551/578); read by .42.cs:465/598 and .44.cs:133.
+-- ChildHealthHandler.DietarySurveys:562; compared with 1..60 at ChildHealthHandler.MealRegisters:597) and person group ry, rs diners. Rewritten by jcdjSave
+-- ("delete ... where jcdjid=", ChildHealthHandler.DietarySurveys:551/578); read by ChildHealthHandler.MealRegisters:465/598 and ChildHealthHandler.NutritionReport:133.
 create table sj_yyfx_jcrs (
     jcdjrsid varchar primary key, yhid varchar, bbh timestamp, cb varchar, cjczyid varchar, cjczyxm varchar, cjrq timestamp,
     dwid varchar, jcdjid varchar, lb varchar, nl numeric, rs int, ry varchar, zt smallint default 0);
 
--- vw_ssdc_gtetcx (个体儿童查询): ChildSurveyGrid with type=查询 and cxmc=et (.42.cs:394-400):
+-- vw_ssdc_gtetcx (个体儿童查询): ChildSurveyGrid with type=查询 and cxmc=et (ChildHealthHandler.MealRegisters:394-400):
 --   "select ssdc.* from vw_ssdc_gtetcx ssdc inner join dm_xtgl_dwdm dwdm on ssdc.dwid=dwdm.dwid and dwdm.zt=0",
 --   paged on ssdc.ssdcid, order by csrq desc; filters ssdc.mc xb ry szn szy etid lb fxff cxmc dwid, dwdm.dqid
 --   (no zt filter is added there, so the view keeps live surveys only; no date filter in that branch).
 -- One row per child: its latest live survey, as the twin branch for other groups keeps the latest survey per name
--- ("row_number() over (PARTITION by mc order by rq desc) ... rowid=1", .42.cs:404). A child is its etid, or its
+-- ("row_number() over (PARTITION by mc order by rq desc) ... rowid=1", ChildHealthHandler.MealRegisters:404). A child is its etid, or its
 -- name when the survey has no etid; partitioned also by cxmc and fxff so the cxmc/fxff filters, applied after the view,
 -- do not hide a child whose latest survey is of another kind (a guess).
--- Display columns as in the other branches (.42.cs:408/418): sznl, fxwb (1 = analysis report exists), yyfxid; plus
--- kh, sfz_hm, lxdh of the child (MealRegistrationGrid adds sfz_hm and lxdh, .42.cs:477-478).
--- NOTE: reads sj_yyfx_fxbg_zb (NutritionReportIndicator, the CHH.44 helper's table): create this view after it.
+-- Display columns as in the other branches (ChildHealthHandler.MealRegisters:408/418): sznl, fxwb (1 = analysis report exists), yyfxid; plus
+-- kh, sfz_hm, lxdh of the child (MealRegistrationGrid adds sfz_hm and lxdh, ChildHealthHandler.MealRegisters:477-478).
+-- NOTE: reads sj_yyfx_fxbg_zb (NutritionReportIndicator, the ChildHealthHandler.NutritionReport helper's table): create this view after it.
 create view vw_ssdc_gtetcx as
 select ssdc.ssdcid, ssdc.yhid, ssdc.bbh, ssdc.cjczyid, ssdc.cjczyxm, ssdc.cjrq, coalesce(ssdc.csrq, xse.csrq) as csrq,
        ssdc.cxmc, ssdc.dwid, ssdc.etid, ssdc.fbt, ssdc.fxff, ssdc.gxczyxm, ssdc.gxrq, ssdc.lb, ssdc.mc, ssdc.nl, ssdc.rq,
@@ -1541,38 +1541,38 @@ left join lateral (select z.yyfxid from sj_yyfx_fxbg_zb z where z.ssdcid = ssdc.
 where ssdc.rowid = 1;
 
 -- 儿童早期发展（一）：神经心理、NBNA、20项、交流技能、DDST、智力测验、Gesell
--- issue 11 (a): 儿童早期发展 of ChildHealthHandler.45-47: NBNA, 0～1岁神经运动20项, 交流技能检查表, DDST 发育测量, 多动症问卷明细 (.51)
+-- 儿童早期发展 of ChildHealthHandler.NbnaAssessment, ChildHealthHandler.NeuromotorExam, ChildHealthHandler.DdstScreening: NBNA, 0～1岁神经运动20项, 交流技能检查表, DDST 发育测量, 多动症问卷明细 (ChildHealthHandler.AdhdScreening)
 -- (models and b* classes in src/BusinessLogic/DevelopmentTables.cs). Bit columns are smallint.
 
--- 筛查项目主表 (AdhdScreening / bSjetzqfzpcxm, key pcid): NBNA .45.cs:214-355 (pcdm etzqfz_sjxt_nbna), 神经运动20项 .46.cs:26-143
--- (etzqfz_sjxt_20x), 多动症问卷 .51.cs:183-460 (etzqfz_xwpd_ddz_asq/_cbcl); fields from pcxmWriteModel .45.cs:616-660 and ddzWriteModel
--- .51.cs:334-400: nl Convert.ToByte, yl (int)Convert.ToInt16 (.51.cs:344), nl_jztl_yl Convert.ToInt32, zjf Convert.ToDecimal.
--- Grids (.45.cs:426-520, .46.cs:202-285, .51.cs:462-566) filter pcxm.rq, pcjl, pcmc, pcdm, pcxm.zt and sort rq.
+-- 筛查项目主表 (AdhdScreening / bSjetzqfzpcxm, key pcid): NBNA ChildHealthHandler.NbnaAssessment:214-355 (pcdm etzqfz_sjxt_nbna), 神经运动20项 ChildHealthHandler.NeuromotorExam:26-143
+-- (etzqfz_sjxt_20x), 多动症问卷 ChildHealthHandler.AdhdScreening:183-460 (etzqfz_xwpd_ddz_asq/_cbcl); fields from pcxmWriteModel ChildHealthHandler.NbnaAssessment:616-660 and ddzWriteModel
+-- ChildHealthHandler.AdhdScreening:334-400: nl Convert.ToByte, yl (int)Convert.ToInt16 (ChildHealthHandler.AdhdScreening:344), nl_jztl_yl Convert.ToInt32, zjf Convert.ToDecimal.
+-- Grids (ChildHealthHandler.NbnaAssessment:426-520, ChildHealthHandler.NeuromotorExam:202-285, ChildHealthHandler.AdhdScreening:462-566) filter pcxm.rq, pcjl, pcmc, pcdm, pcxm.zt and sort rq.
 create table sj_etzqfz_pcxm (pcid varchar primary key, yhid varchar, bz varchar, cjczyxm varchar, cjrq timestamp, dwid varchar,
     etid varchar, gxczyxm varchar, gxrq timestamp, last_modified timestamp, nl smallint, nl_jztl_sznl varchar, nl_jztl_yl int,
     pcdm varchar, pcdw varchar, pcdwid varchar, pcjg varchar, pcjl varchar, pcmc varchar, pcys varchar, rq timestamp,
     sznl varchar, tjid varchar, ycqk varchar, yl int, yyrq timestamp, yyys varchar, zdjy varchar, zjf numeric,
     zt smallint default 0);
 
--- 筛查明细 (AdhdItem / bSjetzqfzpcmx, key sjid; table name from the class name): .51.cs:230-285, read by pcid order by xh (.51.cs:585).
+-- 筛查明细 (AdhdItem / bSjetzqfzpcmx, key sjid; table name from the class name): ChildHealthHandler.AdhdScreening:230-285, read by pcid order by xh (ChildHealthHandler.AdhdScreening:585).
 -- xh (int)Convert.ToInt16, pf Convert.ToByte, ypc bool.
 create table sj_etzqfz_pcmx (sjid varchar primary key, yhid varchar, bbh timestamp, dwid varchar, jg varchar, jl varchar,
     last_modified timestamp, mc varchar, pcdm varchar, pcid varchar, pf smallint, xh int, ypc smallint, zt smallint default 0);
 
--- NBNA 明细 (bSjetzqfzsjxtnbnapcmx, key sjid): .45.cs:264-307, read by pcid order by xh (.45.cs:554). xh Convert.ToInt16, pf Convert.ToByte.
+-- NBNA 明细 (bSjetzqfzsjxtnbnapcmx, key sjid): ChildHealthHandler.NbnaAssessment:264-307, read by pcid order by xh (ChildHealthHandler.NbnaAssessment:554). xh Convert.ToInt16, pf Convert.ToByte.
 create table sj_etzqfz_sjxt_nbna_pcmx (sjid varchar primary key, yhid varchar, bbh timestamp, bz varchar, dm varchar,
     dwid varchar, jg varchar, last_modified timestamp, lb varchar, mc varchar, pcid varchar, pf smallint, xh smallint,
     ypc smallint, zt smallint default 0);
 
--- 神经运动20项明细 (MotorItemDetail / bSjetzqfzsjxt20xmx, key sjid; table name from the class name): .46.cs:75-117, read by pcid
--- order by xh (.46.cs:332). xh Convert.ToInt16.
+-- 神经运动20项明细 (MotorItemDetail / bSjetzqfzsjxt20xmx, key sjid; table name from the class name): ChildHealthHandler.NeuromotorExam:75-117, read by pcid
+-- order by xh (ChildHealthHandler.NeuromotorExam:332). xh Convert.ToInt16.
 create table sj_etzqfz_sjxt_20xmx (sjid varchar primary key, yhid varchar, bbh timestamp, bz varchar, dm varchar, dwid varchar,
     jg varchar, jl varchar, last_modified timestamp, mc varchar, pcid varchar, xh smallint, ycqk varchar, ypc smallint,
     zt smallint default 0);
 
--- 交流技能检查表 (ExamListEntry / bSjetzqfzsjxtexlb, key pcid): xsesjExlbSave .46.cs:382-452, etlbWriteModel .46.cs:454-517
+-- 交流技能检查表 (ExamListEntry / bSjetzqfzsjxtexlb, key pcid): xsesjExlbSave ChildHealthHandler.NeuromotorExam:382-452, etlbWriteModel ChildHealthHandler.NeuromotorExam:454-517
 -- (ver = 2 literal: int; yl/yl2 Convert.ToByte or Convert.ToInt16; *_fys Convert.ToInt16; *_zl, zl, sg, tz Convert.ToDecimal);
--- grid .47.cs:17-102 filters exlb.rq, pj_zl, pj_dj and sorts rq.
+-- grid ChildHealthHandler.DdstScreening:17-102 filters exlb.rq, pj_zl, pj_dj and sorts rq.
 create table sj_etzqfz_sjxt_exlb (pcid varchar primary key, yhid varchar, bjzd varchar, bz varchar, cjczyxm varchar,
     cjrq timestamp, dt varchar, dwid varchar, dyd_fys smallint, dyd_zl numeric, etid varchar, fys smallint, gxczyxm varchar,
     gxrq timestamp, jxdz_fys smallint, jxdz_zl numeric, last_modified timestamp, nl smallint, nl_jztl_sznl varchar,
@@ -1581,32 +1581,32 @@ create table sj_etzqfz_sjxt_exlb (pcid varchar primary key, yhid varchar, bjzd v
     yl2 smallint, yy_fys smallint, yy_zl numeric, yyrq timestamp, yyys varchar, zcyl smallint, zdjy varchar, zl numeric,
     zt smallint default 0);
 
--- 儿童发育测量 DDST 主表 (ScreeningRecord4 / bSjetzqfzddst, key pcid): xseDdstSave .47.cs:178-325, ddstWriteModel .47.cs:336-389
--- (yl Convert.ToByte/ToInt16, yl_d Convert.ToDecimal); grid xseDdstGrid .48.cs:80-180 filters ddst.rq, pcjl, ddst.etid and sorts rq.
+-- 儿童发育测量 DDST 主表 (ScreeningRecord4 / bSjetzqfzddst, key pcid): xseDdstSave ChildHealthHandler.DdstScreening:178-325, ddstWriteModel ChildHealthHandler.DdstScreening:336-389
+-- (yl Convert.ToByte/ToInt16, yl_d Convert.ToDecimal); grid xseDdstGrid ChildHealthHandler.IntelligenceTests:80-180 filters ddst.rq, pcjl, ddst.etid and sorts rq.
 create table sj_etzqfz_ddst (pcid varchar primary key, yhid varchar, bz varchar, cjczyxm varchar, cjrq timestamp, dwid varchar,
     etid varchar, last_modified timestamp, nl smallint, nl_jztl_sznl varchar, nl_jztl_yl int, pcdw varchar, pcdwid varchar,
     pcjl varchar, pcys varchar, rq timestamp, sznl varchar, yl smallint, yl_d numeric, yyrq timestamp, yyrq_xq varchar,
     yyys varchar, zdjy varchar, zt smallint default 0);
 
--- DDST 明细 (ScreeningItem / bSjetzqfzddstmx, key sjid; callers pass sjid first: .47.cs:224, .47.cs:413, .48.cs:38):
--- .47.cs:220-280, xseDdstXmSave .47.cs:395-490 (xh Convert.ToInt32 at .47.cs:439), read by pcid (.48.cs:227). tg25/tg90 decimal, fych bool.
+-- DDST 明细 (ScreeningItem / bSjetzqfzddstmx, key sjid; callers pass sjid first: ChildHealthHandler.DdstScreening:224, ChildHealthHandler.DdstScreening:413, ChildHealthHandler.IntelligenceTests:38):
+-- ChildHealthHandler.DdstScreening:220-280, xseDdstXmSave ChildHealthHandler.DdstScreening:395-490 (xh Convert.ToInt32 at ChildHealthHandler.DdstScreening:439), read by pcid (ChildHealthHandler.IntelligenceTests:227). tg25/tg90 decimal, fych bool.
 create table sj_etzqfz_ddstmx (sjid varchar primary key, yhid varchar, bbh timestamp, dwid varchar, fych smallint, jgdm varchar,
     last_modified timestamp, lbdm varchar, lbmc varchar, mc varchar, pcid varchar, pcjg varchar, tg25 numeric, tg90 numeric,
     xh int, zt smallint default 0);
 
--- DDST 常模 (code table, read only by SQL): ddstXmList .47.cs:578-591 "select '' as sjid,lbdm,lbmc,xh,mc,ddstbz,tg25,tg75,tg90,xw,hs,ls,pcsj,
+-- DDST 常模 (code table, read only by SQL): ddstXmList ChildHealthHandler.DdstScreening:578-591 "select '' as sjid,lbdm,lbmc,xh,mc,ddstbz,tg25,tg75,tg90,xw,hs,ls,pcsj,
 -- pcyl,yl1,yl2,pcsj_dw,xmmc ... where zt=0 and yhid=.. and '<月龄>' between yl1 and yl2 [and lbmc=..] [and tg25<='<月龄>']" (月龄 a double
--- such as 13.5); dfzbChart .47.cs:621 "select distinct lbmc ... where zt=0" and dfzChildren .47.cs:643 "select * ... where zt=0 and
+-- such as 13.5); dfzbChart ChildHealthHandler.DdstScreening:621 "select distinct lbmc ... where zt=0" and dfzChildren ChildHealthHandler.DdstScreening:643 "select * ... where zt=0 and
 -- lbmc=.." (reads xh, mc, tg25, tg75, tg90). tg*, yl1, yl2 numeric (compared with the month age; tg25/tg90 go to ScreeningItem decimals).
 -- The key name cmid is a guess (the code never reads it: it selects '' as sjid).
 create table dm_etzqfz_ddstcm (cmid varchar(50) primary key, yhid varchar(50), lbdm varchar(50), lbmc varchar(100), xh int, mc varchar(500),
     ddstbz varchar(100), tg25 numeric(10,2), tg75 numeric(10,2), tg90 numeric(10,2), xw varchar(100), hs varchar(100), ls varchar(100),
     pcsj varchar(100), pcyl varchar(100), yl1 numeric(10,2), yl2 numeric(10,2), pcsj_dw varchar(20), xmmc varchar(200), zt smallint default 0);
 
--- dm_etzqfz_exlb_bjzd (交流技能保健指导, read by .48.cs:305/329) is in /tmp/issue11_b.sql, not repeated here.
+-- dm_etzqfz_exlb_bjzd (交流技能保健指导, read by ChildHealthHandler.IntelligenceTests:305/329) is created further below.
 
--- 儿童早期发展：智力测验、智能发育筛查、Gesell 发育诊断 (CHH.48-51); models in src/BusinessLogic/DevelopmentTables2.cs
--- 智力测验 (TaskRecord): .48.cs:342-600, .49.cs:26-560; grids filter rwzc.rq/dl/zlpj/whcd/zy/xm/xb, sort rq
+-- 儿童早期发展：智力测验、智能发育筛查、Gesell 发育诊断 (ChildHealthHandler.IntelligenceTests, ChildHealthHandler.IntelligenceTestLists, ChildHealthHandler.GesellDiagnosis, ChildHealthHandler.AdhdScreening); models in src/BusinessLogic/DevelopmentTables2.cs
+-- 智力测验 (TaskRecord): ChildHealthHandler.IntelligenceTests:342-600, ChildHealthHandler.IntelligenceTestLists:26-560; grids filter rwzc.rq/dl/zlpj/whcd/zy/xm/xb, sort rq
 create table sj_etzqfz_rwzc (pcid varchar primary key, yhid varchar, bfdj numeric, bz varchar, cjczyxm varchar, cjrq timestamp,
     csrq timestamp, dl varchar, dwid varchar, dwmc varchar, etid varchar, iq varchar, jssj timestamp, kssj timestamp,
     last_modified timestamp, nl smallint, pcdw varchar, pcdwid varchar, pcys varchar, rq timestamp, sznl varchar, whcd varchar,
@@ -1615,14 +1615,14 @@ create table sj_etzqfz_rwzc (pcid varchar primary key, yhid varchar, bfdj numeri
 create table sj_etzqfz_rwzcmx (sjid varchar primary key, yhid varchar, dwid varchar, pcid varchar, th smallint,
     z1_da smallint, z1_df smallint, z2_da smallint, z2_df smallint, z3_da smallint, z3_df smallint,
     z4_da smallint, z4_df smallint, z5_da smallint, z5_df smallint, z6_da smallint, z6_df smallint, zt smallint);
--- 智能发育筛查 (YearlyRecord): .49.cs:562-660, .50.cs:19-290; grid filters etznfz.rq/pgjg/pgwb
+-- 智能发育筛查 (YearlyRecord): ChildHealthHandler.IntelligenceTestLists:562-660, ChildHealthHandler.GesellDiagnosis:19-290; grid filters etznfz.rq/pgjg/pgwb
 create table sj_etzqfz_zlcy_etznfz (pcid varchar primary key, yhid varchar, bjzd varchar, bz varchar, cjczyxm varchar, cjrq timestamp,
     csr varchar, dt_dyd varchar, dt_jxdz varchar, dt_shxw varchar, dt_synl varchar, dt_yy varchar, dtwb smallint, dwid varchar,
     dyd smallint, etid varchar, gxczyxm varchar, gxrq timestamp, jxdz smallint, jztl_sznl varchar, jztl_yl2 numeric,
     last_modified timestamp, nl smallint, pcdw varchar, pcdwid varchar, pcys varchar, pgjg varchar, pgsm varchar, pgwb smallint,
     rq timestamp, sg numeric, shxw smallint, synl smallint, sznl varchar, tz numeric, yl smallint, yl2 smallint, ysyj varchar,
     yy smallint, yyrq timestamp, yyys varchar, zcyl smallint, zl numeric, zs smallint, zt smallint);
--- Gesell 发育诊断 (sj_etzqfz_gesell): .50.cs:290-585, .51.cs:22-180; grid filters gesell.rq/wb
+-- Gesell 发育诊断 (sj_etzqfz_gesell): ChildHealthHandler.GesellDiagnosis:290-585, ChildHealthHandler.AdhdScreening:22-180; grid filters gesell.rq/wb
 create table sj_etzqfz_gesell (pcid varchar primary key, yhid varchar, bjzd varchar, bz varchar, cjczyid varchar, cjrq timestamp,
     csr varchar, csrgx varchar, dwid varchar, dyd_fzs smallint, dyd_pj varchar, dyd_zl numeric, etid varchar, grsh_fzs smallint,
     grsh_pj varchar, grsh_zl smallint, gxczyxm varchar, gxrq timestamp, jxdz_fzs smallint, jxdz_pj varchar, jxdz_zl numeric,
@@ -1634,18 +1634,18 @@ create table sj_etzqfz_gesell_mx (sjid varchar primary key, yhid varchar, bz var
 create table sj_etzqfz_gesell_sd (sdid varchar primary key, yhid varchar, dl varchar, dldm varchar, dlmc varchar, hl smallint,
     pcid varchar, qd smallint, yl numeric, zl numeric, zt smallint);
 
--- 心理保健指导项目 by age: .48.cs:260 "select distinct yl from bz_et_xlbzd where zt=0", .48.cs:285 "select * ... where zt=0 and yl='..'";
+-- 心理保健指导项目 by age: ChildHealthHandler.IntelligenceTests:260 "select distinct yl from bz_et_xlbzd where zt=0", ChildHealthHandler.IntelligenceTests:285 "select * ... where zt=0 and yl='..'";
 -- written out as {"yl":"..","sjid":"..","xmmc":"..","xmlr":"..","fs":N} (fs unquoted, so numeric).
 create table bz_et_xlbzd (sjid varchar(50) primary key, yl varchar(20), xmmc varchar(200), xmlr varchar(1000), fs int,
     zt smallint default 0);
--- 儿童早期发展 保健指导 by age and kind: .48.cs:305 "select distinct lb ... where zt=0 and yl='..'",
--- .48.cs:329 "select * ... where zt=0 and lb='..' and yl='..'"; written out as {"xh","sjid","lb","zd"}.
+-- 儿童早期发展 保健指导 by age and kind: ChildHealthHandler.IntelligenceTests:305 "select distinct lb ... where zt=0 and yl='..'",
+-- ChildHealthHandler.IntelligenceTests:329 "select * ... where zt=0 and lb='..' and yl='..'"; written out as {"xh","sjid","lb","zd"}.
 create table dm_etzqfz_exlb_bjzd (sjid varchar(50) primary key, yl varchar(20), lb varchar(100), xh int, zd text,
     zt smallint default 0);
 
 -- 儿童早期发展（二）：行为与孤独症量表、注意、学习障碍、睡眠、感觉统合
--- 儿童早期发展评定（二）：气质测评、孤独症评定、社会生活能力评定、学习障碍评定 [_ET]（CHH.2.aspx, CHH.52–55）
--- 气质测评（models PersonAssessment, sj_etzqfz_rgcy_qzlbmx; pgjg: filter of GetScreeningGrid .2.aspx.cs:391）
+-- 儿童早期发展评定（二）：气质测评、孤独症评定、社会生活能力评定、学习障碍评定 [_ET]（ChildHealthHandler.TemperamentAssessment, ChildHealthHandler.AutismAssessment, ChildHealthHandler.SocialLifeSkills, ChildHealthHandler.TemperamentScoring, ChildHealthHandler.TemperamentReport）
+-- 气质测评（models PersonAssessment, sj_etzqfz_rgcy_qzlbmx; pgjg: filter of GetScreeningGrid ChildHealthHandler.TemperamentAssessment:391）
 create table sj_etzqfz_rgcy_qzlb (pcid varchar primary key, yhid varchar, bbh timestamp, bz varchar, cjczyxm varchar, cjrq timestamp,
     dwid varchar, etid varchar, last_modified timestamp, lbdm varchar, lbmc varchar, nl smallint, nl_jztl_sznl varchar, nl_jztl_yl int,
     pcdw varchar, pcdwid varchar, pcys varchar, pgjg varchar, qzlx varchar, rq timestamp, scczyxm varchar, scnl varchar, scrq timestamp,
@@ -1656,15 +1656,15 @@ create table sj_etzqfz_rgcy_qzlb (pcid varchar primary key, yhid varchar, bbh ti
     zt smallint default 0);
 create table sj_etzqfz_rgcy_qzlbmx (sjid varchar primary key, yhid varchar, bbh timestamp, bsy smallint, dm varchar, dwid varchar,
     jg varchar, last_modified timestamp, lbdm varchar, mc varchar, pcid varchar, pf smallint, xh smallint, zt smallint default 0);
--- 气质常模（AssessmentStandard；zt: CHH.55:44）与气质类别保健指导（QualityRemarkItem；wd, lb, zt: GetCriteriaList CHH.54:477-485）
+-- 气质常模（AssessmentStandard；zt: ChildHealthHandler.TemperamentReport:44）与气质类别保健指导（QualityRemarkItem；wd, lb, zt: GetCriteriaList ChildHealthHandler.TemperamentScoring:477-485）
 create table dm_etzqfz_qzcm (lbid varchar primary key, yhid varchar, v1_pjz numeric, v2_pjz numeric, v3_pjz numeric, v4_pjz numeric,
     v5_pjz numeric, v6_pjz numeric, v7_pjz numeric, v8_pjz numeric, v9_pjz numeric, zt smallint default 0);
 create table dm_etzqfz_bjzd_qzlb (dm varchar primary key, yhid varchar, bjzd varchar, bjzd_ex varchar, lb varchar, wd varchar,
     zt smallint default 0);
--- 测评方法代码（GetDispatchCodeGrid CHH.55:367-388: xmid, xh, mc, fldm, lb）
+-- 测评方法代码（GetDispatchCodeGrid ChildHealthHandler.TemperamentReport:367-388: xmid, xh, mc, fldm, lb）
 create table dm_etzqfz_pcffdm (xmid varchar primary key, yhid varchar, fldm varchar, lb varchar, mc varchar, xh int, zt smallint default 0);
 
--- 孤独症评定（sj_etzqfz_xwpd_gdz, sj_etzqfz_xwpd_gdzmx; CHH.52, CHH.70）
+-- 孤独症评定（sj_etzqfz_xwpd_gdz, sj_etzqfz_xwpd_gdzmx; ChildHealthHandler.AutismAssessment, ChildHealthHandler.MchatScreening）
 create table sj_etzqfz_xwpd_gdz (pcid varchar primary key, yhid varchar, bbh timestamp, bz varchar, cjczyxm varchar, cjrq timestamp,
     dwid varchar, etid varchar, jf_gj int, jf_jw int, jf_yd int, jf_yy int, jf_zg int, last_modified timestamp, nl smallint,
     nl_jztl_sznl varchar, nl_jztl_yl int, pcdm varchar, pcdw varchar, pcdwid varchar, pcjl varchar, pcmc varchar, pcys varchar,
@@ -1673,7 +1673,7 @@ create table sj_etzqfz_xwpd_gdz (pcid varchar primary key, yhid varchar, bbh tim
 create table sj_etzqfz_xwpd_gdzmx (sjid varchar primary key, yhid varchar, bbh timestamp, cz smallint, dwid varchar, jl varchar,
     last_modified timestamp, lb varchar, mc varchar, pcdm varchar, pcid varchar, pf smallint, xh smallint, zt smallint default 0);
 
--- 社会生活能力评定（AssessmentRecord, AssessmentDetail; CHH.53, CHH.2.aspx）
+-- 社会生活能力评定（AssessmentRecord, AssessmentDetail; ChildHealthHandler.SocialLifeSkills, ChildHealthHandler.TemperamentAssessment）
 create table sj_etzqfz_xwpd_sm (pcid varchar primary key, yhid varchar, bjzd varchar, bz varchar, cf smallint, cjczyxm varchar,
     cjrq timestamp, csr varchar, df1 smallint, df2 smallint, df3 smallint, df4 smallint, df5 smallint, df6 smallint, dtwb smallint,
     dwid varchar, etid varchar, jztl_sznl varchar, jztl_yl smallint, last_modified timestamp, nl smallint, pcdw varchar, pcdwid varchar,
@@ -1681,12 +1681,12 @@ create table sj_etzqfz_xwpd_sm (pcid varchar primary key, yhid varchar, bjzd var
     yl smallint, ysyj varchar, yyrq timestamp, yyys varchar, zc_fz smallint, zf smallint, zt smallint default 0);
 create table sj_etzqfz_xwpd_smmx (sjid varchar primary key, yhid varchar, df smallint, etid varchar, fz smallint, lb smallint,
     lbdm varchar, mc varchar, pcid varchar, xh smallint, xmid varchar, zt smallint default 0);
--- 社会生活能力量表题目（shllxmList CHH.2.aspx:94-121: sjid, fz, yl1, yl2, xh; lb, mc: the item's category and text, as the
+-- 社会生活能力量表题目（shllxmList ChildHealthHandler.TemperamentAssessment:94-121: sjid, fz, yl1, yl2, xh; lb, mc: the item's category and text, as the
 -- detail rows carry them）
 create table dm_etzqfz_shshnl (sjid varchar primary key, yhid varchar, fz smallint, lb smallint, mc varchar, xh int, yl1 int, yl2 int,
     zt smallint default 0);
 
--- 学习障碍评定（ChildRecord2, RecordDetail; CHH.52, CHH.53）
+-- 学习障碍评定（ChildRecord2, RecordDetail; ChildHealthHandler.AutismAssessment, ChildHealthHandler.SocialLifeSkills）
 create table sj_etzqfz_xxza (pcid varchar primary key, yhid varchar, bz varchar, cjczyxm varchar, cjrq timestamp, csr varchar,
     csr_gx varchar, dwid varchar, etid varchar, jf_fyy smallint, jf_w1 smallint, jf_w2 smallint, jf_w3 smallint, jf_w4 smallint,
     jf_w5 smallint, jf_yy smallint, last_modified timestamp, nl smallint, pcdwid varchar, pcdwmc varchar, pcys varchar,
@@ -1695,12 +1695,12 @@ create table sj_etzqfz_xxza (pcid varchar primary key, yhid varchar, bz varchar,
 create table sj_etzqfz_xxzamx (sjid varchar primary key, yhid varchar, bbh timestamp, da varchar, df smallint, dwid varchar,
     etid varchar, pcid varchar, pcsj timestamp, th smallint, tmmc varchar, wdmc varchar, xmid varchar, xmid_f varchar,
     zt smallint default 0);
--- 学习障碍量表题目树（xxzaTmtree CHH.53:236-290: xmid_f=0 is compared as a number, so the ids are int; df is written
+-- 学习障碍量表题目树（xxzaTmtree ChildHealthHandler.SocialLifeSkills:236-290: xmid_f=0 is compared as a number, so the ids are int; df is written
 -- unquoted into JSON for lb=3, so it has a default）
 create table dm_etzqfz_xxza (xmid int primary key, yhid varchar, xmid_f int default 0, th int, mc varchar, lb smallint,
     df int default 0, ty smallint default 0);
 
--- 气质测评评分（CHH.54 ScoreAssessment: exec proc_qzcppf 'pcid'，读一行 v1..v9）：每个维度 v1..v9（明细 dm）的得分 =
+-- 气质测评评分（ChildHealthHandler.TemperamentScoring ScoreAssessment: exec proc_qzcppf 'pcid'，读一行 v1..v9）：每个维度 v1..v9（明细 dm）的得分 =
 -- 该维度有评分且非"不适用"(bsy) 的题的评分之和 / 这些题的题数，保留两位小数 —— 与同一动作中按前端 data 现算的算法一致；
 -- 没有可计分的题时为 0（调用方对每列都 Convert.ToDecimal，空值会使整次评分失败）
 create or replace function proc_qzcppf(p_pcid text)
@@ -1745,7 +1745,7 @@ create table sj_etzqfz_gjth (pcid varchar primary key, yhid varchar, bbh timesta
     pj_cjfy varchar, pj_dlet varchar, pj_qtgl varchar, pj_xxnl varchar, qt varchar, qtgl_bzf int, qtgl_ysf int, scczyid varchar,
     scczyxm varchar, scrq timestamp, sznl varchar, xinqi varchar, xxnl_bzf int, xxnl_ysf int, yl int, yszd varchar, yyrq timestamp,
     zf_bzf int, zf_ysf int, zt smallint);
--- yl1、yl2、zt：CHH.70 的查询条件（月龄 between yl1 and yl2, zt=0），模型中没有
+-- yl1、yl2、zt：ChildHealthHandler.MchatScreening 的查询条件（月龄 between yl1 and yl2, zt=0），模型中没有
 create table dm_etzqfz_gjthcm (cmid varchar primary key, yhid varchar, btg_ysf int, bzf int, cjfy_ysf int, qtgl_ysf int, xxnl_ysf int,
     yl1 numeric, yl2 numeric, zt smallint);
 
@@ -1780,7 +1780,7 @@ create table sj_xsesc_sfdj (
     sflx varchar, sfqk varchar, sfrq timestamp, sfsm varchar, sfys varchar, sfysid varchar, sfyy varchar,
     sfyyid varchar, xkid varchar, yyrq timestamp, zt smallint);
 
--- 实验血卡 (sj_xsesc_syxk, bSjxsescsyxk); no cxdwid/cxsj/xklx/shzt here: .10.cs joins it to cxk and names those unqualified
+-- 实验血卡 (sj_xsesc_syxk, bSjxsescsyxk); no cxdwid/cxsj/xklx/shzt here: sj_etbj_xsesc.CardStatistics joins it to cxk and names those unqualified
 create table sj_xsesc_syxk (
     syid varchar primary key, yhid varchar, bh varchar, cah numeric, cah_jg varchar, ch numeric, ch_jg varchar,
     dwid varchar, g6pd numeric, g6pd_jg varchar, jcjl varchar, last_modified timestamp, pch varchar, ph varchar,
@@ -1804,13 +1804,13 @@ create table sj_xsesc_bhgxk (
     djdwmc varchar, djrq timestamp, djys varchar, djysid varchar, etid varchar, last_modified timestamp, xb varchar,
     xkid varchar, xklx varchar, xm varchar, zt smallint);
 
--- 产科分娩登记: joined on ckid to the newborn register and on grid to sj_fybj_grxx (xsesc.cs:343, xsesc.11.cs:198);
+-- 产科分娩登记: joined on ckid to the newborn register and on grid to sj_fybj_grxx (xsesc.cs:343, sj_etbj_xsesc.CardPrintAndPhoto:198);
 -- it has none of tz, jtzz_* (etJbzlInit names them unqualified)
 create table sj_ycf_ck_fmdj (
     ckid varchar primary key, yhid varchar, dwid varchar, grid varchar, zt smallint default 0);
 
 
--- 产科新生儿登记 (sj_ycf_ck_xsedj, bSjycfckxsedj): model fields plus ckid (join to fmdj), dwid and zt (CHH.32, xsesc.cs)
+-- 产科新生儿登记 (sj_ycf_ck_xsedj, bSjycfckxsedj): model fields plus ckid (join to fmdj), dwid and zt (ChildHealthHandler.CardMerging, xsesc.cs)
 create table sj_ycf_ck_xsedj (
     etid varchar(50) primary key, yhid varchar(50), dwid varchar(50), ckid varchar(50), cssj timestamp, csyz varchar,
     csyz2 int, tz numeric, xb varchar, xm varchar, zt smallint default 0);
@@ -1947,10 +1947,10 @@ begin
     end if;
 end $$;
 
--- 新生儿疾病筛查 part 2 (sj_etbj_xsesc .6-.11): positive cases, notices, signatures, query views, region name function.
--- Models in src/BusinessLogic/NewbornScreeningTables2.cs. Loaded after compat.sql, db/schema.sql and /tmp/issue15.sql.
--- bool fields are smallint (the SQL compares ja=0, fc=1, zl=1 ...). No column that .6-.11 reads is missing from the
--- tables of schema.sql and issue15.sql, so there are no alter lines.
+-- 新生儿疾病筛查 part 2 (sj_etbj_xsesc.LabAudit, sj_etbj_xsesc.CardDispatch, sj_etbj_xsesc.PositiveCases, sj_etbj_xsesc.PositiveFollowUps, sj_etbj_xsesc.CardStatistics, sj_etbj_xsesc.CardPrintAndPhoto): positive cases, notices, signatures, query views, region name function.
+-- Models in src/BusinessLogic/NewbornScreeningTables2.cs. Loaded after compat.sql and the newborn screening tables above (part 1).
+-- bool fields are smallint (the SQL compares ja=0, fc=1, zl=1 ...). No column that these files read is missing from the
+-- tables above, so there are no alter lines.
 
 -- 阳性儿专案 (sj_xsesc_yxeza, bSjxsescyxeza) [_FN]
 create table sj_xsesc_yxeza (
@@ -1980,7 +1980,7 @@ returns setof sj_fybj_tzxx language sql stable as $$
     select * from sj_fybj_tzxx where zt = 0 and yd = 0 and jsryid = p_ryid order by fssj desc $$;
 
 -- fun_pub_getdqfhmc(地区id) -> 地区复合名称 (e.g. 浙江省杭州市). Called with a unit's region code or its first 4 (+'00'),
--- 6 or 9 characters (xsesc.10.cs:216-224, xsesc.11.cs:126-128); the row whose dqid matches, else whose xzdqid matches.
+-- 6 or 9 characters (sj_etbj_xsesc.CardStatistics:216-224, sj_etbj_xsesc.CardPrintAndPhoto:126-128); the row whose dqid matches, else whose xzdqid matches.
 create or replace function fun_pub_getdqfhmc(p_dqid text) returns varchar
 language sql stable as $$
     select xzdq.dqfhmc from dm_xtgl_xzdq xzdq
@@ -1988,7 +1988,7 @@ language sql stable as $$
     order by case when xzdq.dqid = p_dqid then 0 else 1 end
     limit 1 $$;
 
--- 阳性儿筛查卡查询 (cxkSearch, xsesc.9.cs:436): key xkid, sort sybh; filters cxsj, sybh, xklx, cxdwid, xm, *_jg, dwid,
+-- 阳性儿筛查卡查询 (cxkSearch, sj_etbj_xsesc.PositiveFollowUps:436): key xkid, sort sybh; filters cxsj, sybh, xklx, cxdwid, xm, *_jg, dwid,
 -- jtzz_dqid. The open cards of children with a suspect (kyyx) or confirmed (qzyx) positive open card, so a recall
 -- card is listed beside the card that was positive; yxzt is the card's own state. cxdz_dqid: region of the collecting unit.
 create view vw_sj_xsesc_cxkcx as
@@ -1999,9 +1999,9 @@ left join dm_xtgl_dwdm dwdm on dwdm.dwid = cxk.cxdwid
 where cxk.zt = 0
   and exists (select 1 from sj_xsesc_cxk k where k.zt = 0 and k.etid = cxk.etid and (k.kyyx = 1 or k.qzyx = 1));
 
--- 阳性儿专案查询 (yxeSearch, xsesc.9.cs:606): key zaid, sort jdrq; filters jtzz_dqid, cxdz_dqid (region of the
+-- 阳性儿专案查询 (yxeSearch, sj_etbj_xsesc.PositiveFollowUps:606): key zaid, sort jdrq; filters jtzz_dqid, cxdz_dqid (region of the
 -- collecting unit), cxdwid, jddwid (the case's unit, jdyyid), cxsj, jdrq, fcqk, xm, *_jg. Open cases (zt=0);
--- fcqk/zlqk/jazt/dqzt with the texts of yxeListSearch (xsesc.7.cs:539).
+-- fcqk/zlqk/jazt/dqzt with the texts of yxeListSearch (sj_etbj_xsesc.CardDispatch:539).
 create view vw_sj_xsesc_yxecx as
 select za.*, za.jdyyid as jddwid, dwdm.dqid as cxdz_dqid,
        cast(case when za.fc = 1 then '已复查' else '待复查' end as varchar) as fcqk,
@@ -2012,7 +2012,7 @@ from sj_xsesc_yxeza za
 left join dm_xtgl_dwdm dwdm on dwdm.dwid = za.cxdwid
 where za.zt = 0;
 
--- 随访登记查询 (sfdjSearch lx=sfdj, xsesc.9.cs:758): follow-ups of blood cards (sfdj.xkid = card xkid); key sfid,
+-- 随访登记查询 (sfdjSearch lx=sfdj, sj_etbj_xsesc.PositiveFollowUps:758): follow-ups of blood cards (sfdj.xkid = card xkid); key sfid,
 -- sort sfrq; filters jtzz_dqid, cxdz_dqid, sfyyid, sfrq, jdrq, xm, *_jg. A card has no 建档日期: jdrq is its entry date lrrq.
 create view vw_sj_xsesc_sfdjcx as
 select sfdj.sfid, sfdj.yhid, sfdj.xkid, sfdj.sflx, sfdj.sffs, sfdj.sfqk, sfdj.sfsm, sfdj.sfrq, sfdj.yyrq, sfdj.sfys,
@@ -2026,7 +2026,7 @@ inner join sj_xsesc_cxk cxk on cxk.xkid = sfdj.xkid and cxk.zt = 0
 left join dm_xtgl_dwdm dwdm on dwdm.dwid = cxk.cxdwid
 where sfdj.zt = 0;
 
--- 阳性儿随访查询 (sfdjSearch lx=yxesfdj): follow-ups of positive cases (sfdj.xkid = case zaid, as xsesc.11.cs:156);
+-- 阳性儿随访查询 (sfdjSearch lx=yxesfdj): follow-ups of positive cases (sfdj.xkid = case zaid, as sj_etbj_xsesc.CardPrintAndPhoto:156);
 -- same filters, jdrq is the case's 建档日期.
 create view vw_sj_xsesc_yxesfdjcx as
 select sfdj.sfid, sfdj.yhid, sfdj.xkid, sfdj.sflx, sfdj.sffs, sfdj.sfqk, sfdj.sfsm, sfdj.sfrq, sfdj.yyrq, sfdj.sfys,
@@ -2042,25 +2042,25 @@ left join dm_xtgl_dwdm dwdm on dwdm.dwid = za.cxdwid
 where sfdj.zt = 0;
 
 -- 集体儿童：学校代码、班级、学籍、教职工体检、班级字典；年报与统计视图
--- 集体儿童（幼儿园）：班级、学籍、中心学校、教职工体检、保健指导模板 [_ET]（sj_etbj_jtet.cs, .ashx, .2, .3, .4, .5, .15）
+-- 集体儿童（幼儿园）：班级、学籍、中心学校、教职工体检、保健指导模板 [_ET]（sj_etbj_jtet.cs, sj_etbj_jtet.ClassInitialization, sj_etbj_jtet.EnrollmentLedger, sj_etbj_jtet.ExamEntry, sj_etbj_jtet.ExamCaseRegistration, sj_etbj_jtet.StaffHealthExams, sj_etbj_jtet.KindergartenProfiles）
 
 -- replaces the hand-made "create table sj_jtet_bj" of db/schema.sql (集体儿童 班级); keeps its columns bjid, yhid, dwid,
--- yeyid, mc, bh, zt (CHH.3.aspx:106, jtet.2:172, jtet.6:294, jtet.10:613 join on bjid/yeyid/zt and read mc, bh, bm, lb, nf,
+-- yeyid, mc, bh, zt (ChildHealthHandler.HighRiskCaseAnalysis:106, sj_etbj_jtet.EnrollmentLedger:172, sj_etbj_jtet.ExamReports:294, sj_etbj_jtet.CompletionStatistics:613 join on bjid/yeyid/zt and read mc, bh, bm, lb, nf,
 -- jj). Model sj_jtet_bj; the paged list (jtet:364) filters yeyid, nf, jj; jtet:731 filters yeyid, nf, jj, lb, bh.
 
 
 -- replaces the hand-made "create table sj_jtet_xj" of db/schema.sql (集体儿童 学籍); keeps its columns xjid, yhid, dwid,
--- etid, bjxh, jhr_lxdh, zt (CHH.4:626/630). Model sj_jtet_xj; jtet.2:169 and jtet:687 read xj.* and filter nf, jj, rylx,
+-- etid, bjxh, jhr_lxdh, zt (ChildHealthHandler.ChildSearch:626/630). Model sj_jtet_xj; sj_etbj_jtet.EnrollmentLedger:169 and jtet:687 read xj.* and filter nf, jj, rylx,
 -- zcyy, zcsj and sort on rysj; jtet:449 filters etid, bjid, nf, xq, jj.
 
 
--- 中心学校代码（model dm_zxxx; jtet.15 CreateCenterSchool writes it; jtet.15:276/382 and jtet.2:204 read zxxxid, mc, dm,
+-- 中心学校代码（model dm_zxxx; sj_etbj_jtet.KindergartenProfiles CreateCenterSchool writes it; sj_etbj_jtet.KindergartenProfiles:276/382 and sj_etbj_jtet.EnrollmentLedger:204 read zxxxid, mc, dm,
 -- dqid, zt）
 create table dm_zxxx (
     zxxxid varchar primary key, yhid varchar, bbh timestamp, dm varchar, dqid varchar, dwid varchar, last_modified timestamp,
     mc varchar, pybm varchar, zt smallint default 0, zxxxid_f varchar);
 
--- 托幼机构教职工健康体检（model sj_jtet_jstj; jtet.5 JstjSave/DiseaseAnalysis, jtet.4 jstjSearch, jtet.13 jstj_list）
+-- 托幼机构教职工健康体检（model sj_jtet_jstj; sj_etbj_jtet.StaffHealthExams JstjSave/DiseaseAnalysis, sj_etbj_jtet.ExamCaseRegistration jstjSearch, sj_etbj_jtet.ExamAnalysisQueries jstj_list）
 create table sj_jtet_jstj (
     sjid varchar primary key, yhid varchar, bh varchar, csrq timestamp, czyid varchar, czyxm varchar, dwid varchar,
     fzjc_qt varchar, fzjc_xdt varchar, fzjc_xp varchar, gw varchar, hyjc_bazym varchar, hyjc_dc varchar, hyjc_hiv varchar,
@@ -2070,19 +2070,19 @@ create table sj_jtet_jstj (
     wk_ph varchar, wk_sz varchar, wk_wg varchar, xb varchar, xm varchar, yeybm varchar, yeyid varchar, yeymc varchar,
     ysyj varchar, zt smallint default 0);
 
--- 集体儿童保健指导（补交诊断）模板: jtet.15:702 inserts positionally "values (yhid, sjid, bh, lr, null, null, lrrq)", so the
+-- 集体儿童保健指导（补交诊断）模板: sj_etbj_jtet.KindergartenProfiles:702 inserts positionally "values (yhid, sjid, bh, lr, null, null, lrrq)", so the
 -- column order matters; the code never names the two null columns (lrr, bz are guesses). sjid is compared as a number
--- (sjid>500; max(sjid) through Convert.ToInt32) and written quoted ('501'), so it is int. Readers: jtet.5:365/397,
--- jtet.15:638/664 (select *), jtet.2:365 (lr of sjid '501').
+-- (sjid>500; max(sjid) through Convert.ToInt32) and written quoted ('501'), so it is int. Readers: sj_etbj_jtet.StaffHealthExams:365/397,
+-- sj_etbj_jtet.KindergartenProfiles:638/664 (select *), sj_etbj_jtet.EnrollmentLedger:365 (lr of sjid '501').
 create table dm_jtet_bjzd (
     yhid varchar, sjid int primary key, bh varchar, lr text, lrr varchar, bz varchar, lrrq timestamp);
 
--- 集体儿童 part 2：体检报告、统计、年报 [_ET]（sj_etbj_jtet.6–.14）. Load after db/schema.sql.
+-- 集体儿童 part 2：体检报告、统计、年报 [_ET]（sj_etbj_jtet.ExamReports, sj_etbj_jtet.BasicConditionReport, sj_etbj_jtet.BasicReportList, sj_etbj_jtet.UnifiedAnnualReport, sj_etbj_jtet.CompletionStatistics, sj_etbj_jtet.ExamDashboard, sj_etbj_jtet.ExamAnalysisReport, sj_etbj_jtet.ExamAnalysisQueries, sj_etbj_jtet.UnifiedReportSql）. Load after db/schema.sql.
 
--- 集体儿童体检基本情况表（年报）（model sj_jtet_bb_jbqdnbb, bSjjtetbbjbqdnbb）. jtet.7 QueryReport "sc" builds the rows,
+-- 集体儿童体检基本情况表（年报）（model sj_jtet_bb_jbqdnbb, bSjjtetbbjbqdnbb）. sj_etbj_jtet.BasicConditionReport QueryReport "sc" builds the rows,
 -- SaveReport stores the posted rows as they are (InsertUpdateSqlForValue of the deserialised model), so the model and the
--- table carry every column of the "cx" select (jtet.7:320-329) besides the ones the code sets; LockReport flips sd.
--- jtet.8 GetBasicListJson: select * ... nf, tjlb, yey_gsd_dqid, yeyid (like), hklb, nld=6|7|0 (a number), sd=1.
+-- table carry every column of the "cx" select (sj_etbj_jtet.BasicConditionReport:320-329) besides the ones the code sets; LockReport flips sd.
+-- sj_etbj_jtet.BasicReportList GetBasicListJson: select * ... nf, tjlb, yey_gsd_dqid, yeyid (like), hklb, nld=6|7|0 (a number), sd=1.
 create table sj_jtet_bb_jbqdnbb (
     sjid varchar(50) primary key, yhid varchar, bxxkz smallint, bz varchar, cxrs int, dwid varchar, fpl numeric,
     gll numeric, hb_bc int, hb_bz varchar, hb_fp_qd int, hb_fp_zd int, hb_fp_zhd int, hb_glbhdq int, hb_glbhfq int,
@@ -2099,10 +2099,10 @@ create table sj_jtet_bb_jbqdnbb (
     tz_pj_jz int, xian_sx int, yey_gsd_dqfhmc varchar, yey_gsd_dqid varchar, yey_mc varchar, yeyid varchar, yjrs int,
     yybll numeric, zt smallint default 0, zzrq timestamp);
 
--- 托幼机构卫生保健统一年报表（model sj_jtet_bb_tynbb, bSjjtetbbtynbb）: jtet.9 tyglnbb ("cx" reads the four column lists
--- of jtet.9:47-58 joined with sj_jtet_yey on yeyid; "save"/"lock" per section with the locks jbqk_sd, b1_sd, b2_sd, b3_sd),
--- jtet.13 GetNextSortIndex (max(xian_sx)) and updateSingle (a numeric value into any column, where sjid and zt=0).
--- b2_bjys_gznx and b2_bjy_gznx are read by the gzrypxqk list (jtet.9:54) and are not model fields.
+-- 托幼机构卫生保健统一年报表（model sj_jtet_bb_tynbb, bSjjtetbbtynbb）: sj_etbj_jtet.UnifiedAnnualReport tyglnbb ("cx" reads the four column lists
+-- of sj_etbj_jtet.UnifiedAnnualReport:47-58 joined with sj_jtet_yey on yeyid; "save"/"lock" per section with the locks jbqk_sd, b1_sd, b2_sd, b3_sd),
+-- sj_etbj_jtet.ExamAnalysisQueries GetNextSortIndex (max(xian_sx)) and updateSingle (a numeric value into any column, where sjid and zt=0).
+-- b2_bjys_gznx and b2_bjy_gznx are read by the gzrypxqk list (sj_etbj_jtet.UnifiedAnnualReport:54) and are not model fields.
 create table sj_jtet_bb_tynbb (
     sjid varchar(50) primary key, yhid varchar, b1_bjsmj_bhg int, b1_bjsmj_hg int, b1_bjsmj_w int, b1_bjssbqq smallint,
     b1_bjys_jz int, b1_bjys_zz int, b1_frdb varchar, b1_jb varchar, b1_lxdh varchar, b1_sd smallint default 0,
@@ -2123,17 +2123,17 @@ create table sj_jtet_bb_tynbb (
     xiang_dqfhmc varchar, xiang_dqid varchar, yey_gsd_dqfhmc varchar, yey_gsd_dqid varchar, yey_mc varchar, yeyid varchar,
     zt smallint default 0, b2_bjy_gznx varchar, b2_bjys_gznx varchar);
 
--- 体检报告查询 tjbgdSearch (jtet.6:226) filters "hyjc_vd_jg = '..'" (维生素D 检测结果) on the exam
+-- 体检报告查询 tjbgdSearch (sj_etbj_jtet.ExamReports:226) filters "hyjc_vd_jg = '..'" (维生素D 检测结果) on the exam
 
 
--- 集体儿童体检分析（GetExamStatistics, sj_etbj_jtet.13.cs:113-150）。The reader runs "select * from vw_... jkjc where 1=1"
+-- 集体儿童体检分析（GetExamStatistics, sj_etbj_jtet.ExamAnalysisQueries:113-150）。The reader runs "select * from vw_... jkjc where 1=1"
 -- plus jkjc.tjlb, jkjc.nf, jkjc.jj, jkjc.yeyid, jkjc.bjlb, jkjc.bjmc (=) and jkjc.tjrq (>= day, < day after), so every view
 -- exposes those columns, and the summary views are grouped by them: one row per exam group
 -- (体检类别, 年份, 季节, 幼儿园, 班级类别, 班级, 体检日期); tjrq is the exam day (date). The caller adds up the rows of
 -- the groups it asked for. Its region filter "yey.gsd_dqid='..%'" names an alias that the reader's FROM lacks and fails
 -- with any view. Counts are children: count(distinct etid).
 -- 阳性 (positive) = a finding in 疾病 jbsj or 躯体缺点 qdsj (items separated by , ， ; ； 、; "无" is none), the fields
--- that the other kindergarten statistics count diseases from (jtet.7, .10, .14); 结论 = the items of jcjg (检查结果).
+-- that the other kindergarten statistics count diseases from (sj_etbj_jtet.BasicConditionReport, sj_etbj_jtet.CompletionStatistics, sj_etbj_jtet.UnifiedReportSql); 结论 = the items of jcjg (检查结果).
 
 -- helper: one row per live exam of a live child in a live kindergarten, with its age band and positive flags
 create view vw_jtet_tjfx_base as

@@ -47,7 +47,7 @@ namespace JDBGeneral
     }
 
     /// <summary>
-    /// 以 using static 引入的公共方法（ChildHealthHandler.51 直接调用 CallBackCode、ReplaceAll）
+    /// 以 using static 引入的公共方法（ChildHealthHandler.AdhdScreening 直接调用 CallBackCode、ReplaceAll）
     /// </summary>
     public static class JCzyqx
     {
