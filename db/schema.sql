@@ -981,7 +981,7 @@ create or replace function etbj_getgwys_exists(p_etid text) returns varchar lang
 -- 营养分析：膳食调查、进餐与食物登记、食物编码、分析报告
 -- nutrition analysis report (营养分析报告) of ChildHealthHandler.NutritionReport (GenerateNutritionReport) and its
 -- readers in ChildHealthHandler.NbnaAssessment (GetAnalysisReportList/-View) and ChildHealthHandler.MealRegisters (ChildHealthHandler.MealRegisters:406/417/450 read sj_yyfx_fxbg_zb).
--- Models and b* classes: src/BusinessLogic/NutritionTables3.cs.
+-- Models and b* classes: src/BusinessLogic/NutritionReportTables.cs.
 -- Reads the tables sj_yyfx_ssdc, sj_yyfx_jcdj, sj_yyfx_sw and dm_yyfx_swbm; the two functions at the
 -- end are plpgsql, so they may be created before those tables, but they run only once those exist.
 -- Nutrient codes (bm of dm_yyfx_yypj; columns of dm_yyfx_swbm per 100 g, of dm_yyfx_yyxq, sj_yyfx_yyxq, sj_yyfx_swxhmx and of
@@ -1605,7 +1605,7 @@ create table dm_etzqfz_ddstcm (cmid varchar(50) primary key, yhid varchar(50), l
 
 -- dm_etzqfz_exlb_bjzd (交流技能保健指导, read by ChildHealthHandler.IntelligenceTests:305/329) is created further below.
 
--- 儿童早期发展：智力测验、智能发育筛查、Gesell 发育诊断 (ChildHealthHandler.IntelligenceTests, ChildHealthHandler.IntelligenceTestLists, ChildHealthHandler.GesellDiagnosis, ChildHealthHandler.AdhdScreening); models in src/BusinessLogic/DevelopmentTables2.cs
+-- 儿童早期发展：智力测验、智能发育筛查、Gesell 发育诊断 (ChildHealthHandler.IntelligenceTests, ChildHealthHandler.IntelligenceTestLists, ChildHealthHandler.GesellDiagnosis, ChildHealthHandler.AdhdScreening); models in src/BusinessLogic/IntelligenceAndGesellTables.cs
 -- 智力测验 (TaskRecord): ChildHealthHandler.IntelligenceTests:342-600, ChildHealthHandler.IntelligenceTestLists:26-560; grids filter rwzc.rq/dl/zlpj/whcd/zy/xm/xb, sort rq
 create table sj_etzqfz_rwzc (pcid varchar primary key, yhid varchar, bfdj numeric, bz varchar, cjczyxm varchar, cjrq timestamp,
     csrq timestamp, dl varchar, dwid varchar, dwmc varchar, etid varchar, iq varchar, jssj timestamp, kssj timestamp,
@@ -1728,7 +1728,7 @@ language sql stable as $$
     where mx.pcid = p_pcid and mx.zt = 0 and mx.pf is not null
 $$;
 
--- 睡眠习惯问卷、问卷明细、题目代码；感觉统合评定与常模（src/BusinessLogic/BehaviourTables2.cs）
+-- 睡眠习惯问卷、问卷明细、题目代码；感觉统合评定与常模（src/BusinessLogic/SleepAndSensoryTables.cs）
 create table sj_etzqfz_smws_smxgwj (pcid varchar primary key, yhid varchar, bbh timestamp, bjzt varchar, bzbb varchar, cjczyxm varchar,
     cjrq timestamp, df int, dtwb smallint, dwid varchar, etid varchar, jcdwid varchar, jcdwmc varchar, jcys varchar, jcysid varchar,
     last_modified timestamp, nl smallint, pcsj timestamp, pj varchar, qt varchar, scczyid varchar, scczyxm varchar, scrq timestamp,
@@ -1948,7 +1948,7 @@ begin
 end $$;
 
 -- 新生儿疾病筛查 part 2 (sj_etbj_xsesc.LabAudit, sj_etbj_xsesc.CardDispatch, sj_etbj_xsesc.PositiveCases, sj_etbj_xsesc.PositiveFollowUps, sj_etbj_xsesc.CardStatistics, sj_etbj_xsesc.CardPrintAndPhoto): positive cases, notices, signatures, query views, region name function.
--- Models in src/BusinessLogic/NewbornScreeningTables2.cs. Loaded after compat.sql and the newborn screening tables above (part 1).
+-- Models in src/BusinessLogic/PositiveCaseTables.cs. Loaded after compat.sql and the newborn screening tables above (part 1).
 -- bool fields are smallint (the SQL compares ja=0, fc=1, zl=1 ...). No column that these files read is missing from the
 -- tables above, so there are no alter lines.
 

@@ -48,7 +48,7 @@ namespace AppEtbj
                         if (!string.IsNullOrEmpty(requst["sortOrder"]))
                         {
                             Order = requst["sortOrder"].Equals("asc", StringComparison.OrdinalIgnoreCase) ? "asc" : "desc";
-                            idOrderName = SafeSortNameOrNull(requst["sortName"], idOrderName);
+                            idOrderName = SafeSortName(requst["sortName"], idOrderName);
                         }
                     }
                     if (_pageCurrent > 0)
@@ -494,7 +494,7 @@ namespace AppEtbj
                         if (!string.IsNullOrEmpty(requst["sortOrder"]))
                         {
                             Order = requst["sortOrder"].Equals("asc", StringComparison.OrdinalIgnoreCase) ? "asc" : "desc";
-                            idOrderName = SafeSortNameOrNull(requst["sortName"], idOrderName);
+                            idOrderName = SafeSortName(requst["sortName"], idOrderName);
                         }
                     }
                     if (_pageCurrent > 0)
@@ -576,23 +576,5 @@ namespace AppEtbj
             return JGeneral.JString.CallBackCode(strCode, strMsg, "data", _json.ToString().TrimEnd(','));
         }
         #endregion
-        /// <summary>
-        /// 排序字段只允许字母、数字、下划线和点
-        /// </summary>
-        private static string SafeSortNameOrNull(string value, string fallback)
-        {
-            if (string.IsNullOrEmpty(value))
-            {
-                return fallback;
-            }
-            foreach (char c in value)
-            {
-                if (!char.IsLetterOrDigit(c) && c != '_' && c != '.')
-                {
-                    return fallback;
-                }
-            }
-            return value;
-        }
     }
 }
