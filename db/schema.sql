@@ -360,7 +360,7 @@ create table bz_et_bjzs (
     qsyl int,                  -- 起始月龄
     zzyl int,                  -- 终止月龄
     szfy text,                 -- 生长发育
-    zltlpy text,               -- 智力/体格 (the code reads zltlpy and zltlfy crosswise, ChildHealthHandler.CheckupPrints:488/490)
+    zltlpy text,               -- 智力/体格 (ChildHealthHandler.CheckupPrints:488/490)
     hlwy text,                 -- 护理喂养
     zltlfy text,
     ylyd text);                -- 营养/运动
