@@ -357,7 +357,7 @@ namespace AppEtbj
                                 {
                                     if (btnEtbjZfbjz == "True")
                                     {
-                                        etbj_ynys = Convert.ToByte(Math.Max(0, BusinessLogic.ChildBasicBusiness.getTotalMonths(etModel.csqk_ycq, fsrq))).ToString();
+                                        etbj_ynys = Convert.ToByte(BusinessLogic.ChildBasicBusiness.getTotalMonths(etModel.csqk_ycq, fsrq)).ToString();
                                         if (Convert.ToByte(etbj_ynys) < 0)
                                         {
                                             etbj_ynys = "0";
