@@ -425,7 +425,7 @@ namespace AppEtbj
         {
             try
             {
-                if (BusinessLogic.bLoginCzy.AppCheckOperator(currentOperator, "sj_et_xse", "browse", ref strCode, ref strMsg))
+                if (BusinessLogic.bLoginCzy.AppCheckOperator(currentOperator, "sj_et_xse", "edit", ref strCode, ref strMsg))
                 {
 
 
@@ -694,7 +694,7 @@ namespace AppEtbj
         {
             try
             {
-                if (BusinessLogic.bLoginCzy.AppCheckOperator(currentOperator, "sj_et_xse", "browse", ref strCode, ref strMsg))
+                if (BusinessLogic.bLoginCzy.AppCheckOperator(currentOperator, "sj_et_xse", "edit", ref strCode, ref strMsg))
                 {
 
                     ArrayList Sqllist = new ArrayList();

@@ -20,7 +20,7 @@ namespace AppEtbj
         {
             try
             {
-                if (bLoginCzy.AppCheckOperator(this.currentOperator, "sj_etbj_tjfx_jbqd", "browse", ref this.strCode, ref this.strMsg))
+                if (bLoginCzy.AppCheckOperator(this.currentOperator, "sj_etbj_tjfx_jbqd", "edit", ref this.strCode, ref this.strMsg))
                 {
                     this.strMsg = string.Empty;
                     ArrayList SQLStringList = new ArrayList();
@@ -364,7 +364,7 @@ namespace AppEtbj
         {
             try
             {
-                if (bLoginCzy.AppCheckOperator(this.currentOperator, "sj_etbj_tjfx_jbqd", "browse", ref this.strCode, ref this.strMsg))
+                if (bLoginCzy.AppCheckOperator(this.currentOperator, "sj_etbj_tjfx_jbqd", "edit", ref this.strCode, ref this.strMsg))
                 {
                     this.strMsg = string.Empty;
                     ArrayList ListRz = new ArrayList();

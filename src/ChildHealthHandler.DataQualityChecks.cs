@@ -26,7 +26,7 @@ namespace AppEtbj
         {
             try
             {
-                if (bLoginCzy.AppCheckOperator(currentOperator, "sj_etbj_jbzl", "browse", ref strCode, ref strMsg))
+                if (bLoginCzy.AppCheckOperator(currentOperator, "sj_etbj_jbzl", "edit", ref strCode, ref strMsg))
                 {
                     ArrayList arrayList = new ArrayList();
                     var blketid = requst["blketid"];

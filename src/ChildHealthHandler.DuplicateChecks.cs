@@ -352,7 +352,7 @@ namespace AppEtbj
         {
             try
             {
-                if (bLoginCzy.AppCheckOperator(currentOperator, "sj_et_xse", "browse", ref strCode, ref strMsg))//验证操作权限
+                if (bLoginCzy.AppCheckOperator(currentOperator, "sj_et_xse", "edit", ref strCode, ref strMsg))//验证操作权限
                 {
                     ArrayList arrSql = new ArrayList();
                     string str_data = requst["data"];

@@ -237,6 +237,10 @@ namespace AppEtbj
             JObject jo = new JObject();
             try
             {
+                if (!BusinessLogic.bLoginCzy.AppCheckOperator(currentOperator, "sj_etzqfz_zlcy_etznfz", "browse", ref strCode, ref strMsg))
+                {
+                    return JString.CallBackCode(strCode, strMsg, "data", _json.ToString().TrimEnd(','));
+                }
                 string etid = requst["etid"];
                 string pcid = requst["pcid"];
                 YearlyRecord model = new YearlyRecord();
@@ -310,6 +314,10 @@ namespace AppEtbj
                         model = BusinessLogic.bSjetzqfzgesell.GetModel(currentOperator.yhid, pcid);
                         if (model != null)
                         {
+                            if (model.dwid != currentOperator.dwid)
+                            {
+                                strMsg = "非本单位数据不能修改！";
+                            }
                             model.last_modified = DateTime.Now;
                             model.gxczyxm = currentOperator.xm;
                             model.gxrq = DateTime.Now;

@@ -113,6 +113,10 @@ namespace AppEtbj
         {
             try
             {
+                if (!bLoginCzy.AppCheckOperator(this.currentOperator, "sj_et_xxb_hgxdc", "browse", ref this.strCode, ref this.strMsg))
+                {
+                    return this.strCode.CallBackCode(this.strMsg, "data", this._json.ToString().TrimEnd(new char[] { ',' }));
+                }
                 string id = this.requst["etid"];
                 JObject jo = new JObject();
                 List<HgxSurvey> modelFilter = bSjetxxbhgxdc.GetModelFilter(this.currentOperator.yhid, "and zt=0 and etid='" + SqlLiteral(id) + "'");

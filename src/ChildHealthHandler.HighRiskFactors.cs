@@ -24,6 +24,10 @@ namespace AppEtbj
         {
             try
             {
+                if (!bLoginCzy.AppCheckOperator(currentOperator, "sj_etbj_gweza", "browse", ref strCode, ref strMsg))
+                {
+                    return JString.CallBackCode(strCode, strMsg, "data", _json.ToString().TrimEnd(','));
+                }
 
                 #region 参数接收
                 string id = requst["etid"];
@@ -306,7 +310,7 @@ namespace AppEtbj
                 {
                     
                     #region 数据处理
-                    if (bLoginCzy.AppCheckOperator(currentOperator, "sj_etbj_gweza", "browse", ref strCode, ref strMsg))
+                    if (bLoginCzy.AppCheckOperator(currentOperator, "sj_etbj_gweza", "edit", ref strCode, ref strMsg))
                     {
                         
                         if(model.dqgljgid!=currentOperator.dwid)
@@ -756,7 +760,7 @@ namespace AppEtbj
             {
 
                 #region 数据处理
-                if (bLoginCzy.AppCheckOperator(currentOperator, "sj_etbj_gweza_gwys", "browse", ref strCode, ref strMsg))
+                if (bLoginCzy.AppCheckOperator(currentOperator, "sj_etbj_gweza_gwys", "edit", ref strCode, ref strMsg))
                 {
                     
                     if (model.dwid != currentOperator.dwid)

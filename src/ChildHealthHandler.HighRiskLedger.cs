@@ -183,6 +183,7 @@ namespace AppEtbj
                     // into WHERE. A child whose ledger row fails them is still listed, with empty
                     // ledger columns.
                     StringBuilder where1 = new StringBuilder();//台账表联接条件
+                    where.Append(" and xse.yhid = ''" + currentOperator.yhid + "''");
 
                     if (!string.IsNullOrEmpty(requst["csrq"]))
                     {
@@ -361,6 +362,10 @@ namespace AppEtbj
 
                 string czlx = requst["czlx"];
                 string hklb = requst["hklb"];
+                if (!bLoginCzy.AppCheckOperator(currentOperator, "sj_etbj_gwetz", JString.boolToCzfs(czlx == "lrgl"), ref strCode, ref strMsg))
+                {
+                    return JString.CallBackCode(strCode, strMsg, "data", _json.ToString().TrimEnd(','));
+                }
 
                 ArrayList sqllist = new ArrayList();
                 ChildHighRiskRegistration model = bSjetbjgwetz.GetModel(currentOperator.yhid, sjid);//查询台账信息

@@ -113,6 +113,10 @@ namespace AppEtbj
             JObject obj = new JObject();
             try
             {
+                if (!bLoginCzy.AppCheckOperator(currentOperator, "sj_etzqfz_rwzc", "browse", ref strCode, ref strMsg))
+                {
+                    return JString.CallBackCode(strCode, strMsg, "data", _json.ToString().TrimEnd(','));
+                }
                 string strEtid = requst["etid"];
                 string strPcid = requst["pcid"];
                 TaskRecord jdModel = new TaskRecord();
@@ -529,6 +533,10 @@ namespace AppEtbj
             JObject obj = new JObject();
             try
             {
+                if (!bLoginCzy.AppCheckOperator(currentOperator, "sj_etzqfz_rwzc", "browse", ref strCode, ref strMsg))
+                {
+                    return JString.CallBackCode(strCode, strMsg, "data", _json.ToString().TrimEnd(','));
+                }
                 string strPcid = requst["pcid"];
                 TaskRecord model = new TaskRecord();
                 model = bSjetzqfzrwzc.GetModel(currentOperator.yhid, strPcid);

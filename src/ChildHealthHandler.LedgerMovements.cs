@@ -26,6 +26,10 @@ namespace AppEtbj
                 string etid = requst["etid"];//儿童id
                 string czlx = requst["czlx"];//操作类型
                 string hklb = requst["hklb"];
+                if (!BusinessLogic.bLoginCzy.AppCheckOperator(currentOperator, "sj_et_tzda", JString.boolToCzfs(czlx == "lrgl"), ref strCode, ref strMsg))
+                {
+                    return JString.CallBackCode(strCode, strMsg, "data", this._json.ToString().TrimEnd(new char[] { ',' }));
+                }
                 ArrayList sqlList = new ArrayList();
                 var tz = BusinessLogic.bSjettzda.GetModel(currentOperator.yhid, etid);
                 var bj = BusinessLogic.ChildBasicBusiness.GetModel(currentOperator.yhid, etid);
@@ -402,6 +406,10 @@ namespace AppEtbj
                         else
                         {
                             tzsf = BusinessLogic.bSjettzsf.GetModel(currentOperator.yhid, requst["tjid"]);
+                            if (tzsf.dwid != currentOperator.dwid)
+                            {
+                                strMsg = "非本单位数据不能修改！";
+                            }
                             tzsf.gxrq = System.DateTime.Now;
                             tzsf.gxczyxm = currentOperator.xm;
                             tzsf.zt = 0;

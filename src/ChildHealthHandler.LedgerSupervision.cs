@@ -191,6 +191,10 @@ namespace AppEtbj
         {
             try
             {
+                if (!bLoginCzy.AppCheckOperator(currentOperator, "sj_etbj_gwetz", "add", ref strCode, ref strMsg))
+                {
+                    return JString.CallBackCode(strCode, strMsg, "data", _json.ToString().TrimEnd(','));
+                }
                 string strnf = requst["nf"];
                 string stretid = requst["eitd"];
                 ArrayList sqlzd = new ArrayList();

@@ -440,6 +440,10 @@ namespace AppEtbj
             JObject jObject = new JObject();
             try
             {
+                if (!bLoginCzy.AppCheckOperator(currentOperator, "sj_yyfx_ssdc", "browse", ref strCode, ref strMsg))
+                {
+                    return JString.CallBackCode(strCode, strMsg, "data", _json.ToString().TrimEnd(','));
+                }
                 string etid = requst["etid"];
                 string ssdcid = requst["ssdcid"];
                 ChildSurvey model = new ChildSurvey();

@@ -295,6 +295,10 @@ namespace AppEtbj
             JObject jarray = new JObject();
             try
             {
+                if (!bLoginCzy.AppCheckOperator(currentOperator, "sj_etzqfz_pcxm", "browse", ref strCode, ref strMsg))
+                {
+                    return JString.CallBackCode(strCode, strMsg, "data", _json.ToString().TrimEnd(new char[] { ',' }));
+                }
                 string etid = requst["etid"];
                 string pcid = requst["pcid"];
                 AdhdScreening pcxm = new AdhdScreening();

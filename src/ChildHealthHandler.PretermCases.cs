@@ -26,7 +26,7 @@ namespace AppEtbj
         {
             try
             {
-                if (bLoginCzy.AppCheckOperator(currentOperator, "sj_et_tzda", DataOperational.browse.ToString(),
+                if (bLoginCzy.AppCheckOperator(currentOperator, "sj_et_tzda", DataOperational.edit.ToString(),
                                   ref strCode, ref strMsg))
                 {
                     ArrayList sqlList = new ArrayList();
@@ -127,7 +127,7 @@ namespace AppEtbj
         public string SaveXyGweda()
         {
             try {
-                if (bLoginCzy.AppCheckOperator(currentOperator, "sj_etbj_za_gwe", DataOperational.browse.ToString(), ref strCode, ref strMsg))
+                if (bLoginCzy.AppCheckOperator(currentOperator, "sj_etbj_za_gwe", JString.boolToCzfs(string.IsNullOrEmpty(requst["zaid"])), ref strCode, ref strMsg))
                 {
                     strMsg = string.Empty;
                     ArrayList sqlList = new ArrayList();
@@ -699,6 +699,10 @@ namespace AppEtbj
         {
             try
             {
+                if (!bLoginCzy.AppCheckOperator(currentOperator, "sj_etbj_za_gwe", "browse", ref strCode, ref strMsg))
+                {
+                    return JString.CallBackCode(strCode, strMsg, "data", _json.ToString().TrimEnd(','));
+                }
                 //专案读取
                 string eid = requst["etid"];
                 string zaid = requst["zaid"];

@@ -391,6 +391,10 @@ namespace AppEtbj
         {
             try
             {
+                if (!BusinessLogic.bLoginCzy.AppCheckOperator(currentOperator, "sj_etbj_za_gwefz", "browse", ref strCode, ref strMsg))
+                {
+                    return JGeneral.JString.CallBackCode(strCode, strMsg, "data", _json.ToString().TrimEnd(new char[] { ',' }));
+                }
                 string _etid = requst["etid"];
                 string _zaid = requst["zaid"];
                 string _fzid = requst["fzid"];

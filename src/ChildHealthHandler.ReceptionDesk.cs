@@ -269,7 +269,7 @@ namespace AppEtbj
                     else if (lx == "zget_list")
                     {
                         sbs.Append(" and  xse.zt=0 and jbzl.zt=0 ");
-                        table = @" " + DbHelper._ET + ".dbo.sj_et_xse xse   left join (select row_number() over (PARTITION by etid order by yyrq desc) as rowid,etid,yyrq,sznl from  " + DbHelper._ET + ".dbo.sj_etbj_jkjc  where zt=0 and yyrq is not null) as jkjc    on xse.etid=jkjc.etid and xse.zt=0  inner join " + DbHelper._ET + ".dbo.sj_etbj_jbzl jbzl on jbzl.etid=xse.etid   left join " + DbHelper._ET + ".dbo.sj_etbj_gweza gweza on xse.etid=gweza.etid and gweza.zt=0  left join  (select row_number() over (PARTITION by gwezaid order by yyrq desc) as rowid,gwezaid,yyrq from " + DbHelper._ET + ".dbo.sj_etbj_gweza_sfjl where zt=0) as sfjl  on sfjl.gwezaid=gweza.gwezaid  and  sfjl.rowid=1 and sfjl.yyrq is not null  inner join " + DbHelper._DM + ".dbo.dm_xtgl_dwdm dwdm on jbzl.dwid = dwdm.dwid  and dwdm.dwid=xse.gsdwid and dwdm.zt=0 left join " + DbHelper._PH + ".dbo.sj_photo_img img  on img.dybid=jbzl.etid and img.zt=0 and img.dyb=''sj_fybj_grxx''";
+                        table = @" " + DbHelper._ET + ".dbo.sj_et_xse xse   left join (select row_number() over (PARTITION by etid order by yyrq desc) as rowid,etid,yyrq,sznl from  " + DbHelper._ET + ".dbo.sj_etbj_jkjc  where zt=0 and yyrq is not null) as jkjc    on xse.etid=jkjc.etid and jkjc.rowid=1 and xse.zt=0  inner join " + DbHelper._ET + ".dbo.sj_etbj_jbzl jbzl on jbzl.etid=xse.etid   left join " + DbHelper._ET + ".dbo.sj_etbj_gweza gweza on xse.etid=gweza.etid and gweza.zt=0  left join  (select row_number() over (PARTITION by gwezaid order by yyrq desc) as rowid,gwezaid,yyrq from " + DbHelper._ET + ".dbo.sj_etbj_gweza_sfjl where zt=0) as sfjl  on sfjl.gwezaid=gweza.gwezaid  and  sfjl.rowid=1 and sfjl.yyrq is not null  inner join " + DbHelper._DM + ".dbo.dm_xtgl_dwdm dwdm on jbzl.dwid = dwdm.dwid  and dwdm.dwid=xse.gsdwid and dwdm.zt=0 left join " + DbHelper._PH + ".dbo.sj_photo_img img  on img.dybid=jbzl.etid and img.zt=0 and img.dyb=''sj_fybj_grxx''";
 
 
                         // yyrq is the later of the last check-up appointment and the last
@@ -350,7 +350,7 @@ namespace AppEtbj
                     {
                         // This list covers filed children under 7 whose case is not closed and not
                         // transferred. A null ja or zc counts as not closed or not transferred.
-                        sbs.Append(" and jbzl.jd=1  and jbzl.nl<7  and (jbzl.ja is null or jbzl.ja!=''是'') and (jbzl.zc is null or jbzl.zc!=''是'')");
+                        sbs.Append(" and jbzl.jd=1  and jbzl.nl<7  and (jbzl.ja is null or jbzl.ja!=1) and (jbzl.zc is null or jbzl.zc!=1)");
                         ds3 = JDBGeneral.JImportData.JGetDataSet(patientid, table, fields, rowStart, rowEnd, ziduan, fieldOrder, sbs.ToString());
 
                     }

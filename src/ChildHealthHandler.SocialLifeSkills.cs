@@ -157,6 +157,10 @@ namespace AppEtbj
 
             try
             {
+                if (!bLoginCzy.AppCheckOperator(currentOperator, "sj_etzqfz_xxza", "browse", ref strCode, ref strMsg))
+                {
+                    return JString.CallBackCode(strCode, strMsg, "data", _json.ToString().TrimEnd(','));
+                }
                 string etid = requst["etid"];
                 string pcid = requst["pcid"];
 

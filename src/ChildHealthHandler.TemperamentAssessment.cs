@@ -23,6 +23,10 @@ namespace AppEtbj
             JObject jobject = new JObject();
             try
             {
+                if (!BusinessLogic.bLoginCzy.AppCheckOperator(currentOperator, "sj_etzqfz_xwpd_sm", "browse", ref strCode, ref strMsg))
+                {
+                    return JString.CallBackCode(strCode, strMsg, "data", _json.ToString().TrimEnd(','));
+                }
                 string etid = requst["etid"];
                 string pcid = requst["pcid"];
                 AssessmentRecord model = new AssessmentRecord();
@@ -155,6 +159,10 @@ namespace AppEtbj
                         qzcp = BusinessLogic.bSjetzqfzrgcyqzlb.GetModel(currentOperator.yhid, pcid);
                         if (qzcp != null)
                         {
+                            if (qzcp.dwid != currentOperator.dwid)
+                            {
+                                strMsg = "非本单位数据不能修改！";
+                            }
                             qzcp.last_modified = DateTime.Now;
                         }
                     }
@@ -498,6 +506,10 @@ namespace AppEtbj
             JObject jobject = new JObject();
             try
             {
+                if (!BusinessLogic.bLoginCzy.AppCheckOperator(currentOperator, "sj_etzqfz_rgcy_qzlb", "browse", ref strCode, ref strMsg))
+                {
+                    return JString.CallBackCode(strCode, strMsg, "data", _json.ToString().TrimEnd(','));
+                }
                 string etid = requst["etid"];
                 string pcid = requst["pcid"];
                 PersonAssessment model = new PersonAssessment();

@@ -365,7 +365,7 @@ namespace AppEtbj
         {
             try
             {
-                if (BusinessLogic.bLoginCzy.AppCheckOperator(currentOperator, "sj_jtet_tjfx_jbqdb", "browse", ref strCode, ref strMsg))
+                if (BusinessLogic.bLoginCzy.AppCheckOperator(currentOperator, "sj_jtet_tjfx_jbqdb", "edit", ref strCode, ref strMsg))
                 {
                     strMsg = string.Empty;
                     var parmData = new ArrayList();
@@ -450,7 +450,7 @@ namespace AppEtbj
         {
             try
             {
-                if (BusinessLogic.bLoginCzy.AppCheckOperator(currentOperator, "sj_jtet_tjfx_jbqdb", "browse", ref strCode, ref strMsg))
+                if (BusinessLogic.bLoginCzy.AppCheckOperator(currentOperator, "sj_jtet_tjfx_jbqdb", "edit", ref strCode, ref strMsg))
                 {
                     strMsg = string.Empty;
                     var parmData = new ArrayList();
@@ -526,10 +526,15 @@ namespace AppEtbj
         {
             try
             {
+                if (!BusinessLogic.bLoginCzy.AppCheckOperator(currentOperator, "sj_etbj_bb_jbqd", "edit", ref strCode, ref strMsg))
+                {
+                    return JString.CallBackCode(strCode, strMsg, "data", _json.ToString());
+                }
                 ReportRecord2 model = new ReportRecord2();
                 var column = requst["column"]; var value = requst["value"]; var sjid = requst["sjid"];
                 var updateSql = string.Empty;
-                if (!string.IsNullOrEmpty(sjid) && !string.IsNullOrEmpty(column) && Regex.IsMatch(column, "^[A-Za-z_][A-Za-z0-9_]*$") && !string.IsNullOrEmpty(value))
+                //只能修改报表的统计列，不能修改锁定、状态与归属列
+                if (!string.IsNullOrEmpty(sjid) && !string.IsNullOrEmpty(column) && Regex.IsMatch(column, "^((hb|qd|sc|sgtz|tz)_[a-z0-9_]+|bz|cxrs|fpl|gll|hbet|hbl|hbls|jket|pxl|qcl|sjl|sjrs|yjrs|yybll)$") && !string.IsNullOrEmpty(value))
                 {
                     model = bSjetbjbbjbqd.GetModel(currentOperator.yhid, sjid);
                     if (model != null)

@@ -188,6 +188,9 @@ namespace AppEtbj {
         public string updateSingle() {
 
             try {
+                if(!BusinessLogic.bLoginCzy.AppCheckOperator(currentOperator, "sj_jtet_bb_tynbb", "edit", ref strCode, ref strMsg)) {
+                    return JString.CallBackCode(strCode, strMsg, "data", _json.ToString());
+                }
                 DataModels.sj_jtet_bb_tynbb m = new DataModels.sj_jtet_bb_tynbb();
                 string column = requst["column"];
                 string vl = requst["value"];
@@ -195,10 +198,10 @@ namespace AppEtbj {
                 string bblb = requst["bblb"];
 
                 string execSql = string.Empty;
-                // column is checked only against the identifier pattern, and value must be a plain
-                // signed decimal such as -3 or 12.5. Both are then written unquoted into the
-                // UPDATE.
-                if(!string.IsNullOrEmpty(sjid) && IsSqlIdentifier(column) && !string.IsNullOrEmpty(vl) && Regex.IsMatch(vl, @"^-?\d+(\.\d+)?$")) {
+                // column must be a data column of a report section (jbqk_, b1_, b2_, b3_), not a
+                // lock column (..._sd, ..._sd_czyxm), and value must be a plain signed decimal
+                // such as -3 or 12.5. Both are then written unquoted into the UPDATE.
+                if(!string.IsNullOrEmpty(sjid) && Regex.IsMatch(column ?? "", "^(jbqk|b[123])_(?!sd(_|$))[a-z0-9_]+$") && !string.IsNullOrEmpty(vl) && Regex.IsMatch(vl, @"^-?\d+(\.\d+)?$")) {
                     m = BusinessLogic.bSjjtetbbtynbb.GetModel(currentOperator.yhid, sjid);
                     if(m != null) {
                         // Each report section (bblb) has its own lock flag on the record. When the
@@ -326,6 +329,9 @@ namespace AppEtbj {
         public string readJtet() {
 
             try {
+                if(!BusinessLogic.bLoginCzy.AppCheckOperator(currentOperator, "sj_etbj_jtet_rytj", "browse", ref strCode, ref strMsg)) {
+                    return JString.CallBackCode(strCode, strMsg, "data", _json.ToString().TrimEnd(','));
+                }
                 string etid = requst["etid"];
                 string lb = requst["lb"];
                 // The child's details are added only when a live sj_et_xse row exists. The

@@ -525,15 +525,13 @@ namespace AppEtbj
                 string etid = requst["etid"];//儿童实体ID
                 ArrayList save_arraylist = new ArrayList();//更新
                 ArrayList ListRz = new ArrayList();//日志 
-                string czfs = JString.boolToCzfs(doAdd);
+                string czfs = JString.boolToCzfs(DbHelper.GetSingle("select top 1 djid from " + DbHelper._FN + ".dbo.sj_xsesc_bhgxk where zt=0 and xkid=@xkid", DbHelper.Parameter("@xkid", xkid)) == null);
                 if (bLoginCzy.AppCheckOperator(currentOperator, "sj_xsesc_cxk", czfs, ref strCode, ref strMsg))
                 {
                    
                     DataModels.UnqualifiedRecord _modelSjxsescbhgxk = new DataModels.UnqualifiedRecord();
                     // Whether this call adds or updates is decided by whether an active (zt=0)
                     // record already exists for xkid, not by whether the request carries an id.
-                    // That is why czfs, computed above while doAdd is still false, always requests
-                    // the non-add permission.
                     List<DataModels.UnqualifiedRecord> _modelList2 = bSjxsescbhgxk.GetModelFilter(currentOperator.yhid, " and zt=0 and xkid='" + EscapeSql(xkid) + "'");
                     if (_modelList2.Count == 0)
                     {
@@ -681,6 +679,10 @@ namespace AppEtbj
         {
             try
             {
+                if (!bLoginCzy.AppCheckOperator(currentOperator, "sj_xsesc_bhgxk", "browse", ref strCode, ref strMsg))
+                {
+                    return JString.CallBackCode(strCode, strMsg, "data", _json.ToString().TrimEnd(','));
+                }
                 string djid = requst["djid"];
                 string xkid = requst["xkid"];//页面跳转带过来的xkid
                 string lx = requst["lx"];

@@ -29,6 +29,10 @@ namespace AppEtbj.Tests
             Assert.Equal("200", Code("action=ScoreAssessment&pcid=" + pcid + "&lbid=t12"));
             Assert.Equal(1, (int)Chh("action=GetScreeningGrid&page=1&etid=c1201&qzlx=" + U("平易型"))["data"]["total"]);
             Assert.Equal(0, (int)Chh("action=GetScreeningGrid&page=1&etid=c1201&pgjg=" + U("异常"))["data"]["total"]);
+            DbHelper.ExecuteSql("update sj_etzqfz_rgcy_qzlb set dwid='3301002' where pcid='" + pcid + "'");
+            Assert.Equal("400", Code("action=qzcpSave&pcid=" + pcid + "&etid=c1201&rq=2024-06-01&lbdm=qzlby1_3&pcys=1001&pcdwid=3301001&wb=true&data=[]"));
+            Assert.Equal("2024-05-01", Single("select to_char(rq,'YYYY-MM-DD') from sj_etzqfz_rgcy_qzlb where pcid='" + pcid + "'"));
+            DbHelper.ExecuteSql("update sj_etzqfz_rgcy_qzlb set dwid='3301001' where pcid='" + pcid + "'");
             Assert.Equal("200", Code("action=qzcpDelete&pcid=" + pcid));
         }
 

@@ -1,4 +1,5 @@
 using System;
+using JDBGeneral;
 using Xunit;
 using static AppEtbj.Tests.Pages;
 
@@ -72,6 +73,10 @@ namespace AppEtbj.Tests
                 + "&dataMx=" + U("[{\"sjid\":\"\",\"xmid\":\"m1\",\"xh\":\"1\",\"xmmc\":\"独坐片刻\",\"jl\":\"+\",\"bz\":\"\"},{\"sjid\":\"\",\"xmid\":\"m2\",\"xh\":\"2\",\"xmmc\":\"爬\",\"jl\":\"+\",\"bz\":\"\"}]"),
                 "action=gesellRead", "action=gesellGrid&rq=2025-01-01,2026-12-31", "action=gesellDelete");
             Assert.Equal("m1|m2", Single("select string_agg(xmid, '|' order by xh) from sj_etzqfz_gesell_mx where pcid=(select max(pcid) from sj_etzqfz_gesell where etid='c1103')"));
+            DbHelper.ExecuteSql("update sj_etzqfz_gesell set dwid='3301002' where etid='c1103'");
+            string pcid = (string)Single("select max(pcid) from sj_etzqfz_gesell where etid='c1103'");
+            Assert.Equal("400", Code("action=gesellSave&pcid=" + pcid + "&etid=c1103&rq=2026-12-02&data=[]&dataMx=[]"));
+            Assert.Equal("2026-12-01", Single("select to_char(rq,'YYYY-MM-DD') from sj_etzqfz_gesell where pcid='" + pcid + "'"));
         }
 
         [Fact]

@@ -31,6 +31,8 @@ namespace AppEtbj.Tests
             Assert.Equal("200", Code("action=readGygwexx&etid=c801&gwezaid=" + g));
             string f = (string)Single("select max(sjid) from sj_etbj_gweza_gwys where gwezaid='" + g + "'");
             Assert.Equal("200", Code("action=ReadRiskFactor&sjid=" + f));
+            Assert.Equal("没有sj_etbj_gweza_gwys的edit权限", Msg(true, "ChildHealthHandler", "action=CloseRiskFactor&sjid=" + f + "&jayy=" + U("已好转")));
+            Assert.Equal("没有sj_etbj_gweza的edit权限", Msg(true, "ChildHealthHandler", "action=CloseHighRiskCase&gwezaid=" + g + "&jayy=" + U("已恢复正常")));
             Assert.Equal("200", Code("action=CloseRiskFactor&sjid=" + f + "&jayy=" + U("已好转")));
             Assert.Equal("高危因素已结案，不能删除", (string)Chh("action=gwyssDelete&sjid=" + f)["msg"]);
             Assert.Equal("200", Code("action=CloseHighRiskCase&gwezaid=" + g + "&jayy=" + U("已恢复正常")));
@@ -137,6 +139,15 @@ namespace AppEtbj.Tests
             Assert.Equal("200", Code("action=gwetzAciton&czlx=lrgl&etid=c805&gwezaid=" + g + "&zabh=bh805&hklb=" + U("县内") + "&zhg=" + U("存在")));
             NewCase("c806", "早产");
             Assert.NotNull(Single("select sjid from sj_etbj_gwetz where etid='c806'"));
+        }
+
+        [Fact]
+        public void GetManagedListLeavesOutTheChildrenOfAnotherTenant()
+        {
+            NewCase("c809", "早产");
+            DbHelper.ExecuteSql("insert into sj_et_xse (etid,yhid,xm,zt) values ('c810','2','儿童c809',0); insert into sj_etbj_jbzl (etid,yhid,zt) values ('c810','2',0);"
+                + " insert into sj_etbj_gweza (gwezaid,yhid,etid,zt,ja) values ('g810','2','c810',0,0)");
+            Assert.Equal("c809", (string)Assert.Single(Chh("action=GetManagedList&page=1&pageSize=10&xm=" + U("儿童c809"))["data"]["rows"])["etid"]);
         }
 
         [Fact]

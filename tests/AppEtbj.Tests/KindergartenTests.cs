@@ -217,6 +217,8 @@ namespace AppEtbj.Tests
             Assert.Equal("200", Code("action=tyglnbb&lx=cx&bblb=tysqtmx&pxff=" + U("幼儿园编码") + "&nf=2026&gsd_dqid=330100"));
             Assert.Equal("请选择排序方法！", (string)J("action=tyglnbb&lx=cx&bblb=tysqtmx&nf=2026")["msg"]);
             Assert.Equal("200", Code("action=updateSingle&sjid=" + sjid + "&bblb=tysqtmx&column=jbqk_bs&value=4"));
+            Assert.Equal("数据修改失败", (string)J("action=updateSingle&sjid=" + sjid + "&bblb=tysqtmx&column=b1_sd&value=1")["msg"]);
+            Assert.Equal(0, Convert.ToInt32(Single("select b1_sd from sj_jtet_bb_tynbb where sjid='" + sjid + "'")));
             Assert.Equal("200", Code("action=tyglnbb&lx=lock&bblb=tyyjbqk&data=" + U("[{\"sjid\":\"" + sjid + "\"}]")));
             Assert.Contains("已锁定", (string)J("action=updateSingle&sjid=" + sjid + "&bblb=tyyjbqk&column=jbqk_bs&value=5")["msg"]);
         }

@@ -42,6 +42,17 @@ namespace AppEtbj.Tests
             return Json("ChildHealthHandler", Operator + "&" + query);
         }
 
+        /// <summary>
+        /// Calls an action as an operator of the sample unit who holds only the browse right, on each table the
+        /// sample operator holds rights on (1003), or who holds no right at all (1004), and answers the message.
+        /// </summary>
+        public static string Msg(bool browse, string page, string query)
+        {
+            DbHelper.ExecuteSql("insert into dm_xtgl_czy (czyid,yhid,dwid,xm,mc,ryid,lxdh) values ('1003','1','3301001','只读','ro','1003',''),('1004','1','3301001','无权','none','1004','') on conflict do nothing;"
+                + " insert into dm_xtgl_czyqx (yhid,czyid,bm,czfs) select distinct '1','1003',bm,'browse' from dm_xtgl_czyqx where czyid='1001' and not exists (select 1 from dm_xtgl_czyqx where czyid='1003')");
+            return (string)Json(page, (browse ? "czyid=1003" : "czyid=1004") + "&czy_ksid=01&" + query)["msg"];
+        }
+
         public static string U(string text)
         {
             return HttpUtility.UrlEncode(text);

@@ -27,6 +27,9 @@ namespace AppEtbj.Tests
             Assert.Equal(1, (int)Chh("action=GetFollowUpGrid&etid=c901&page=1&rows=10")["data"]["total"]);
             Assert.Equal("200", Code("action=GetManagementLogGrid&etid=c901&page=1&rows=10"));
             Assert.Equal("200", Code("action=BuildRecordGrid&cxlb=tzcx&page=1&pageSize=10&dqid=330100&dqlx=" + U("户口地")));
+            DbHelper.ExecuteSql("update sj_et_tzsf set dwid='3301002' where tjid='" + tjid + "'");
+            Assert.Equal("非本单位数据不能修改！", (string)Chh("action=ettzAciton&etid=c901&czlx=tzsf&tjid=" + tjid + "&tjrq=2024-03-01&tz=14&tjdwid=3301001")["msg"]);
+            Assert.Equal("13|92", Single("select tz || '|' || sc from sj_et_tzsf where tjid='" + tjid + "'"));
         }
 
         [Fact]
@@ -37,6 +40,9 @@ namespace AppEtbj.Tests
             Assert.Equal("200", Code(save));
             Assert.Equal("400", Code(save));
             string sjid = (string)Single("select sjid from sj_etbj_bb_jbqd where xzdqid='330103'");
+            Assert.Equal("200", (string)Json("sj_etbj_jtet", Operator + "&action=updateJbqdSingle&sjid=" + sjid + "&column=sjrs&value=2")["code"]);
+            Assert.Equal("数据修改失败", (string)Json("sj_etbj_jtet", Operator + "&action=updateJbqdSingle&sjid=" + sjid + "&column=sd&value=1")["msg"]);
+            Assert.Equal("2|0", Single("select sjrs || '|' || sd from sj_etbj_bb_jbqd where sjid='" + sjid + "'"));
             Assert.Equal("200", Code("action=LockReportRecords&data=" + U("[{\"sjid\":\"" + sjid + "\"}]")));
             Assert.Equal("400", Code(save + "&fg=1"));
             Assert.Equal("200", Code("action=QueryReportList&bblx=nbb&bbnf=2024&sjly=jkjc&hklb=bxian&dqid=330103&tjfs=dq&ja=" + U("不限")));

@@ -62,6 +62,16 @@ namespace AppEtbj.Tests
             Assert.Equal(1, (int)Assert.Single(data["data"]["rows"])["ets06"]);
         }
 
+        [Fact]
+        public void TheAppointmentListShowsAChildOnceForItsLatestCheckup()
+        {
+            SaveChild("c504", "2025-03-15", "2025-04-01");
+            Chh("action=jkjcSave&etid=c504&rq=2025-06-20&tz=7.5&sc=65&jcdwid=3301001&jcysid=1001&yyrq=2025-09-20&tgfypj=" + U("正常"));
+            Chh("action=jkjcSave&etid=c504&rq=2025-09-20&tz=8.5&sc=70&jcdwid=3301001&jcysid=1001&yyrq=2025-12-20&tgfypj=" + U("正常"));
+            var rows = Chh("action=jzetListSearch&lx=zget_list&page=1&pageSize=10&dqid=330100&dqlx=hkdz&xm=" + U("儿童c504"))["data"]["rows"];
+            Assert.Equal("2025-12-20", ((DateTime)Assert.Single(rows)["yyrq"]).ToString("yyyy-MM-dd"));
+        }
+
         [Theory]
         [InlineData("action=sljkGrid&page=1&pageSize=20&jcdwid=3301001")]
         [InlineData("action=jzetListSearch&lx=jzet_list&dqid=330100&dqlx=hkdz")]
