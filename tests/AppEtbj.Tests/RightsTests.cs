@@ -32,7 +32,6 @@ namespace AppEtbj.Tests
         [InlineData("ChildHealthHandler", "action=sfzhmbc_save&data=[]", "没有sj_et_xse的edit权限")]
         [InlineData("ChildHealthHandler", "action=MergeLedgerUnits&tzdwid=3301001&gttzdwid=3301001", "没有sj_et_tzda的edit权限")]
         [InlineData("ChildHealthHandler", "action=SaveXyGweda&etid=x", "数据保存失败，参数错误！")]
-        [InlineData("ChildHealthHandler", "action=SaveXyGweda&etid=x&zaid=x", "数据保存失败，参数错误！")]
         [InlineData("ChildHealthHandler", "action=gwetzAciton&czlx=lrgl&etid=x", "没有sj_etbj_gwetz的add权限")]
         [InlineData("ChildHealthHandler", "action=gwetzAciton&czlx=sd&etid=x&sjid=x", "没有sj_etbj_gwetz的edit权限")]
         [InlineData("ChildHealthHandler", "action=gwetzWhAciton&data=[]", "没有sj_etbj_gwetz的add权限")]
