@@ -318,6 +318,7 @@ namespace AppEtbj
                     //数据范围
 
                     StringBuilder DtsCmdWhere = new StringBuilder();
+                    StringBuilder dtsCmdWhere = new StringBuilder();
 
                     //工商地
                     string dqid = requst["dqid"];
@@ -374,7 +375,7 @@ namespace AppEtbj
 
                     if (!string.IsNullOrEmpty(requst["jcdwid"]))
                     {
-                        DtsCmdWhere.Append(" and jkjc.jcdwid = '" + SqlValue(requst["jcdwid"]) + "'");
+                        dtsCmdWhere.Append(" and jkjc.jcdwid = '" + SqlValue(requst["jcdwid"]) + "'");
                     }
 
 
@@ -390,7 +391,7 @@ namespace AppEtbj
                     sbwjd.Append("  from  " + DbHelper._ET + ".dbo.sj_et_xse xse inner join " + DbHelper._ET + ".dbo.sj_etbj_jbzl jbzl " +
                         "on xse.etid=jbzl.etid and jbzl.zt=0 and xse.zt=0 and jbzl.jd=0 " +
                         " inner join " + DbHelper._ET + ".dbo.sj_etbj_jkjc jkjc on xse.etid=jkjc.etid and jkjc.zt=0 " +
-                        " where 1=1 " + DtsCmdWhere + "  ");
+                        " where 1=1 " + DtsCmdWhere + " " + dtsCmdWhere + "  ");
 
 
                     JArray dayList = DbHelper.QueryArr(sbyjd.ToString());

@@ -384,14 +384,13 @@ namespace AppEtbj
                                 arrSql.Add(ChildInfoBusiness.UpdateSql(sj_et_xse_model));
                             }
                         }
+                    }
 
-                        if (DbHelper.ExecuteSqlTranVal(arrSql, ref strMsg))//执行事务内修改
-                        {
-                            DbHelper.ExecuteSqlTran(arrSql);//执行SQL语句
-                            strCode = StatusCode._200;
-                            strMsg = "数据保存成功";
-                        }
-
+                    if (DbHelper.ExecuteSqlTranVal(arrSql, ref strMsg))//执行事务内修改
+                    {
+                        DbHelper.ExecuteSqlTran(arrSql);//执行SQL语句
+                        strCode = StatusCode._200;
+                        strMsg = "数据保存成功";
                     }
                 }
             }

@@ -257,7 +257,7 @@ namespace AppEtbj
                                 ArrayList ListSql = new ArrayList();
                                 model.zt = 1;
                                 ListSql.Add(bSjetbjgweza.UpdateSql(model));
-                                DbHelper.ExecuteSql(" delete from " + DbHelper._ET + ".dbo.sj_etbj_gweza_gwys where gwezaid='" + model.gwezaid + "' ");
+                                ListSql.Add(" delete from " + DbHelper._ET + ".dbo.sj_etbj_gweza_gwys where gwezaid='" + model.gwezaid + "' ");
                                 if (DbHelper.ExecuteSqlTranVal(ListSql, ref strMsg))
                                 {
                                     DbHelper.ExecuteSqlTran(ListSql);
@@ -913,6 +913,11 @@ namespace AppEtbj
                         if (gweza_id != null)
                         {
                             strwhere = " and sfjl.zt=0 and sfjl.gwezaid=\'\'" + gweza_id.ToString() + "\'\'  ";
+                        }
+                        else
+                        {
+                            // A child without a case has no follow-ups to list.
+                            strwhere = " and 1=0 ";
                         }
 
                     }

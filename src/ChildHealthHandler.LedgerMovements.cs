@@ -341,9 +341,9 @@ namespace AppEtbj
                             {
                                 tz.zrys = requst["zrys"];
                             }
-                            if (!string.IsNullOrEmpty(requst["zrys"]))
+                            if (!string.IsNullOrEmpty(requst["lywyfs"]))
                             {
-                                tz.lywyfs = requst["zrys"];
+                                tz.lywyfs = requst["lywyfs"];
                             }
                             if (!string.IsNullOrEmpty(requst["psf"]))
                             {

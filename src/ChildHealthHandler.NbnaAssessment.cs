@@ -273,7 +273,7 @@ namespace AppEtbj
                                 sj_etzqfz_sjxt_nbna_pcmx.dm = info["dm"].ToString();
                                 sj_etzqfz_sjxt_nbna_pcmx.lb = info["lb"].ToString();
                                 sj_etzqfz_sjxt_nbna_pcmx.mc = info["mc"].ToString();
-                                sj_etzqfz_sjxt_nbna_pcmx.ypc = info["ypc"] == null ? false : true;
+                                sj_etzqfz_sjxt_nbna_pcmx.ypc = (bool?)info["ypc"] == true;
                                 sj_etzqfz_sjxt_nbna_pcmx.jg = info["jg"].ToString();
                                 if (!string.IsNullOrEmpty(info["pf"].ToString()))
                                     sj_etzqfz_sjxt_nbna_pcmx.pf = Convert.ToByte(info["pf"]);
@@ -295,7 +295,7 @@ namespace AppEtbj
                             sj_etzqfz_sjxt_nbna_pcmx.dm = info["dm"].ToString();
                             sj_etzqfz_sjxt_nbna_pcmx.lb = info["lb"].ToString();
                             sj_etzqfz_sjxt_nbna_pcmx.mc = info["mc"].ToString();
-                            sj_etzqfz_sjxt_nbna_pcmx.ypc = info["ypc"] == null ? false : true;
+                            sj_etzqfz_sjxt_nbna_pcmx.ypc = (bool?)info["ypc"] == true;
                             sj_etzqfz_sjxt_nbna_pcmx.jg = info["jg"].ToString();
                             if (!string.IsNullOrEmpty(info["pf"].ToString()))
                                 sj_etzqfz_sjxt_nbna_pcmx.pf = Convert.ToByte(info["pf"]);

@@ -83,7 +83,7 @@ namespace AppEtbj
                                 Modelpimx.xh = Convert.ToInt16(row["xh"]);
                                 Modelpimx.dm = row["dm"].ToString();
                                 Modelpimx.mc = row["mc"].ToString();
-                                Modelpimx.ypc = (row["ypc"] == null ? 0 : 1) == 1 ? true : false;
+                                Modelpimx.ypc = (bool?)row["ypc"] == true;
                                 Modelpimx.jg = row["jg"].ToString();
                                 Modelpimx.jl = row["jl"].ToString();
                                 Modelpimx.ycqk = row["ycqk"].ToString();
@@ -104,7 +104,7 @@ namespace AppEtbj
                             Modelpimx.xh = Convert.ToInt16(row["xh"]);
                             Modelpimx.dm = row["dm"].ToString();
                             Modelpimx.mc = row["mc"].ToString();
-                            Modelpimx.ypc = (row["ypc"] == null ? 0 : 1) == 1 ? true : false;
+                            Modelpimx.ypc = (bool?)row["ypc"] == true;
                             Modelpimx.jg = row["jg"].ToString();
                             Modelpimx.jl = row["jl"].ToString();
                             Modelpimx.ycqk = row["ycqk"].ToString();

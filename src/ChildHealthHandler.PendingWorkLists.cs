@@ -413,12 +413,12 @@ namespace AppEtbj
                     {
                         // Convert.ToInt16 throws on text outside -32768..32767; the catch then
                         // reports the failure instead of data.
-                        sbWhere.Append(" and yytz.yyrq>=''dateadd(day,"+ Convert.ToInt16(requst["qtts"]).ToString() + ",yytz.yyrq)''");
+                        sbWhere.Append(" and yytz.yyrq>=dateadd(day,-"+ Convert.ToInt16(requst["qtts"]).ToString() + ",getdate())");
                     }
 
                     if (!string.IsNullOrEmpty(requst["htts"]))
                     {
-                        sbWhere.Append(" and yytz.yyrq<=''dateadd(day," + Convert.ToInt16(requst["htts"]).ToString() + ",yytz.yyrq)''");
+                        sbWhere.Append(" and yytz.yyrq<=dateadd(day," + Convert.ToInt16(requst["htts"]).ToString() + ",getdate())");
                     }
 
                     if (!string.IsNullOrEmpty(requst["ydd"]))

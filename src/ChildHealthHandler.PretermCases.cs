@@ -584,6 +584,10 @@ namespace AppEtbj
                             }
                             #endregion
                         }
+                        else
+                        {
+                            strMsg = "数据保存失败，儿童基础数据错误！";
+                        }
 
                         sqlList.Add(bSjetbjzagwe.InsertUpdateSqlForValue(models));
 
@@ -652,10 +656,10 @@ namespace AppEtbj
                                 model.zt = 1;
                                 sqlList.Add(bSjetbjzagwe.UpdateSql(model));
                                 //级联删除分组对应的gwys
-                                DbHelper.ExecuteSql(" delete from " + DbHelper._ET + ".dbo.sj_etbj_gweza_gwys where gwezaid='" +
+                                sqlList.Add(" delete from " + DbHelper._ET + ".dbo.sj_etbj_gweza_gwys where gwezaid='" +
                                                     model.zaid + "' ");
                                 //级联删除分组对应的fzbb
-                                DbHelper.ExecuteSql(" delete from " + DbHelper._ET + ".dbo.sj_etbj_za_gwefz where zaid='" +
+                                sqlList.Add(" delete from " + DbHelper._ET + ".dbo.sj_etbj_za_gwefz where zaid='" +
                                                     model.zaid + "' ");
 
                                 if (DbHelper.ExecuteSqlTranVal(sqlList, ref strMsg))

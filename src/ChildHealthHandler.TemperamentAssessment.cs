@@ -342,7 +342,7 @@ namespace AppEtbj
             pcxm.v8_jl = requst["v8_jl"];
             if (!string.IsNullOrEmpty(requst["v9_jg"])) pcxm.v9_jg = Convert.ToDecimal(requst["v9_jg"]);
             pcxm.v9_jl = requst["v9_jl"];
-            if (!string.IsNullOrEmpty(requst["wb"].ToString())) {if (requst["wb"].ToString() == "true" || requst["wb"].ToString() == "True") pcxm.wb = true; else pcxm.wb = false; }
+            if (!string.IsNullOrEmpty(requst["wb"])) {if (requst["wb"].ToString() == "true" || requst["wb"].ToString() == "True") pcxm.wb = true; else pcxm.wb = false; }
             pcxm.qzlx = requst["qzlx"];
             pcxm.zdjy = requst["zdjy"];
             pcxm.bz = requst["bz"];

@@ -55,6 +55,8 @@ namespace AppEtbj
                 {
                     gsd_arrdqid = dbComm.RegionBusiness.GetDqid(requst["gsd_arrdqid"]);
                 }
+                // The residence categories below compare against the full code.
+                string hklb_dqid = gsd_arrdqid;
                 if (gsd_arrdqid.Substring(gsd_arrdqid.Length - 4) == "0000")
                 {
                     gsd_arrdqid = gsd_arrdqid.Remove(2, gsd_arrdqid.Length - 2);
@@ -145,56 +147,56 @@ namespace AppEtbj
                             {
                                 _sb_where1.Append(@" and hklb='bxian'");
                                 _sb_where2.Append(@" and hklb='bxian'");
-                                _sb_where.Append(" and xse.hkdz_dqid like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 6)) + "%'");
+                                _sb_where.Append(" and xse.hkdz_dqid like '" + EscapeSqlText(hklb_dqid.Substring(0, 6)) + "%'");
                                 break;
                             }
                         case "wxian":
                             {
                                 _sb_where1.Append(@" and hklb='wxian'");
                                 _sb_where2.Append(@" and hklb='wxian'");
-                                _sb_where.Append(" and (xse.hkdz_dqid like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 2)) + "%' and xse.hkdz_dqid not like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 6)) + "%') ");
+                                _sb_where.Append(" and (xse.hkdz_dqid like '" + EscapeSqlText(hklb_dqid.Substring(0, 2)) + "%' and xse.hkdz_dqid not like '" + EscapeSqlText(hklb_dqid.Substring(0, 6)) + "%') ");
                                 break;
                             }
                         case "bsewx":
                             {
                                 _sb_where1.Append(@" and hklb='bsewx'");
                                 _sb_where2.Append(@" and hklb='bsewx'");
-                                _sb_where.Append(" and (xse.hkdz_dqid like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 2)) + "%' and  xse.hkdz_dqid not like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 6)) + "%')");
+                                _sb_where.Append(" and (xse.hkdz_dqid like '" + EscapeSqlText(hklb_dqid.Substring(0, 2)) + "%' and  xse.hkdz_dqid not like '" + EscapeSqlText(hklb_dqid.Substring(0, 6)) + "%')");
                                 break;
                             }
                         case "wseng":
                             {
                                 _sb_where1.Append(@" and hklb='wseng'");
                                 _sb_where2.Append(@" and hklb='wseng'");
-                                _sb_where.Append(" and xse.hkdz_dqid not like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 2)) + "%'");
+                                _sb_where.Append(" and xse.hkdz_dqid not like '" + EscapeSqlText(hklb_dqid.Substring(0, 2)) + "%'");
                                 break;
                             }
                         case "bshi":
                             {
                                 _sb_where1.Append(@" and hklb='bshi'");
                                 _sb_where2.Append(@" and hklb='bshi'");
-                                _sb_where.Append(" and (xse.hkdz_dqid like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 2)) + "%' and xse.hkdz_dqid  like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 4)) + "%') ");
+                                _sb_where.Append(" and (xse.hkdz_dqid like '" + EscapeSqlText(hklb_dqid.Substring(0, 2)) + "%' and xse.hkdz_dqid  like '" + EscapeSqlText(hklb_dqid.Substring(0, 4)) + "%') ");
                                 break;
                             }
                         case "wshi":
                             {
                                 _sb_where1.Append(@" and hklb='wshi'");
                                 _sb_where2.Append(@" and hklb='wshi'");
-                                _sb_where.Append(" and (xse.hkdz_dqid like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 2)) + "%' and xse.hkdz_dqid not like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 4)) + "%') ");
+                                _sb_where.Append(" and (xse.hkdz_dqid like '" + EscapeSqlText(hklb_dqid.Substring(0, 2)) + "%' and xse.hkdz_dqid not like '" + EscapeSqlText(hklb_dqid.Substring(0, 4)) + "%') ");
                                 break;
                             }
                         case "bswx":
                             {
                                 _sb_where1.Append(@" and hklb='bswx'");
                                 _sb_where2.Append(@" and hklb='bswx'");
-                                _sb_where.Append(" and (xse.hkdz_dqid like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 2)) + "%' and xse.hkdz_dqid  like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 4)) + "%') and xse.hkdz_dqid not  like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 6)) + "%' ");
+                                _sb_where.Append(" and (xse.hkdz_dqid like '" + EscapeSqlText(hklb_dqid.Substring(0, 2)) + "%' and xse.hkdz_dqid  like '" + EscapeSqlText(hklb_dqid.Substring(0, 4)) + "%') and xse.hkdz_dqid not  like '" + EscapeSqlText(hklb_dqid.Substring(0, 6)) + "%' ");
                                 break;
                             }
                         case "bsws":
                             {
                                 _sb_where1.Append(@" and hklb='bsws'");
                                 _sb_where2.Append(@" and hklb='bsws'");
-                                _sb_where.Append(" and (xse.hkdz_dqid like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 2)) + "%' and xse.hkdz_dqid not like '" + EscapeSqlText(gsd_arrdqid.Substring(0, 4)) + "%')");
+                                _sb_where.Append(" and (xse.hkdz_dqid like '" + EscapeSqlText(hklb_dqid.Substring(0, 2)) + "%' and xse.hkdz_dqid not like '" + EscapeSqlText(hklb_dqid.Substring(0, 4)) + "%')");
                                 break;
                             }
                         case "不限":

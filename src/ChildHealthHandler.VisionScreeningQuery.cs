@@ -37,7 +37,7 @@ namespace AppEtbj
                         // example 330100 ends in 00 and becomes 3301, matching every code under
                         // it.
                         if (dqid.Substring(dqid.Length - 4) == "0000") { dqid = model.dqid.Remove(2, dqid.Length - 2); }
-                        if (dqid.Substring(model.dqid.Length - 2) == "00") { dqid = dqid.Remove(4, dqid.Length - 4); }
+                        if (dqid.Substring(dqid.Length - 2) == "00") { dqid = dqid.Remove(4, dqid.Length - 4); }
                     }
                     // The same trimming applies to gsd_dqid and hkdz_dqid, but only for the
                     // exact-match filters further down.
@@ -47,7 +47,7 @@ namespace AppEtbj
                     {
                         gsd_dqid = model.dqid;
                         if (gsd_dqid.Substring(gsd_dqid.Length - 4) == "0000") { gsd_dqid = model.dqid.Remove(2, gsd_dqid.Length - 2); }
-                        if (gsd_dqid.Substring(model.dqid.Length - 2) == "00") { gsd_dqid = gsd_dqid.Remove(4, gsd_dqid.Length - 4); }
+                        if (gsd_dqid.Substring(gsd_dqid.Length - 2) == "00") { gsd_dqid = gsd_dqid.Remove(4, gsd_dqid.Length - 4); }
                     }
                     gsd_dqid = EscapeSql(gsd_dqid);
                     string hkdz_dqid = BusinessLogic.RegionBusiness.GetDqid(requst["hkdz_dqid"]);
@@ -56,7 +56,7 @@ namespace AppEtbj
                     {
                         hkdz_dqid = model.dqid;
                         if (hkdz_dqid.Substring(hkdz_dqid.Length - 4) == "0000") { hkdz_dqid = model.dqid.Remove(2, hkdz_dqid.Length - 2); }
-                        if (hkdz_dqid.Substring(model.dqid.Length - 2) == "00") { hkdz_dqid = hkdz_dqid.Remove(4, hkdz_dqid.Length - 4); }
+                        if (hkdz_dqid.Substring(hkdz_dqid.Length - 2) == "00") { hkdz_dqid = hkdz_dqid.Remove(4, hkdz_dqid.Length - 4); }
                     }
                     hkdz_dqid = EscapeSql(hkdz_dqid);
                     if (!string.IsNullOrEmpty(requst["kh"]))

@@ -54,6 +54,8 @@ namespace AppEtbj
                 {
                     ssdq = EscapeSql(RegionBusiness.GetDqid(requst["gsd_arrdqid"]));
                 }
+                // The residence categories below compare against the full code.
+                string hklb_dqid = ssdq;
                 // Region codes are shortened to the prefix that matches their level, so that the
                 // LIKE 'prefix%' filters below cover every code beneath that region. For example,
                 // "330000" becomes "33", and "330100" becomes "3301". A code with six or more
@@ -155,53 +157,49 @@ namespace AppEtbj
                         case "bxian":   //本县
                             Wtj.Append(" and hklb='bxian'");
                             strSql_glzt.Append(" and hklb='bxian'");
-                            // Substring(0, 6) needs ssdq to have at least 6 characters. A code
-                            // trimmed to 2 or 4 digits above throws an exception here, which ends
-                            // in the catch block. The same rule applies to every Substring(0, 6)
-                            // and Substring(0, 4) in this switch.
-                            Wbb.Append(" and xse.hkdz_dqid like '" + ssdq.Substring(0, 6) + "%'");
+                            Wbb.Append(" and xse.hkdz_dqid like '" + hklb_dqid.Substring(0, 6) + "%'");
 
                             break;
                         case "wxian":  //外县
                             Wtj.Append(" and hklb='wxian'");
                             strSql_glzt.Append(" and hklb='wxian'");
-                            Wbb.Append(" and (xse.hkdz_dqid like '" + ssdq.Substring(0, 2) + "%' and xse.hkdz_dqid not like '" + ssdq.Substring(0, 6) + "%') ");
+                            Wbb.Append(" and (xse.hkdz_dqid like '" + hklb_dqid.Substring(0, 2) + "%' and xse.hkdz_dqid not like '" + hklb_dqid.Substring(0, 6) + "%') ");
 
                             break;
                         case "bsewx": //本市二外县
                             Wtj.Append(" and hklb='bsewx'");
                             strSql_glzt.Append(" and hklb='bsewx'");
-                            Wbb.Append(" and (xse.hkdz_dqid like '" + ssdq.Substring(0, 2) + "%' and  xse.hkdz_dqid not like '" + ssdq.Substring(0, 6) + "%')");
+                            Wbb.Append(" and (xse.hkdz_dqid like '" + hklb_dqid.Substring(0, 2) + "%' and  xse.hkdz_dqid not like '" + hklb_dqid.Substring(0, 6) + "%')");
 
                             break;
                         case "wseng": //外省二外市
                             Wtj.Append(" and hklb='wseng'");
                             strSql_glzt.Append(" and hklb='wseng'");
-                            Wbb.Append(" and xse.hkdz_dqid not like '" + ssdq.Substring(0, 2) + "%'");
+                            Wbb.Append(" and xse.hkdz_dqid not like '" + hklb_dqid.Substring(0, 2) + "%'");
 
                             break;
                         case "bshi": //本市
                             Wtj.Append(" and hklb='bshi'");
                             strSql_glzt.Append(" and hklb='bshi'");
-                            Wbb.Append(" and (xse.hkdz_dqid like '" + ssdq.Substring(0, 2) + "%' and xse.hkdz_dqid  like '" + ssdq.Substring(0, 4) + "%') ");
+                            Wbb.Append(" and (xse.hkdz_dqid like '" + hklb_dqid.Substring(0, 2) + "%' and xse.hkdz_dqid  like '" + hklb_dqid.Substring(0, 4) + "%') ");
 
                             break;
                         case "wshi": //外市
                             Wtj.Append(" and hklb='wshi'");
                             strSql_glzt.Append(" and hklb='wshi'");
-                            Wbb.Append(" and (xse.hkdz_dqid like '" + ssdq.Substring(0, 2) + "%' and xse.hkdz_dqid not like '" + ssdq.Substring(0, 4) + "%') ");
+                            Wbb.Append(" and (xse.hkdz_dqid like '" + hklb_dqid.Substring(0, 2) + "%' and xse.hkdz_dqid not like '" + hklb_dqid.Substring(0, 4) + "%') ");
 
                             break;
                         case "bswx":  //本市外县
                             Wtj.Append(" and hklb='bswx'");
                             strSql_glzt.Append(" and hklb='bswx'");
-                            Wbb.Append(" and (xse.hkdz_dqid like '" + ssdq.Substring(0, 2) + "%' and xse.hkdz_dqid  like '" + ssdq.Substring(0, 4) + "%' and xse.hkdz_dqid not  like '" + ssdq.Substring(0, 6) + "%') ");
+                            Wbb.Append(" and (xse.hkdz_dqid like '" + hklb_dqid.Substring(0, 2) + "%' and xse.hkdz_dqid  like '" + hklb_dqid.Substring(0, 4) + "%' and xse.hkdz_dqid not  like '" + hklb_dqid.Substring(0, 6) + "%') ");
 
                             break;
                         case "bsws": //本市外市
                             Wtj.Append(" and hklb='bsws'");
                             strSql_glzt.Append(" and hklb='bsws'");
-                            Wbb.Append(" and (xse.hkdz_dqid like '" + ssdq.Substring(0, 2) + "%' and xse.hkdz_dqid not like '" + ssdq.Substring(0, 4) + "%')");
+                            Wbb.Append(" and (xse.hkdz_dqid like '" + hklb_dqid.Substring(0, 2) + "%' and xse.hkdz_dqid not like '" + hklb_dqid.Substring(0, 4) + "%')");
 
                             break;
                         case "不限": //不限                       

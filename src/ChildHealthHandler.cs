@@ -359,7 +359,7 @@ namespace AppEtbj
                 _jbzl.gxczyxm = currentOperator.xm;
             }
 
-            if (string.IsNullOrEmpty(requst["bjzh"]))
+            if (string.IsNullOrEmpty(requst["bjzh"]) && string.IsNullOrEmpty(_jbzl.bjzh))
             {
                 string str_yljgbm = currentOperator.dwid;
                 AdminRegion dqModel = RegionBusiness.GetModel(currentOperator.yhid, currentOperator.dqid);
@@ -385,7 +385,7 @@ namespace AppEtbj
             }
             else
             {
-                _jbzl.bjzh = requst["bjzh"] == null ? _jbzl.bjzh : Convert.ToString(requst["bjzh"]);
+                _jbzl.bjzh = string.IsNullOrEmpty(requst["bjzh"]) ? _jbzl.bjzh : Convert.ToString(requst["bjzh"]);
             }
 
             _jbzl.kh = requst["kh"] == null ? _jbzl.kh : Convert.ToString(requst["kh"]);

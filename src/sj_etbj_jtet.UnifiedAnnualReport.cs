@@ -410,7 +410,7 @@ namespace AppEtbj
 
                                 if (list_saj.Count > 0)
                                 {
-                                    if (list_saj[0].jbqk_sd && requst["fg"] == "是")
+                                    if (list_saj[0].b1_sd && requst["fg"] == "是")
                                     {
                                         model = bSjjtetbbtynbb.GetModel(currentOperator.yhid, list_saj[0].sjid);
 
@@ -566,7 +566,7 @@ namespace AppEtbj
 
                                 if (list_saj.Count > 0)
                                 {
-                                    if (list_saj[0].jbqk_sd && requst["fg"] == "是")
+                                    if (list_saj[0].b2_sd && requst["fg"] == "是")
                                     {
                                         model = bSjjtetbbtynbb.GetModel(currentOperator.yhid, list_saj[0].sjid);
 
@@ -737,7 +737,7 @@ namespace AppEtbj
 
                                 if (list_saj.Count > 0)
                                 {
-                                    if (list_saj[0].jbqk_sd && requst["fg"] == "是")
+                                    if (list_saj[0].b3_sd && requst["fg"] == "是")
                                     {
                                         model = bSjjtetbbtynbb.GetModel(currentOperator.yhid, list_saj[0].sjid);
 

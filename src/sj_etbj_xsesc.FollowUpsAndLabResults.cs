@@ -650,7 +650,7 @@ namespace AppEtbj
                     List<BloodCardRecord> _xsescSyxk = JsonHelper.DeserializeJsonToList<BloodCardRecord>(_data);
                     foreach (BloodCardRecord _syxk in _xsescSyxk)
                     {
-                        if (_syxk.ReviewStatus != "审核")
+                        if (_syxk.ReviewStatus != "已审核")
                         {
                             _model_sy = bSjxsescsyxk.GetModel(currentOperator.yhid, _syxk.ScreeningId);
                             if (_model_sy != null)

@@ -48,10 +48,9 @@ namespace AppEtbj
                         // or missing "lx".
                         if (action == "sjsh")
                         {//数据审核
-                            // Approval is skipped when the row's status is "审核". Withdrawal,
-                            // further down, checks for "已审核" instead, so the two branches compare
-                            // against different status strings.
-                            if (hjItem.ReviewStatus != "审核")
+                            // Approval is skipped when the row's status is "已审核", the status
+                            // that withdrawal, further down, requires.
+                            if (hjItem.ReviewStatus != "已审核")
                             {
                                 // A row needs at least a CH or a PKU judgement before it can be
                                 // approved. G6PD and CAH alone do not count as "tested".

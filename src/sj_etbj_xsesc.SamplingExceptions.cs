@@ -121,9 +121,7 @@ namespace AppEtbj
                     }
                     else
                     {
-                        // This duplicate check matches the xkid that was just generated for the
-                        // new record, so on add it only finds a row if that id already exists.
-                        object _sjxsesccxkid = DbHelper.GetSingle("select top 1 xkid from " + DbHelper._FN + ".dbo.sj_xsesc_cxk where zt=0 and xkid='" + _modelSjxsesccxk.xkid + "' and etid='" + EscapeSql(_modelSjxsesccxk.etid) + "'  and jjcx=1");
+                        object _sjxsesccxkid = DbHelper.GetSingle("select top 1 xkid from " + DbHelper._FN + ".dbo.sj_xsesc_cxk where zt=0 and etid='" + EscapeSql(_modelSjxsesccxk.etid) + "'  and jjcx=1");
                         if (_sjxsesccxkid != null)
                         {
                             strMsg = "已有拒绝采血记录存在！";
@@ -288,18 +286,15 @@ namespace AppEtbj
                     {
                         strMsg = "延期采血日期不能为空";
                     }
-                    // jjcx is set to false on the add path above, so on that path this branch is
-                    // never taken and the duplicate query always runs. Any earlier validation
-                    // message is kept unless the query finds a duplicate.
-                    if (_modelSjxsesccxk.jjcx)
+                    // A child with a refusal card on record cannot be deferred. Any earlier
+                    // validation message is kept unless a query finds a refusal or a duplicate.
+                    if (DbHelper.GetSingle("select top 1 xkid from " + DbHelper._FN + ".dbo.sj_xsesc_cxk where zt=0 and etid=@etid and jjcx=1", DbHelper.Parameter("@etid", _modelSjxsesccxk.etid)) != null)
                     {
                         strMsg = "该儿童已拒绝采血,不能延期采血";
                     }
                     else
                     {
-                        // This matches the freshly generated xkid, so on add a duplicate is only
-                        // found if that id already exists.
-                        object _sjxsesccxkid = DbHelper.GetSingle("select top 1 xkid from " + DbHelper._FN + ".dbo.sj_xsesc_cxk where zt=0 and xkid='" + _modelSjxsesccxk.xkid + "' and etid='" + EscapeSql(_modelSjxsesccxk.etid) + "'  and yqcx=1");
+                        object _sjxsesccxkid = DbHelper.GetSingle("select top 1 xkid from " + DbHelper._FN + ".dbo.sj_xsesc_cxk where zt=0 and etid='" + EscapeSql(_modelSjxsesccxk.etid) + "'  and yqcx=1");
                         if (_sjxsesccxkid != null)
                         {
                             strMsg = "已有延期采血记录存在！";

@@ -34,6 +34,7 @@ namespace AppEtbj.Tests
             Assert.Equal("2024-05-01", Single("select to_char(rq,'YYYY-MM-DD') from sj_etzqfz_rgcy_qzlb where pcid='" + pcid + "'"));
             DbHelper.ExecuteSql("update sj_etzqfz_rgcy_qzlb set dwid='3301001' where pcid='" + pcid + "'");
             Assert.Equal("200", Code("action=qzcpDelete&pcid=" + pcid));
+            Assert.Equal("200", Code("action=qzcpSave&etid=c1201&rq=2024-07-01&lbdm=qzlby1_3&pcys=1001&pcdwid=3301001&data=[]"));
         }
 
         [Fact]

@@ -13,6 +13,9 @@ namespace AppEtbj.Tests
         public void JbzlSaveRegistersAChildThatJbzlReadAndSearchChildrenFind()
         {
             Assert.Equal("200", Pages.SaveChild("c301", "2024-03-15", "2024-04-01"));
+            object bjzh = Pages.Single("select bjzh from sj_etbj_jbzl where etid='c301'");
+            Assert.Equal("200", Pages.SaveChild("c301", "2024-03-15", "2024-04-01"));
+            Assert.Equal(bjzh, Pages.Single("select bjzh from sj_etbj_jbzl where etid='c301'"));
             Assert.Equal(1, Pages.Single("select count(*) from sj_fybj_grxx where grid=(select grid from sj_et_xse where etid='c301')"));
             Assert.Equal(1, Pages.Single("select count(*) from sj_et_xse_jbqk where etid='c301'"));
             Assert.Equal("儿童c301", (string)Chh("action=jbzlRead&etid=c301")["data"]["xm"]);
@@ -155,6 +158,8 @@ namespace AppEtbj.Tests
                 + "{\"etid\":\"c313\",\"lh\":false,\"sfz_hm\":\"313\",\"mq_sfz_hm\":\"3\",\"fq_sfz_hm\":\"4\",\"jhr_sfz_hm\":\"5\",\"cszm_bh\":\"Z313\"}]";
             Assert.Equal("200", (string)Chh("action=sfzhmbc_save&data=" + U(data))["code"]);
             Assert.Equal("312|313", Pages.Single("select string_agg(sfz_hm, '|' order by etid) from sj_et_xse where etid in ('c312','c313')"));
+            Assert.Equal("400", (string)Chh("action=sfzhmbc_save&data=" + U(data.Replace("\"312\"", "\"312b\"").Replace("\"lh\":false,", "")))["code"]);
+            Assert.Equal("312", Pages.Single("select sfz_hm from sj_et_xse where etid='c312'"));
         }
 
         [Fact]
@@ -188,6 +193,7 @@ namespace AppEtbj.Tests
         [InlineData("action=GetHouseholdSummary&page=1&pageSize=50&dqid=330100")]
         [InlineData("action=ryzyJdet&dqid=330100&dqlx=hkdz&jdrq1=2024-01-01&jdrq2=2024-12-31&hklb=%e6%9c%ac%e7%9c%81")]
         [InlineData("action=jdetYwjdet&dqid=330100&rq1=2024-01-01")]
+        [InlineData("action=jdetYwjdet&dqid=330100&jcdwid=3301001")]
         [InlineData("action=GetNewbornVisits&dqid=330100&rq1=2024-01-01&rq2=2024-12-31")]
         [InlineData("action=GetAssessmentLists&rq1=2024-01-01&rq2=2024-02-25&fwdwid=3301001")]
         [InlineData("action=GetDuplicateIdNumbers&dqid=330100")]

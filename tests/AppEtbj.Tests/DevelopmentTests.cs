@@ -32,11 +32,13 @@ namespace AppEtbj.Tests
         {
             SaveChild("c1101", "2025-03-15", "2025-04-01");
             SaveReadListDelete("c1101", "sj_etzqfz_pcxm", "action=xsesjSave&etid=c1101&rq=2025-04-10&pcjl=1&pcys=1001&pcdw=3301001&zjf=37&data="
-                + U("[{\"sjid\":\"\",\"xh\":1,\"dm\":\"n1\",\"lb\":\"行为能力\",\"mc\":\"对光习惯形成\",\"jg\":\"2\",\"pf\":2},{\"sjid\":\"\",\"xh\":2,\"dm\":\"n2\",\"lb\":\"行为能力\",\"mc\":\"对声音习惯形成\",\"jg\":\"1\",\"pf\":1}]"),
+                + U("[{\"sjid\":\"\",\"xh\":1,\"dm\":\"n1\",\"lb\":\"行为能力\",\"mc\":\"对光习惯形成\",\"jg\":\"2\",\"pf\":2,\"ypc\":true},{\"sjid\":\"\",\"xh\":2,\"dm\":\"n2\",\"lb\":\"行为能力\",\"mc\":\"对声音习惯形成\",\"jg\":\"1\",\"pf\":1,\"ypc\":false}]"),
                 "action=xsesjRead", "action=xsesjGrid&etid=c1101", "action=xsesjDelete");
             SaveReadListDelete("c1101", "sj_etzqfz_pcxm", "action=xsesj20xSave&etid=c1101&rq=2025-09-20&data="
-                + U("[{\"sjid\":\"\",\"xh\":1,\"dm\":\"x1\",\"mc\":\"视觉追物\",\"ypc\":1,\"jg\":\"正常\",\"jl\":\"正常\",\"ycqk\":\"\"},{\"sjid\":\"\",\"xh\":2,\"dm\":\"x2\",\"mc\":\"竖头\",\"ypc\":1,\"jg\":\"正常\",\"jl\":\"正常\",\"ycqk\":\"\"}]"),
+                + U("[{\"sjid\":\"\",\"xh\":1,\"dm\":\"x1\",\"mc\":\"视觉追物\",\"ypc\":1,\"jg\":\"正常\",\"jl\":\"正常\",\"ycqk\":\"\"},{\"sjid\":\"\",\"xh\":2,\"dm\":\"x2\",\"mc\":\"竖头\",\"ypc\":false,\"jg\":\"正常\",\"jl\":\"正常\",\"ycqk\":\"\"}]"),
                 "action=xsesj20xRead", "action=xsesj20xGrid&etid=c1101", "action=xsesj20xDelete");
+            string ofC1101 = " where ypc=1 and pcid in (select pcid from sj_etzqfz_pcxm where etid='c1101')";
+            Assert.Equal("n1|x1", Single("select (select string_agg(dm, ',') from sj_etzqfz_sjxt_nbna_pcmx" + ofC1101 + ") || '|' || (select string_agg(dm, ',') from sj_etzqfz_sjxt_20xmx" + ofC1101 + ")"));
             SaveReadListDelete("c1101", "sj_etzqfz_sjxt_exlb", "action=xsesjExlbSave&etid=c1101&rq=2025-09-20&pcdw=3301001&sg=68.5&tz=8.2&dyd_zl=6&dyd_fys=98&zl=5.7&fys=93&pj_zl=" + U("正常"),
                 "action=xsesjExlbRead", "action=xsesjExlbGrid&rq=2025-01-01,2025-12-31", "action=xsesjExlbDelete");
             Code("action=xsesjSave&etid=c1101&rq=2025-04-10&data=[]");

@@ -48,6 +48,7 @@ namespace AppEtbj.Tests
             Assert.Equal("400", Code(sf));
             Assert.Equal("200", Code(sf.Replace("2024-11-20", "2024-12-01")));
             Assert.Equal(2, (int)Chh("action=sfList&gwezaid=" + g + "&page=1")["data"]["total"]);
+            Assert.Equal(0, (int)Chh("action=sfList&etid=c802x&page=1")["data"]["total"]);
             Assert.Equal("200", Code("action=SaveGwys&gwezaid=" + g + "&fxsj=2024-11-01&fxdwid=3301001&fxys=1001&bz=n&yslb=" + U("Ⅱ类") + "&gwys=" + U("黄疸") + "&zhg=" + U("存在")));
             Assert.Equal(2, (int)Chh("action=QueryExamFollowUps&page=1&pageSize=10&xm=" + U("儿童c802") + "&gwys=" + U("黄疸"))["data"]["total"]);
             string s = (string)Single("select max(sjid) from sj_etbj_gweza_sfjl where gwezaid='" + g + "'");
@@ -103,6 +104,8 @@ namespace AppEtbj.Tests
             Assert.Equal("200", Code("action=DeleteXyGwedaFz&zaid=" + za + "&fzid=" + f));
             Assert.Equal("200", Code("action=DeleteXyGwedaZa&zaid=" + za));
             Assert.Equal(1, Convert.ToInt32(Single("select zt from sj_etbj_za_gwe where zaid='" + za + "'")));
+            Assert.Equal("数据保存失败，儿童基础数据错误！", (string)Chh("action=SaveXyGweda&etid=c804x&jdrq=2026-12-05&jddwid=3301001&jdys=1001&gwfj_jb=2")["msg"]);
+            Assert.Equal(0, Convert.ToInt32(Single("select count(*) from sj_etbj_za_gwe where etid is null")));
         }
 
         [Fact]

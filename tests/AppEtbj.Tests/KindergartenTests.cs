@@ -221,6 +221,8 @@ namespace AppEtbj.Tests
             Assert.Equal(0, Convert.ToInt32(Single("select b1_sd from sj_jtet_bb_tynbb where sjid='" + sjid + "'")));
             Assert.Equal("200", Code("action=tyglnbb&lx=lock&bblb=tyyjbqk&data=" + U("[{\"sjid\":\"" + sjid + "\"}]")));
             Assert.Contains("已锁定", (string)J("action=updateSingle&sjid=" + sjid + "&bblb=tyyjbqk&column=jbqk_bs&value=5")["msg"]);
+            Assert.Equal("200", Code("action=tyglnbb&lx=save&bblb=tyyjbqk&fg=" + U("是") + "&data=" + U("[{\"nf\":\"2026\",\"yeyid\":\"" + y + "\",\"yey_gsd_dqid\":\"330100\",\"b1_xxdz\":\"x\"}]")));
+            Assert.Equal("x", Single("select b1_xxdz from sj_jtet_bb_tynbb where sjid='" + sjid + "'"));
         }
 
         [Fact]

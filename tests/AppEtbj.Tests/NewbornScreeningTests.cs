@@ -78,6 +78,13 @@ namespace AppEtbj.Tests
         {
             Assert.Equal("拒绝采血日期不能为空", Code("action=jjcxSaveCallBack&etid=n1502&xm=" + U("张妹") + "&xb=" + U("女") + "&csrq=2026-12-10 09:00:00&cstz=3.3&jtzz_arrdqid=330100&jtzz_mx=x&jjcx_djrid=1001&jjcx_sm=" + U("家长拒绝")).TrimEnd('!', '！'));
             Assert.Equal("延期采血日期不能为空", Code("action=yqcxSaveCallBack&etid=n1502&xm=" + U("张妹") + "&xb=" + U("女") + "&csrq=2026-12-10 09:00:00&cstz=3.3&jtzz_arrdqid=330100&jtzz_mx=x&yqcx_djrid=1001&yqcx_yydwid=3301001&yqcx_djrq=2026-12-12&yqcx_sm=" + U("早产观察")).TrimEnd('!', '！'));
+            string child = "&xm=" + U("张妹") + "&xb=" + U("女") + "&csrq=2026-12-10 09:00:00&cstz=3.3&jtzz_arrdqid=330100&jtzz_mx=x";
+            string delay = "&yqcx_djrid=1001&yqcx_yydwid=3301001&yqcx_djrq=2026-12-12&yqcx_yyrq=2026-12-20&yqcx_sm=" + U("早产观察");
+            Assert.Equal("200", Code("action=jjcxSaveCallBack&etid=n1510" + child + "&jjcx_djrid=1001&jjcx_djrq=2026-12-12&jjcx_sm=" + U("家长拒绝")));
+            Assert.Equal("该儿童已拒绝采血,不能延期采血", Code("action=yqcxSaveCallBack&etid=n1510" + child + delay));
+            Assert.Equal("200", Code("action=yqcxSaveCallBack&etid=n1511" + child + delay));
+            Assert.Equal("已有延期采血记录存在！", Code("action=yqcxSaveCallBack&etid=n1511" + child + delay));
+            Assert.Equal(1, System.Convert.ToInt32(Single("select count(*) from sj_xsesc_cxk where etid in ('n1510','n1511') and yqcx=1")));
         }
 
         [Fact]
@@ -142,6 +149,10 @@ namespace AppEtbj.Tests
             string data = "&data=" + U("[" + string.Join(",", rows) + "]");
             Assert.Equal("200", Code("action=syxkSave" + data));
             Assert.Equal("200", Code("action=AuditTestCards&lx=sjsh" + data));
+            string audited = "&data=" + U("[" + string.Join(",", rows).Replace("\"PkuResult\":\"12.5\"", "\"PkuResult\":\"20\",\"ReviewStatus\":\"已审核\"") + "]");
+            Code("action=syxkSave" + audited);
+            Code("action=AuditTestCards&lx=sjsh" + audited);
+            Assert.Equal(2, System.Convert.ToInt32(Single("select count(*) from sj_xsesc_syxk where pku=12.5 and xkid in ('" + string.Join("','", xkids) + "')")));
             string logs = "select count(distinct zjid) from rz_sjbg where czsm='采血卡数据更新' and zjid in ('" + string.Join("','", xkids) + "')";
             for (int i = 0; i < 50 && System.Convert.ToInt32(Single(logs)) < 2; i++) System.Threading.Thread.Sleep(100);   // the logs are written by a task per card
             System.Threading.Thread.Sleep(300);

@@ -18,6 +18,8 @@ namespace AppEtbj.Tests
             SaveChild("c901", "2021-03-15", "2021-04-01");
             string lrgl = "action=ettzAciton&etid=c901&czlx=lrgl&tznf=2024&tz_hkdz_dqid=330100&bxian=1&rq=2024-05-01&hklb=" + U("县内") + "&ly=" + U("活产");
             Assert.Equal("200", Code(lrgl));
+            Assert.Equal("200", Code("action=ettzAciton&etid=c901&czlx=save&zrys=1001&lywyfs=" + U("电话")));
+            Assert.Equal("1001|电话", Single("select zrys || '|' || lywyfs from sj_et_tzda where etid='c901'"));
             Assert.Equal("400", Code(lrgl));
             Assert.Equal("200", Code("action=ettzAciton&etid=c901&czlx=tzsf&tjrq=2024-03-01&tz=12.5&tjdwid=3301001&tgfypj=" + U("正常")));
             Assert.Equal("2岁11个月15天", Single("select sznl from sj_et_tzsf where etid='c901'"));

@@ -63,6 +63,17 @@ namespace AppEtbj.Tests
         }
 
         [Fact]
+        public void AProvinceRegionIsListedAndReportedWithAResidenceCategory()
+        {
+            DbHelper.ExecuteSql("insert into dm_xtgl_xzdq (dqid,yhid,dqmc,dqfhmc) select '340000','1','安徽省','安徽省' where not exists (select 1 from dm_xtgl_xzdq where dqid='340000')");
+            Assert.Equal("200", (string)Chh("action=QueryScreening&jsrq=2026-12-13&dqid=340000&gsd_dqid=340000&hkdz_dqid=340000")["code"]);
+            string report = "&bbnf=2026&bblx=nbb&gsd_arrdqid=340000&tjfs=gsdw&sjly=jbda&tjlx=xian&hklb=bxian&ja=" + U("不限") + "&zc=" + U("不限")
+                + "&nlms=" + U("按儿童实际年龄") + "&fwly=" + U("不限") + "&type=" + U("数据生成") + "&ff=" + U("数据统计");
+            Assert.Equal("200", (string)Chh("action=HandleReportRequest" + report)["code"]);
+            Assert.Equal("200", (string)Chh("action=BuildReportResponse2" + report + "&rq1=2026-01-01&tzzt=" + U("不限") + "&xqdw=" + U("[{\"value\":\"3301001\"}]") + "&qxdw=" + U("[]"))["code"]);
+        }
+
+        [Fact]
         public void TheAppointmentListShowsAChildOnceForItsLatestCheckup()
         {
             SaveChild("c504", "2025-03-15", "2025-04-01");

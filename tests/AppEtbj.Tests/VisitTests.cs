@@ -48,6 +48,10 @@ namespace AppEtbj.Tests
             string save = "action=yytzSaveCallBack&dyb=sj_etbj_jkjc&dybid=" + tjid + "&etid=c602&lb=jkjc&jcrq=2026-12-05&jcdwid=3301001&yyrq=2027-01-05&yyrq_xqi=2&yydwid=3301001&yd=false&sy_xz=true&dxtz_yy=true&gb=false&lbmc=" + U("健康检查");
             Assert.Equal("200", (string)Chh(save)["code"]);
             Assert.Equal(1, Single("select count(*) from sj_etbj_yytz where dybid='" + tjid + "'"));
+            int days = (new DateTime(2027, 1, 5) - DateTime.Today).Days;
+            string notices = "action=QueryAppointmentNotices&gsd_dqid=330100&xm=" + U("儿童c602") + "&qtts=" + (Math.Abs(days) + 1) + "&htts=";
+            Assert.Equal(1, (int)Chh(notices + (days + 1))["data"]["total"]);
+            Assert.Equal(0, (int)Chh(notices + (days - 1))["data"]["total"]);
             Assert.Equal("400", (string)Chh(save.Replace("yd=false", "yd=abc"))["code"]);
         }
 
