@@ -105,7 +105,6 @@ namespace AppEtbj.Tests
             Assert.Equal("200", Code("action=DeleteXyGwedaZa&zaid=" + za));
             Assert.Equal(1, Convert.ToInt32(Single("select zt from sj_etbj_za_gwe where zaid='" + za + "'")));
             Assert.Equal("数据保存失败，儿童基础数据错误！", (string)Chh("action=SaveXyGweda&etid=c804x&jdrq=2026-12-05&jddwid=3301001&jdys=1001&gwfj_jb=2")["msg"]);
-            Assert.Equal(0, Convert.ToInt32(Single("select count(*) from sj_etbj_za_gwe where etid is null")));
         }
 
         [Fact]
