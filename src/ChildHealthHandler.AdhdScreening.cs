@@ -120,7 +120,7 @@ namespace AppEtbj
                 sj_etzqfz_gesell_mx modelmx = new sj_etzqfz_gesell_mx();
                 sj_etzqfz_gesell_sd modelsd = new sj_etzqfz_gesell_sd();
                 ChildRecord modelxse = new ChildRecord();
-                ChildBasicInfo modeljbzl = new ChildBasicInfo();
+                ChildBasicInfo modeljbzl = ChildBasicBusiness.GetModel(currentOperator.yhid, etid);
                 model = BusinessLogic.bSjetzqfzgesell.GetModel(currentOperator.yhid, pcid);
                 if (model != null)
                 {
@@ -575,7 +575,7 @@ namespace AppEtbj
                 string pcid = requst["pcid"];
                 AdhdScreening modelpcxm = new AdhdScreening();
                 ChildRecord modelxse = new ChildRecord();
-                ChildBasicInfo modeljbzl = new ChildBasicInfo();
+                ChildBasicInfo modeljbzl = ChildBasicBusiness.GetModel(currentOperator.yhid, etid);
                 modelpcxm = BusinessLogic.bSjetzqfzpcxm.GetModel(currentOperator.yhid, pcid);
                 if (modelpcxm != null)
                 {

@@ -407,7 +407,7 @@ namespace AppEtbj
 
                 DataModels.sj_etzqfz_xwpd_gdz pcxm = new DataModels.sj_etzqfz_xwpd_gdz();
                 DataModels.ChildRecord xse = new DataModels.ChildRecord();
-                DataModels.ChildBasicInfo etbj = new DataModels.ChildBasicInfo();
+                DataModels.ChildBasicInfo etbj = BusinessLogic.ChildBasicBusiness.GetModel(currentOperator.yhid, str_etid);
 
                 //评测信息
                 pcxm = BusinessLogic.bSjetzqfzxwpdgdz.GetModel(currentOperator.yhid, str_pcid);

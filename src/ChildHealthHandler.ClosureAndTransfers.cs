@@ -344,7 +344,12 @@ namespace AppEtbj
 
                         zdWriteModel(modelzdjl);
                     }
-                    listSql.Add(bSjetbjdagljl.AddSql(modelzdjl));
+                    else
+                    {
+                        modelzdjl = BusinessLogic.bSjetbjdagljl.GetModel(currentOperator.yhid, in_sjid);
+                        zdWriteModel(modelzdjl);
+                    }
+                    listSql.Add(isAdd ? bSjetbjdagljl.AddSql(modelzdjl) : bSjetbjdagljl.UpdateSql(modelzdjl));
                     if (DbHelper.ExecuteSqlTranVal(listSql, ref strMsg))
                     {
                         DbHelper.ExecuteSqlTran(listSql);

@@ -113,7 +113,7 @@ namespace AppEtbj
                 //对象信息
                 DataModels.ChildRecord mSjretxse = new DataModels.ChildRecord();
                 //基本资料
-                DataModels.ChildBasicInfo mSjetbjjbzl = new DataModels.ChildBasicInfo();
+                DataModels.ChildBasicInfo mSjetbjjbzl = BusinessLogic.ChildBasicBusiness.GetModel(currentOperator.yhid, etid);
 
                 mSjetxttz = BusinessLogic.bSjetzqfzsjxtexlb.GetModel(currentOperator.yhid, pcid);//读取单条数据
                 if (mSjetxttz != null)

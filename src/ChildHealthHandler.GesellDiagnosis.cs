@@ -245,7 +245,7 @@ namespace AppEtbj
                 string pcid = requst["pcid"];
                 YearlyRecord model = new YearlyRecord();
                 ChildRecord xse = new ChildRecord();
-                ChildBasicInfo dtzq = new ChildBasicInfo();
+                ChildBasicInfo dtzq = BusinessLogic.ChildBasicBusiness.GetModel(currentOperator.yhid, etid);
                 model = BusinessLogic.bSjetzqfzzlcyetznfz.GetModel(currentOperator.yhid, pcid);
                 if (model != null)
                 {

@@ -922,8 +922,7 @@ namespace AppEtbj
             obj.Add("sgtz_lcpj1", sgtz_lcpj1);
             obj.Add("sgtz_lcpj2", sgtz_lcpj2);
             obj.Add("sgtz_lcpj6", sgtz_ffbz);
-            // tgfypj here carries the raw sgtz_lcpj6 text, not the recomputed fypj.
-            obj.Add("tgfypj", sc_lcpj6);
+            obj.Add("tgfypj", fypj);
             return obj;
         }
         /// <summary>

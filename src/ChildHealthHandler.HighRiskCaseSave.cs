@@ -523,21 +523,21 @@ namespace AppEtbj
                                         gwtzMode.zc = false;//是否转出
                                         // The registration category compares region code prefixes
                                         // of 2, 4 and 6 characters. Later matches overwrite
-                                        // earlier ones, so the last true test wins. For example,
-                                        // the same first 4 but a different 6 ends as "bsewx". The
-                                        // same first 6 ends as "bshi". The same first 2 but a
-                                        // different 4 ends as "bsws". A different first 2 gives
-                                        // "wseng". A code shorter than 6 characters throws, and
-                                        // the catch returns the message.
+                                        // earlier ones, so the last true test wins: the same first
+                                        // 6 ends as "bxian", the same first 4 as "bswx", the same
+                                        // first 2 as "bsws" and a different first 2 as "wseng",
+                                        // the codes the ledger list filters on. A code shorter
+                                        // than 6 characters throws, and the catch returns the
+                                        // message.
                                         if (etModel.hkdz_dqid.Substring(0, 6) == currentOperator.dqid.Substring(0, 6))
                                         {
                                             gwtzMode.hklb = "bxian";
                                         }
-                                        if (etModel.hkdz_dqid.Substring(0, 2) == currentOperator.dqid.Substring(0, 2) && etModel.hkdz_dqid.Substring(0, 6) != currentOperator.dqid.Substring(0, 6))
+                                        else if (etModel.hkdz_dqid.Substring(0, 2) == currentOperator.dqid.Substring(0, 2) && etModel.hkdz_dqid.Substring(0, 6) != currentOperator.dqid.Substring(0, 6))
                                         {
                                             gwtzMode.hklb = "wxian";
                                         }
-                                        if (etModel.hkdz_dqid.Substring(0, 2) == currentOperator.dqid.Substring(0, 2) && etModel.hkdz_dqid.Substring(0, 4) == currentOperator.dqid.Substring(0, 4))
+                                        else if (etModel.hkdz_dqid.Substring(0, 2) == currentOperator.dqid.Substring(0, 2) && etModel.hkdz_dqid.Substring(0, 4) == currentOperator.dqid.Substring(0, 4))
                                         {
                                             gwtzMode.hklb = "bshi";
                                         }
@@ -549,7 +549,7 @@ namespace AppEtbj
                                         {
                                             gwtzMode.hklb = "bswx";
                                         }
-                                        if (etModel.hkdz_dqid.Substring(0, 2) == currentOperator.dqid.Substring(0, 2) && etModel.hkdz_dqid.Substring(0, 6) != currentOperator.dqid.Substring(0, 6))
+                                        else if (etModel.hkdz_dqid.Substring(0, 2) == currentOperator.dqid.Substring(0, 2) && etModel.hkdz_dqid.Substring(0, 6) != currentOperator.dqid.Substring(0, 6))
                                         {
                                             gwtzMode.hklb = "bsewx";
                                         }

@@ -121,7 +121,7 @@ namespace AppEtbj
                 string strPcid = requst["pcid"];
                 TaskRecord jdModel = new TaskRecord();
                 ChildRecord xseModel = new ChildRecord();
-                ChildBasicInfo jbzlModel = new ChildBasicInfo();
+                ChildBasicInfo jbzlModel = ChildBasicBusiness.GetModel(currentOperator.yhid, strEtid);
 
                 jdModel = bSjetzqfzrwzc.GetModel(currentOperator.yhid, strPcid);
                 if (jdModel != null)

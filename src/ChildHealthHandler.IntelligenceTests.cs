@@ -191,7 +191,7 @@ namespace AppEtbj
                 DataModels.ScreeningRecord4 model = new DataModels.ScreeningRecord4();
                 DataModels.ScreeningItem mxModel = new DataModels.ScreeningItem();
                 DataModels.ChildRecord xseModel = new DataModels.ChildRecord();
-                DataModels.ChildBasicInfo jbzlModel = new DataModels.ChildBasicInfo();
+                DataModels.ChildBasicInfo jbzlModel = BusinessLogic.ChildBasicBusiness.GetModel(currentOperator.yhid, etid);
                 model = bSjetzqfzddst.GetModel(currentOperator.yhid, pcid);
                 if (model != null)
                 {

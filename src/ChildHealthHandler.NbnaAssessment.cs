@@ -537,7 +537,7 @@ namespace AppEtbj
                 string pcid = requst["pcid"];
                 AdhdScreening sj_etzqfz_pcxm = new AdhdScreening();
                 ChildRecord sj_et_xse = new ChildRecord();
-                ChildBasicInfo sj_etbj_jbzl = new ChildBasicInfo();
+                ChildBasicInfo sj_etbj_jbzl = ChildBasicBusiness.GetModel(currentOperator.yhid, etid);
                 sj_etzqfz_pcxm = bSjetzqfzpcxm.GetModel(currentOperator.yhid, pcid);
                 if (sj_etzqfz_pcxm != null)
                 {

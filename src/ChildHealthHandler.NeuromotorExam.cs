@@ -303,7 +303,7 @@ namespace AppEtbj
                 string pcid = requst["pcid"];
                 AdhdScreening pcxm = new AdhdScreening();
                 ChildRecord etxse = new ChildRecord();
-                ChildBasicInfo jbzl = new ChildBasicInfo();
+                ChildBasicInfo jbzl = ChildBasicBusiness.GetModel(currentOperator.yhid, etid);
 
                 pcxm = bSjetzqfzpcxm.GetModel(currentOperator.yhid, pcid);
                 if (pcxm != null)

@@ -423,9 +423,7 @@ namespace AppEtbj
 
                     if (!string.IsNullOrEmpty(requst["ydd"]))
                     {
-                        // getdate() includes the time of day, so this equality only matches rows
-                        // stored with exactly the current timestamp.
-                        sbWhere.Append(" and yytz.yyrq=getdate()");
+                        sbWhere.Append(" and DATEDIFF(DAY,yytz.yyrq,GETDATE())=0");
                     }
 
                     if (!string.IsNullOrEmpty(requst["ygq"]))

@@ -522,18 +522,19 @@ namespace AppEtbj
                         gwetz.jayy = _mode.jayy;
                         gwetz.zc = false;
                         // The hklb checks run in order and each match overwrites the one before,
-                        // so the last test that matches wins. For example, the same province with
-                        // a different 4-character prefix ends as bsws, and a different province
-                        // ends as wseng. Reordering these checks changes the stored category.
+                        // so the last test that matches wins: the same county ends as bxian, the
+                        // same city as bswx, the same province as bsws and a different province
+                        // as wseng, the codes the ledger list filters on. Reordering these checks
+                        // changes the stored category.
                         if (xse.hkdz_dqid.Substring(0,6)==currentOperator.dqid.Substring(0,6))
                         {
                             gwetz.hklb = "bxian";
                         }
-                        if (xse.hkdz_dqid.Substring(0, 2) == currentOperator.dqid.Substring(0, 2) && xse.hkdz_dqid.Substring(0,6) != currentOperator.dqid.Substring(0, 6) )
+                        else if (xse.hkdz_dqid.Substring(0, 2) == currentOperator.dqid.Substring(0, 2) && xse.hkdz_dqid.Substring(0,6) != currentOperator.dqid.Substring(0, 6) )
                         {
                             gwetz.hklb = "wxian";
                         }
-                        if (xse.hkdz_dqid.Substring(0, 2) == currentOperator.dqid.Substring(0, 2) && xse.hkdz_dqid.Substring(0,4)==currentOperator.dqid.Substring(0,4))
+                        else if (xse.hkdz_dqid.Substring(0, 2) == currentOperator.dqid.Substring(0, 2) && xse.hkdz_dqid.Substring(0,4)==currentOperator.dqid.Substring(0,4))
                         {
                             gwetz.hklb = "bshi";
                         }
@@ -545,7 +546,7 @@ namespace AppEtbj
                         {
                             gwetz.hklb = "bswx";
                         }
-                        if (xse.hkdz_dqid.Substring(0, 2) == currentOperator.dqid.Substring(0, 2) && xse.hkdz_dqid.Substring(0,6)!=currentOperator.dqid.Substring(0, 6))
+                        else if (xse.hkdz_dqid.Substring(0, 2) == currentOperator.dqid.Substring(0, 2) && xse.hkdz_dqid.Substring(0,6)!=currentOperator.dqid.Substring(0, 6))
                         {
                             gwetz.hklb = "bsewx";
                         }

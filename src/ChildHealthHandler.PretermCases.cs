@@ -158,7 +158,7 @@ namespace AppEtbj
                                 models.cjrq = DateTime.Now;
                                 models.cjczyxm = currentOperator.xm;
                                 models.last_modified = DateTime.Now;
-                                var gwezas = bSjetbjbbgweza.GetModelFilter(currentOperator.yhid, " and zt=0 and ja_dm=0 ");
+                                var gwezas = bSjetbjgweza.GetModelFilter(currentOperator.yhid, " and zt=0 and etid='" + etid.Replace("'", "''") + "' and ja=0");
                                 if (gwezas.Count == 0)
                                 {
                                     gweza.yhid = currentOperator.yhid;

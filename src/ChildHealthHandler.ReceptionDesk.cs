@@ -360,9 +360,11 @@ namespace AppEtbj
                     }
                     else if (lx == "zkb_sf")
                     {
-                        // sbs3 and sbs4 are appended to the shared filters but stay empty, so both
-                        // halves use exactly the filters in sbs.
+                        // Both halves keep live records, as djtfs_list does; sbs3 adds the
+                        // follow-up half's filed-only filter of dsfet_list, and sbs4 stays empty.
+                        sbs.Append(" and  xse.zt=0 and jbzl.zt=0 ");
                         StringBuilder sbs3 = new System.Text.StringBuilder();
+                        sbs3.Append(" and ( jbzl.jd=1) ");
 
                         table = @" " + DbHelper._ET + ".dbo.sj_et_xse xse     inner join " + DbHelper._ET + ".dbo.sj_etbj_jbzl jbzl on jbzl.etid=xse.etid  inner join (select row_number() over (PARTITION by gwezaid order by cjrq desc) as rowid,gwezaid,etid,zt from " + DbHelper._ET + ".dbo.sj_etbj_gweza where zt=0) as gweza on xse.etid=gweza.etid and gweza.zt=0  left join  (select row_number() over (PARTITION by gwezaid order by sfrq desc) as rowid,gwezaid,yyrq from " + DbHelper._ET + ".dbo.sj_etbj_gweza_sfjl where zt=0 ) as sfjl  on sfjl.gwezaid=gweza.gwezaid   and  sfjl.rowid=1      inner join " + DbHelper._DM + ".dbo.dm_xtgl_dwdm dwdm on jbzl.dwid = dwdm.dwid  and dwdm.zt=0 left join " + DbHelper._PH + ".dbo.sj_photo_img img  on img.dybid=jbzl.etid and img.zt=0 and img.dyb=''sj_fybj_grxx''";
 

@@ -166,7 +166,7 @@ namespace AppEtbj
 
                 DataModels.ChildRecord2 pcxq = new DataModels.ChildRecord2();
                 DataModels.ChildRecord etxse = new DataModels.ChildRecord();
-                DataModels.ChildBasicInfo etjbzl = new DataModels.ChildBasicInfo();
+                DataModels.ChildBasicInfo etjbzl = BusinessLogic.ChildBasicBusiness.GetModel(currentOperator.yhid, etid);
 
                 pcxq = BusinessLogic.bSjetzqfzxxza.GetModel(currentOperator.yhid, pcid);
                 if (pcxq != null)

@@ -31,7 +31,7 @@ namespace AppEtbj
                 string pcid = requst["pcid"];
                 AssessmentRecord model = new AssessmentRecord();
                 ChildRecord xse = new ChildRecord();
-                ChildBasicInfo jbzl = new ChildBasicInfo();
+                ChildBasicInfo jbzl = BusinessLogic.ChildBasicBusiness.GetModel(currentOperator.yhid, etid);
                 model = BusinessLogic.bSjetzqfzxwpdsm.GetModel(currentOperator.yhid, pcid);
                 if (model != null)
                 {
@@ -514,7 +514,7 @@ namespace AppEtbj
                 string pcid = requst["pcid"];
                 PersonAssessment model = new PersonAssessment();
                 ChildRecord xse = new ChildRecord();
-                ChildBasicInfo jbzl = new ChildBasicInfo();
+                ChildBasicInfo jbzl = BusinessLogic.ChildBasicBusiness.GetModel(currentOperator.yhid, etid);
                 model = BusinessLogic.bSjetzqfzrgcyqzlb.GetModel(currentOperator.yhid, pcid);
                 if (model != null)
                 {

@@ -30,7 +30,7 @@ namespace AppEtbj
                     string lbId = requst["lbid"];
                     DataModels.PersonAssessment ent = new DataModels.PersonAssessment();
                     ent = BusinessLogic.bSjetzqfzrgcyqzlb.GetModel(this.currentOperator.yhid, pcId);
-                    int v1 = 0, v2 = 0, v3 = 0, v4 = 0, v5 = 0;//判断脾气类型
+                    int v1 = -1, v2 = -1, v3 = -1, v4 = -1, v5 = -1;//判断脾气类型，-1为中等
                     DataModels.AssessmentStandard ent2 = new DataModels.AssessmentStandard();
                     ent2 = BusinessLogic.bDmetzqfzqzcm.GetModel(this.currentOperator.yhid, lbId);
                     if (ent2 == null)//不存在 返回400

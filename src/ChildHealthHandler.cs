@@ -152,7 +152,7 @@ namespace AppEtbj
                 Ls.Add(bSjfybjgrxx.InsertUpdateSqlForValue(grxx));            //sql 个人信息
 
                 bool isAdd = false;
-                if (string.IsNullOrEmpty(requst["etid"]))
+                if (string.IsNullOrEmpty(requst["etid"]) || ChildInfoBusiness.GetModel(currentOperator.yhid, requst["etid"]) == null)
                 {
                     isAdd = true;
                 }
@@ -371,7 +371,7 @@ namespace AppEtbj
                     }
                 }
 
-                object _max = DbHelper.GetSingle("select max (bjzh) from " + DbHelper._ET + ".dbo.sj_etbj_jbzl  where zt=0  ");
+                object _max = DbHelper.GetSingle("select max (bjzh) from " + DbHelper._ET + ".dbo.sj_etbj_jbzl ");
                 if (_max != null)
                 {
                     decimal _bjzh;

@@ -25,7 +25,7 @@ namespace AppEtbj.Tests
             Assert.Equal("200", Code("action=qzcpSave&etid=c1201&rq=2024-05-01&lbdm=qzlby1_3&pcys=1001&pcdwid=3301001&v1_jg=3.5&wb=true&sg=90.5&tz=13.2&data="
                 + U("[{\"xh\":1,\"lb\":\"L1\",\"dm\":\"v1\",\"mc\":\"q1\",\"bsy\":\"false\",\"jg\":\"\",\"pf\":3},{\"xh\":2,\"lb\":\"L2\",\"dm\":\"v1\",\"mc\":\"q2\",\"bsy\":\"false\",\"jg\":\"\",\"pf\":4}]")));
             string pcid = Last("sj_etzqfz_rgcy_qzlb", "c1201");
-            Assert.Equal("200", Code("action=qzcpRead&etid=c1201&pcid=" + pcid));
+            Assert.Equal("未发卡", (string)Chh("action=qzcpRead&etid=c1201&pcid=" + pcid)["data"]["kh"]);
             Assert.Equal("200", Code("action=ScoreAssessment&pcid=" + pcid + "&lbid=t12"));
             Assert.Equal(1, (int)Chh("action=GetScreeningGrid&page=1&etid=c1201&qzlx=" + U("平易型"))["data"]["total"]);
             Assert.Equal(0, (int)Chh("action=GetScreeningGrid&page=1&etid=c1201&pgjg=" + U("异常"))["data"]["total"]);
@@ -47,7 +47,9 @@ namespace AppEtbj.Tests
             string pcid = Last("sj_etzqfz_rgcy_qzlb", "c1204");
             Assert.Equal("200", Code("action=ScoreAssessment&pcid=" + pcid + "&lbid=t12b"));
             Assert.Equal(3.00m, Convert.ToDecimal(Single("select v1_jg from sj_etzqfz_rgcy_qzlb where pcid='" + pcid + "'")));
-            Assert.Equal(3.00m, (decimal)Chh("action=ScoreAssessment&lbid=t12b&data=" + items)["data"]["v1_jg"]);
+            var score = Chh("action=ScoreAssessment&lbid=t12b&data=" + items)["data"];
+            Assert.Equal(3.00m, (decimal)score["v1_jg"]);
+            Assert.Equal("中间偏容易型", (string)score["qzlx"]);     // dimensions at or without a score lean to neither side
         }
 
         [Fact]
@@ -58,12 +60,12 @@ namespace AppEtbj.Tests
                 + U("[{\"sjid\":\"\",\"xmid\":\"x1\",\"num\":1,\"fz\":1,\"lb\":1,\"da\":\"是\",\"mc\":\"项目1\"},{\"sjid\":\"\",\"xmid\":\"x2\",\"num\":2,\"fz\":1,\"lb\":2,\"da\":\"否\",\"mc\":\"项目2\"}]")));
             string pcid = Last("sj_etzqfz_xwpd_sm", "c1202");
             Assert.Equal(120.5m, Convert.ToDecimal(Single("select sg from sj_etzqfz_xwpd_sm where pcid='" + pcid + "'")));
-            Assert.Equal("200", Code("action=shllRead&etid=c1202&pcid=" + pcid));
+            Assert.Equal("未发卡", (string)Chh("action=shllRead&etid=c1202&pcid=" + pcid)["data"]["kh"]);
             Assert.Equal("200", Code("action=shllDelete&pcid=" + pcid));
             Assert.Equal("200", Code("action=xxzaSave&etid=c1202&rq=2024-05-01&pcsj=2024-05-01&pcys=1001&pcdwid=3301001&jf_w1=3&zjf=22&pd_yyza=" + U("是") + "&data="
                 + U("[{\"sjid\":\"\",\"xmid\":\"9103\",\"xmid_f\":\"9102\",\"th\":1,\"wdmc\":\"听觉\",\"tmmc\":\"题1\",\"da\":\"A\",\"df\":2},{\"sjid\":\"\",\"xmid\":\"9104\",\"xmid_f\":\"9102\",\"th\":2,\"wdmc\":\"听觉\",\"tmmc\":\"题2\",\"da\":\"B\",\"df\":1}]")));
             pcid = Last("sj_etzqfz_xxza", "c1202");
-            Assert.Equal("200", Code("action=xxzaRead&etid=c1202&pcid=" + pcid));
+            Assert.Equal("未发卡", (string)Chh("action=xxzaRead&etid=c1202&pcid=" + pcid)["data"]["kh"]);
             Assert.Equal("200", Code("action=xxzaGrid&page=1&etid=c1202"));
             Assert.Equal("200", Code("action=xxzaDelete&pcid=" + pcid));
         }
@@ -80,7 +82,9 @@ namespace AppEtbj.Tests
             Assert.Equal("200", Code("action=llfzRead&pcid=" + (string)Single("select max(pcid) from sj_etzqfz_gjth where etid='c1203'")));
             Assert.Equal("200", Code("action=SaveAssessment&etid=c1203&rq=2024-05-01&jf_gj=1&jf_jw=2&jf_yd=0&jf_yy=1&jf_zg=0&zjf=4&pcys=1001&pcdwid=3301001&data="
                 + U("[{\"mxid\":\"\",\"smxgwtid\":\"w1\",\"xh\":1,\"qz_z\":1,\"df\":1,\"lbdm\":\"mchat\"},{\"mxid\":\"\",\"smxgwtid\":\"w3\",\"xh\":2,\"qz_z\":0,\"df\":0,\"lbdm\":\"mchat\"}]")));
-            Assert.Equal("200", Code("action=gdzxdRead&pcid=" + (string)Single("select max(pcid) from sj_etzqfz_xwpd_gdz where etid='c1203'")));
+            string gdz = (string)Single("select max(pcid) from sj_etzqfz_xwpd_gdz where etid='c1203'");
+            Assert.Equal("200", Code("action=gdzxdRead&pcid=" + gdz));
+            Assert.Equal("未发卡", (string)Chh("action=gdzRead&etid=c1203&pcid=" + gdz)["data"]["kh"]);
         }
 
         [Fact]

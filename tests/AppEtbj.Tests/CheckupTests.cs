@@ -66,6 +66,7 @@ namespace AppEtbj.Tests
             Assert.Equal("200", (string)low["code"]);
             Assert.Contains("低体重", low["data"].ToString());
             Assert.DoesNotContain("低体重", Chh("action=SubmitAssessment&etid=c403&f=2025-01-20&lcf=T4&bff=T4&lb=tz&h=72&w=8.5&fypj=")["data"].ToString());
+            Assert.Equal("贫血,低体重,消瘦,", (string)Chh("action=SubmitAssessment&type=yypj&etid=c403&f=2025-01-20&lcf=T4&bff=T4&lb=tz&h=72&w=6.2&fypj=" + U("贫血,"))["data"]["tgfypj"]);
         }
 
         [Fact]

@@ -22,6 +22,8 @@ namespace AppEtbj.Tests
             Assert.Equal(1, (int)Chh("action=SearchChildren&lx=skcx&xm=" + U("儿童c301"))["data"]["total"]);
             Assert.Equal(1, (int)Chh("action=SearchChildren&lx=xsecx&xm=" + U("儿童c301"))["data"]["total"]);
             Assert.Equal("建档日期不能为空!", (string)Chh("action=jbzlSave&etid=c301x&xm=x&csrq=2024-03-15")["msg"]);
+            Assert.Equal("已存在该档案编号的儿童!", (string)Chh("action=jbzlSave&etid=c301y&xm=x&xb=1&csrq=2024-03-15&jdrq=2024-04-01&jkda_bh=jkc301")["msg"]);
+            Assert.Equal(0, Pages.Single("select count(*) from sj_et_xse where etid='c301y'"));
         }
 
         [Fact]
@@ -76,6 +78,8 @@ namespace AppEtbj.Tests
             Pages.SaveChild("c304", "2024-03-15", "2024-04-01");
             Assert.Equal("200", (string)Chh("action=zdjlSave&etid=c304&zdyy=" + U("搬家") + "&zcrq=2024-05-01&zrdwid=3301001&zh_hkdz_arrdqid=330100")["code"]);
             string sjid = (string)Pages.Single("select sjid from sj_etbj_dagljl where etid='c304'");
+            Assert.Equal("200", (string)Chh("action=zdjlSave&etid=c304&sjid=" + sjid + "&zdyy=" + U("就学") + "&zcrq=2024-05-02&zrdwid=3301001")["code"]);
+            Assert.Equal("1|就学", Pages.Single("select count(*) || '|' || max(zdyy) from sj_etbj_dagljl where etid='c304'"));
             Assert.Equal(1, (int)Chh("action=zdjlList&etid=c304&page=1&pageSize=10")["data"]["total"]);
             Assert.Equal("200", (string)Chh("action=zdjlInit&etid=c304&sjid=" + sjid)["code"]);
             Assert.Equal("200", (string)Chh("action=zdjlAction&sjid=" + sjid + "&type=" + U("接收"))["code"]);

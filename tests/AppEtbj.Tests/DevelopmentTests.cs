@@ -20,7 +20,9 @@ namespace AppEtbj.Tests
             Assert.Equal("200", Code(save));
             string pcid = (string)Single("select max(pcid) from " + table + " where etid='" + etid + "'");
             Assert.NotNull(pcid);
-            Assert.Equal("200", Code(read + "&etid=" + etid + "&pcid=" + pcid));
+            var record = Chh(read + "&etid=" + etid + "&pcid=" + pcid);
+            Assert.Equal("200", (string)record["code"]);
+            Assert.Equal("未发卡", (string)record["data"]["kh"]);
             Assert.Equal("200", Code(grid));
             Assert.Equal("200", Code(delete + "&pcid=" + pcid));
             Assert.Equal(1, Convert.ToInt32(Single("select zt from " + table + " where pcid='" + pcid + "'")));
@@ -88,6 +90,7 @@ namespace AppEtbj.Tests
             Assert.Equal("200", Code("action=ddzSave&etid=c1104&rq=2024-05-01&pcdm=etzqfz_xwpd_ddz_asq&data=[]"));
             Assert.Equal("200", Code("action=ddzSave&etid=c1104&rq=2024-06-01&pcdm=etzqfz_xwpd_ddz_cbcl&data=[]"));
             Assert.Equal(1, (int)Chh("action=ddzGrid&type=" + U("查询") + "&etid=c1104&pcdm=etzqfz_xwpd_ddz_asq")["data"]["total"]);
+            Assert.Equal("未发卡", (string)Chh("action=ddzRead&etid=c1104&pcid=" + (string)Single("select max(pcid) from sj_etzqfz_pcxm where etid='c1104'"))["data"]["kh"]);
         }
 
         [Fact]

@@ -90,9 +90,11 @@ namespace AppEtbj.Tests
         public void ASpecialCaseGetsFollowUpsAndIsDeleted()
         {
             SaveChild("c804", "2024-03-15", "2024-04-01");
+            DbHelper.ExecuteSql("insert into sj_etbj_bb_gweza (sjid,yhid,ja_dm,zt) values ('b804','1',0,0)");   // an open row of the high-risk report
             Assert.Equal("200", Code("action=SaveXyGweda&etid=c804&jdrq=2026-12-05&jddwid=3301001&jdys=1001&scsj=2026-12-04&scdwid=3301001&scys=1001&hd_shts=3&gwfj_jb=2"
                 + "&gwejd=" + U("高危儿立案") + "&zhg=" + U("存在") + "&gwys=" + U("肌张力异常")));
             string za = (string)Single("select zaid from sj_etbj_za_gwe where etid='c804'");
+            Assert.Equal(za, Single("select gwezaid from sj_etbj_gweza where etid='c804'"));
             Assert.Equal("200", Code("action=readXygwexx&etid=c804&zaid=" + za));
             Assert.Equal("200", Code("action=getxygweZaid&etid=c804"));
             string fz = "action=SaveXyGwedaFz&etid=c804&zaid=" + za + "&fzrq=2026-12-06&fzdwid=3301001&fzys=1001&tz=9.5&sc=80.2&yyrq=2027-01-10&tgfypj=" + U("正常");
@@ -135,12 +137,14 @@ namespace AppEtbj.Tests
             SaveChild("c805", "2024-03-15", "2024-04-01");
             Chh("action=jkjcSave&etid=c805&rq=2025-01-20&tz=5&sc=72&jcdwid=3301001&jcysid=1001&tgfypj=" + U("低体重"));
             string tjid = (string)Single("select tjid from sj_etbj_jkjc where etid='c805'");
+            DbHelper.ExecuteSql("update sj_etbj_gweza set ja=1 where etid='c805'");   // the case the checkup opened is closed
             Assert.Equal("200", Code("action=SaveGweza&tjid=" + tjid));
-            string g = (string)Single("select gwezaid from sj_etbj_gweza where etid='c805' and zt=0 limit 1");
+            Assert.Equal("bxian", Single("select hklb from sj_etbj_gwetz where etid='c805'"));   // registered in the operator's own county
+            string g = (string)Single("select gwezaid from sj_etbj_gweza where etid='c805' and zt=0 and ja=0");
             Assert.NotNull(g);
             Assert.Equal("200", Code("action=gwetzAciton&czlx=lrgl&etid=c805&gwezaid=" + g + "&zabh=bh805&hklb=" + U("县内") + "&zhg=" + U("存在")));
             NewCase("c806", "早产");
-            Assert.NotNull(Single("select sjid from sj_etbj_gwetz where etid='c806'"));
+            Assert.Equal("bxian", Single("select hklb from sj_etbj_gwetz where etid='c806'"));
         }
 
         [Fact]

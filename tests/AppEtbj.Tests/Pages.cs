@@ -4,6 +4,9 @@ using AppEtbj;
 using JDBGeneral;
 using Newtonsoft.Json.Linq;
 
+// The tests share one database, and jbzlSave numbers a new child max+1, so classes run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace AppEtbj.Tests
 {
     /// <summary>

@@ -83,6 +83,18 @@ namespace AppEtbj.Tests
             Assert.Equal("2025-12-20", ((DateTime)Assert.Single(rows)["yyrq"]).ToString("yyyy-MM-dd"));
         }
 
+        [Fact]
+        public void TheVisitListLeavesOutADeletedChildAndTheFollowUpOfAnUnfiledOne()
+        {
+            SaveChild("c505", "2025-03-15", "2025-04-01");
+            SaveChild("c506", "2025-03-15", "2025-04-01");
+            DbHelper.ExecuteSql("update sj_et_xse set zt=1 where etid='c506'; update sj_etbj_jbzl set jd=0 where etid='c505';"
+                + " insert into sj_etbj_gweza (gwezaid,yhid,etid,zt,ja) values ('g505','1','c505',0,0)");
+            string list = "action=jzetListSearch&lx=zkb_sf&page=1&pageSize=10&dqid=330100&dqlx=hkdz&xm=";
+            Assert.Equal("家庭访视", (string)Assert.Single(Chh(list + U("儿童c505"))["data"]["rows"])["sflx"]);   // an unfiled child has no follow-up row
+            Assert.Empty(Chh(list + U("儿童c506"))["data"]["rows"]);
+        }
+
         [Theory]
         [InlineData("action=sljkGrid&page=1&pageSize=20&jcdwid=3301001")]
         [InlineData("action=jzetListSearch&lx=jzet_list&dqid=330100&dqlx=hkdz")]

@@ -52,6 +52,8 @@ namespace AppEtbj.Tests
             string notices = "action=QueryAppointmentNotices&gsd_dqid=330100&xm=" + U("儿童c602") + "&qtts=" + (Math.Abs(days) + 1) + "&htts=";
             Assert.Equal(1, (int)Chh(notices + (days + 1))["data"]["total"]);
             Assert.Equal(0, (int)Chh(notices + (days - 1))["data"]["total"]);
+            DbHelper.ExecuteSql("update sj_etbj_yytz set yyrq=date_trunc('day', getdate()) where dybid='" + tjid + "'");
+            Assert.Equal(1, (int)Chh("action=QueryAppointmentNotices&gsd_dqid=330100&xm=" + U("儿童c602") + "&ydd=1")["data"]["total"]);
             Assert.Equal("400", (string)Chh(save.Replace("yd=false", "yd=abc"))["code"]);
         }
 
