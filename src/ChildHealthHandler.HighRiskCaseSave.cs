@@ -522,8 +522,9 @@ namespace AppEtbj
 
                                         gwtzMode.zc = false;//是否转出
                                         // The registration category compares region code prefixes
-                                        // of 2, 4 and 6 characters. Later matches overwrite
-                                        // earlier ones, so the last true test wins: the same first
+                                        // of 2, 4 and 6 characters. The first three tests are one
+                                        // else chain, and so are the "bswx" and "bsewx" tests; a
+                                        // later match overwrites an earlier one, so the same first
                                         // 6 ends as "bxian", the same first 4 as "bswx", the same
                                         // first 2 as "bsws" and a different first 2 as "wseng",
                                         // the codes the ledger list filters on. A code shorter

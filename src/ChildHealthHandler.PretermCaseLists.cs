@@ -521,8 +521,9 @@ namespace AppEtbj
                         gwetz.jarq = _mode.jarq;
                         gwetz.jayy = _mode.jayy;
                         gwetz.zc = false;
-                        // The hklb checks run in order and each match overwrites the one before,
-                        // so the last test that matches wins: the same county ends as bxian, the
+                        // The hklb checks run in order; the first three are one else chain, and so
+                        // are the bswx and bsewx checks. A later match overwrites an earlier one,
+                        // so the same county ends as bxian, the
                         // same city as bswx, the same province as bsws and a different province
                         // as wseng, the codes the ledger list filters on. Reordering these checks
                         // changes the stored category.
